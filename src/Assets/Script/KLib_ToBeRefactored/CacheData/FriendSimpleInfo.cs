@@ -1,0 +1,17 @@
+using CYRORIA;
+using KGameDefine;
+
+public class FriendSimpleInfo
+{
+    public long mChar_uid;
+    public int mHeroID;
+    public string mNickName;
+    public FriendState mState;
+    public int mLevel;
+
+    public FriendSimpleInfo()
+    {
+
+    }
+
+}

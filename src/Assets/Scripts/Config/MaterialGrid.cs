@@ -1,0 +1,8 @@
+using UnityEngine;
+public class MaterialGrid:MonoBehaviour
+{
+	public UISprite HeroPointSprite;
+	public InventoryGrid inven;
+	public UILabel nameLabel;
+	public SKFXParticle effect;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+using UIExtensions;
+
+public class KShareSDKManager : MonoBehaviour
+{
+}

@@ -1,0 +1,13 @@
+/// <summary>
+/// K platform config.
+/// </summary>
+using UnityEngine;
+using LXF;
+using SimpleJSON;
+
+public class KPlatformConfig {
+	public static string SERVER_ADDRESS;
+	
+	public static string SERVER_DOWNLOAD_FILE;
+	
+}
