@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using LXF;
+using CYRORIA;
 using UnityEngine;
 
 public class KFriendPanel : MonoBehaviour, KSubPanelBase

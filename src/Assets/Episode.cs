@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LXF;
+using CYRORIA;
 using UnityEngine;
 
 internal class SkillBaoZhu : SKSkill, IAttackUpRate

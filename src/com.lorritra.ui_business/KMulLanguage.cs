@@ -2,7 +2,7 @@
 /// Multi language.
 /// </summary>
 using UnityEngine;
-using LXF;
+using CYRORIA;
 
 public class KMulLanguage {
 	private static KMulLanguage instance;
@@ -38,11 +38,11 @@ public class KMulLanguage {
 		return sGetText(key, null);
 	}
 	
-	public static string sGetText(string key, object[] vars) {
+	public static string sGetText(string key, params object[] vars) {
 		return GetInst().GetText(key, vars);
 	}
 	
-	public static void sSetLabelText(UILabel[] label, string[] key) {
+	public static void sSetLabelText(UILabel[] label, params string[] key) {
 		for(int i = 0; i < label.Length; i++) {
 			if (label [i] != null)
 			{

@@ -3,7 +3,7 @@
 /// </summary>
 using UnityEngine;
 using System.Collections.Generic;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 
 public class KMulLanguageData {

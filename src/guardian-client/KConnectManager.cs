@@ -14,7 +14,7 @@ public class KConnectManager {
 	{
 		sIsWWWLoadOver = false; 
 		
-		LXF.JsonData result = null;
+		CYRORIA.JsonData result = null;
 		
 		if ( Application.internetReachability == NetworkReachability.NotReachable )
 		{
@@ -58,17 +58,17 @@ public class KConnectManager {
 					string rtvStr = www.text;
 					if( KDebug.USE_ZIP_COMPRESS){
 						rtvStr = XSDataUtil.sDecodeClientNetData( rtvStr );
-						result = LXF.JsonMapper.ToObject(rtvStr);
+						result = CYRORIA.JsonMapper.ToObject(rtvStr);
 
 						if( null == result){
 
 							rtvStr = rtvStr.Replace( "null", "\"abc\"");
 
-							result = LXF.JsonMapper.ToObject(rtvStr);
+							result = CYRORIA.JsonMapper.ToObject(rtvStr);
 						}
 					}
 					else
-						result = LXF.JsonMapper.ToObject(rtvStr);
+						result = CYRORIA.JsonMapper.ToObject(rtvStr);
 
 				}
 				catch(Exception e)
@@ -89,12 +89,12 @@ public class KConnectManager {
 	}
 
 	// 当连接发生错误时, 生成一个错误数据, 查看的地方逻辑不必写得那麽罗嗦
-	public static LXF.JsonData GetConnectErrorData(string errorMessage)
+	public static CYRORIA.JsonData GetConnectErrorData(string errorMessage)
 	{
 		SimpleJSON.JSONClass jsonClass = new SimpleJSON.JSONClass(); 
 		jsonClass["err_code"].AsInt = 7; 
 		jsonClass["err_message"] = errorMessage;
 
-		return LXF.JsonMapper.ToObject( jsonClass.ToJsonString() ); 
+		return CYRORIA.JsonMapper.ToObject( jsonClass.ToJsonString() ); 
 	} 
 }

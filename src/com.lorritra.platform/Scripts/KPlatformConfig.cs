@@ -2,7 +2,7 @@
 /// K platform config.
 /// </summary>
 using UnityEngine;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 
 public class KPlatformConfig {

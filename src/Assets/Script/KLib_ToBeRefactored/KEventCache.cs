@@ -3,27 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-public enum KEventType : int
-{
-    Achievement,
-    Gift,
-    Babel,
-    FirstChargeGift,
-    VIP,
-    MonthlylCard,
-    GiftPanel,
-    LotteryPanel,
-    Dayt30Gift,
-    DailyQuest,
-    ACT_InviteFriend,
-    ACT_ConsumeGold,
-    ACT_ChargeGold,
-    ACT_GrowPlan,
-    ACT_LevelUp,
-    ACT_RecoverAP,
-}
-
-
 public class KEventCache
 {
     public KEventCache()

@@ -2,7 +2,7 @@ using System;
 
 using CYRORIA;
 using UnityEngine;
-using KGameDefine;
+using static KGameDefine;
 
 
 public class ValvaVio_Caches

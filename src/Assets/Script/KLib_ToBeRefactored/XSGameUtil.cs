@@ -5,7 +5,7 @@ using CYRORIA;
 
 using System.Security.Cryptography;
 using UnityEngine;
-using KGameDefine;
+using static KGameDefine;
 
 public class XSGameUtil
 {

@@ -3,6 +3,8 @@ public class SKDefHero
 		public const int HERO_ZHAO_YUN = 0;
 		public const int HERO_LV_BU = HERO_ZHAO_YUN + 1;
 
+		public const int CAMP_PLAYER0 = 0;
+
 		//技能特征
 		public const int SKILL_FEATURE_ATT = 0;
 		public const int SKILL_FEATURE_DEF = SKILL_FEATURE_ATT + 1;

@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 
 using SmoothMoves;
@@ -446,7 +446,7 @@ public class KNetLoader_ToMainScene : KLoadingNetLoader {
         XSPlatform_SDK_Manager.sLogOut("null", KLoginManager.InitPanel.LOGIN, false);
     }
 
-    void SuccessProc ( LXF.JsonData jsonData ) {
+    void SuccessProc ( CYRORIA.JsonData jsonData ) {
         KDebug.sIsInited = true;
 
         KMainSceneManager.sInitMainSceneCache(jsonData);

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LXF;
+using CYRORIA;
 using System.Text;
 
 /// <summary>

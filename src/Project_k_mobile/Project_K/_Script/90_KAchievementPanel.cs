@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using LXF;
+using CYRORIA;
 using System;
 
 public class KAchievementPanel : MonoBehaviour , KSubPanelBase

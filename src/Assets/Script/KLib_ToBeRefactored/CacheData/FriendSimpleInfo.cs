@@ -1,5 +1,5 @@
 using CYRORIA;
-using KGameDefine;
+using static KGameDefine;
 
 public class FriendSimpleInfo
 {

@@ -2,7 +2,7 @@ using System;
 
 using UnityEngine;
 
-using KGameDefine;
+using static KGameDefine;
 using CYRORIA;
 
 public class KSigninCacheData : KCacheBase

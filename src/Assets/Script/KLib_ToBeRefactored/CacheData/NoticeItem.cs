@@ -1,7 +1,7 @@
 using System;
 
 using CYRORIA;
-using KGameDefine;
+using static KGameDefine;
 
 
 

@@ -1,6 +1,6 @@
 using System;
 using CYRORIA;
-using KGameDefine;
+using static KGameDefine;
 
 public class ServerInfo
 {

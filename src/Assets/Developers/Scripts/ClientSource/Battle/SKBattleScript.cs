@@ -2,10 +2,10 @@ public class SKBattleScript
 {
 	private	int				id;
 	private	int				max;
-	private	LXF.JsonData	script;
-	private	LXF.JsonData	lastData;
+	private	CYRORIA.JsonData	script;
+	private	CYRORIA.JsonData	lastData;
 
-	public SKBattleScript(LXF.JsonData script)
+	public SKBattleScript(CYRORIA.JsonData script)
 	{
 		this.id = 0;
 		this.max = script.Count;
@@ -17,14 +17,14 @@ public class SKBattleScript
 		return id >= max;
 	}
 
-	public LXF.JsonData GetLastData()
+	public CYRORIA.JsonData GetLastData()
 	{
 		return lastData;
 	}
 
-	public LXF.JsonData GetData()
+	public CYRORIA.JsonData GetData()
 	{
-		LXF.JsonData data = script[id];
+		CYRORIA.JsonData data = script[id];
 		Next();
 		return data;
 	}
@@ -46,7 +46,7 @@ public class SKBattleScript
 			return false;
 		}
 		
-		LXF.JsonData jSon = script[id];
+		CYRORIA.JsonData jSon = script[id];
 		if(jSon["action"].toInt() == (int)SKBattleAction.ACTION.SPEAK)
 		{
 			if(jSon["data2"].toInt() == 0)
@@ -79,7 +79,7 @@ public class SKBattleScript
 			return false;
 		}
 		
-		LXF.JsonData jSon = script[id];
+		CYRORIA.JsonData jSon = script[id];
 		if(jSon["action"].toInt() == (int)SKBattleAction.ACTION.SPEAK)
 		{	
 			if(jSon["data2"].toInt() == 1)

@@ -1,5 +1,5 @@
 using UnityEngine;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 
 public class KEquipDescPopMenu : MonoBehaviour

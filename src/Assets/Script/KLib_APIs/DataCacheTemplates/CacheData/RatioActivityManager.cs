@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CYRORIA;
-using KGameDefine;
+using static KGameDefine;
 
 public class KRatioActivityData
 {

@@ -70,7 +70,7 @@ public class CountryLog
     public string data;
     public int time;
 
-    public CountryLog( LXF.JsonData json )
+    public CountryLog( CYRORIA.JsonData json )
     {
         char_uid = json["char_uid"].toLong();
         type = json["type"].toInt();

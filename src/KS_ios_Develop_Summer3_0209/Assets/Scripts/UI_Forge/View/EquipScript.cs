@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 
 public class EquipScript : ModuleWindowBase

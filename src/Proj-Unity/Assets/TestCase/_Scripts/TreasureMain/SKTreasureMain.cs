@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using LXF;
+using CYRORIA;
 using SimpleJSON;
 using System;
 using UnityEngine;

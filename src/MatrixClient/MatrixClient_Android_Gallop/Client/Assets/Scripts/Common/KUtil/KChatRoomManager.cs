@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using LXF;
+using CYRORIA;
 
 public class KChatRoomManager : MonoBehaviour
 {

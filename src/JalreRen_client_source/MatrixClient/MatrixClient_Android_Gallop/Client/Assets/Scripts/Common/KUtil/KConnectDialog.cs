@@ -1,5 +1,5 @@
 using UnityEngine;
-using LXF;
+using CYRORIA;
 
 /// <summary>
 /// ConnectDialog normal web connect.
