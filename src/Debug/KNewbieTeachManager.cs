@@ -54,6 +54,7 @@ public class KNewbieTeachManager : MonoBehaviour
         New_Battle_AY_Guide,
         New_Treasure_Use_Done,
         New_ClickLotteryPanel,
+        New_LotteryKiss_Init = New_ClickLotteryPanel,   // first gift leads to the lottery teach
         New_LotteryFreeHero,
         New_LotteryFreeOK,
         New_LotteryClose,

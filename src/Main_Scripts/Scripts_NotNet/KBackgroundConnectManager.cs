@@ -59,7 +59,7 @@ public class KBackgroundConnectManager : MonoBehaviour
 	{	
 		mIsConnecting									= false;
 		NetErrResult result								= (NetErrResult)jsonData["err_code"].toInt();
-		if(result == NetErrResult.NET_ERR_NO_ERROR)
+		if(result == NetErrResult.ERR_CODE_NONE)
 		{
 			if(mBackgroundSuccessCallback != null)
 			{

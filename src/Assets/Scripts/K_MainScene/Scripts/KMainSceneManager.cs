@@ -770,7 +770,7 @@ public class KMainSceneManager : MonoBehaviour
     public void CallInitMainScene()
     {
         CloseAllSubPanel();
-        connectPanel.mSimpleMessageDialog.Close();
+        connectPanel.mSimpleMessageDialog.Close(null);
         connectPanel.messageDialog.CloseDialogInst();
 
         InitMainScene();

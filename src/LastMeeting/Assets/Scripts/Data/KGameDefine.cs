@@ -120,7 +120,8 @@ public class KGameDefine
 
     public enum EquipWordEN
     {
-        STR, AGI, STA, ATT_PCT, MIN_ATT, MAX_ATT, BLOCK, SPEED_PCT, EVADE, HP, HP_PCT, SP, SP_PCT, PIERCE, HIT, BRK, DEFENCE, CRIT, TOUGH, ATT, SPEED, BLOCK_PCT, EVADE_PCT, PIERCE_PCT, HIT_PCT, BRK_PCT, DEFENCE_PCT, CRIT_PCT, TOUGH_PCT
+        STR, AGI, STA, ATT_PCT, MIN_ATT, MAX_ATT, BLOCK, SPEED_PCT, EVADE, HP, HP_PCT, SP, SP_PCT, PIERCE, HIT, BRK, DEFENCE, CRIT, TOUGH, ATT, SPEED, BLOCK_PCT, EVADE_PCT, PIERCE_PCT, HIT_PCT, BRK_PCT, DEFENCE_PCT, CRIT_PCT, TOUGH_PCT,
+        DOUBLE_STRIKE, THREE_STRIKE, BONUS_GET_MONEY, BONUS_GET_EXP, PROB_EVD, MP_REMAIN, PROB_PARRY, PARRY_RATE
     };
     public enum EquipTypeEN
     {
@@ -128,7 +129,7 @@ public class KGameDefine
     };
     public enum EquipKindEN
     {
-        HEAVY, SPEAR, SWORD, DUAL_SWORD, FAN, FIST, BOW, HELMET, HAND, WAIST, ACCESSORY, ARMOR, RING, BOOT
+        HEAVY, SPEAR, SWORD, DUAL_SWORD, FAN, FIST, BOW, HELMET, HAND, WAIST, ACCESSORY, ARMOR, RING, BOOT, NONE = -1
     };
     public static string[] EquipKindCN = new string[]
 		{
@@ -177,7 +178,8 @@ public class KGameDefine
 		    "破防百分比",
 		    "防御百分比",
 		    "暴击百分比",
-		    "韧性百分比"
+		    "韧性百分比",
+		    "连击", "三连击", "银两加成", "经验加成", "闪避几率", "法力保留", "格挡几率", "格挡减伤"
 		};
 
     public static string[] HeroDescCN = new string[] {
@@ -196,6 +198,7 @@ public class KGameDefine
         "高级武将",
         "传说武将"
     };
+    public enum HeroRareEN { NORMAL = 0, RARE = 1, ELITE = 2, SUPER = 3 };
     public static string[] SkillTypeCN = new string[] {
         "攻击",
         "防御",
@@ -210,7 +213,7 @@ public class KGameDefine
 
     public enum InventoryType
     {
-        NONE, EQUIP, ITEM, GEM, HERO, PET, CHEST, CLIP, TREASURE ,FRAGMENT
+        NONE, EQUIP, ITEM, GEM, HERO, PET, CHEST, CLIP, TREASURE ,FRAGMENT, HERO_SKILL
     };
     public enum SkillTimeEN
     {
@@ -258,6 +261,7 @@ public class KGameDefine
         PERSONAL,
         ROOM,
         SPECIAL_ROOM,
+        NONE = -1,
     }
 
     public delegate void CommCallback();

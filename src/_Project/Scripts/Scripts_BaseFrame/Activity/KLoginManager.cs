@@ -441,7 +441,7 @@ public class KLoginManager : MonoBehaviour
         ValvaVio_Caches.sLoginCharInfo.serverID = serverID;
         ValvaVio_Caches.sLoginCharInfo.CreateCharUID();
         bool isWhiteList = KCoreManager.inst.CheckWhiteAcc();
-        if (!isWhiteList && (mServersInfo[serverID].mStatus == ServerStatus.OFFLINE || mServersInfo[serverID].mStatus == ServerStatus.HIDE))
+        if (!isWhiteList && (mServersInfo[serverID].mStatus == ServerStatus.STOP || mServersInfo[serverID].mStatus == ServerStatus.HIDE))
         {
             connectPanel.messageDialog.Show(KCoreManager.inst.mShutdownDesc);
         }

@@ -1,0 +1,67 @@
+// Does Unity's part for the game: registers the scenes and prefabs (Layouts/), points the client at the server from a setting, runs the frames.
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Game
+    {
+        public const float FRAME = 1f / 30f;
+
+        /// The server the client talks to: env GAME_SERVER_URL, else 127.0.0.1 at GAME_SERVER_PORT (default 18080).
+        public static string ServerUrlFromSettings()
+        {
+            var url = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+            if (!string.IsNullOrEmpty(url)) return url;
+            var port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
+            return "http://127.0.0.1:" + (string.IsNullOrEmpty(port) ? "18080" : port) + "/";
+        }
+
+        public static void Boot(string serverUrl)
+        {
+            KPlatformConfig.SERVER_ADDRESS = serverUrl;
+            KPlatformConfig.SERVER_DOWNLOAD_FILE = serverUrl;
+            foreach (var file in Directory.GetFiles(Path.Combine(Layout.Folder, "Scenes"), "*.txt"))
+            {
+                var name = Path.GetFileNameWithoutExtension(file);
+                Engine.RegisterScene(name, () => Layout.BuildScene(Path.Combine("Scenes", name + ".txt")));
+            }
+            var prefabs = Path.Combine(Layout.Folder, "Prefabs");
+            foreach (var file in Directory.GetFiles(prefabs, "*.txt", SearchOption.AllDirectories))
+            {
+                var rel = Path.GetRelativePath(prefabs, file).Replace('\\', '/');
+                var path = rel.Substring(0, rel.Length - 4);
+                var range = Regex.Match(path, @"\{(\d+)\.\.(\d+)\}");
+                if (!range.Success) { Engine.RegisterPrefab(path, go => Layout.BuildPrefab(Path.Combine("Prefabs", rel), go)); continue; }
+                for (int i = int.Parse(range.Groups[1].Value); i <= int.Parse(range.Groups[2].Value); i++)
+                    Engine.RegisterPrefab(path.Replace(range.Value, i.ToString()), go => Layout.BuildPrefab(Path.Combine("Prefabs", rel), go));
+            }
+        }
+
+        /// Runs frames for the given game time; paced to real time when `paced`, else as fast as the network allows.
+        public static void Run(float seconds, bool paced = false)
+        {
+            for (float t = 0; t < seconds; t += FRAME)
+            {
+                Engine.WaitForRequests(10000);
+                Engine.Step(FRAME);
+                if (paced) Thread.Sleep((int)(FRAME * 1000));
+            }
+        }
+
+        /// Runs frames until the test holds, at most `seconds` of game time.
+        public static bool RunUntil(Func<bool> done, float seconds)
+        {
+            for (float t = 0; t < seconds; t += FRAME)
+            {
+                if (done()) return true;
+                Engine.WaitForRequests(10000);
+                Engine.Step(FRAME);
+            }
+            return done();
+        }
+    }
+}

@@ -1,0 +1,120 @@
+// The player: starts the game at its first scene and takes typed commands for what a finger would do.
+//   click <path>          click the object (NGUI's camera sends it OnClick)
+//   type <path> <text>    type text into the UIInput at path
+//   screen                print the active widgets as the screen shows them
+//   wait <seconds>        let the game run
+//   quit
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Console.OutputEncoding = Encoding.UTF8;
+            Game.Boot(Game.ServerUrlFromSettings());
+            Engine.LoadScene("SplashScene");
+            var commands = new BlockingCollection<string>();
+            new Thread(() =>
+            {
+                string line;
+                while ((line = Console.ReadLine()) != null) commands.Add(line);
+                commands.CompleteAdding();
+            }) { IsBackground = true }.Start();
+
+            while (true)
+            {
+                if (commands.TryTake(out var line))
+                {
+                    Console.Out.Flush();
+                    if (!Command(line.Trim())) return 0;
+                }
+                else if (commands.IsCompleted) return 0;
+                else Game.Run(Game.FRAME, true);
+            }
+        }
+
+        public static bool Command(string line)
+        {
+            if (line.Length == 0) return true;
+            var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            try
+            {
+                switch (parts[0])
+                {
+                    case "quit": return false;
+                    case "wait": Game.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), true); break;
+                    case "screen": Console.Write(Screen()); break;
+                    case "click": Click(parts[1]); break;
+                    case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | quit"); break;
+                }
+            }
+            catch (Exception e) { Console.WriteLine("! " + e.Message); }
+            return true;
+        }
+
+        public static void Click(string path)
+        {
+            var go = Find(path) ?? throw new Exception("no active object " + path);
+            UICamera.Click(go);
+            Game.Run(Game.FRAME);
+        }
+
+        public static void TypeText(string path, string text)
+        {
+            var go = Find(path) ?? throw new Exception("no active object " + path);
+            var input = go.GetComponent<UIInput>() ?? throw new Exception(path + " is no input");
+            input.text = text;
+        }
+
+        /// An active object by its full path from a root, or by its name alone when that name is unique on screen.
+        public static GameObject Find(string path)
+        {
+            var found = new List<GameObject>();
+            foreach (var root in Engine.RootObjects())
+                Walk(root.transform, root.name, (go, p) => { if (p == path || go.name == path) found.Add(go); });
+            foreach (var go in found) if (Path(go.transform) == path) return go;
+            return found.Count == 1 ? found[0] : null;
+        }
+
+        public static string Screen()
+        {
+            var sb = new StringBuilder();
+            foreach (var root in Engine.RootObjects())
+                Walk(root.transform, root.name, (go, p) =>
+                {
+                    var input = go.GetComponent<UIInput>();
+                    var button = go.GetComponent<UIButton>();
+                    var label = go.GetComponent<UILabel>();
+                    bool inputLabel = go.transform.parent != null && go.transform.parent.GetComponent<UIInput>() != null;
+                    if (input != null) sb.AppendLine(p + " [input] \"" + Plain(input.text) + "\"");
+                    else if (label != null && label.enabled && !inputLabel && !string.IsNullOrEmpty(label.text)) sb.AppendLine(p + " \"" + Plain(label.text) + "\"");
+                    if (button != null) sb.AppendLine(p + (button.isEnabled ? " [button]" : " [button, off]"));
+                });
+            return sb.ToString();
+        }
+
+        /// The text without NGUI's colour tags ([ff0000] ... [-]).
+        static string Plain(string text) => System.Text.RegularExpressions.Regex.Replace(text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", " / ");
+
+        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
+
+        static void Walk(Transform t, string path, Action<GameObject, string> visit)
+        {
+            if (!t.gameObject.activeInHierarchy) return;
+            visit(t.gameObject, path);
+            for (int i = 0; i < t.childCount; i++)
+            {
+                var c = t.GetChild(i);
+                Walk(c, path + "/" + c.name, visit);
+            }
+        }
+    }
+}

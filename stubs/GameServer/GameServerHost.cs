@@ -1,0 +1,119 @@
+// Stands in for the game's server (resource server and action server on one port).
+// URL shapes, as KResCheckManager and KConnectManager build them (slashes may be doubled; the optional
+// "xs_data/" prefix is the download folder that get_addr.jsp hands out):
+//   GET  get_addr.jsp?p_version=..&_d=..            -> "<SERVER_ADDRESS>,<SERVER_DOWNLOAD_FILE>"
+//   GET  [xs_data/]net_program_version.txt           -> "program_version,res_version,update_url,forum_url"
+//   GET  [xs_data/]android/net_version_ctrl.txt      -> "file,MD5\nfile,MD5..."
+//   GET  [xs_data/]android/assetbundles/<file>       -> the file's bytes
+//   POST device_upload.jsp (_device_id, _device_model, _os, _platform_, _pro_ver) -> kept in State.Devices
+//   POST newjsp.jsp  (form d=<json>, _t=<ts>)        -> the action's JSON answer
+using System;
+using System.Text;
+
+namespace GameServer
+{
+    public sealed class GameServerHost : IDisposable
+    {
+        public const string DOWNLOAD_FOLDER = "xs_data";
+
+        public int Port { get; private set; }
+        public string BaseUrl { get; private set; }
+        public ServerState State { get; private set; }
+        public ServerSettings Settings { get; private set; }
+        public ResourceStore Resources { get; private set; }
+        public GameActions Actions { get; private set; }
+
+        HttpServer mHttp;
+
+        /// Starts on 127.0.0.1 at `port` (0: a free port); the other settings come from the environment.
+        public static GameServerHost Start(int port = 0, string dataDir = null)
+        {
+            var settings = new ServerSettings();
+            settings.ApplyEnvironment();
+            settings.Port = port;
+            if (dataDir != null) settings.DataDir = dataDir;
+            return Start(settings);
+        }
+
+        public static GameServerHost Start(ServerSettings settings)
+        {
+            var host = new GameServerHost { Settings = settings, State = new ServerState() };
+            host.Resources = new ResourceStore(settings);
+            host.Actions = new GameActions(host.State, settings, host.Resources);
+            host.mHttp = new HttpServer(settings.Port, host.Route);
+            host.Port = host.mHttp.Port;
+            host.BaseUrl = "http://127.0.0.1:" + host.Port + "/";
+            return host;
+        }
+
+        string BaseOf(HttpRequest req) => req.Host != null ? "http://" + req.Host + "/" : BaseUrl;
+
+        HttpResponse Route(HttpRequest req)
+        {
+            string path = req.Path;
+            string lower = path.ToLowerInvariant();
+
+            if (lower == "newjsp.jsp")
+            {
+                string d = req.Field("d");
+                return HttpResponse.Json(Actions.Handle(d));
+            }
+            if (lower == "get_addr.jsp")
+            {
+                string b = BaseOf(req);
+                return HttpResponse.Text(b + "," + b + DOWNLOAD_FOLDER);
+            }
+
+            if (lower == DOWNLOAD_FOLDER || lower.StartsWith(DOWNLOAD_FOLDER + "/"))
+            {
+                path = path.Length > DOWNLOAD_FOLDER.Length ? path.Substring(DOWNLOAD_FOLDER.Length + 1) : "";
+                lower = path.ToLowerInvariant();
+            }
+
+            if (lower == "net_program_version.txt")
+            {
+                string b = BaseOf(req);
+                return HttpResponse.Text(Settings.ProgramVersion + "," + Resources.ResVersion() + "," + b + "update.html," + b + "forum.html");
+            }
+            if (lower == "android/net_version_ctrl.txt")
+            {
+                string text = Resources.VersionCtrlText();
+                if (text.Length == 0) Console.WriteLine("GameServer: no data files to list (data folder: " + (Resources.Dir ?? "not found") + ")");
+                return HttpResponse.Text(text);
+            }
+            if (lower.StartsWith("android/assetbundles/"))
+            {
+                string rel = path.Substring("android/assetbundles/".Length);
+                var bytes = Resources.ReadFile(rel);
+                if (bytes == null)
+                {
+                    Console.WriteLine("GameServer: data file not found: " + rel);
+                    return HttpResponse.NotFound(rel);
+                }
+                return HttpResponse.Bytes(bytes);
+            }
+            if (lower == "update.html" || lower == "forum.html")
+                return new HttpResponse { ContentType = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body>GameServer stand-in: " + lower + "</body></html>") };
+            if (lower.Length == 0)
+                return HttpResponse.Text("GameServer stand-in; data folder: " + (Resources.Dir ?? "not found") + "\n");
+            if (lower == "device_upload.jsp")
+            {
+                lock (State.Lock) State.Devices[req.Field("_device_id") ?? "0"] = (req.Field("_device_model") ?? "") + " / " + (req.Field("_os") ?? "") + " / " + (req.Field("_platform_") ?? "");
+                return HttpResponse.Json("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}");
+            }
+            if (lower.EndsWith(".jsp"))
+            {
+                Console.WriteLine("GameServer: " + path + " is not handled yet; answered a plain success");
+                return HttpResponse.Json("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}");
+            }
+            Console.WriteLine("GameServer: not found: " + req.RawTarget);
+            return HttpResponse.NotFound(path);
+        }
+
+        public void Dispose()
+        {
+            mHttp?.Dispose();
+            mHttp = null;
+        }
+    }
+}

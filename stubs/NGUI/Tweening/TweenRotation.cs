@@ -1,0 +1,19 @@
+// Stands in for NGUI 2.x TweenRotation: turns the local rotation between two sets of Euler angles.
+using UnityEngine;
+
+public class TweenRotation : UITweener
+{
+	public Vector3 from;
+	public Vector3 to;
+
+	public Quaternion rotation
+	{
+		get { return transform.localRotation; }
+		set { transform.localRotation = value; }
+	}
+
+	protected override void OnUpdate (float factor, bool isFinished)
+	{
+		rotation = Quaternion.Euler(from * (1f - factor) + to * factor);
+	}
+}

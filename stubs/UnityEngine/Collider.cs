@@ -1,0 +1,27 @@
+// Stand-in for Unity's Collider and BoxCollider: shapes placed by their transform, giving world bounds; no physics.
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
+
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; } = Vector3.zero;
+        public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                Vector3 s = transform.lossyScale;
+                Vector3 world = Vector3.Scale(new Vector3(System.Math.Abs(s.x), System.Math.Abs(s.y), System.Math.Abs(s.z)), size);
+                return new Bounds(transform.TransformPoint(center), world);
+            }
+        }
+    }
+}

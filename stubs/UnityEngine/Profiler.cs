@@ -1,0 +1,12 @@
+// Stand-in for Unity's Profiler: memory figures from the .NET garbage collector.
+using System;
+
+namespace UnityEngine
+{
+    public static class Profiler
+    {
+        public static uint GetMonoUsedSize() { return (uint)Math.Min(GC.GetTotalMemory(false), uint.MaxValue); }
+        public static uint GetMonoHeapSize() { return (uint)Math.Min(GC.GetGCMemoryInfo().HeapSizeBytes, uint.MaxValue); }
+        public static uint usedHeapSize { get { return GetMonoUsedSize(); } }
+    }
+}
