@@ -371,7 +371,7 @@ public class KNewbieTeachManager : MonoBehaviour
         TryToOpenNewbieTeach(newbieTeach, null, highlightObj, null, fillBlack);
     }
 
-    public void TryToOpenNewbieTeach(KNewbieTeach newbieTeach, string[] hintText, GameObject highlightObj)
+    public void TryToOpenNewbieTeach(KNewbieTeach newbieTeach, string[] hintText, GameObject highlightObj = null)
     {
         TryToOpenNewbieTeach(newbieTeach, hintText, highlightObj, null);
     }
@@ -463,7 +463,7 @@ public class KNewbieTeachManager : MonoBehaviour
         }
     }
 
-    public void OnlyShowHightLgihtObj(GameObject highlightObj, Transform uiRootParent)
+    public void OnlyShowHightLgihtObj(GameObject highlightObj, Transform uiRootParent = null)
     {
         mIsOnlyShowHighlightObj = true;
         mFillBlack = true;

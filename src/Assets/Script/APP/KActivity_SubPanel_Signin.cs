@@ -1,5 +1,6 @@
 using UnityEngine;
 using CYRORIA;
+using SimpleJSON;
 
 public class KActivity_SubPanel_Signin : MonoBehaviour {
 

@@ -9,6 +9,16 @@ abstract public class SKFXBase : MonoBehaviour {
   abstract public void Release();
   abstract public void Restart();
   abstract public void RegisterTrigger(SKFXTriggerDelegate trigger_delegate);
+
+  public Transform selfTransform { get { return transform; } }
+
+  // attach: child of parent (else placed there under parent's parent); followScale: else world scale 1, unmirrored
+  public void SetTransform(Transform parent, Vector3 pos, bool attach = true, bool followScale = true) {
+    selfTransform.parent = attach ? parent : parent.parent;
+    selfTransform.localPosition = attach ? pos : parent.localPosition + pos;
+    Vector3 s = selfTransform.parent != null ? selfTransform.parent.lossyScale : Vector3.one;
+    selfTransform.localScale = followScale ? Vector3.one : new Vector3(1f / s.x, 1f / s.y, 1f);
+  }
   
 
 }

@@ -30,4 +30,6 @@ public class ModuleWindowBase : MonoBehaviour
 		_charInfoPanelManager = charInfo;
 		
 	}
+	
+	protected static bool IsNull(object obj) { return obj == null || obj.Equals(null); }
 }

@@ -91,6 +91,8 @@ public class KIconTextureSprite : MonoBehaviour
         Init(inventoryType, id, mIconSizeTmp, mClipHero);
     }
 
+    public void Init(KGameDefine.InventoryType inventoryType, int id, int size) { Init(inventoryType, id, size, inventoryType != KGameDefine.InventoryType.HERO); }
+
     public void Init(KGameDefine.InventoryType inventoryType, int id, int size, bool clipHero)
     {
         Init(inventoryType, id, size, clipHero, new Rect(0,0,1f,1f));

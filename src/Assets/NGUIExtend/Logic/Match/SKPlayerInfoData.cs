@@ -19,7 +19,7 @@ public class SKPlayerInfoData
 
     public bool IsWinInRound(SKMatchManager.Round round)
     {
-        if (round >= SKMatchManager.Round.ROUND_1_4)
+        if (round >= SKMatchManager.Round.Top1)
         {
             return false;
         }

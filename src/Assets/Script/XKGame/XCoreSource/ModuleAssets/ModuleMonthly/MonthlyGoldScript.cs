@@ -142,7 +142,7 @@ public class MonthlyGoldScript : ModuleWindowBase
 			jSONNode["charge_type"].AsInt = num;
 			jSONNode["trade_id"].AsInt = this.mTradeID;
 			jSONNode["receipt"] = "wj_t_b";
-			base._connectPanel.ConnectWithStr(NetAction.CHARGE, jSONNode.ToJsonString(), new NetConnectSuccesCallback(this.NCDCallback_Month), null, true, false);
+			base._connectPanel.Connect(NetAction.CHARGE, jSONNode.ToJsonString(), new NetConnectSuccesCallback(this.NCDCallback_Month), null, true);
 		}
 		else
 		{

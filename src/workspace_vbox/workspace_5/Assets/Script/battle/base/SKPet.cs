@@ -20,9 +20,9 @@ public class SKPet : SKPetData {
 		List<SKSkillPet> passiveList = new List<SKSkillPet>();
 		for(int i=0;i<skillArr.Length;i++){
 			SKSkillPet skill = skillArr[i];
-			if(skill.type == (int)SKSkill.TYPE.TYPE_ACTIVE){
+			if(skill.type == SKDefSkillPet.TYPE_ACTIVE){
 				activeList.Add(skill);
-			}else if(skill.type == (int)SKSkill.TYPE.TYPE_PASSIVE){
+			}else if(skill.type == SKDefSkillPet.TYPE_PASSIVE){
 				passiveList.Add(skill);
 			}
 		}

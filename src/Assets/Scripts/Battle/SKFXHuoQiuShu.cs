@@ -1,0 +1,47 @@
+using UnityEngine;
+
+// Fireball: flies from the hand to the opponent and bursts on him ("attack"), or flies on past him when he evades.
+public class SKFXHuoQiuShu : SKFXParticle {
+
+  public enum Action {
+    Hit,
+    Miss,
+  }
+
+  public float mSpeed = 800f;
+  public float mBurstTime = 0.5f;
+  public float mMissTime = 0.5f;
+
+  Action mAction = Action.Hit;
+  Vector3 mStartPos;
+  float mFlyTime = 0f;
+  bool mIsBurst = false;
+
+  // distance: from this hero to the opponent, in the heroes' space
+  public void Play(Action action, float distance) {
+    mAction = action;
+    mIsBurst = false;
+    mStartPos = selfTransform.localPosition;
+    float scale = selfTransform.parent!=null ? Mathf.Abs(selfTransform.parent.localScale.x) : 1f;
+    float target = scale>0f ? distance / scale : distance;
+    mFlyTime = Mathf.Max(0f, target - mStartPos.x) / mSpeed;
+
+    Begin(mFlyTime + (action==Action.Hit ? mBurstTime : mMissTime));
+    AddEvent(mFlyTime, "attack");
+  }
+
+  public override void UpdateFrame() {
+    base.UpdateFrame();
+    if(!mIsActive) return;
+
+    if(mAction==Action.Hit && mCurTime>=mFlyTime) {
+      selfTransform.localPosition = mStartPos + new Vector3(mSpeed * mFlyTime, 0f, 0f);
+      if(!mIsBurst) {
+        mIsBurst = true;
+        PlayAction("burst", -1f);
+      }
+    } else {
+      selfTransform.localPosition = mStartPos + new Vector3(mSpeed * mCurTime, 0f, 0f);
+    }
+  }
+}
