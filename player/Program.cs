@@ -18,6 +18,15 @@ namespace Player
         public static int Main(string[] args)
         {
             Console.OutputEncoding = Encoding.UTF8;
+            // the game's log goes to a file (GAME_LOG, default player.log in the temp folder), errors also to stderr
+            var log = new System.IO.StreamWriter(Environment.GetEnvironmentVariable("GAME_LOG")
+                ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "player.log")) { AutoFlush = true };
+            Debug.WriteToConsole = false;
+            Debug.Hook = (type, text) =>
+            {
+                lock (log) log.WriteLine(type + ": " + text);
+                if (type == LogType.Error || type == LogType.Exception) Console.Error.WriteLine("! " + text.Split('\n')[0]);
+            };
             Game.Boot(Game.ServerUrlFromSettings());
             Engine.LoadScene("SplashScene");
             var commands = new BlockingCollection<string>();
