@@ -31,7 +31,7 @@ namespace GameServer
         public ActionFailed(int code, string message) : base(message) { Code = code; }
     }
 
-    public sealed class GameActions
+    public sealed partial class GameActions
     {
         /// KNewbieTeach.New_TakeFirstGift: the step at which the main scene offers the first gift.
         public const int STEP_TAKE_FIRST_GIFT = 18;
@@ -77,6 +77,9 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            // the other parts of this class (GameActions.<Area>.cs) register their actions in a method named Register_<Area>
+            foreach (var m in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (m.Name.StartsWith("Register_") && m.GetParameters().Length == 0) m.Invoke(this, null);
         }
 
         public bool Handles(NetAction action) => mHandlers.ContainsKey(action);
