@@ -7,16 +7,19 @@ using Xunit;
 
 namespace Tests
 {
-    /// Starts the server stand-in in-process on a free port and the game at its first scene.
+    /// Starts the server stand-in in-process on a free port, once for all tests (the client keeps the address
+    /// that the resource check gave it), boots the player, and starts the game at its first scene.
     public sealed class GameFixture : IDisposable
     {
-        public GameServer.GameServerHost Server;
+        static GameServer.GameServerHost sServer;
+        public GameServer.GameServerHost Server => sServer;
 
         public GameFixture()
         {
+            if (sServer != null) return;
             Engine.PersistentPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-            Server = GameServer.GameServerHost.Start(0);
-            Player.Game.Boot(Server.BaseUrl);
+            sServer = GameServer.GameServerHost.Start(0, Path.Combine(AppContext.BaseDirectory, "Data", "assetbundles"));
+            Player.Game.Boot(sServer.BaseUrl);
         }
 
         public void StartAtSplash()
@@ -25,6 +28,6 @@ namespace Tests
             Engine.LoadScene("SplashScene");
         }
 
-        public void Dispose() => Server.Dispose();
+        public void Dispose() { }
     }
 }
