@@ -52,7 +52,7 @@ namespace Player
         public static bool Command(string line)
         {
             if (line.Length == 0) return true;
-            var parts = line.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+            var parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             try
             {
                 switch (parts[0])
@@ -61,7 +61,7 @@ namespace Player
                     case "wait": Game.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), true); break;
                     case "screen": Console.Write(Screen()); break;
                     case "click": Click(parts[1]); break;
-                    case "type": TypeText(parts[1], parts.Length > 2 ? parts[2] : ""); break;
+                    case "type": TypeLine(parts[1]); break;
                     default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | quit"); break;
                 }
             }
@@ -76,9 +76,25 @@ namespace Player
             Game.Run(Game.FRAME);
         }
 
-        public static void TypeText(string path, string text)
+        /// `path text`: the path is the longest start of the line that names an active object (paths may hold spaces).
+        static void TypeLine(string line)
         {
-            var go = Find(path) ?? throw new Exception("no active object " + path);
+            GameObject go = null;
+            string text = "";
+            for (int cut = line.Length; cut > 0 && go == null; cut = line.LastIndexOf(' ', cut - 1))
+            {
+                go = Find(line.Substring(0, cut));
+                text = cut < line.Length ? line.Substring(cut + 1) : "";
+            }
+            if (go == null) throw new Exception("no active object in " + line);
+            TypeText(go, text);
+        }
+
+        public static void TypeText(string path, string text) => TypeText(Find(path) ?? throw new Exception("no active object " + path), text);
+
+        public static void TypeText(GameObject go, string text)
+        {
+            var path = go.name;
             var input = go.GetComponent<UIInput>() ?? throw new Exception(path + " is no input");
             input.text = text;
         }

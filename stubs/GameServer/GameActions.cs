@@ -89,10 +89,11 @@ namespace GameServer
         {
             var answer = new JsonObject();
             Request req = null;
+            // KDebug.USE_ZIP_COMPRESS: the request comes LZMA-packed (XSDataUtil.sEncodeServerNetData) and the answer goes back packed
+            bool zipped = !string.IsNullOrEmpty(d) && !d.TrimStart().StartsWith("{");
             try
             {
-                if (!string.IsNullOrEmpty(d) && !d.TrimStart().StartsWith("{"))
-                    throw new ActionFailed(ErrCode.FAILED, "服务器不接受压缩的请求数据(USE_ZIP_COMPRESS)");
+                if (zipped) d = ZipData.Unpack(d);
                 var head = Json.ParseRequest(d);
                 if (head == null) throw new ActionFailed(ErrCode.FAILED, "请求数据格式错误");
                 req = new Request { Head = head };
@@ -123,7 +124,7 @@ namespace GameServer
                 Console.WriteLine("GameServer: action " + (req != null ? req.Nid + " " + req.Action : "?") + " refused (" + f.Code + "): " + f.Message);
             }
             answer["_server_ts"] = ServerState.Now();
-            return answer.ToJsonString(sJsonOut);
+            return zipped ? ZipData.Pack(answer.ToJsonString(sJsonOut)) : answer.ToJsonString(sJsonOut);
         }
 
         #region helpers

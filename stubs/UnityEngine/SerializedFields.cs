@@ -37,6 +37,8 @@ namespace UnityEngine
                 Type ft = f.FieldType;
                 object val = f.GetValue(c);
                 if (val != null) continue;
+                // a [HideInInspector] reference cannot be set in the editor: the file holds none
+                if (typeof(Object).IsAssignableFrom(ft) && f.IsDefined(typeof(HideInInspector), true)) continue;
                 if (ft == typeof(GameObject))
                 {
                     if (s_Budget-- <= 0) continue;

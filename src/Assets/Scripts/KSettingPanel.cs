@@ -96,6 +96,7 @@ public class KSettingPanel : MonoBehaviour, KSubPanelBase
             "S_BACK_TO_LOGIN_MENU",
             "S_GAME_FORUM"
         };
+        KMulLanguage.sSetLabelText(labelNameArray, labelTextKeyArray);
 
         UpdateSoundSwitchLabel();
     }

@@ -176,6 +176,7 @@ public class KCoreManager
         Summer_Cache.ClearAllCache();
         Sky_Caches.ClearAll();
         KRealTimeNoticeManager.sClear();
+        ValvaVio_Caches.sKCharInfo = new KCharInfo();
     }
     #endregion
 
@@ -213,6 +214,18 @@ public class KCoreManager
         {
             mShutdownDesc = jsonData[key].toString();
         }
+        KGameData.sCharLevelUpExp = sGetCommIntArray(jsonData, "char_level_up_exp");
+        KGameData.sKillMonsterExp = sGetCommIntArray(jsonData, "kill_monster_exp");
+    }
+
+    static int[] sGetCommIntArray(CYRORIA.JsonData jsonData, string key)
+    {
+        int[] arr = new int[jsonData[key].Count];
+        for (int i = 0; i < arr.Length; i++)
+        {
+            arr[i] = jsonData[key][i].toInt();
+        }
+        return arr;
     }
 
     static int sGetCommInt(CYRORIA.JsonData jsonData, string key, int defaultValue)

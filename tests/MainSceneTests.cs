@@ -1,0 +1,150 @@
+using GameServer;
+using UnityEngine;
+using Xunit;
+using P = Player.Program;
+
+namespace Tests
+{
+    /// Area 04 and the background services of area 01: the main scene hub, map, HUD, window hosts (J06-J08, J18-J22).
+    public class MainSceneTests : IClassFixture<GameFixture>
+    {
+        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
+        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
+        readonly GameFixture game;
+        public MainSceneTests(GameFixture game) { this.game = game; }
+
+        static void Run(float s) => Player.Game.Run(s);
+        static string Screen() => P.Screen();
+        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
+
+        /// A new character (level 0, tutorial at the first gift unless `step` says otherwise) entered into the main
+        /// scene as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
+        Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameActions.STEP_TAKE_FIRST_GIFT)
+        {
+            game.StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            var s = game.Server.State;
+            Character c;
+            lock (s.Lock)
+            {
+                var a = s.AddAccount(acc, "pass123", 0);
+                c = new Character
+                {
+                    Uid = a.Uid, ServerIndex = 0, CharId = 0, CharUid = ServerState.EncodeCharUid(a.Uid, 0, 0), NickName = acc,
+                    HeroId = 1, WeaponId = 1, Level = level, Gold = gold, Money = 1000, AP = 10, ApTs = ServerState.Now(), Step = step,
+                };
+                s.AddChar(c);
+            }
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = acc;
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            Run(0.5f);
+            return c;
+        }
+
+        [Fact]
+        public void J18_FirstGiftButtonTakesTheGiftOnce()
+        {
+            var c = EnterMainScene("hub01");
+            Assert.Equal("hub01", Text("Label_NickName"));
+            // the tutorial highlights the button under the connect panel's tutorial layer: its wired listener takes the tap
+            var gift = KCoreManager.inst.mMainSceneManager.mFirstGiftObj;
+            Assert.True(gift.activeSelf);
+            UIEventListener.Get(gift).onClick(gift);
+            Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sCharData.mGold == 50 + game.Server.Settings.FirstGiftGold, 10f), Screen());
+            Assert.Contains("" + (50 + game.Server.Settings.FirstGiftGold), Text("Label_Gold"));
+            Assert.True(c.FirstGiftTaken);
+            // a second take is refused by the server's rule
+            UIEventListener.Get(gift).onClick(gift);
+            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 10f), Screen());
+            Assert.Contains("礼包已领取", Text(DIALOG + "/TextAreaLabel"));
+        }
+
+        [Fact]
+        public void J18_HubButtonsShowTheirToastsAndLevelGates()
+        {
+            EnterMainScene("hub02", step: 160);
+            P.Click("Building_Guild");
+            Assert.Equal("该功能尚未开启！", Text(TOAST));
+            Run(2f);
+            P.Click("Building_Purgatory");
+            Assert.Contains("级后开放", Text(TOAST));
+        }
+
+        [Fact]
+        public void J19_MapDragStopsAtItsBorders()
+        {
+            EnterMainScene("hub03");
+            var map = Object.FindObjectOfType(typeof(KMainSceneMap)) as KMainSceneMap;
+            Input.mousePosition = new Vector3(500, 300, 0);
+            Input.HostMouseButton(0, true);
+            Run(0.1f);
+            Input.mousePosition = new Vector3(-2000, 300, 0);
+            Run(0.1f);
+            Input.HostMouseButton(0, false);
+            Run(0.1f);
+            Assert.Equal(map.getRightBorder(), map.transform.localPosition.x);
+            Input.HostMouseButton(0, true);
+            Run(0.1f);
+            Input.mousePosition = new Vector3(3000, 300, 0);
+            Run(0.1f);
+            Input.HostMouseButton(0, false);
+            Run(1f);
+            Assert.Equal(map.getLeftBorder(), map.transform.localPosition.x);
+            Assert.True(map.getLeftBorder() > 0);
+        }
+
+        [Fact]
+        public void J20_BuyApAndThePlayerCard()
+        {
+            var c = EnterMainScene("hub04", level: 4, gold: 60, step: 160);
+            P.Click("Button_BuyAP");
+            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 5f), Screen());
+            Assert.Contains("25", Text(DIALOG + "/TextAreaLabel"));
+            P.Click(DIALOG + "/OkButton");
+            Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sCharData.mGold == 35, 10f), Screen());
+            Assert.Contains("体力增加了", Text(TOAST));
+            Assert.StartsWith(c.AP + "/", Text("Label_AP"));
+            // the card: ID, level and the EXP needed for the next level (from the loaded tables)
+            P.Click("Head");
+            string info = Text("Label_Info");
+            Assert.Contains("ID:" + c.CharUid, info);
+            Assert.Contains("等级:5", info);
+            Assert.Contains("0/" + KGameData.sGetLevelUpExp(4), info);
+        }
+
+        [Fact]
+        public void J20_BuyApWithTooLittleGoldIsRefusedOnTheClient()
+        {
+            EnterMainScene("hub05", gold: 10, step: 160);
+            P.Click("Button_BuyAP");
+            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 5f), Screen());
+            Assert.Contains("不足", Text(DIALOG + "/TextAreaLabel"));
+            Assert.Equal(10, ValvaVio_Caches.sCharData.mGold);
+        }
+
+        [Fact]
+        public void J21_J22_WindowHostsApplyTheirLevelGates()
+        {
+            EnterMainScene("hub06", step: 160);
+            P.Click("Building_Arena");
+            Assert.Equal("主公等级达到" + KGameData.sJsObjData_GameStaticValues["ARENA_LV_LIMIT"].toInt() + "级后开放。", Text(TOAST));
+            KCoreManager.inst.mMainSceneManager.mAttributeManager.EnterWindow(AttributeManager.WindowStatus.WINDOW_TRAINING);
+            Assert.Equal("该功能尚未开放", Text(TOAST));
+            P.Click("Building_RobAoYiClip");
+            Assert.Contains(KGameData.sJsObjData_GameStaticValues["TREASURE_ROB_LEVEL"].toInt() + "级", Text(TOAST));
+        }
+
+        [Fact]
+        public void J06_BackgroundRefreshShowsWhatChangedOnTheServer()
+        {
+            var c = EnterMainScene("hub07", step: 160);
+            lock (game.Server.State.Lock) c.Gold = 777;
+            KCoreManager.inst.mBackgroundAutoConnectRate = 1;
+            Assert.True(Player.Game.RunUntil(() => Text("Label_Gold").EndsWith("777"), 10f), Screen());
+        }
+    }
+}
