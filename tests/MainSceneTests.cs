@@ -50,10 +50,10 @@ namespace Tests
         {
             var c = EnterMainScene("hub01");
             Assert.Equal("hub01", Text("Label_NickName"));
-            // the tutorial highlights the button under the connect panel's tutorial layer: its wired listener takes the tap
+            // the tutorial lifts the button onto the connect panel's tutorial layer, where the finger taps it
             var gift = KCoreManager.inst.mMainSceneManager.mFirstGiftObj;
-            Assert.True(gift.activeSelf);
-            UIEventListener.Get(gift).onClick(gift);
+            Assert.Same(gift, P.Find("FirstGift"));
+            P.Click("FirstGift");
             Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sCharData.mGold == 50 + game.Server.Settings.FirstGiftGold, 10f), Screen());
             Assert.Contains("" + (50 + game.Server.Settings.FirstGiftGold), Text("Label_Gold"));
             Assert.True(c.FirstGiftTaken);
@@ -146,5 +146,39 @@ namespace Tests
             KCoreManager.inst.mBackgroundAutoConnectRate = 1;
             Assert.True(Player.Game.RunUntil(() => Text("Label_Gold").EndsWith("777"), 10f), Screen());
         }
+
+        [Fact]
+        public void J07_PauseSchedulesTheApFullReminderFromTheMissingAp()
+        {
+            var c = EnterMainScene("hub08", step: 160);
+            var log = new System.Collections.Generic.List<string>();
+            Debug.Hook = (type, text) => log.Add(text);
+            try
+            {
+                ValvaVio_Caches.sCharData.mAP = KCoreManager.inst.mMaxAP - 3;
+                Engine.SendToAll("OnApplicationPause", true);
+                Assert.Contains("need reocver minute :" + (3 * 5 + 2), log);
+                log.Clear();
+                ValvaVio_Caches.sCharData.mAP = KCoreManager.inst.mMaxAP;
+                Engine.SendToAll("OnApplicationPause", true);
+                Assert.DoesNotContain(log, l => l.StartsWith("need reocver minute"));
+            }
+            finally { Debug.Hook = null; }
+        }
+
+        [Fact]
+        public void J08_AssetsLoaderReadsADownloadedBundleAndRefusesAnUnknownOne()
+        {
+            game.StartAtSplash();
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            var loader = new GameObject("AssetsLoader").AddComponent<KAssetsLoader>();
+            string text = null;
+            Assert.True(loader.LoadAssetFile("MiscData/char_surname.ab", o => text = ((TextAsset)o).text));
+            Assert.True(Player.Game.RunUntil(() => text != null, 5f));
+            Assert.Contains(text.Split(',')[0], KLoginManagerSurnames());
+            Assert.False(loader.LoadAssetFile("MiscData/no_such_file.ab", o => text = "loaded"));
+        }
+
+        static string[] KLoginManagerSurnames() => ((KLoginManager)Object.FindObjectOfType(typeof(KLoginManager))).mRandom_Name_Surname;
     }
 }
