@@ -1,8 +1,10 @@
 // The player: starts the game at its first scene and takes typed commands for what a finger would do.
-//   click <path>          click the object (NGUI's camera sends it OnClick)
+//   click <path>          tap the object (NGUI's camera sends it press and click), then half a second passes
 //   type <path> <text>    type text into the UIInput at path
 //   screen                print the active widgets as the screen shows them
 //   wait <seconds>        let the game run
+//   back                  press the device's back key
+//   pause / resume        send the app to the background and bring it back
 //   quit
 using System;
 using System.Collections.Concurrent;
@@ -60,9 +62,15 @@ namespace Player
                     case "quit": return false;
                     case "wait": Game.Run(float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture), true); break;
                     case "screen": Console.Write(Screen()); break;
-                    case "click": Click(parts[1]); break;
+                    case "click": Click(parts[1]); Game.Run(0.5f, true); break;
                     case "type": TypeLine(parts[1]); break;
-                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | quit"); break;
+                    case "back":
+                        Input.HostKey(KeyCode.Escape, true); Game.Run(Game.FRAME);
+                        Input.HostKey(KeyCode.Escape, false); Game.Run(Game.FRAME);
+                        break;
+                    case "pause": Engine.SendToAll("OnApplicationPause", true); break;
+                    case "resume": Engine.SendToAll("OnApplicationPause", false); Game.Run(Game.FRAME); break;
+                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | back | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
