@@ -3,6 +3,7 @@
 //   type <path> <text>    type text into the UIInput at path
 //   screen                print the active widgets as the screen shows them
 //   wait <seconds>        let the game run
+//   drag <x1> <y1> <x2> <y2>  a finger pressed at a screen point, moved to another and lifted
 //   back                  press the device's back key
 //   pause / resume        send the app to the background and bring it back
 //   quit
@@ -64,17 +65,30 @@ namespace Player
                     case "screen": Console.Write(Screen()); break;
                     case "click": Click(parts[1]); Game.Run(0.5f, true); break;
                     case "type": TypeLine(parts[1]); break;
+                    case "drag": Drag(parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
                     case "back":
                         Input.HostKey(KeyCode.Escape, true); Game.Run(Game.FRAME);
                         Input.HostKey(KeyCode.Escape, false); Game.Run(Game.FRAME);
                         break;
                     case "pause": Engine.SendToAll("OnApplicationPause", true); break;
                     case "resume": Engine.SendToAll("OnApplicationPause", false); Game.Run(Game.FRAME); break;
-                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | back | pause | resume | quit"); break;
+                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | drag <x1> <y1> <x2> <y2> | back | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
             return true;
+        }
+
+        static void Drag(string[] xy)
+        {
+            float F(int i) => float.Parse(xy[i], System.Globalization.CultureInfo.InvariantCulture);
+            Input.mousePosition = new Vector3(F(0), F(1), 0);
+            Input.HostMouseButton(0, true);
+            Game.Run(0.1f, true);
+            Input.mousePosition = new Vector3(F(2), F(3), 0);
+            Game.Run(0.1f, true);
+            Input.HostMouseButton(0, false);
+            Game.Run(0.5f, true);
         }
 
         public static void Click(string path)
