@@ -34,10 +34,11 @@ namespace Player
             {
                 var rel = Path.GetRelativePath(prefabs, file).Replace('\\', '/');
                 var path = rel.Substring(0, rel.Length - 4);
+                Action<GameObject> build = go => Layout.BuildPrefab(Path.Combine("Prefabs", rel), go);
                 var range = Regex.Match(path, @"\{(\d+)\.\.(\d+)\}");
-                if (!range.Success) { Engine.RegisterPrefab(path, go => Layout.BuildPrefab(Path.Combine("Prefabs", rel), go)); continue; }
+                if (!range.Success) { Engine.RegisterPrefab(path, build); continue; }
                 for (int i = int.Parse(range.Groups[1].Value); i <= int.Parse(range.Groups[2].Value); i++)
-                    Engine.RegisterPrefab(path.Replace(range.Value, i.ToString()), go => Layout.BuildPrefab(Path.Combine("Prefabs", rel), go));
+                    Engine.RegisterPrefab(path.Replace(range.Value, i.ToString()), build);
             }
         }
 

@@ -124,11 +124,11 @@ namespace Player
         /// An active object by its full path from a root, or by its name alone when that name is unique on screen.
         public static GameObject Find(string path)
         {
-            var found = new List<GameObject>();
+            var found = new List<(GameObject go, string path)>();
             foreach (var root in Engine.RootObjects())
-                Walk(root.transform, root.name, (go, p) => { if (p == path || go.name == path) found.Add(go); });
-            foreach (var go in found) if (Path(go.transform) == path) return go;
-            return found.Count == 1 ? found[0] : null;
+                Walk(root.transform, root.name, (go, p) => { if (p == path || go.name == path) found.Add((go, p)); });
+            foreach (var f in found) if (f.path == path) return f.go;
+            return found.Count == 1 ? found[0].go : null;
         }
 
         public static string Screen()
@@ -150,8 +150,6 @@ namespace Player
 
         /// The text without NGUI's colour tags ([ff0000] ... [-]).
         static string Plain(string text) => System.Text.RegularExpressions.Regex.Replace(text, @"\[([0-9a-fA-F]{6}|-)\]", "").Replace("\n", " / ");
-
-        static string Path(Transform t) => t.parent == null ? t.name : Path(t.parent) + "/" + t.name;
 
         static void Walk(Transform t, string path, Action<GameObject, string> visit)
         {

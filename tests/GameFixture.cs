@@ -28,6 +28,23 @@ namespace Tests
             Engine.LoadScene("SplashScene");
         }
 
+        /// An account with one character on server 0, made on the server's side.
+        public GameServer.Character NewAccountWithChar(string acc, string nick, int randomFlag = 0, int level = 0, int gold = 50, int ap = 60, int step = 160)
+        {
+            var s = Server.State;
+            lock (s.Lock)
+            {
+                var a = s.AddAccount(acc, "pass123", randomFlag);
+                var c = new GameServer.Character
+                {
+                    Uid = a.Uid, ServerIndex = 0, CharId = 0, CharUid = GameServer.ServerState.EncodeCharUid(a.Uid, 0, 0), NickName = nick,
+                    HeroId = 1, WeaponId = 1, Level = level, Gold = gold, Money = 1000, AP = ap, ApTs = GameServer.ServerState.Now(), Step = step,
+                };
+                s.AddChar(c);
+                return c;
+            }
+        }
+
         public void Dispose() { }
     }
 }

@@ -41,23 +41,6 @@ namespace Tests
             Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
         }
 
-        /// An account with one character on server 0, made on the server's side.
-        Character NewAccountWithChar(string acc, string nick, int randomFlag = 0)
-        {
-            var s = game.Server.State;
-            lock (s.Lock)
-            {
-                var a = s.AddAccount(acc, "pass123", randomFlag);
-                var c = new Character
-                {
-                    Uid = a.Uid, ServerIndex = 0, CharId = 0, CharUid = ServerState.EncodeCharUid(a.Uid, 0, 0), NickName = nick,
-                    HeroId = 1, WeaponId = 1, Gold = 50, Money = 1000, AP = 60, ApTs = ServerState.Now(), Step = 160,
-                };
-                s.AddChar(c);
-                return c;
-            }
-        }
-
         /// Logs the client in as that character without a scene (what the login scene leaves behind).
         static void LoginAs(Character c, string acc)
         {
@@ -163,7 +146,7 @@ namespace Tests
             Run(1.2f);
             Assert.Null(P.Find("MessageDialog"));
 
-            NewAccountWithChar("guanyu9", "关羽");
+            game.NewAccountWithChar("guanyu9", "关羽");
             P.TypeText("Input_Acc", "guanyu9");
             P.TypeText("Input_Pass", "wrong12");
             UICamera.Click(P.Find("Button_Login"));
@@ -242,7 +225,7 @@ namespace Tests
         [Fact]
         public void J11_BackKeyAsksToQuitAndALongPauseGoesBackToLogin()
         {
-            ToMainScene(NewAccountWithChar("zhangfei", "张飞"), "zhangfei");
+            ToMainScene(game.NewAccountWithChar("zhangfei", "张飞"), "zhangfei");
 
             Input.HostKey(KeyCode.Escape, true);
             Input.HostKey(KeyCode.Escape, false);
@@ -302,7 +285,7 @@ namespace Tests
         {
             int hintLevel = game.Server.Settings.RandAccHintLevel;
             game.Server.Settings.RandAccHintLevel = 0;
-            try { ToMainScene(NewAccountWithChar("k99990001", "马超", 1), "k99990001"); }
+            try { ToMainScene(game.NewAccountWithChar("k99990001", "马超", 1), "k99990001"); }
             finally { game.Server.Settings.RandAccHintLevel = hintLevel; }
             Assert.NotNull(P.Find("Button_Change"));
             P.TypeText("Input_Acc", "ab");
@@ -346,7 +329,7 @@ namespace Tests
         [Fact]
         public void J15_SettingsSwitchSoundExchangeAGiftCodeAndChangeCharacter()
         {
-            var c = NewAccountWithChar("huangzhong", "黄忠");
+            var c = game.NewAccountWithChar("huangzhong", "黄忠");
             OpenSettings(c, "huangzhong");
             bool sound = KCoreManager.inst.mSoundSwitch;
             Assert.Contains("声音：" + (sound ? "ON" : "OFF"), Screen());
@@ -381,7 +364,7 @@ namespace Tests
         [Fact]
         public void J15_BackToLoginShowsTheLoginPanel()
         {
-            var c = NewAccountWithChar("weiyan", "魏延");
+            var c = game.NewAccountWithChar("weiyan", "魏延");
             OpenSettings(c, "weiyan");
             Assert.Contains("7_Button_BackToLogin/Label \"返回登录\"", Screen());
             Click("7_Button_BackToLogin");
@@ -392,7 +375,7 @@ namespace Tests
         [Fact]
         public void J16_HelpListsTheTopicsAndShowsTheOneTapped()
         {
-            var c = NewAccountWithChar("zhaoyun2", "赵云");
+            var c = game.NewAccountWithChar("zhaoyun2", "赵云");
             OpenSettings(c, "zhaoyun2");
             Click("2_Button_Help");
             Assert.Contains("Label_Text \"帮助\"", Screen());
@@ -405,7 +388,7 @@ namespace Tests
         [Fact]
         public void J17_BugReportNeedsTextAndReachesTheServer()
         {
-            var c = NewAccountWithChar("pangtong", "庞统");
+            var c = game.NewAccountWithChar("pangtong", "庞统");
             OpenSettings(c, "pangtong");
             Click("4_Button_BugReport");
             Click("Button_Send");

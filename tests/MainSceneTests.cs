@@ -25,18 +25,7 @@ namespace Tests
             KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
             KDebug.USE_ZIP_COMPRESS = false;
             Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
-            var s = game.Server.State;
-            Character c;
-            lock (s.Lock)
-            {
-                var a = s.AddAccount(acc, "pass123", 0);
-                c = new Character
-                {
-                    Uid = a.Uid, ServerIndex = 0, CharId = 0, CharUid = ServerState.EncodeCharUid(a.Uid, 0, 0), NickName = acc,
-                    HeroId = 1, WeaponId = 1, Level = level, Gold = gold, Money = 1000, AP = 10, ApTs = ServerState.Now(), Step = step,
-                };
-                s.AddChar(c);
-            }
+            var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10, step: step);
             ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
             KCoreManager.inst.mLogin_Acc = acc;
             KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());

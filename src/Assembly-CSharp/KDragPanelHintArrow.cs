@@ -10,6 +10,7 @@ public class KDragPanelHintArrow : MonoBehaviour
 	public GameObject mArrow_Next;
 
 	private bool mEnable = false;
+	private UIGrid mGrid;
 
 	public void SetEnable(bool enable)
 	{
@@ -28,18 +29,21 @@ public class KDragPanelHintArrow : MonoBehaviour
 		bool showNext = false;
 		if(this.mEnable)
 		{
-			UIGrid grid = this.mDragPanel.GetComponentInChildren<UIGrid>();
-			if(grid != null)
+			if(this.mGrid == null)
+			{
+				this.mGrid = this.mDragPanel.GetComponentInChildren<UIGrid>();
+			}
+			if(this.mGrid != null)
 			{
 				bool vertical = this.mDragPanel.scale.y != 0;
 				Vector4 clip = this.mDragPanel.panel.clipRange;
 				float viewSize = vertical ? clip.w : clip.z;
-				float cellSize = vertical ? grid.cellHeight : grid.cellWidth;
+				float cellSize = vertical ? this.mGrid.cellHeight : this.mGrid.cellWidth;
 				float offset = vertical ? this.mDragPanel.moved.y : -this.mDragPanel.moved.x;
 
 				//内容的长度：最远一格的位置加上一格的大小。
 				float contentSize = 0;
-				Transform gridTrans = grid.transform;
+				Transform gridTrans = this.mGrid.transform;
 				for(int i = 0; i < gridTrans.childCount; i ++)
 				{
 					Transform child = gridTrans.GetChild(i);

@@ -110,37 +110,7 @@ public class GotInvenInfoScript : MonoBehaviour
 
     static string sGetInvenName(InventoryBase invent)
     {
-        string name = string.Empty;
-        switch (invent.type)
-        {
-            case KGameDefine.InventoryType.EQUIP:
-                name = KMulLanguage.sGetEquipName(invent.id);
-                break;
-            case KGameDefine.InventoryType.ITEM:
-                name = KMulLanguage.sGetItemName(invent.id);
-                break;
-            case KGameDefine.InventoryType.GEM:
-                name = KMulLanguage.sGetGemName(invent.id);
-                break;
-            case KGameDefine.InventoryType.HERO:
-                name = KMulLanguage.sGetHeroName(invent.id);
-                break;
-            case KGameDefine.InventoryType.PET:
-                name = KMulLanguage.sGetPetName(invent.id);
-                break;
-            case KGameDefine.InventoryType.CHEST:
-                name = KMulLanguage.sGetChestName(invent.id);
-                break;
-            case KGameDefine.InventoryType.CLIP:
-                name = KMulLanguage.sGetTreasureClipName(invent.id);
-                break;
-            case KGameDefine.InventoryType.TREASURE:
-                name = KMulLanguage.sGetTreasureAoYiName(invent.id);
-                break;
-            case KGameDefine.InventoryType.FRAGMENT:
-                name = KGameData.sJSData_FragmentData[invent.id]["name"].toString();
-                break;
-        }
+        string name = CharInventoryData.sGetInventoryItemName(invent.type, invent.id);
 
         if (invent.level > 0 && invent.type != KGameDefine.InventoryType.TREASURE)
         {

@@ -31,7 +31,7 @@ namespace GameServer
         public ActionFailed(int code, string message) : base(message) { Code = code; }
     }
 
-    public sealed partial class GameActions
+    public sealed class GameActions
     {
         /// KNewbieTeach.New_TakeFirstGift: the step at which the main scene offers the first gift.
         public const int STEP_TAKE_FIRST_GIFT = 18;
@@ -77,12 +77,7 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
-            // the other parts of this class (GameActions.<Area>.cs) register their actions in a method named Register_<Area>
-            foreach (var m in GetType().GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-                if (m.Name.StartsWith("Register_") && m.GetParameters().Length == 0) m.Invoke(this, null);
         }
-
-        public bool Handles(NetAction action) => mHandlers.ContainsKey(action);
 
         /// The answer to one posted `d` field.
         public string Handle(string d)
@@ -148,6 +143,14 @@ namespace GameServer
             RecoverAp(c);
             ResetDaily(c);
             return c;
+        }
+
+        /// The char_uid of the account's character at that server index and char id, 0 when there is none.
+        long ExistingCharUid(Account a, int server, int charId)
+        {
+            if (server < 0 || charId < 0) return 0;
+            long uid = ServerState.EncodeCharUid(a.Uid, server, charId);
+            return mState.FindChar(uid) != null ? uid : 0;
         }
 
         int ServerIndexOk(int index)
@@ -302,12 +305,8 @@ namespace GameServer
                 return;
             }
             PutLoginData(a, ans);
-            int server = DataInt(r, "prev_server_id", -1), charId = DataInt(r, "prev_char_id", -1);
-            if (server >= 0 && charId >= 0)
-            {
-                long uid = ServerState.EncodeCharUid(a.Uid, server, charId);
-                if (mState.FindChar(uid) != null) ans["char_uid"] = uid;
-            }
+            long uid = ExistingCharUid(a, DataInt(r, "prev_server_id", -1), DataInt(r, "prev_char_id", -1));
+            if (uid > 0) ans["char_uid"] = uid;
         }
 
         void CheckUserCharExist(Request r, JsonObject ans)
@@ -316,12 +315,7 @@ namespace GameServer
             long charUid = 0;
             if (a != null && a.Pass == DataStr(r, "pass"))
             {
-                int server = DataInt(r, "server_id", -1), charId = DataInt(r, "char_id", -1);
-                if (server >= 0 && charId >= 0)
-                {
-                    long uid = ServerState.EncodeCharUid(a.Uid, server, charId);
-                    if (mState.FindChar(uid) != null) charUid = uid;
-                }
+                charUid = ExistingCharUid(a, DataInt(r, "server_id", -1), DataInt(r, "char_id", -1));
                 if (charUid > 0) PutLoginData(a, ans);
             }
             ans["char_uid"] = charUid;

@@ -140,7 +140,7 @@ namespace GameServer
         public int StaticValue(string key, int def)
         {
             var sv = DataAll()?["static_values"];
-            return Json.Int(sv?[key] is JsonNode n ? n : null, def);
+            return Json.Int(sv?[key], def);
         }
 
         /// vip_data[vip][field] from data_all (an array or an object keyed by level), else the default.

@@ -23,9 +23,6 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Ask<object>(m_ClassName, methodName, args); }
         public T Call<T>(string methodName, params object[] args) { return Ask<T>(m_ClassName, methodName, args); }
-        public void CallStatic(string methodName, params object[] args) { Ask<object>(m_ClassName, methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { return Ask<T>(m_ClassName, methodName, args); }
-        public T Get<T>(string fieldName) { return Ask<T>(m_ClassName, fieldName, null); }
         public T GetStatic<T>(string fieldName) { return Ask<T>(m_ClassName, fieldName, null); }
         public void Dispose() { }
     }

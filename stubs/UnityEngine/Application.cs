@@ -6,13 +6,8 @@ namespace UnityEngine
     public static class Application
     {
         public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
-        public static int loadedLevel { get { return Engine.LoadedLevel; } }
-        public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 
         public static string dataPath { get { return Engine.DataPath; } }
-        public static string streamingAssetsPath { get { return Path.Combine(Engine.DataPath, "StreamingAssets"); } }
 
         public static string persistentDataPath
         {
@@ -32,7 +27,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            Engine.OpenedUrls.Add(url);
             Debug.Log("OpenURL: " + url);
         }
 
@@ -46,18 +40,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
-    }
-
-    public enum RuntimePlatform
-    {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
-        IPhonePlayer = 8,
-        Android = 11,
-        LinuxPlayer = 13
     }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine
 
         internal AssetBundle(byte[] bytes) { m_Bytes = bytes ?? new byte[0]; }
 
-        public Object mainAsset { get { return new TextAsset(m_Bytes, m_Name); } }
-
         public Object Load(string name) { return new TextAsset(m_Bytes, name); }
 
         public Object Load(string name, Type type)
@@ -24,8 +22,6 @@ namespace UnityEngine
             if (type == null || type == typeof(Object) || type == typeof(TextAsset)) return Load(name);
             return null;
         }
-
-        public bool Contains(string name) { return true; }
 
         public void Unload(bool unloadAllLoadedObjects) { }
 

@@ -16,7 +16,5 @@ namespace UnityEngine
                 if (mb != null) Engine.OnEnabledChanged(mb);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; } }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Bounds: an axis-aligned box (colliders' bounds), with Intersects and Contains.
+// Stand-in for Unity's Bounds: an axis-aligned box (colliders' bounds), with Intersects.
 namespace UnityEngine
 {
     public struct Bounds
@@ -7,9 +7,6 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
 
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-        public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
         public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
@@ -17,15 +14,6 @@ namespace UnityEngine
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
-        }
-
-        public void Encapsulate(Vector3 point) { SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point)); }
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-
-        public bool Contains(Vector3 p)
-        {
-            Vector3 a = min, b = max;
-            return p.x >= a.x && p.x <= b.x && p.y >= a.y && p.y <= b.y && p.z >= a.z && p.z <= b.z;
         }
 
         public bool Intersects(Bounds o)

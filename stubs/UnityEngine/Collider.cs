@@ -4,9 +4,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
-
-        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
     }
 
     public class BoxCollider : Collider
@@ -14,7 +11,7 @@ namespace UnityEngine
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
 
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {

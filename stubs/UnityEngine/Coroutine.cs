@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour m_Owner;
         internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal bool m_Done;
         internal Coroutine m_Child;
         internal object m_Wait;

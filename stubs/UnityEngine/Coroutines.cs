@@ -11,7 +11,7 @@ namespace UnityEngine
 
         internal static void Clear() { s_Running = new List<Coroutine>(); }
 
-        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null) return null;
             if (owner == null || owner.m_GameObject == null || owner.m_GameObject.m_IsAsset || !owner.m_GameObject.activeInHierarchy)
@@ -19,12 +19,12 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + (owner != null ? owner.name : "") + "' is inactive!");
                 return null;
             }
-            return Begin(owner, routine, methodName);
+            return Begin(owner, routine);
         }
 
-        static Coroutine Begin(MonoBehaviour owner, IEnumerator routine, string methodName)
+        static Coroutine Begin(MonoBehaviour owner, IEnumerator routine)
         {
-            Coroutine c = new Coroutine { m_Owner = owner, m_Routine = routine, m_MethodName = methodName };
+            Coroutine c = new Coroutine { m_Owner = owner, m_Routine = routine };
             s_Running.Add(c);
             Advance(c);
             return c;
@@ -51,7 +51,7 @@ namespace UnityEngine
             IEnumerator nested = current as IEnumerator;
             if (nested != null && !c.m_Done)
             {
-                c.m_Child = Begin(c.m_Owner, nested, null);
+                c.m_Child = Begin(c.m_Owner, nested);
                 c.m_Wait = c.m_Child;
             }
         }
@@ -85,21 +85,6 @@ namespace UnityEngine
                 if (Ready(c, endOfFrame)) Advance(c);
             }
             s_Running.RemoveAll(c => c.m_Done);
-        }
-
-        internal static void Stop(MonoBehaviour owner, string methodName)
-        {
-            foreach (Coroutine c in s_Running) if (ReferenceEquals(c.m_Owner, owner) && c.m_MethodName == methodName) Finish(c);
-        }
-
-        internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in s_Running) if (ReferenceEquals(c.m_Owner, owner) && ReferenceEquals(c.m_Routine, routine)) Finish(c);
-        }
-
-        internal static void Stop(MonoBehaviour owner, Coroutine routine)
-        {
-            if (routine != null && ReferenceEquals(routine.m_Owner, owner)) Finish(routine);
         }
 
         internal static void StopAll(MonoBehaviour owner)

@@ -14,7 +14,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
-        static readonly List<string> s_SceneOrder = new List<string>();
         static readonly Dictionary<string, Action<GameObject>> s_Prefabs = new Dictionary<string, Action<GameObject>>();
         static readonly Dictionary<string, GameObject> s_PrefabCache = new Dictionary<string, GameObject>();
         static readonly Dictionary<Type, Life> s_Life = new Dictionary<Type, Life>();
@@ -60,14 +59,11 @@ namespace UnityEngine
         }
 
         public static string LoadedLevelName { get; private set; } = "";
-        public static int LoadedLevel { get; private set; } = -1;
         public static NetworkReachability InternetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool QuitRequested { get; set; }
-        public static readonly List<string> OpenedUrls = new List<string>();
 
         public static void RegisterScene(string name, Action build)
         {
-            if (!s_Scenes.ContainsKey(name)) s_SceneOrder.Add(name);
             s_Scenes[name] = build;
         }
 
@@ -77,22 +73,15 @@ namespace UnityEngine
             s_PrefabCache.Remove(path);
         }
 
-        public static bool HasScene(string name) { return s_Scenes.ContainsKey(name); }
-
         /// <summary>Unloads the current scene (all but DontDestroyOnLoad roots) and builds the named one now.</summary>
         public static void LoadScene(string name)
         {
-            Action build;
-            if (name == null || !s_Scenes.TryGetValue(name, out build))
-            {
-                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-                return;
-            }
+            if (!IsKnownLevel(name)) return;
+            Action build = s_Scenes[name];
             foreach (GameObject root in s_Roots.ToArray())
                 if (!root.m_Destroyed && !root.m_KeepOnLoad) DestroyNow(root);
             FlushDestroys();
             LoadedLevelName = name;
-            LoadedLevel = s_SceneOrder.IndexOf(name);
             s_SceneBuildDepth++;
             List<GameObject> created = s_SceneCreated = new List<GameObject>();
             BeginDefer();
@@ -123,41 +112,17 @@ namespace UnityEngine
             for (int i = 0; s_FixedAccum >= Time.fixedDeltaTime && i < 5; i++)
             {
                 s_FixedAccum -= Time.fixedDeltaTime;
-                foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-                    if (mb.m_Started && Runnable(mb)) CallLife(mb, GetLife(mb).FixedUpdate);
+                CallStarted(l => l.FixedUpdate);
             }
             if (s_FixedAccum > Time.fixedDeltaTime) s_FixedAccum = 0f;
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-            {
-                MethodInfo m = GetLife(mb).Update;
-                if (m != null && mb.m_Started && Runnable(mb)) CallLife(mb, m);
-            }
+            CallStarted(l => l.Update);
             Invokes.Process();
             Coroutines.Process(false);
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-            {
-                MethodInfo m = GetLife(mb).LateUpdate;
-                if (m != null && mb.m_Started && Runnable(mb)) CallLife(mb, m);
-            }
+            CallStarted(l => l.LateUpdate);
             Coroutines.Process(true);
             EndOfFrame();
             Input.EndFrame();
         }
-
-        /// <summary>Runs frames of dt seconds until the given game time has passed; before each frame it waits for running WWW requests, so game time does not run ahead of the network.</summary>
-        public static void Run(float seconds, float dt)
-        {
-            if (dt <= 0f) dt = 1f / 30f;
-            int frames = Math.Max(1, (int)Math.Ceiling(seconds / dt - 1e-4));
-            for (int i = 0; i < frames; i++)
-            {
-                WaitForRequests(10000);
-                Step(dt);
-            }
-        }
-
-        /// <summary>WWW requests still running.</summary>
-        public static int PendingRequests { get { return WWW.PendingCount; } }
 
         /// <summary>Blocks until no WWW request is running or the timeout passes; true if none is left.</summary>
         public static bool WaitForRequests(int timeoutMilliseconds)
@@ -195,13 +160,10 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             LoadedLevelName = "";
-            LoadedLevel = -1;
             QuitRequested = false;
-            OpenedUrls.Clear();
             if (!keepRegistrations)
             {
                 s_Scenes.Clear();
-                s_SceneOrder.Clear();
                 s_Prefabs.Clear();
             }
         }
@@ -223,15 +185,6 @@ namespace UnityEngine
                 MethodInfo m = Messages.FindMethod(mb.GetType(), message, arg);
                 if (m != null) Messages.Call(mb, m, arg);
             }
-        }
-
-        /// <summary>Fills the unset serialized references of a tree as the scene file would (see SerializedFields).</summary>
-        public static void FillSerializedFields(GameObject root)
-        {
-            if (root == null) return;
-            BeginDefer();
-            try { SerializedFields.Fill(root); }
-            finally { EndDefer(); }
         }
 
         // ---- prefabs ----
@@ -308,6 +261,16 @@ namespace UnityEngine
         static object CallLife(MonoBehaviour mb, MethodInfo m)
         {
             return m == null ? null : Messages.Call(mb, m, null);
+        }
+
+        // One frame message (Update, LateUpdate, FixedUpdate) to every started, runnable script that has it.
+        static void CallStarted(Func<Life, MethodInfo> which)
+        {
+            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+            {
+                MethodInfo m = which(GetLife(mb));
+                if (m != null && mb.m_Started && Runnable(mb)) CallLife(mb, m);
+            }
         }
 
         static bool Runnable(MonoBehaviour mb)
@@ -413,7 +376,7 @@ namespace UnityEngine
                     mb.m_Started = true;
                     any = true;
                     System.Collections.IEnumerator routine = CallLife(mb, GetLife(mb).Start) as System.Collections.IEnumerator;
-                    if (routine != null) Coroutines.Start(mb, routine, "Start");
+                    if (routine != null) Coroutines.Start(mb, routine);
                 }
                 if (!any) break;
             }
@@ -451,7 +414,7 @@ namespace UnityEngine
                 if (mb.m_Awoken) CallLife(mb, GetLife(mb).OnDestroy);
             }
             Coroutines.StopAll(mb);
-            Invokes.Cancel(mb, null);
+            Invokes.Cancel(mb);
         }
 
         static void DestroyGameObject(GameObject go)
@@ -517,22 +480,23 @@ namespace UnityEngine
 
         // ---- levels and quitting ----
 
+        static bool IsKnownLevel(string name)
+        {
+            if (name != null && s_Scenes.ContainsKey(name)) return true;
+            Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
+            return false;
+        }
+
         internal static void RequestLevel(string name)
         {
-            if (!s_Scenes.ContainsKey(name ?? ""))
-            {
-                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
-                return;
-            }
-            s_PendingLevel = name;
+            if (IsKnownLevel(name)) s_PendingLevel = name;
         }
 
         internal static AsyncOperation RequestLevelAsync(string name)
         {
             AsyncOperation op = new AsyncOperation();
-            if (!s_Scenes.ContainsKey(name ?? ""))
+            if (!IsKnownLevel(name))
             {
-                Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
                 op.m_IsDone = true;
                 return op;
             }

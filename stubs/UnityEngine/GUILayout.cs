@@ -7,7 +7,5 @@ namespace UnityEngine
         public static bool Button(string text) { return false; }
         public static void BeginHorizontal() { }
         public static void EndHorizontal() { }
-        public static void BeginVertical() { }
-        public static void EndVertical() { }
     }
 }

@@ -18,20 +18,13 @@ namespace UnityEngine
 
         public GameObject(string name) : this(name, null) { }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] components) : this((Transform)null, name)
         {
-            m_Name = name ?? "";
-            m_IsAsset = Engine.s_PrefabBuildDepth > 0;
-            m_Transform = new Transform();
-            m_Transform.m_GameObject = this;
-            m_Components.Add(m_Transform);
-            if (!m_IsAsset) Engine.AddRoot(this);
-            Engine.OnCreated(this);
             if (components != null)
                 foreach (Type t in components) AddComponent(t);
         }
 
-        // A copy's node: placed straight under its parent, with no root entry in between.
+        // Placed straight under its parent (a copy's node), with no root entry in between; a root when there is none.
         internal GameObject(Transform parent, string name)
         {
             m_Name = name ?? "";
@@ -48,7 +41,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public string tag { get { return m_Tag; } set { m_Tag = value ?? "Untagged"; } }
-        public bool CompareTag(string t) { return m_Tag == t; }
 
         public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -82,8 +74,7 @@ namespace UnityEngine
                 return null;
             }
             foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                    if (t != null && GetComponent(t) == null && !t.IsAbstract) AddComponent(t);
+                if (req.m_Type0 != null && GetComponent(req.m_Type0) == null && !req.m_Type0.IsAbstract) AddComponent(req.m_Type0);
             Component c = (Component)Activator.CreateInstance(componentType, true);
             AttachComponent(c);
             return c;
@@ -111,24 +102,10 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component c in m_Components)
-                if (c.GetType().Name == type || c.GetType().FullName == type) return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> list = new List<T>();
             foreach (Component c in m_Components) if (c is T) list.Add((T)(object)c);
-            return list.ToArray();
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> list = new List<Component>();
-            foreach (Component c in m_Components) if (type.IsInstanceOfType(c)) list.Add(c);
             return list.ToArray();
         }
 
@@ -172,39 +149,11 @@ namespace UnityEngine
                 if (includeInactive || child.m_GameObject.m_ActiveSelf) Collect(child.m_GameObject, type, includeInactive, list);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.m_Parent)
-            {
-                T c = t.m_GameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = activeInHierarchy && Messages.Send(this, methodName, value);
             if (!received && options == SendMessageOptions.RequireReceiver)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-
-        public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            if (activeInHierarchy)
-                foreach (Transform t in m_Transform.GetComponentsInChildren<Transform>(false))
-                    received |= Messages.Send(t.m_GameObject, methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
         }
 
         public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
@@ -238,12 +187,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
-        public Collider collider { get { return GetComponent<Collider>(); } }
-        public Camera camera { get { return GetComponent<Camera>(); } }
-        public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
     }
 }

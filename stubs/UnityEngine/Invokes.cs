@@ -1,4 +1,4 @@
-// Engine internals: MonoBehaviour.Invoke / InvokeRepeating timers, fired on game time.
+// Engine internals: MonoBehaviour.Invoke timers, fired once on game time.
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -11,7 +11,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Name;
             public float At;
-            public float Repeat;
             public bool Cancelled;
         }
 
@@ -19,23 +18,15 @@ namespace UnityEngine
 
         internal static void Clear() { s_Entries = new List<Entry>(); }
 
-        internal static void Add(MonoBehaviour owner, string name, float time, float repeat)
+        internal static void Add(MonoBehaviour owner, string name, float time)
         {
-            if (repeat == 0f) { Debug.LogError("InvokeRepeating: repeat rate must be greater than 0"); return; }
-            s_Entries.Add(new Entry { Owner = owner, Name = name, At = Time.time + time, Repeat = repeat });
+            s_Entries.Add(new Entry { Owner = owner, Name = name, At = Time.time + time });
         }
 
-        internal static void Cancel(MonoBehaviour owner, string name)
+        internal static void Cancel(MonoBehaviour owner)
         {
             foreach (Entry e in s_Entries)
-                if (ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name)) e.Cancelled = true;
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string name)
-        {
-            foreach (Entry e in s_Entries)
-                if (!e.Cancelled && ReferenceEquals(e.Owner, owner) && (name == null || e.Name == name)) return true;
-            return false;
+                if (ReferenceEquals(e.Owner, owner)) e.Cancelled = true;
         }
 
         internal static void Process()
@@ -45,7 +36,7 @@ namespace UnityEngine
                 if (e.Cancelled) continue;
                 if (e.Owner.m_Destroyed) { e.Cancelled = true; continue; }
                 if (Time.time < e.At) continue;
-                if (e.Repeat > 0f) e.At += e.Repeat; else e.Cancelled = true;
+                e.Cancelled = true;
                 MethodInfo m = Messages.FindExact(e.Owner.GetType(), e.Name, null);
                 if (m == null) { Debug.LogError("Trying to Invoke method: " + e.Owner.GetType().Name + "." + e.Name + " couldn't be called."); continue; }
                 Messages.Call(e.Owner, m, null);

@@ -10,13 +10,6 @@ namespace UnityEngine
             { "Default", 0 }, { "TransparentFX", 1 }, { "Ignore Raycast", 2 }, { "Water", 4 }, { "UI", 5 }
         };
 
-        int m_Mask;
-
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-        public static implicit operator LayerMask(int intVal) { LayerMask m = new LayerMask(); m.m_Mask = intVal; return m; }
-
         public static int NameToLayer(string layerName)
         {
             if (string.IsNullOrEmpty(layerName)) return -1;
@@ -30,20 +23,6 @@ namespace UnityEngine
                 s_Layers[layerName] = next;
                 return next;
             }
-        }
-
-        public static string LayerToName(int layer)
-        {
-            lock (s_Layers)
-                foreach (KeyValuePair<string, int> kv in s_Layers) if (kv.Value == layer) return kv.Key;
-            return "";
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int mask = 0;
-            foreach (string n in layerNames) { int l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-            return mask;
         }
     }
 }

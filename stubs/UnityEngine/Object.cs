@@ -13,8 +13,6 @@ namespace UnityEngine
 
         public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
 
-        public int GetInstanceID() { return m_InstanceId; }
-
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         static bool IsNullLike(Object o) { return (object)o == null || o.m_Destroyed; }
@@ -55,12 +53,6 @@ namespace UnityEngine
         {
             if (IsNullLike(obj)) return;
             Engine.QueueDestroy(obj, t);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNullLike(obj)) return;
-            Engine.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -61,50 +61,24 @@ namespace UnityEngine
             lock (s_Lock) { Store s = Data; Forget(s, key); s.Ints[key] = value; Write(); }
         }
 
-        public static void SetFloat(string key, float value)
-        {
-            lock (s_Lock) { Store s = Data; Forget(s, key); s.Floats[key] = value; Write(); }
-        }
-
         public static void SetString(string key, string value)
         {
             lock (s_Lock) { Store s = Data; Forget(s, key); s.Strings[key] = value ?? ""; Write(); }
         }
-
-        public static int GetInt(string key) { return GetInt(key, 0); }
 
         public static int GetInt(string key, int defaultValue)
         {
             lock (s_Lock) { int v; return Data.Ints.TryGetValue(key, out v) ? v : defaultValue; }
         }
 
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            lock (s_Lock) { float v; return Data.Floats.TryGetValue(key, out v) ? v : defaultValue; }
-        }
-
-        public static string GetString(string key) { return GetString(key, ""); }
-
         public static string GetString(string key, string defaultValue)
         {
             lock (s_Lock) { string v; return Data.Strings.TryGetValue(key, out v) ? v : defaultValue; }
         }
 
-        public static bool HasKey(string key)
-        {
-            lock (s_Lock) { Store s = Data; return s.Ints.ContainsKey(key) || s.Floats.ContainsKey(key) || s.Strings.ContainsKey(key); }
-        }
-
         public static void DeleteKey(string key)
         {
             lock (s_Lock) { Forget(Data, key); Write(); }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (s_Lock) { s_Store = new Store(); Write(); }
         }
 
         public static void Save()

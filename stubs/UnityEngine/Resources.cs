@@ -31,8 +31,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
-
         public static AsyncOperation UnloadUnusedAssets()
         {
             AsyncOperation op = new AsyncOperation();
@@ -40,8 +38,6 @@ namespace UnityEngine
             op.m_Progress = 1f;
             return op;
         }
-
-        public static void UnloadAsset(Object assetToUnload) { }
 
         static TextAsset LoadText(string path)
         {

@@ -32,8 +32,6 @@ namespace UnityEngine
         }
 
         public static string deviceModel { get { return "StandIn Device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
-        public static int systemMemorySize { get { return 2048; } }
     }
 }

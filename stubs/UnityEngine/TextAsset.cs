@@ -8,15 +8,11 @@ namespace UnityEngine
         readonly byte[] m_Bytes;
         string m_Text;
 
-        public TextAsset() : this(new byte[0]) { }
-
         internal TextAsset(byte[] bytes, string name = "")
         {
             m_Bytes = bytes ?? new byte[0];
             m_Name = name ?? "";
         }
-
-        public byte[] bytes { get { return m_Bytes; } }
 
         public string text { get { return m_Text ?? (m_Text = Decode(m_Bytes)); } }
 

@@ -19,7 +19,6 @@ namespace UnityEngine
         public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
 
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -36,11 +35,8 @@ namespace UnityEngine
         public Vector3 lossyScale { get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); } }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
@@ -56,8 +52,6 @@ namespace UnityEngine
             get { return m_Parent; }
             set { SetParent(value, true); }
         }
-
-        public void SetParent(Transform newParent) { SetParent(newParent, true); }
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
@@ -94,12 +88,6 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return m_Children[index]; }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.m_Parent) if (t == parent) return true;
-            return false;
-        }
-
         public Transform Find(string name)
         {
             if (name == null) return null;
@@ -118,13 +106,7 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.parent = null;
-        }
-
         public void Rotate(float xAngle, float yAngle, float zAngle) { Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self); }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
 
         public void Rotate(Vector3 eulerAngles, Space relativeTo)
         {
@@ -133,19 +115,11 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
-        }
-
         public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
     }
 
     public enum Space
     {
-        World = 0,
         Self = 1
     }
 }

@@ -44,10 +44,7 @@ namespace UnityEngine
 
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url); }
 
-        public string url { get { return m_Url; } }
         public bool isDone { get { return m_Done; } }
-        public float progress { get { return m_Done ? 1f : 0f; } }
-        public float uploadProgress { get { return m_Done ? 1f : 0f; } }
         public string error { get { return m_Done ? m_Error : null; } }
         public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
 
@@ -70,9 +67,6 @@ namespace UnityEngine
         }
 
         public void Dispose() { }
-
-        public static string EscapeURL(string s) { return System.Web.HttpUtility.UrlEncode(s ?? ""); }
-        public static string UnEscapeURL(string s) { return System.Web.HttpUtility.UrlDecode(s ?? ""); }
 
         async Task Fetch(byte[] postData)
         {

@@ -25,11 +25,6 @@ public class UIButton : UIButtonColor
 		}
 	}
 
-	public bool isMouseHoverOrPressEnabled
-	{
-		get { return mMouseHoverOrPress; }
-	}
-
 	// Enables or disables the button: touches reach it or not, and it is greyed when off.
 	public void KSetIsEnable (bool enable)
 	{

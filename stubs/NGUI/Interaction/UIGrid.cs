@@ -6,8 +6,7 @@ public class UIGrid : MonoBehaviour
 {
 	public enum Arrangement
 	{
-		Horizontal,
-		Vertical,
+		Horizontal
 	}
 
 	public Arrangement arrangement = Arrangement.Horizontal;
@@ -43,6 +42,19 @@ public class UIGrid : MonoBehaviour
 		mLazyFrames = 2;
 	}
 
+	// The children a grid or table places (only the active ones when hideInactive), by name when sorted.
+	internal static List<Transform> ChildList (Transform parent, bool hideInactive, bool sorted)
+	{
+		List<Transform> list = new List<Transform>();
+		for (int i = 0; i < parent.childCount; ++i)
+		{
+			Transform t = parent.GetChild(i);
+			if (t != null && (!hideInactive || t.gameObject.activeSelf)) list.Add(t);
+		}
+		if (sorted) list.Sort(delegate (Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
+		return list;
+	}
+
 	public void Reposition ()
 	{
 		if (!mStarted)
@@ -51,14 +63,7 @@ public class UIGrid : MonoBehaviour
 			return;
 		}
 
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (t != null && (!hideInactive || t.gameObject.activeSelf)) list.Add(t);
-		}
-		if (sorted) list.Sort(delegate (Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
+		List<Transform> list = ChildList(transform, hideInactive, sorted);
 
 		int x = 0, y = 0;
 		for (int i = 0; i < list.Count; ++i)

@@ -5,11 +5,6 @@ public class UIScrollBar : MonoBehaviour
 {
 	[SerializeField] bool mDoNotScaleFG = false;
 
-	public bool doNotScaleFG
-	{
-		get { return mDoNotScaleFG; }
-	}
-
 	// Keeps the foreground (thumb) at its own size instead of scaling it with the content.
 	public void SetDoNotScaleFG (bool doNotScale)
 	{

@@ -35,14 +35,7 @@ public class UITable : MonoBehaviour
 			return;
 		}
 
-		Transform myTrans = transform;
-		List<Transform> list = new List<Transform>();
-		for (int i = 0; i < myTrans.childCount; ++i)
-		{
-			Transform t = myTrans.GetChild(i);
-			if (t != null && (!hideInactive || t.gameObject.activeSelf)) list.Add(t);
-		}
-		if (sorted) list.Sort(delegate (Transform a, Transform b) { return string.CompareOrdinal(a.name, b.name); });
+		List<Transform> list = UIGrid.ChildList(transform, hideInactive, sorted);
 
 		float x = 0f, y = 0f, rowHeight = 0f;
 		int col = 0;

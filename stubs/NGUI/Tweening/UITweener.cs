@@ -40,7 +40,7 @@ public class UITweener : MonoBehaviour
 	public float tweenFactor
 	{
 		get { return mFactor; }
-		set { mFactor = Clamp01(value); Sample(mFactor, false); }
+		set { mFactor = Mathf.Clamp01(value); Sample(mFactor, false); }
 	}
 
 	public Direction direction
@@ -76,7 +76,7 @@ public class UITweener : MonoBehaviour
 		{
 			if (mFactor > 1f) { mFactor = 1f - (mFactor - 1f); mForward = false; }
 			else if (mFactor < 0f) { mFactor = -mFactor; mForward = true; }
-			mFactor = Clamp01(mFactor);
+			mFactor = Mathf.Clamp01(mFactor);
 		}
 
 		if (style == Style.Once && (mForward ? mFactor >= 1f : mFactor <= 0f))
@@ -96,7 +96,7 @@ public class UITweener : MonoBehaviour
 
 	public void Sample (float factor, bool isFinished)
 	{
-		float f = Clamp01(factor);
+		float f = Mathf.Clamp01(factor);
 		const float pi = (float)System.Math.PI;
 		switch (method)
 		{
@@ -138,10 +138,5 @@ public class UITweener : MonoBehaviour
 		mFactor = 0f;
 		Sample(mFactor, false);
 		enabled = true;
-	}
-
-	protected static float Clamp01 (float v)
-	{
-		return v < 0f ? 0f : (v > 1f ? 1f : v);
 	}
 }

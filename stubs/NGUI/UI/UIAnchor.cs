@@ -5,14 +5,6 @@ public class UIAnchor : MonoBehaviour
 {
 	public enum Side
 	{
-		BottomLeft,
-		Left,
-		TopLeft,
-		Top,
-		TopRight,
-		Right,
-		BottomRight,
-		Bottom,
 		Center,
 	}
 

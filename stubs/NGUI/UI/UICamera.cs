@@ -7,7 +7,6 @@ public class UICamera : MonoBehaviour
 	public class MouseOrTouch
 	{
 		public Vector2 pos;
-		public Vector2 delta;
 		public GameObject current;
 		public GameObject pressed;
 	}
@@ -51,8 +50,7 @@ public class UICamera : MonoBehaviour
 
 	void Awake ()
 	{
-		if (mCam == null) mCam = GetComponent<Camera>();
-		if (mCam == null) mCam = gameObject.AddComponent<Camera>();
+		mCam = cachedCamera;
 	}
 
 	void OnEnable ()

@@ -5,9 +5,7 @@ public class UIFont : MonoBehaviour
 {
 	public enum SymbolStyle
 	{
-		None,
-		Uncolored,
-		Colored,
+		None
 	}
 
 	static UIFont sDefault;

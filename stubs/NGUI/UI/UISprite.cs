@@ -24,7 +24,7 @@ public class UISprite : UIWidget
 	public float fillAmount
 	{
 		get { return mFillAmount; }
-		set { mFillAmount = value < 0f ? 0f : (value > 1f ? 1f : value); }
+		set { mFillAmount = Mathf.Clamp01(value); }
 	}
 
 	// Part of the sprite that is shown, in 0..1 units.
@@ -32,11 +32,6 @@ public class UISprite : UIWidget
 	{
 		get { return mUVRect; }
 		set { mUVRect = value; }
-	}
-
-	public bool isDisableStatus
-	{
-		get { return mDisableStatus; }
 	}
 
 	// Switches the sprite's disabled (grey) look.

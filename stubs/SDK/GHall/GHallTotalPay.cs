@@ -8,13 +8,8 @@ public class GHallTotalPay
     // Test hook: a receipt set here makes the next charge succeed with it, once.
     public static string sTestReceipt;
 
-    public static int sLastChargeType = -1;
-    public static int sLastTradeID = -1;
-
     public static void Charge(int chargeType, int tradeID, string desc, GameObject colliderObj)
     {
-        sLastChargeType = chargeType;
-        sLastTradeID = tradeID;
         string receipt = sTestReceipt;
         sTestReceipt = null;
         if (colliderObj == null) return;

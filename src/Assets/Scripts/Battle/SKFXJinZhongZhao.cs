@@ -5,11 +5,6 @@ public class SKFXJinZhongZhao : SKFXParticle {
 
   public float mBlockTime = 0.5f;
 
-  protected override void Init() {
-    base.Init();
-    mIsLoop = true;
-  }
-
   public void PlayBlock() {
     PlayAction("block", mBlockTime);
   }

@@ -5,11 +5,6 @@ public class SKFXLeiYun : SKFXParticle {
 
   public float mThunderTime = 0.5f;
 
-  protected override void Init() {
-    base.Init();
-    mIsLoop = true;
-  }
-
   public void PlayThunder() {
     PlayAction("thunder", mThunderTime);
   }

@@ -32,7 +32,7 @@ public class SKFXParticle : SKFXBase {
     Init();
   }
 
-  protected virtual void Init() {
+  void Init() {
     mParticles = GetComponentsInChildren<ParticleSystem>(true);
     mAnims = GetComponentsInChildren<Animation>(true);
     if(mEvents==null || mEvents.Length==0) {

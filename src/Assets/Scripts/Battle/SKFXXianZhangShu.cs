@@ -5,11 +5,6 @@ public class SKFXXianZhangShu : SKFXParticle {
 
   public float mAttackTime = 0.5f;
 
-  protected override void Init() {
-    base.Init();
-    mIsLoop = true;
-  }
-
   public void PlayAttack() {
     PlayAction("attack", mAttackTime);
     AddEvent(mCurTime + mAttackTime, "xzs_back");
