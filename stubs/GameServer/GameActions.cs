@@ -31,7 +31,7 @@ namespace GameServer
         public ActionFailed(int code, string message) : base(message) { Code = code; }
     }
 
-    public sealed class GameActions
+    public sealed partial class GameActions
     {
         /// KNewbieTeach.New_TakeFirstGift: the step at which the main scene offers the first gift.
         public const int STEP_TAKE_FIRST_GIFT = 18;

@@ -17,7 +17,7 @@ namespace GameServer
         public int LoginToken;
     }
 
-    public sealed class Character
+    public sealed partial class Character
     {
         public int Uid;
         public int ServerIndex;
@@ -70,7 +70,7 @@ namespace GameServer
         public long Ts;
     }
 
-    public sealed class ServerState
+    public sealed partial class ServerState
     {
         public readonly object Lock = new object();
         public readonly Dictionary<string, Account> AccountsByName = new Dictionary<string, Account>(StringComparer.Ordinal);
