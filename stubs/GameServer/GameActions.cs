@@ -362,7 +362,7 @@ namespace GameServer
             {
                 Uid = a.Uid, ServerIndex = server, CharId = charId,
                 CharUid = ServerState.EncodeCharUid(a.Uid, server, charId),
-                NickName = nick, HeroId = heroes[idx][0], WeaponId = heroes[idx][1],
+                NickName = nick, HeroId = heroes[idx][0], WeaponId = heroes[idx][1], Level = mSettings.StartLevel,
                 Gold = mSettings.StartGold, Money = mSettings.StartMoney, AP = mSettings.StartAP >= 0 ? mSettings.StartAP : MaxAP(), ApTs = now,
                 Step = mSettings.NewbieStep, CreatedTs = now, BuyApDay = now / 86400,
             };

@@ -29,6 +29,8 @@ namespace GameServer
 
         public int StartGold = 50;
         public int StartMoney = 1000;
+        /// A new character's level (past the level gates of later areas).
+        public int StartLevel = 0;
         /// -1: the max AP.
         public int StartAP = -1;
         /// Used when the data files do not give static_values.CHAR_ACTION_LIMIT.
@@ -80,6 +82,7 @@ namespace GameServer
             GiftCodeGold = EnvInt("GAME_SERVER_GIFT_GOLD", GiftCodeGold);
             StartGold = EnvInt("GAME_SERVER_START_GOLD", StartGold);
             StartMoney = EnvInt("GAME_SERVER_START_MONEY", StartMoney);
+            StartLevel = EnvInt("GAME_SERVER_START_LEVEL", StartLevel);
             StartAP = EnvInt("GAME_SERVER_START_AP", StartAP);
             MaxAP = EnvInt("GAME_SERVER_MAX_AP", MaxAP);
             ApRecoverSeconds = EnvInt("GAME_SERVER_AP_RECOVER_SECONDS", ApRecoverSeconds);
