@@ -77,6 +77,7 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            RegisterCharge();
         }
 
         /// The answer to one posted `d` field.
@@ -394,6 +395,7 @@ namespace GameServer
             ans["actvt_hint_num"] = hints;
             ans["encoded_char_uid"] = c.CharUid.ToString();
             ans["_zb_data"] = new JsonArray();
+            ans["_monthly_card_take"] = MonthAllowTake(c);
         }
 
         void BackgroundUpdateMainScene(Request r, JsonObject ans)

@@ -26,7 +26,13 @@ public class UICamera : MonoBehaviour
 		get
 		{
 			if (mCam == null) mCam = GetComponent<Camera>();
-			if (mCam == null) mCam = gameObject.AddComponent<Camera>();
+			if (mCam == null)
+			{
+				// the scene's UI camera: orthographic, one unit a pixel (as NGUI's UIRoot scales the UI)
+				mCam = gameObject.AddComponent<Camera>();
+				mCam.orthographic = true;
+				mCam.orthographicSize = Screen.height * 0.5f;
+			}
 			return mCam;
 		}
 	}

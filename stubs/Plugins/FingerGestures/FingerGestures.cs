@@ -1,7 +1,8 @@
-// Stands in for the FingerGestures plug-in: the gesture event that KChargePanel listens to; nothing here detects gestures.
+// Stands in for the FingerGestures plug-in: the scene's FingerGestures object watches the finger (the mouse of the
+// Input stand-in) and sends a swipe, a press moved far enough sideways and lifted, to the gesture listeners.
 using UnityEngine;
 
-public class FingerGestures
+public class FingerGestures : MonoBehaviour
 {
     public enum SwipeDirection { Left, Right }
 
@@ -9,11 +10,30 @@ public class FingerGestures
 
     public static event GestureEventHandler OnGestureEvent;
 
-    // For a test or the player: passes a recognised gesture on to the listeners.
-    public static void RaiseGestureEvent(Gesture gesture)
+    public float mMinSwipeDistance = 50f;
+
+    bool mPressed;
+    Vector2 mStartPos;
+
+    void Update()
     {
-        GestureEventHandler handler = OnGestureEvent;
-        if (handler != null) handler(gesture);
+        Vector2 pos = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+        if (Input.GetMouseButton(0) && !mPressed)
+        {
+            mPressed = true;
+            mStartPos = pos;
+        }
+        else if (!Input.GetMouseButton(0) && mPressed)
+        {
+            mPressed = false;
+            Vector2 move = pos - mStartPos;
+            if (Mathf.Abs(move.x) < mMinSwipeDistance || Mathf.Abs(move.x) < Mathf.Abs(move.y)) return;
+            SwipeGesture swipe = new SwipeGesture();
+            swipe.StartPosition = mStartPos;
+            swipe.Direction = move.x < 0 ? SwipeDirection.Left : SwipeDirection.Right;
+            GestureEventHandler handler = OnGestureEvent;
+            if (handler != null) handler(swipe);
+        }
     }
 }
 

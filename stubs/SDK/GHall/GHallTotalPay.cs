@@ -1,9 +1,11 @@
-// Stands in for the GHall payment SDK: a charge is never paid; a frame later the charge panel hears that it failed.
+// Stands in for the GHall payment SDK: a charge is never paid; a frame later the game hears that it failed. The SDK
+// answers by messages to the game object named LISTENER (the main scene's platform SDK object), as its Android side does.
 using UnityEngine;
 
 public class GHallTotalPay
 {
     public const string FAILED_MESSAGE = "支付未完成";
+    public const string LISTENER = "PlatformSDK";
 
     // Test hook: a receipt set here makes the next charge succeed with it, once.
     public static string sTestReceipt;
@@ -12,13 +14,13 @@ public class GHallTotalPay
     {
         string receipt = sTestReceipt;
         sTestReceipt = null;
-        if (colliderObj == null) return;
-        GHallPayAnswer answer = colliderObj.AddComponent<GHallPayAnswer>();
-        answer.mReceipt = receipt;
+        GameObject listener = GameObject.Find(LISTENER);
+        if (listener == null) return;
+        listener.AddComponent<GHallPayAnswer>().mReceipt = receipt;
     }
 }
 
-// Answers on the colliding object's next frame, to the panel above it (KChargePanel's DoPlatformCharge... handlers).
+// Answers on the listener's next frame (its DoPlatformCharge... handlers).
 public class GHallPayAnswer : MonoBehaviour
 {
     internal string mReceipt;
@@ -27,8 +29,8 @@ public class GHallPayAnswer : MonoBehaviour
     {
         Destroy(this);
         if (mReceipt != null)
-            SendMessageUpwards("DoPlatformCharge", mReceipt, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessage("DoPlatformCharge", mReceipt, SendMessageOptions.DontRequireReceiver);
         else
-            SendMessageUpwards("DoPlatformChargeFailedProc", GHallTotalPay.FAILED_MESSAGE, SendMessageOptions.DontRequireReceiver);
+            gameObject.SendMessage("DoPlatformChargeFailedProc", GHallTotalPay.FAILED_MESSAGE, SendMessageOptions.DontRequireReceiver);
     }
 }

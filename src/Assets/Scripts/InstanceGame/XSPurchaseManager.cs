@@ -5,12 +5,10 @@ using UnityEngine;
 /// </summary>
 public class XSPurchaseManager
 {
-	// 测试钩子: 只有测试会置为 true; 游戏里没有真实付费时一律不能购买
-	public static bool sTestCanPurchase = false;
-	
+	// 平台是否接受购买 (付费结果由平台的支付回应决定)
 	public static bool sCheckCanPurchase ()
 	{
-		return sTestCanPurchase;
+		return KCoreManager.GetInst ().thridSDK.CanPurchase ();
 	}
 	
 	public static string sGetChargeName (int chargeType)

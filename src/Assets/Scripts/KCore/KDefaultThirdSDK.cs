@@ -1,4 +1,5 @@
-// Stand-in for the platform sign-in SDK: it signs nobody in by itself, so the game's own account system is used.
+// Stand-in for the platform SDK: it signs nobody in by itself, so the game's own account system is used; it hands
+// charges to the channel's payment service (GHallTotalPay), whose stand-in never pays.
 using UnityEngine;
 
 public class KDefaultThirdSDK : IThirdSDK
@@ -65,17 +66,26 @@ public class KDefaultThirdSDK : IThirdSDK
         return false;
     }
 
-    // no billing behind it: nothing is paid
     public bool ChargeGold(int chargeType, int tradeID, GameObject colliderObj)
     {
-        Debug.Log("No platform billing, charge type:" + chargeType + ", trade:" + tradeID);
-        return false;
+        return sChargeByChannel(chargeType, tradeID, colliderObj);
     }
 
     public bool ChargeMonthlyCard(int chargeType, int tradeID, GameObject colliderObj)
     {
-        Debug.Log("No platform billing, charge type:" + chargeType + ", trade:" + tradeID);
-        return false;
+        return sChargeByChannel(chargeType, tradeID, colliderObj);
+    }
+
+    // the order goes to the channel's payment (GHall) through the charge panel, which hears its answer
+    static bool sChargeByChannel(int chargeType, int tradeID, GameObject colliderObj)
+    {
+        KChargePanel chargePanel = KCoreManager.inst.mMainSceneManager.mPlatformSDKManager.mChargePanel;
+        chargePanel.mChargeType = chargeType;
+        chargePanel.mTradeID = tradeID;
+        XSPlatform_SDK_Manager.sColliderObj = colliderObj;
+        colliderObj.SetActive(true);
+        chargePanel.GHallCharge();
+        return true;
     }
 
     public string GetBackToLoginButtonText()
@@ -90,7 +100,7 @@ public class KDefaultThirdSDK : IThirdSDK
 
     public bool CanPurchase()
     {
-        return false;
+        return true;
     }
 
     public bool haveForumButton()

@@ -17,6 +17,17 @@ public class XSPlatform_SDK_Manager : MonoBehaviour
         return !KCoreManager.GetInst().thridSDK.HaveAccountSys();
     }
 
+    // 平台支付的回应 (SDK 发给本物体的消息) 转给充值面板, 面板未打开时也一样 (月卡)
+    public void DoPlatformCharge(string receipt)
+    {
+        mChargePanel.DoPlatformCharge(receipt);
+    }
+
+    public void DoPlatformChargeFailedProc(string msg)
+    {
+        mChargePanel.DoPlatformChargeFailedProc(msg);
+    }
+
     public static void sCloseColliderObj()
     {
         if (sColliderObj != null)

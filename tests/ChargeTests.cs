@@ -1,0 +1,208 @@
+using GameServer;
+using UnityEngine;
+using Xunit;
+using P = Player.Program;
+
+namespace Tests
+{
+    /// Area 18: charge and VIP (J65), first-charge gift (J66), monthly card (J67), platform SDK glue (J68).
+    public class ChargeTests : IClassFixture<GameFixture>
+    {
+        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
+        const string CHARGE = "UI Root/MainScene/Panels/Charge/Anchor/offset/All";
+        const string PACKS = CHARGE + "/Frame_Charge/Packs/Grid/";
+        const string MONTH = "UI Root/MainScene/Modules/MonthlyGoldWindow(Clone)/Window";
+        const string FIRST = "UI Root/MainScene/Modules/Panel_FirstCharge(Clone)";
+        readonly GameFixture game;
+        public ChargeTests(GameFixture game) { this.game = game; }
+
+        static string Screen() => P.Screen();
+        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
+        static bool Enabled(string path) => P.Find(path).GetComponent<UIButton>().isEnabled;
+
+        Character EnterMainScene(string acc, int gold = 50)
+        {
+            game.StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            var c = game.NewAccountWithChar(acc, acc, gold: gold);
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            Player.Game.Run(0.5f);
+            return c;
+        }
+
+        /// Clicks, then waits for the message dialog and gives its text, closing it.
+        static string DialogAfter(string click) => DialogAfterCall(() => P.Click(click));
+
+        static string DialogAfterCall(System.Action call)
+        {
+            call();
+            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 10f), Screen());
+            string text = Text(DIALOG + "/TextAreaLabel");
+            Player.Game.Run(0.2f);
+            P.Click(DIALOG + (P.Find(DIALOG + "/CloseButton") != null ? "/CloseButton" : "/OkButton"));
+            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) == null, 5f), Screen());
+            return text;
+        }
+
+        /// A pack bought with the payment service set to pay (charge panel open), as the test's own call.
+        static string PaidCharge(string pack)
+        {
+            GHallTotalPay.sTestReceipt = "test-receipt";
+            try { return DialogAfter(PACKS + pack); }
+            finally { GHallTotalPay.sTestReceipt = null; }
+        }
+
+        [Fact]
+        public void J65_PacksAndVipFromTheTablesAndAChosenPackIsNotPaid()
+        {
+            var c = EnterMainScene("chg01");
+            P.Click("Button_Charge");
+            Assert.Equal("100元宝", Text(PACKS + "6/GetGoldComp/Label_Charge_Value_1"));
+            Assert.Equal("10元", Text(PACKS + "6/RMB_Label"));
+            Assert.Equal("另赠送100元宝(限购1次)", Text(PACKS + "6/Hint_Label"));
+            Assert.Equal("月卡", Text(PACKS + "0/GetGoldComp/Label_Charge_Value_1"));
+            Assert.Equal("0", Text(CHARGE + "/Vip/Label_VipLevel"));
+            Assert.Equal("再充值" + KGameDefine.LABEL_COLOR_GOLD + "100元宝[-]即可成为VIP1", Text(CHARGE + "/Vip/Label_ToNext"));
+            Assert.Equal("支付未完成", DialogAfter(PACKS + "6"));
+            Assert.Equal(50, c.Gold);
+            Assert.Equal(0, c.FirstCharge);
+            Assert.EndsWith("50", Text(CHARGE + "/Vip/Label_Gold"));
+        }
+
+        [Fact]
+        public void J65_PaidChargeIsCreditedAndRaisesTheVipLevelWhoseGiftIsTakenOnce()
+        {
+            var c = EnterMainScene("chg02");
+            P.Click("Button_Charge");
+            // first charge of a pack: doubled; the second time: the pack's extra gold
+            Assert.Equal("充值成功\n已获得200元宝", PaidCharge("6"));
+            Assert.Equal("充值成功\n已获得110元宝", PaidCharge("6"));
+            Assert.Equal(360, c.Gold);
+            Assert.Equal("1", Text(CHARGE + "/Vip/Label_VipLevel"));
+            Assert.Equal("200/500", Text(CHARGE + "/Vip/Label_ChargeTotal"));
+            Assert.Equal("再充值" + KGameDefine.LABEL_COLOR_GOLD + "300元宝[-]即可成为VIP2", Text(CHARGE + "/Vip/Label_ToNext"));
+
+            P.Click(CHARGE + "/Frame_Charge/ChargeGiftComps");
+            string row = "UI Root/MainScene/Panels/Charge/VipAwardSubPanel/List/Grid/AwardOne(Clone)/";
+            Assert.False(Enabled(row + "2"));
+            P.Click(row + "1");
+            Assert.True(Player.Game.RunUntil(() => c.ChargeGiftFlag == 1, 10f), Screen());
+            Player.Game.Run(0.5f);
+            Assert.Equal(410, c.Gold);
+            Assert.Equal(11000, c.Money);
+            Assert.False(Enabled(row + "1"));
+            Assert.Equal("已领取", Text(row + "1/Label"));
+        }
+
+        [Fact]
+        public void J65_SwipesTurnTheVipPagesWithinTheTable()
+        {
+            EnterMainScene("chg03");
+            P.Click("Button_Charge");
+            P.Click(CHARGE + "/Button_Switch");
+            string page = CHARGE + "/VipInfo/Content/Label_InfoVipLevel";
+            Assert.Equal("VIP1特权", Text(page));
+            void Swipe(float x1, float x2)
+            {
+                Input.mousePosition = new Vector3(x1, 320, 0);
+                Input.HostMouseButton(0, true);
+                Player.Game.Run(0.1f);
+                Input.mousePosition = new Vector3(x2, 320, 0);
+                Input.HostMouseButton(0, false);
+                Player.Game.Run(0.5f);
+            }
+            Swipe(300, 700);
+            Assert.Equal("VIP1特权", Text(page));
+            Swipe(700, 300);
+            Swipe(700, 300);
+            Assert.Equal("VIP3特权", Text(page));
+            Assert.Contains("累计充值" + KGameDefine.LABEL_COLOR_GOLD + "2000元宝", Text(CHARGE + "/VipInfo/Content/Label_VipOptionDesc"));
+            Swipe(700, 300);
+            Assert.Equal("VIP3特权", Text(page));
+            // a swipe that starts off the VIP page does not turn it
+            Swipe(60, 20);
+            Assert.Equal("VIP3特权", Text(page));
+        }
+
+        [Fact]
+        public void J65_ServerRefusesUnpaidOrdersAndVipGiftsAboveTheLevel()
+        {
+            var c = EnterMainScene("chg04");
+            P.Click("Button_Charge");
+            var panel = KCoreManager.inst.mMainSceneManager.mChargePanel;
+            // a receipt for an order the server never opened
+            panel.mTradeID = 99999;
+            panel.mChargeType = 5;
+            Assert.Equal("订单不存在", DialogAfterCall(() => panel.DoPlatformCharge("forged")));
+            // an open order with no receipt
+            Assert.Equal("支付未完成", DialogAfter(PACKS + "6"));
+            Assert.Equal("支付未完成", DialogAfterCall(() => panel.DoPlatformCharge(null)));
+            Assert.Equal(50, c.Gold);
+            P.Click(CHARGE + "/Frame_Charge/ChargeGiftComps");
+            var take = P.Find("UI Root/MainScene/Panels/Charge/VipAwardSubPanel/List/Grid/AwardOne(Clone)/1");
+            Assert.Equal("VIP等级不足", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
+            lock (game.Server.State.Lock) { c.VipLevel = 1; c.ChargeGiftFlag = 1; }
+            Assert.Equal("该VIP礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
+        }
+
+        [Fact]
+        public void J66_FirstChargeGiftIsRefusedBeforeAChargeAndTakenOnceAfter()
+        {
+            var c = EnterMainScene("chg05");
+            P.Click("Button_FirstCharge");
+            Assert.Equal("100", Text(FIRST + "/Gift/Contain0/WordInner"));
+            Assert.False(Enabled(FIRST + "/Button_TakeAward"));
+            var take = P.Find(FIRST + "/Button_TakeAward");
+            Assert.Equal("首次充值后才能领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
+
+            P.Click(FIRST + "/Button_Charge");
+            Assert.Equal("充值成功\n已获得600元宝", PaidCharge("5"));
+            P.Click(CHARGE + "/Button_Close");
+            P.Click("Button_FirstCharge");
+            Assert.True(Enabled(FIRST + "/Button_TakeAward"));
+            P.Click(FIRST + "/Button_TakeAward");
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_FirstCharge") == null, 10f), Screen());
+            Assert.Equal(650 + 100, c.Gold);
+            Assert.Equal(1000 + 5000, c.Money);
+            Assert.False(Enabled(FIRST + "/Button_TakeAward"));
+            Assert.Equal("首充礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
+        }
+
+        [Fact]
+        public void J67_MonthlyCardBoughtThenTheDaysGoldTakenOnce()
+        {
+            var c = EnterMainScene("chg06");
+            P.Click("Button_MonthlyGold");
+            Assert.True(Player.Game.RunUntil(() => P.Find(MONTH + "/Rest/Value") != null, 10f), Screen());
+            Assert.Equal("剩余0天", Text(MONTH + "/Rest/Value"));
+            Assert.False(Enabled(MONTH + "/GetButton"));
+            var get = P.Find(MONTH + "/GetButton");
+            Assert.Equal("尚未购买月卡", DialogAfterCall(() => UIEventListener.Get(get).onClick(get)));
+            Assert.Equal("支付未完成", DialogAfter(MONTH + "/ChargeButton"));
+            Assert.Equal(0, c.MonthRestDay);
+
+            GHallTotalPay.sTestReceipt = "test-receipt";
+            Assert.Equal("充值成功\n已获得300元宝", DialogAfter(MONTH + "/ChargeButton"));
+            Assert.Equal("剩余30天", Text(MONTH + "/Rest/Value"));
+            Assert.True(Enabled(MONTH + "/GetButton"));
+            P.Click(MONTH + "/GetButton");
+            Assert.True(Player.Game.RunUntil(() => Text(MONTH + "/Rest/Value") == "剩余29天", 10f), Screen());
+            Assert.Equal(50 + 300 + 150, c.Gold);
+            Assert.False(Enabled(MONTH + "/GetButton"));
+            Assert.Equal("今日已领取", DialogAfterCall(() => UIEventListener.Get(get).onClick(get)));
+        }
+
+        [Fact]
+        public void J68_SdkLogoutMessageReturnsToLogin()
+        {
+            EnterMainScene("chg07");
+            new GameObject("AnySDK").AddComponent<AnySDKCallbackManager>().gameObject.SendMessage("sLogout", "channel", SendMessageOptions.RequireReceiver);
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "LoginScene" && P.Find("Button_Login") != null, 40f), Screen());
+            Assert.True(AnySDKSDK.isSwitchAccount);
+        }
+    }
+}
