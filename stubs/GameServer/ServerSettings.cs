@@ -31,6 +31,8 @@ namespace GameServer
         public int StartMoney = 1000;
         /// A new character's level (past the level gates of later areas).
         public int StartLevel = 0;
+        /// What a new character's bag holds besides its hero (an award string, KGameDefine.ChestType parts: 4;item;num ...).
+        public string StartBag = "6;4;1#7;0;1#3;1;1#3;2;1#3;3;1#3;4;1#5;0;2#4;0;5#4;1;3#8;0;2#32;0;5";
         /// -1: the max AP.
         public int StartAP = -1;
         /// Used when the data files do not give static_values.CHAR_ACTION_LIMIT.
@@ -83,6 +85,7 @@ namespace GameServer
             StartGold = EnvInt("GAME_SERVER_START_GOLD", StartGold);
             StartMoney = EnvInt("GAME_SERVER_START_MONEY", StartMoney);
             StartLevel = EnvInt("GAME_SERVER_START_LEVEL", StartLevel);
+            StartBag = Env("GAME_SERVER_START_BAG") ?? StartBag;
             StartAP = EnvInt("GAME_SERVER_START_AP", StartAP);
             MaxAP = EnvInt("GAME_SERVER_MAX_AP", MaxAP);
             ApRecoverSeconds = EnvInt("GAME_SERVER_AP_RECOVER_SECONDS", ApRecoverSeconds);

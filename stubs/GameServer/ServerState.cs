@@ -42,7 +42,7 @@ namespace GameServer
         public int ChargeGiftFlag;
         public int FirstCharge;
         public int Step;
-        public int PackageNum = 40;
+        public int PackageNum = 24;
         public int Fame;
         public string WinRoar = "-1";
         public int Day30GiftFlag;
