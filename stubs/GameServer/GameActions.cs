@@ -77,6 +77,7 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            RegisterBattle();
         }
 
         /// The answer to one posted `d` field.

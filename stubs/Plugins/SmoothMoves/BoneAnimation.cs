@@ -1,4 +1,4 @@
-// Stands in for SmoothMoves' BoneAnimation (2D bone animation): plays named clips for their length, one after another, and raises their user triggers.
+// Stands in for SmoothMoves' BoneAnimation (2D bone animation): plays named clips for their length (a looping clip until another is played), one after another, and raises their user triggers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +14,7 @@ namespace SmoothMoves
 
         // The clip data that the animation asset would hold: lengths and user triggers by clip name.
         static readonly Dictionary<string, float> sClipLengths = new Dictionary<string, float>();
+        static readonly HashSet<string> sLoopClips = new HashSet<string>();
         static readonly Dictionary<string, List<KeyValuePair<float, string>>> sClipTriggers = new Dictionary<string, List<KeyValuePair<float, string>>>();
 
         readonly Queue<string> mQueue = new Queue<string>();
@@ -23,9 +24,11 @@ namespace SmoothMoves
         bool mPlaying;
         Color mMeshColor = new Color(1f, 1f, 1f, 1f);
 
-        public static void SetClipLength(string clipName, float length)
+        public static void SetClipLength(string clipName, float length, bool loop = false)
         {
             sClipLengths[clipName] = length;
+            if (loop) sLoopClips.Add(clipName);
+            else sLoopClips.Remove(clipName);
         }
 
         public static void AddUserTrigger(string clipName, float time, string tag)
@@ -81,6 +84,7 @@ namespace SmoothMoves
             FireTriggers(before, Math.Min(mClipTime, length));
             if (mClipTime < length) return;
             if (mQueue.Count > 0) StartClip(mQueue.Dequeue());
+            else if (sLoopClips.Contains(mClip)) { mClipTime -= length; FireTriggers(-1f, mClipTime); }
             else mPlaying = false;
         }
 
