@@ -1,3 +1,4 @@
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -56,6 +57,11 @@ namespace Tests
             finally { GHallTotalPay.sTestReceipt = null; }
         }
 
+        int ItemNum(Character c, int id)
+        {
+            lock (game.Server.State.Lock) return game.Server.Actions.Bag(c).Where(i => i.Type == InvenType.ITEM && i.Id == id).Sum(i => i.Num);
+        }
+
         [Fact]
         public void J65_PacksAndVipFromTheTablesAndAChosenPackIsNotPaid()
         {
@@ -89,11 +95,13 @@ namespace Tests
             P.Click(CHARGE + "/Frame_Charge/ChargeGiftComps");
             string row = "UI Root/MainScene/Panels/Charge/VipAwardSubPanel/List/Grid/AwardOne(Clone)/";
             Assert.False(Enabled(row + "2"));
+            int stones = ItemNum(c, 1);
             P.Click(row + "1");
             Assert.True(Player.Game.RunUntil(() => c.ChargeGiftFlag == 1, 10f), Screen());
             Player.Game.Run(0.5f);
             Assert.Equal(410, c.Gold);
             Assert.Equal(11000, c.Money);
+            Assert.Equal(stones + 2, ItemNum(c, 1));
             Assert.False(Enabled(row + "1"));
             Assert.Equal("已领取", Text(row + "1/Label"));
         }
@@ -164,10 +172,12 @@ namespace Tests
             P.Click(CHARGE + "/Button_Close");
             P.Click("Button_FirstCharge");
             Assert.True(Enabled(FIRST + "/Button_TakeAward"));
+            int pills = ItemNum(c, 0);
             P.Click(FIRST + "/Button_TakeAward");
             Assert.True(Player.Game.RunUntil(() => P.Find("Button_FirstCharge") == null, 10f), Screen());
             Assert.Equal(650 + 100, c.Gold);
             Assert.Equal(1000 + 5000, c.Money);
+            Assert.Equal(pills + 5, ItemNum(c, 0));
             Assert.False(Enabled(FIRST + "/Button_TakeAward"));
             Assert.Equal("首充礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
         }

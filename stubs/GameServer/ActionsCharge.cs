@@ -137,33 +137,15 @@ namespace GameServer
 
         string CustomGiftAward(string key)
         {
-            string award = Json.Str(DataAllNode("custom_gift_data", key, "award"));
+            string award = Json.Str(mRes.DataAll()?["custom_gift_data"]?[key]?["award"]);
             if (string.IsNullOrEmpty(award)) Fail("礼包不存在");
             return award;
         }
 
-        JsonNode DataAllNode(params string[] path)
+        /// A custom award ("head#type;..#type;..": ChestContainScript drops the head) into the character's holdings.
+        void GiveCustomAward(Character c, string award)
         {
-            JsonNode n = mRes.DataAll();
-            foreach (var p in path) n = n is JsonObject o && o.TryGetPropertyValue(p, out var v) ? v : null;
-            return n;
-        }
-
-        /// A custom award ("head#type;..#type;..", ChestContainScript drops the head): money, gold and AP here.
-        static void GiveCustomAward(Character c, string award)
-        {
-            foreach (var part in award.Substring(award.IndexOf('#') + 1).Split('#', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var f = part.Split(';');
-                int num = f.Length > 1 && int.TryParse(f[1], out int n) ? n : 0;
-                switch (f[0])
-                {
-                    case "0": c.Money += num; break;
-                    case "1": c.Gold += num; break;
-                    case "2": c.AP += num; break;
-                    default: Console.WriteLine("GameServer: award part " + part + " is not given yet"); break;
-                }
-            }
+            GiveAward(c, award.Substring(award.IndexOf('#') + 1), new List<InvenItem>());
         }
     }
 }
