@@ -8,13 +8,14 @@
 //   POST device_upload.jsp (_device_id, _device_model, _os, _platform_, _pro_ver) -> kept in State.Devices
 //   POST newjsp.jsp  (form d=<json>, _t=<ts>)        -> the action's JSON answer
 using System;
-using System.Text;
+using Microsoft.AspNetCore.Http;
 
 namespace GameServer
 {
     public sealed class GameServerHost : IDisposable
     {
         public const string DOWNLOAD_FOLDER = "xs_data";
+        const string JSON = "application/json; charset=utf-8";
 
         public int Port { get; private set; }
         public string BaseUrl { get; private set; }
@@ -46,22 +47,26 @@ namespace GameServer
             return host;
         }
 
-        string BaseOf(HttpRequest req) => req.Host != null ? "http://" + req.Host + "/" : BaseUrl;
+        string BaseOf(HttpRequest req) => req.Host.HasValue ? "http://" + req.Host + "/" : BaseUrl;
 
-        HttpResponse Route(HttpRequest req)
+        /// A form field from the body, else from the query string.
+        static string Field(HttpRequest req, string name) =>
+            req.HasFormContentType && req.Form.ContainsKey(name) ? req.Form[name] : req.Query[name];
+
+        IResult Route(HttpRequest req)
         {
-            string path = req.Path;
+            string path = string.Join("/", req.Path.Value.Split('/', StringSplitOptions.RemoveEmptyEntries));
             string lower = path.ToLowerInvariant();
 
             if (lower == "newjsp.jsp")
             {
-                string d = req.Field("d");
-                return HttpResponse.Json(Actions.Handle(d));
+                string d = Field(req, "d");
+                return Results.Text(Actions.Handle(d), JSON);
             }
             if (lower == "get_addr.jsp")
             {
                 string b = BaseOf(req);
-                return HttpResponse.Text(b + "," + b + DOWNLOAD_FOLDER);
+                return Results.Text(b + "," + b + DOWNLOAD_FOLDER);
             }
 
             if (lower == DOWNLOAD_FOLDER || lower.StartsWith(DOWNLOAD_FOLDER + "/"))
@@ -73,13 +78,13 @@ namespace GameServer
             if (lower == "net_program_version.txt")
             {
                 string b = BaseOf(req);
-                return HttpResponse.Text(Settings.ProgramVersion + "," + Resources.ResVersion() + "," + b + "update.html," + b + "forum.html");
+                return Results.Text(Settings.ProgramVersion + "," + Resources.ResVersion() + "," + b + "update.html," + b + "forum.html");
             }
             if (lower == "android/net_version_ctrl.txt")
             {
                 string text = Resources.VersionCtrlText();
                 if (text.Length == 0) Console.WriteLine("GameServer: no data files to list (data folder: " + (Resources.Dir ?? "not found") + ")");
-                return HttpResponse.Text(text);
+                return Results.Text(text);
             }
             if (lower.StartsWith("android/assetbundles/"))
             {
@@ -88,26 +93,26 @@ namespace GameServer
                 if (bytes == null)
                 {
                     Console.WriteLine("GameServer: data file not found: " + rel);
-                    return HttpResponse.NotFound(rel);
+                    return Results.Text("not found: " + rel, statusCode: 404);
                 }
-                return HttpResponse.Bytes(bytes);
+                return Results.Bytes(bytes);
             }
             if (lower == "update.html" || lower == "forum.html")
-                return new HttpResponse { ContentType = "text/html; charset=utf-8", Body = Encoding.UTF8.GetBytes("<html><body>GameServer stand-in: " + lower + "</body></html>") };
+                return Results.Text("<html><body>GameServer stand-in: " + lower + "</body></html>", "text/html; charset=utf-8");
             if (lower.Length == 0)
-                return HttpResponse.Text("GameServer stand-in; data folder: " + (Resources.Dir ?? "not found") + "\n");
+                return Results.Text("GameServer stand-in; data folder: " + (Resources.Dir ?? "not found") + "\n");
             if (lower == "device_upload.jsp")
             {
-                lock (State.Lock) State.Devices[req.Field("_device_id") ?? "0"] = (req.Field("_device_model") ?? "") + " / " + (req.Field("_os") ?? "") + " / " + (req.Field("_platform_") ?? "");
-                return HttpResponse.Json("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}");
+                lock (State.Lock) State.Devices[Field(req, "_device_id") ?? "0"] = (Field(req, "_device_model") ?? "") + " / " + (Field(req, "_os") ?? "") + " / " + (Field(req, "_platform_") ?? "");
+                return Results.Text("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}", JSON);
             }
             if (lower.EndsWith(".jsp"))
             {
                 Console.WriteLine("GameServer: " + path + " is not handled yet; answered a plain success");
-                return HttpResponse.Json("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}");
+                return Results.Text("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}", JSON);
             }
-            Console.WriteLine("GameServer: not found: " + req.RawTarget);
-            return HttpResponse.NotFound(path);
+            Console.WriteLine("GameServer: not found: " + req.Path + req.QueryString);
+            return Results.Text("not found: " + path, statusCode: 404);
         }
 
         public void Dispose()
