@@ -79,7 +79,7 @@ namespace Player
             return true;
         }
 
-        static void Drag(string[] xy)
+        public static void Drag(string[] xy)
         {
             float F(int i) => float.Parse(xy[i], System.Globalization.CultureInfo.InvariantCulture);
             Input.mousePosition = new Vector3(F(0), F(1), 0);

@@ -98,18 +98,13 @@ namespace GameServer
             return exp;
         }
 
-        /// Adds exp to the character, levelling up by char_level_up_exp; result_data's add_exp.
+        /// Adds exp to the character (ActionsSkill.cs: levels and their skills); result_data's add_exp and level_up.
         void AddExp(Character c, JsonObject result, int exp)
         {
             if (exp <= 0) return;
             result["add_exp"] = exp;
-            var need = CommData()?["char_level_up_exp"] as JsonArray;
-            c.Exp += exp;
-            while (need != null && c.Level < need.Count && c.Exp >= Json.Int(need[c.Level]))
-            {
-                c.Exp -= Json.Int(need[c.Level]);
-                c.Level++;
-            }
+            var levelUp = GainExp(c, exp);
+            if (levelUp != null) result["level_up"] = levelUp;
         }
 
         Character OpChar(Request r)

@@ -80,6 +80,8 @@ namespace GameServer
             RegisterInventory();
             RegisterBattle();
             RegisterCharge();
+            RegisterSkill();
+            RegisterPet();
         }
 
         /// The answer to one posted `d` field.

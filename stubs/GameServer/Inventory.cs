@@ -175,7 +175,7 @@ namespace GameServer
                 var item = new InvenItem
                 {
                     Slot = slot, Type = type, Id = id, Kind = kind, Level = level, Num = Stacks(type) ? num : 1,
-                    Data = data ?? (type == InvenType.HERO ? "0" : ""),
+                    Data = data ?? (type == InvenType.HERO ? "0" : type == InvenType.PET ? NewPetData(id, level) : ""),
                 };
                 Bag(c).Add(item);
                 changed.Add(item);
@@ -230,6 +230,7 @@ namespace GameServer
             if (need > FreeSlotCount(c)) Fail("背包已满");
             var sums = new Dictionary<string, int>();
             var given = new JsonArray();
+            var contains = new JsonObject();
             void Add(string key, int v) => sums[key] = sums.GetValueOrDefault(key) + v;
             foreach (var part in (award ?? "").Split('#', StringSplitOptions.RemoveEmptyEntries))
             {
@@ -240,7 +241,7 @@ namespace GameServer
                     case AwardType.MONEY: c.Money += p[1]; Add("money", p[1]); break;
                     case AwardType.GOLD: c.Gold += p[1]; Add("gold", p[1]); break;
                     case AwardType.STAMINA: c.AP += p[1]; Add("ap", p[1]); break;
-                    case AwardType.EXP: c.Exp += p[1]; Add("exp", p[1]); break;
+                    case AwardType.EXP: contains["skill_update"] = GainExp(c, p[1]) ?? NoLevelUp(c); Add("exp", p[1]); break;
                     case AwardType.FAME: c.Fame += p[1]; Add("fame", p[1]); break;
                     case AwardType.HERO_POINT: c.HeroPoint += p[1]; Add("hero_point", p[1]); break;
                     case AwardType.PET_FOOD: c.PetFeed += p[1]; Add("pet_feed", p[1]); break;
@@ -251,7 +252,6 @@ namespace GameServer
                 GiveItem(c, i[0], i[1], i[2], i[3], null, changed);
                 given.Add(new JsonObject { ["id"] = i[1], ["type"] = i[0], ["num"] = i[2] });
             }
-            var contains = new JsonObject();
             foreach (var kv in sums) contains[kv.Key] = kv.Value;
             contains["inven"] = given;
             return contains;
@@ -389,8 +389,7 @@ namespace GameServer
             };
             if (pet != null)
             {
-                var pd = pet.Data.Split('#');
-                o["pet_skill"] = pd.Length > 1 ? pd[1] : "-1";
+                o["pet_skill"] = PetBattleSkills(pet);
                 o["pet_level"] = pet.Level;
             }
             if (c.HeroSkill[heroAt] != null) o["skill"] = c.HeroSkill[heroAt];

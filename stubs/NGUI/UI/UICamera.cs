@@ -1,4 +1,4 @@
-// Stands in for NGUI 2.x UICamera: the UI camera's input switches and the event dispatch (Notify) that a touch ends in.
+// Stands in for NGUI 2.x UICamera: the UI camera's input switches, the mouse as a touch (press, drag, release, click on the collider under it) and the event dispatch (Notify).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -67,6 +67,43 @@ public class UICamera : MonoBehaviour
 	void OnDisable ()
 	{
 		sList.Remove(this);
+	}
+
+	[System.NonSerialized] bool mDragged;
+
+	// The mouse as a touch (first UI camera only): press on the collider under it, drag while held, release, and a click when it did not move.
+	void Update ()
+	{
+		if (!useMouse || mainCamera != cachedCamera) return;
+		Vector2 pos = Input.mousePosition;
+		if (Input.GetMouseButtonDown(0))
+		{
+			currentTouch.pos = pos;
+			currentTouch.pressed = HoveredObject(pos);
+			mDragged = false;
+			Notify(currentTouch.pressed, "OnPress", true);
+		}
+		else if (Input.GetMouseButton(0) && currentTouch.pressed != null && pos != currentTouch.pos)
+		{
+			Vector2 delta = pos - currentTouch.pos;
+			currentTouch.pos = pos;
+			mDragged = true;
+			Notify(currentTouch.pressed, "OnDrag", delta);
+		}
+		if (Input.GetMouseButtonUp(0) && currentTouch.pressed != null)
+		{
+			GameObject pressed = currentTouch.pressed;
+			currentTouch.pos = pos;
+			Notify(pressed, "OnPress", false);
+			if (!mDragged && HoveredObject(pos) == pressed) Notify(pressed, "OnClick", null);
+			currentTouch.pressed = null;
+		}
+	}
+
+	GameObject HoveredObject (Vector2 pos)
+	{
+		RaycastHit hit;
+		return Physics.Raycast(cachedCamera.ScreenPointToRay(pos), out hit) ? hit.collider.gameObject : null;
 	}
 
 	// The UI camera on that layer; the first one when none is (the stand-in has no culling masks).

@@ -742,7 +742,7 @@ public class SkillScript : ModuleWindowBase
         for (int i = 0; i < data.Length; i++)
         {
             slot_strbuilder.Append(data[i]).Append(",");
-            if (data[i] > 0)
+            if (data[i] >= 0)
             {
                 slot_strbuilder.Append(Summer_Cache.skillCache.skillTable[data[i]]);
             }
