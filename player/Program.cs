@@ -4,6 +4,7 @@
 //   screen                print the active widgets as the screen shows them
 //   wait <seconds>        let the game run
 //   drag <x1> <y1> <x2> <y2>  a finger pressed at a screen point, moved to another and lifted
+//   tap                   a finger touches the screen (its middle) and lifts, then half a second passes
 //   back                  press the device's back key
 //   pause / resume        send the app to the background and bring it back
 //   quit
@@ -66,13 +67,14 @@ namespace Player
                     case "click": Click(parts[1]); Game.Run(0.5f, true); break;
                     case "type": TypeLine(parts[1]); break;
                     case "drag": Drag(parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+                    case "tap": Drag(new[] { "480", "320", "480", "320" }); break;
                     case "back":
                         Input.HostKey(KeyCode.Escape, true); Game.Run(Game.FRAME);
                         Input.HostKey(KeyCode.Escape, false); Game.Run(Game.FRAME);
                         break;
                     case "pause": Engine.SendToAll("OnApplicationPause", true); break;
                     case "resume": Engine.SendToAll("OnApplicationPause", false); Game.Run(Game.FRAME); break;
-                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | drag <x1> <y1> <x2> <y2> | back | pause | resume | quit"); break;
+                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | drag <x1> <y1> <x2> <y2> | tap | back | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }

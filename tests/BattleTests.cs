@@ -29,14 +29,23 @@ namespace Tests
             return c;
         }
 
-        /// The test battle against another character, played to its end; the battle as the client ran it.
-        SKBattleMainEX RunTestBattle(Character op)
+        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
+        const string CONSOLE = "UI Root/Battle/UIMain/Console/";
+        const string RESULT = "UI Root/Battle/MenuResult/Menu/";
+        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
+
+        /// A battle as the game starts it (GAME_BATTLE_START), up to the battle scene; the battle the client runs.
+        static SKBattleMainEX StartBattle(System.Action start)
         {
-            SKBattleDataManager.StartTest(KCoreManager.inst.mConnectPanel, op.CharUid);
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameBattleScene", 20f), Screen());
-            var battle = SKBattleDataManager.sGetInst().battleMain;
-            Assert.True(Player.Game.RunUntil(() => battle.state == SKBattleMain.STATE_END, 300f), Screen());
-            return battle;
+            start();
+            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f), Screen());
+            return SKBattleDataManager.sGetInst().battleMain;
+        }
+
+        static void RunToResult(SKBattleMainEX b)
+        {
+            Assert.True(Player.Game.RunUntil(() => b.state == SKBattleMain.STATE_END, 300f), Screen());
+            Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 20f), Screen());
         }
 
         /// A battle of two characters' teams with a chosen seed, begun as the client begins one from GAME_BATTLE_START's
@@ -83,6 +92,126 @@ namespace Tests
             Assert.True(skilled.opParalysed);
             Assert.Contains("霹雳掌", skilled.skillWords);
             Assert.NotEqual((plain.selfHp, plain.opHp), (skilled.selfHp, skilled.opHp));
+        }
+    
+
+        static void Tap()
+        {
+            Input.HostMouseButton(0, true);
+            Player.Game.Run(0.1f);
+            Input.HostMouseButton(0, false);
+            Player.Game.Run(0.5f);
+        }
+
+        [Fact]
+        public void J05_TheOpeningStoryPlaysItsBattleAndEndsInTheMainScene()
+        {
+            game.StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            var c = game.NewAccountWithChar("open01", "open01", level: 0, step: 18);
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = "open01";
+            KLoadManager.GoSceneWithLoading(XS_Scene.OPENNING);
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "OpenScene" && P.Find("Label_Skip") != null, 30f), Screen());
+            Tap();
+            Assert.True(Player.Game.RunUntil(() => P.Find("Comic_3") != null && P.Find("Label_Skip") != null, 20f), Screen());
+            Tap();
+            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f), Screen());
+            // J43: the story's lines are spoken over the heroes; the story battle has no console and jumps its result
+            var b = SKBattleDataManager.sGetInst().battleMain;
+            Assert.Null(P.Find("Button_Stop"));
+            string words = "";
+            Assert.True(Player.Game.RunUntil(() =>
+            {
+                foreach (var side in new[] { "HeroLeft", "HeroRight" })
+                {
+                    var word = P.Find("UI Root/Battle/UIMain/" + side + "/WinWord/Label");
+                    if (word != null && !words.Contains(word.GetComponent<UILabel>().text)) words += word.GetComponent<UILabel>().text + ";";
+                }
+                return Application.loadedLevelName == "OpenScene";
+            }, 300f), Screen());
+            Assert.Contains("苍天已死", words);
+            Assert.Contains("吾乃吕布", words);
+            // back in the story: the credits, the last words, then the main scene
+            Assert.True(Player.Game.RunUntil(() => P.Find("Label_Skip") != null, 20f), Screen());
+            Tap();
+            Assert.True(Player.Game.RunUntil(() => P.Find("Label_End") != null && P.Find("Label_Skip") != null, 20f), Screen());
+            Tap();
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Label_NickName") != null, 40f), Screen());
+            Assert.Equal(0, game.Server.State.FindAccount("open01").RecentServer);
+        }
+    
+
+        [Fact]
+        public void J40_J46_TheResultIsKeptOnceAndShownWithItsRewardsAndHints()
+        {
+            var me = EnterMainScene("bat40", level: 30);
+            var weak = game.NewAccountWithChar("bat40op", "bat40op", level: 0);
+            var b = StartBattle(() => SKBattleDataManager.StartFriend(KCoreManager.inst.mConnectPanel, weak.CharUid));
+            Assert.Equal("bat40", Text("UI Root/Battle/UIMain/HeroLeft/Label_NickName"));
+            Assert.Equal("bat40op", Text("UI Root/Battle/UIMain/HeroRight/Label_NickName"));
+            // quick play from FIGHT_QUICK_PLAY on, kept for the next battles
+            P.Click(CONSOLE + "Button_Play");
+            Assert.Equal(SKTimeScale.TIME_QUICK, Time.timeScale);
+            Assert.Equal("movie_quick", P.Find(CONSOLE + "Button_Play/Sprite").GetComponent<UISprite>().spriteName);
+            RunToResult(b);
+            // the simulation's winner went to the server, which kept the exp for the hero beaten
+            Assert.Equal(SKBattleMain.WINNER_SELF, b.winner);
+            Assert.Equal("胜利", Text(RESULT + "ResultWin/Label"));
+            Assert.Equal(10, me.Exp);
+            Assert.Equal("31", Text(RESULT + "ExpBar/Label_Level"));
+            Assert.Equal("0/" + b.opHero.hpMax, Text("UI Root/Battle/UIMain/HeroRight/HP/Label_HP"));
+            // the same battle's result again (a retried request) is refused and gives nothing
+            SKBattleDataManager.SendBattleResult(KCoreManager.inst.mConnectPanel, null, null);
+            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/ConnectPanel/MessageDialog") != null, 10f), Screen());
+            Assert.Contains("战斗已失效", Text("UI Root/ConnectPanel/MessageDialog/TextAreaLabel"));
+            Assert.Equal(10, me.Exp);
+            P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");
+            // OK goes back where a friend's fight came from: the main scene
+            P.Click(RESULT + "Button_OK");
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 30f), Screen());
+
+            // a loss: no exp, and the hints of how to get stronger
+            var strong = game.NewAccountWithChar("bat40op2", "bat40op2", level: 40);
+            me.Level = 0;
+            b = StartBattle(() => SKBattleDataManager.StartFriend(KCoreManager.inst.mConnectPanel, strong.CharUid));
+            RunToResult(b);
+            Assert.Equal("失败", Text(RESULT + "ResultLose/Label"));
+            Assert.Equal(10, me.Exp);
+            Assert.Contains("换上强力装备", Text(RESULT + "ResultLose/Left/Label_Explain"));
+            Assert.Contains("技能", Text(RESULT + "ResultLose/Right/Label_Explain"));
+        }
+
+        [Fact]
+        public void J41_J42_PlaybackControlsAndTheirGates()
+        {
+            EnterMainScene("bat42", level: 0);
+            var op = game.NewAccountWithChar("bat42op", "bat42op", level: 0);
+            var b = StartBattle(() => SKBattleDataManager.StartTest(KCoreManager.inst.mConnectPanel, op.CharUid));
+            Assert.Equal("攻击 / 速度 / 命中 / 破防 / 穿透 / 暴击", Text("UI Root/Battle/UIMain/Info/Label_Info1_0").Replace("\n", " / "));
+            // below FIGHT_QUICK_PLAY no quick play, and no skip before BATTLE_SKIP_TIME
+            P.Click(CONSOLE + "Button_Play");
+            Assert.Contains("级开启", Text(TOAST));
+            Assert.Equal(SKTimeScale.TIME_NORMAL, Time.timeScale);
+            P.Click(CONSOLE + "Button_Stop");
+            Assert.Contains("VIP", Text(TOAST));
+            Assert.NotEqual(SKBattleMain.STATE_END, b.state);
+            RunToResult(b);
+
+            // a replay plays the same battle (seed and teams) to the same end; in a replay the battle may be skipped
+            var first = (b.winner, b.selfHero.hp, b.opHero.hp, b.GetFrameCount());
+            P.Click(RESULT + "Button_Replay");
+            Assert.True(SKBattleDataManager.sIsReplay());
+            Assert.Null(P.Find("ResultWin") ?? P.Find("ResultLose"));
+            RunToResult(b);
+            Assert.Equal(first, (b.winner, b.selfHero.hp, b.opHero.hp, b.GetFrameCount()));
+            P.Click(RESULT + "Button_Replay");
+            Player.Game.Run(1f);
+            P.Click(CONSOLE + "Button_Stop");
+            Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 10f), Screen());
+            Assert.True(b.GetFrameCount() < first.Item4);
         }
     }
 }

@@ -1,7 +1,8 @@
 // Battles (J40): GAME_BATTLE_START builds both teams from the characters and tables the server holds and keeps the
 // battle; GAME_BATTLE_RESULT takes the outcome that the client's simulation reached and keeps the rewards.
 // An area adds its battle type from its own Register<Area>(): mBattleStarts[type] fills battle.Op (and may cost,
-// check, script), mBattleResults[type] adds its fields and rewards to result_data.
+// check, script), mBattleResults[type] adds its fields and rewards to result_data. A type without a start of its
+// own fights the character that the request's op_uid names.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -47,7 +48,6 @@ namespace GameServer
         {
             mHandlers[NetAction.GAME_BATTLE_START] = BattleStart;
             mHandlers[NetAction.GAME_BATTLE_RESULT] = BattleResult;
-            mBattleStarts[BattleType.TEST] = (r, c, b) => b.Op = CharTeam(OpChar(r));
             mBattleStarts[BattleType.OPEN] = OpenBattleStart;
         }
 
@@ -56,9 +56,11 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             var b = new Battle { Type = (BattleType)DataInt(r, "battle_type", -1), Request = r.Data.DeepClone().AsObject(), Seed = Random.Shared.Next(1, int.MaxValue) };
-            if (!mBattleStarts.TryGetValue(b.Type, out var start)) Fail("该战斗尚未开放");
             b.Self = CharTeam(c);
-            start(r, c, b);
+            // a type of its own area's, else a fight with the character op_uid (TEST, FRIEND ...)
+            if (mBattleStarts.TryGetValue(b.Type, out var start)) start(r, c, b);
+            else if (DataHas(r, "op_uid")) b.Op = CharTeam(OpChar(r));
+            else Fail("该战斗尚未开放");
             if (b.Op == null || b.Self == null) Fail("战斗数据错误");
             c.CurBattle = b.Result == null ? b : null;
 
@@ -81,19 +83,20 @@ namespace GameServer
             c.CurBattle = null;
             bool win = DataInt(r, "is_win") == 1;
             var result = new JsonObject { ["is_win"] = win ? 1 : 0, ["old_level"] = c.Level, ["old_exp"] = c.Exp };
-            if (win) AddExp(c, result, BeatenEnemyExp(b.Op));
+            // a type of its own area's gives its own rewards, else a win gives exp for the heroes beaten
             if (mBattleResults.TryGetValue(b.Type, out var hook)) hook(r, c, b, result);
+            else if (win) AddExp(c, result, BeatenExp(b.Op));
             ans["result_data"] = result;
             PutCharData(c, ans);
         }
 
-        /// Exp for beating the NPCs of a team: kill_monster_exp (k_comm_data) at each one's level.
-        int BeatenEnemyExp(JsonObject team)
+        /// Exp for beating a team: kill_monster_exp (k_comm_data) at each hero's level.
+        int BeatenExp(JsonObject team)
         {
             var table = CommData()?["kill_monster_exp"] as JsonArray;
             int exp = 0;
-            foreach (var h in (JsonArray)team["hero_list"])
-                if (h["enemy_id"] != null && table != null && table.Count > 0)
+            if (table != null && table.Count > 0)
+                foreach (var h in (JsonArray)team["hero_list"])
                     exp += Json.Int(table[Math.Min(Math.Max(0, Json.Int(h["char_level"])), table.Count - 1)]);
             return exp;
         }
@@ -229,23 +232,24 @@ namespace GameServer
         #endregion
 
         #region the opening's battle (J05)
-        /// The story's first battle: the new hero with Guan Yu and Zhang Fei against the Yellow Turbans and Lü Bu, with its lines.
+        /// The story's first battle: the new hero with Guan Yu and Zhang Fei against a Yellow Turban and Lü Bu, with its lines.
         void OpenBattleStart(Request r, Character c, Battle b)
         {
             foreach (int id in new[] { 1, 2 })
             {
                 var ally = HeroStats(id, c.Level + 5, 0, 0);
+                ally["char_level"] = c.Level + 5;
                 ally["weapon_id"] = -1;
                 ally["skill"] = "1,0";
                 ((JsonArray)b.Self["hero_list"]).Add(ally);
             }
-            b.Op = EnemyTeam(new[] { 0, 1, 3 }, 80);
+            b.Op = EnemyTeam(new[] { 0, 3 }, 60);
             b.BgId = 0;
             b.ScriptType = 1;
             b.Script = new JsonArray(
                 Line(1, -1, 0, 0, "苍天已死，黄天当立！"),
                 Line(0, -1, 0, 0, "贼寇休走，看招！"),
-                Line(1, 2, 0, 0, "吾乃吕布，谁敢一战！"),
+                Line(1, 1, 0, 0, "吾乃吕布，谁敢一战！"),
                 Line(0, -1, 1, 1, "天下大乱，吾等当匡扶汉室！"));
         }
 

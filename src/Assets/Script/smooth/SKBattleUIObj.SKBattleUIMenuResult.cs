@@ -384,6 +384,7 @@ public class SKBattleUIMenuResult : MonoBehaviour
         {
             btnSpriteArr[i].spriteName = "22";
         }        
+        ShowRecommend();
     }
     
     private void ShowRecommend()

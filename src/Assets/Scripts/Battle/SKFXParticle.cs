@@ -25,6 +25,7 @@ public class SKFXParticle : SKFXBase {
   }
   List<Pending> mPending = new List<Pending>();
   bool mIsInited = false;
+  Transform mHome;
 
   protected void CheckInit() {
     if(mIsInited) return;
@@ -33,6 +34,7 @@ public class SKFXParticle : SKFXBase {
   }
 
   void Init() {
+    mHome = selfTransform.parent;
     mParticles = GetComponentsInChildren<ParticleSystem>(true);
     mAnims = GetComponentsInChildren<Animation>(true);
     if(mEvents==null || mEvents.Length==0) {
@@ -73,6 +75,10 @@ public class SKFXParticle : SKFXBase {
     }
     for(int i=0; i<mAnims.Length; i++) {
       mAnims[i].Stop();
+    }
+    // a stopped effect leaves the hero it followed: a released hero takes its children with it
+    if(selfTransform.parent!=mHome) {
+      selfTransform.parent = mHome;
     }
     gameObject.SetActive(false);
   }

@@ -6,8 +6,14 @@ public class SKFXParticleArray : SKFXBase {
   public SKFXParticle[] mParticleArr; // the children's when empty
 
   SKFXTriggerDelegate mTrigger = null;
+  bool mIsInited = false;
+  Transform mHome;
 
   void CheckInit() {
+    if(!mIsInited) {
+      mIsInited = true;
+      mHome = selfTransform.parent;
+    }
     if(mParticleArr==null || mParticleArr.Length==0) {
       mParticleArr = GetComponentsInChildren<SKFXParticle>(true);
     }
@@ -46,6 +52,9 @@ public class SKFXParticleArray : SKFXBase {
     for(int i=0; i<mParticleArr.Length; i++) {
       mParticleArr[i].Stop();
     }
+    if(selfTransform.parent!=mHome) {
+      selfTransform.parent = mHome;
+    }
     gameObject.SetActive(false);
   }
 
@@ -53,6 +62,9 @@ public class SKFXParticleArray : SKFXBase {
     CheckInit();
     for(int i=0; i<mParticleArr.Length; i++) {
       mParticleArr[i].UpdateFrame();
+    }
+    if(!IsActive() && selfTransform.parent!=mHome) {
+      selfTransform.parent = mHome;
     }
   }
 
@@ -74,6 +86,9 @@ public class SKFXParticleArray : SKFXBase {
     mTrigger = null;
     for(int i=0; i<mParticleArr.Length; i++) {
       mParticleArr[i].Restart();
+    }
+    if(selfTransform.parent!=mHome) {
+      selfTransform.parent = mHome;
     }
     gameObject.SetActive(false);
   }
