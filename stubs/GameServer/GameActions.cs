@@ -71,12 +71,12 @@ namespace GameServer
             mHandlers[NetAction.GET_USER_INFO_FOR_MAINSCENE] = GetUserInfoForMainScene;
             mHandlers[NetAction.BACKGROUND_UPDATE_MAINSCENE] = BackgroundUpdateMainScene;
             mHandlers[NetAction.SEND_GLOBAL_MESSAGE] = SendGlobalMessage;
-            mHandlers[NetAction.GET_SIGNIN_DATA] = GetSigninData;
             mHandlers[NetAction.TAKE_GIFT] = TakeGift;
             mHandlers[NetAction.BUY_AP] = BuyAp;
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            RegisterSignin();
         }
 
         /// The answer to one posted `d` field.
@@ -105,7 +105,11 @@ namespace GameServer
                 answer["err_code"] = ErrCode.NONE;
                 if (mHandlers.TryGetValue(req.Action, out var handler))
                 {
-                    lock (mState.Lock) handler(req, answer);
+                    lock (mState.Lock)
+                    {
+                        handler(req, answer);
+                        SaveTeachStep(req, answer);
+                    }
                 }
                 else
                 {
@@ -118,6 +122,7 @@ namespace GameServer
                 answer = new JsonObject { ["err_code"] = f.Code, ["err_message"] = f.Message };
                 Console.WriteLine("GameServer: action " + (req != null ? req.Nid + " " + req.Action : "?") + " refused (" + f.Code + "): " + f.Message);
             }
+            PutTempNotice(answer);
             answer["_server_ts"] = ServerState.Now();
             return zipped ? ZipData.Pack(answer.ToJsonString(sJsonOut)) : answer.ToJsonString(sJsonOut);
         }
@@ -254,8 +259,6 @@ namespace GameServer
             ans["_acvm_num"] = 0;
             ans["_gift_num"] = 0;
             ans["_cnt_mailbox"] = 0;
-            ans["_ntc_num"] = 0;
-            ans["_ntc_data"] = new JsonArray();
         }
         #endregion
 
@@ -380,6 +383,7 @@ namespace GameServer
             if (DataHas(r, "record_login_server") && a != null) a.RecentServer = DataInt(r, "record_login_server", c.ServerIndex);
             PutCharData(c, ans);
             PutCounters(ans);
+            PutNotices(ans, 0, (int)ServerState.Now() - BRAG_SHOW_SECONDS);
             PutChat(ans, 0);
             ans["um_rmb_num"] = 0;
             ans["um_gold_num"] = 0;
@@ -387,13 +391,12 @@ namespace GameServer
             ans["fame"] = c.Fame;
             ans["char_moneytree_time"] = 0;
             ans["daily_ap_rec_data"] = 0;
-            ans["_flag_signin"] = 0;
+            PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;
             var hints = new JsonArray();
             for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(0);
             ans["actvt_hint_num"] = hints;
             ans["encoded_char_uid"] = c.CharUid.ToString();
-            ans["_zb_data"] = new JsonArray();
         }
 
         void BackgroundUpdateMainScene(Request r, JsonObject ans)
@@ -401,6 +404,7 @@ namespace GameServer
             var c = CharOfRequest(r);
             PutCharData(c, ans);
             PutCounters(ans);
+            PutNotices(ans, DataInt(r, "_ntc_ts", 0), DataInt(r, "_zb_ts", 0));
             PutChat(ans, DataInt(r, "_lats_global_chat_ts", 0));
         }
 
@@ -421,17 +425,6 @@ namespace GameServer
             PutChat(ans, lastTs);
         }
 
-        void GetSigninData(Request r, JsonObject ans)
-        {
-            CharOfRequest(r);
-            ans["_flag_signin"] = 0;
-            ans["_flip_num"] = 0;
-            ans["_signin_ts"] = ServerState.Now();
-            var awards = new List<string>();
-            for (int i = 0; i < 9; i++) awards.Add("0,0,0,0,0");
-            ans["_signin_award_data"] = string.Join(":", awards);
-        }
-
         void TakeGift(Request r, JsonObject ans)
         {
             var c = CharOfRequest(r);
@@ -441,7 +434,6 @@ namespace GameServer
             c.FirstGiftTaken = true;
             c.Money += mSettings.FirstGiftMoney;
             c.Gold += mSettings.FirstGiftGold;
-            if (c.Step <= STEP_TAKE_FIRST_GIFT) c.Step = STEP_TAKE_FIRST_GIFT + 1;
             // ChestContainScript custom award: what precedes the first '#' is dropped; then "ChestType;num" items (MONEY=0, GOLD=1).
             ans["award_data"] = "1#0;" + mSettings.FirstGiftMoney + "#1;" + mSettings.FirstGiftGold;
             PutCharData(c, ans);

@@ -47,6 +47,8 @@ namespace GameServer
         /// Used when the data files do not give static_values.CHAR_ACTION_BUY / vip_data[vip].ap_recover.
         public int ApBuyAmount = 60;
         public int ApBuyLimit = 4;
+        /// Cards that a character may flip in the day's sign-in.
+        public int SigninFlips = 2;
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -90,6 +92,7 @@ namespace GameServer
             var heroes = Env("GAME_SERVER_START_HEROES");
             if (heroes != null) StartHeroes = ParseHeroes(heroes);
             RandAccHintLevel = EnvInt("GAME_SERVER_RAND_ACC_HINT_LEVEL", RandAccHintLevel);
+            SigninFlips = EnvInt("GAME_SERVER_SIGNIN_FLIPS", SigninFlips);
         }
 
         static string Env(string name)
