@@ -46,6 +46,8 @@ namespace Tests
         static string[] NoticeTitles() => KCoreManager.inst.mMainSceneManager.mSigninAndNoticeCtrlPanel.mNoticePanel.mTableObj
             .GetComponentsInChildren<KNoticeVisibleItem>().Select(i => i.mLabel_Title.text).ToArray();
 
+        int Held(Character c, SigninCard card) => game.Server.Actions.Bag(c).Where(i => i.Type == card.Type && i.Id == card.Id).Sum(i => i.Num);
+
         static void Flip(Character c, int idx)
         {
             P.Click(CARDS + idx);
@@ -59,9 +61,11 @@ namespace Tests
             Assert.Equal("每日翻牌", Text(TITLE));
             Assert.Equal("今日还可翻牌2次", Text(PANEL + "/Signin/Label_Top"));
             Assert.Null(P.Find(CLOSE));
+            var card = c.SigninCards[3];
+            int had = Held(c, card);
             Flip(c, 3);
             Assert.Equal("今日还可翻牌1次", Text(PANEL + "/Signin/Label_Top"));
-            var card = c.SigninCards[3];
+            Assert.Equal(had + card.Num, Held(c, card));
             Assert.Equal(CharInventoryData.sGetInventoryItemName((KGameDefine.InventoryType)card.Type, card.Id), Text(CARDS + "3/Front/Label_Name"));
             Assert.Null(P.Find(CARDS + "5/Front"));
             Flip(c, 5);
@@ -91,14 +95,22 @@ namespace Tests
             EnterMainScene("sign03", c: c);
             Assert.Equal("每日翻牌", Text(TITLE));
 
-            // a card taken meanwhile elsewhere: the server refuses it, the card turns back and the others stay open
-            lock (game.Server.State.Lock) c.SigninCards[2].Taken = true;
+            // with a full bag the server refuses the card: it turns back and the cards can be tapped again
+            int packageNum = c.PackageNum;
+            lock (game.Server.State.Lock)
+            {
+                c.SigninCards[2] = new SigninCard { Type = InvenType.EQUIP, Id = 0, Num = 1 };
+                c.PackageNum = game.Server.Actions.Bag(c).Count(i => i.Slot >= 0);
+            }
             P.Click(CARDS + "2");
             Assert.True(Until(() => P.Find(DIALOG) != null), Screen());
-            Assert.Contains("该卡牌已翻开", Text(DIALOG + "/TextAreaLabel"));
+            Assert.Contains("背包已满", Text(DIALOG + "/TextAreaLabel"));
+            Assert.False(c.SigninCards[2].Taken);
+            c.PackageNum = packageNum;
             Player.Game.Run(0.5f);
             P.Click(DIALOG + "/OkButton");
             Assert.True(Until(() => P.Find(PANEL + "/Signin/Collider") == null), Screen());
+            Flip(c, 2);
             Flip(c, 4);
             Assert.True(Until(() => P.Find(CLOSE) != null), Screen());
 

@@ -9,7 +9,7 @@ namespace GameServer
 {
     public sealed class SigninCard
     {
-        /// KGameDefine.InventoryType (EQUIP=1, ITEM=2, GEM=3, CHEST=6).
+        /// InvenType.
         public int Type;
         public int Id;
         public int Level;
@@ -104,14 +104,13 @@ namespace GameServer
             var pool = new List<int[]>();
             void Add(string table, int type, int maxNum)
             {
-                if (mRes.DataAll()?[table] is JsonArray rows)
-                    for (int i = 0; i < rows.Count; i++) pool.Add(new[] { type, i, maxNum });
+                for (int i = 0; i < TableCount(table); i++) pool.Add(new[] { type, i, maxNum });
             }
-            Add("equip_data", 1, 1);
-            Add("item_data", 2, 5);
-            Add("gem_data", 3, 2);
-            Add("chest_data", 6, 1);
-            if (pool.Count == 0) pool.Add(new[] { 2, 0, 5 });
+            Add("equip_data", InvenType.EQUIP, 1);
+            Add("item_data", InvenType.ITEM, 5);
+            Add("gem_data", InvenType.GEM, 2);
+            Add("chest_data", InvenType.CHEST, 1);
+            if (pool.Count == 0) pool.Add(new[] { InvenType.ITEM, 0, 5 });
             c.SigninCards = new SigninCard[SIGNIN_CARD_NUM];
             for (int i = 0; i < SIGNIN_CARD_NUM; i++)
             {
@@ -166,7 +165,9 @@ namespace GameServer
             if (SigninFlipsLeft(c) <= 0) Fail("今日翻牌次数已用完");
             var card = c.SigninCards[idx];
             if (card.Taken) Fail("该卡牌已翻开");
+            GiveItem(c, card.Type, card.Id, card.Num, card.Level, null, new List<InvenItem>());
             card.Taken = true;
+            // a full bag refuses the flip above, so no card is taken without its item
             ans["_not_have_grid"] = 0;
             mState.AddBrag("【" + c.NickName + "】在每日翻牌中获得了" + InventoryName(card.Type, card.Id) + "×" + card.Num);
             PutSigninData(c, ans);
