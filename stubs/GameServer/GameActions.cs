@@ -78,6 +78,7 @@ namespace GameServer
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
             RegisterInventory();
             RegisterBattle();
+            RegisterCharge();
             RegisterSignin();
         }
 
@@ -399,6 +400,7 @@ namespace GameServer
             for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(0);
             ans["actvt_hint_num"] = hints;
             ans["encoded_char_uid"] = c.CharUid.ToString();
+            ans["_monthly_card_take"] = MonthAllowTake(c);
         }
 
         void BackgroundUpdateMainScene(Request r, JsonObject ans)
