@@ -301,8 +301,11 @@ namespace GameServer
             var row = Row("fragment_data", id);
             if (row == null) Fail("碎片不存在");
             int need = Val(row, "exchange_need");
+            int have = Bag(c).Where(i => i.Slot >= 0 && i.Type == InvenType.FRAGMENT && i.Id == id).Sum(i => i.Num);
+            if (have < need) Fail("碎片数量需要达到" + need);
+            if (have > need && FreeSlot(c) < 0) Fail("背包已满");
             var changed = new List<InvenItem>();
-            if (!TakeItem(c, InvenType.FRAGMENT, id, need, changed)) Fail("碎片数量需要达到" + need);
+            TakeItem(c, InvenType.FRAGMENT, id, need, changed);
             int[] types = { InvenType.HERO, InvenType.EQUIP, InvenType.PET, InvenType.CHEST };
             var made = new List<InvenItem>();
             GiveItem(c, types[Math.Clamp(Val(row, "type"), 0, 3)], Json.Int(row["exchange"]?[0]), 1, 0, null, made);
