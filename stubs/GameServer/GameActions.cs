@@ -78,6 +78,7 @@ namespace GameServer
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
             RegisterInventory();
+            RegisterBattle();
         }
 
         /// The answer to one posted `d` field.
