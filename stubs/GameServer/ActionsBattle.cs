@@ -121,16 +121,13 @@ namespace GameServer
         #endregion
 
         #region teams
-        /// A character's team: its lead hero at the character's level, with its weapon and skills.
+        /// A character's team: the heroes it wears in the team's order (Inventory.cs), the lead with its skills.
         public JsonObject CharTeam(Character c)
         {
-            var hero = HeroStats(c.HeroId, c.Level, 0, 0);
-            hero["weapon_id"] = c.WeaponId;
-            hero["is_lead"] = true;
-            hero["skill"] = c.Skill;
-            hero["char_name"] = c.NickName;
-            hero["char_level"] = c.Level;
-            var team = new JsonObject { ["hero_list"] = new JsonArray(hero) };
+            var list = new JsonArray();
+            foreach (int m in Team(c))
+                if (Worn(c, -m, PART_HERO) is InvenItem hero) list.Add(HeroStats(c, -m, hero));
+            var team = new JsonObject { ["hero_list"] = list };
             if (c.WinRoar != "-1") team["win_word"] = c.WinRoar;
             return team;
         }
@@ -157,8 +154,8 @@ namespace GameServer
             return new JsonObject { ["hero_list"] = list };
         }
 
-        /// A hero's battle stats as SKHeroData works them out from the tables (level, growth, level and grade data).
-        public JsonObject HeroStats(int heroId, int charLevel, int heroLevel, int grade)
+        /// A hero's battle stats as SKHeroData works them out from the tables (level, growth, level and grade data) and the words it wears.
+        public JsonObject HeroStats(int heroId, int charLevel, int heroLevel, int grade, List<int[]> gear = null)
         {
             var hd = Row("hero_data", heroId) ?? throw new ActionFailed(ErrCode.FAILED, "武将不存在");
             int V(string k, int d) => mRes.StaticValue(k, d);
@@ -172,6 +169,7 @@ namespace GameServer
             foreach (var w in Words(Json.Str(hd["level_data"], ""))) Add(w[0], w[1] * heroLevel);
             if (hd["grade_data"] is JsonArray gd)
                 for (int i = 0; i < Math.Min(grade, gd.Count); i++) foreach (var w in Words(Json.Str(gd[i], ""))) Add(w[0], w[1]);
+            if (gear != null) foreach (var w in gear) Add(w[0], w[1]);
 
             int hp = V("CHAR_HP_INIT", 300) + V("CHAR_HP_INCRE", 30) * charLevel + Get(W_HP), sp = V("CHAR_MP_INIT", 100) + Get(W_SP);
             int speed = V("CHAR_SPEED_INIT", 100), att = V("CHAR_ATT_INIT", 20) + Get(W_ATT);

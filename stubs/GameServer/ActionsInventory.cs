@@ -81,7 +81,7 @@ namespace GameServer
         static bool HasGems(InvenItem i)
         {
             var data = i.Data.Split('#');
-            return data.Length > 1 && data[1].Contains('@') && Pairs(data[1].Split('@')[1]).Any(g => g[0] >= 0);
+            return data.Length > 1 && data[1].Contains('@') && Words(data[1].Split('@')[1]).Any(g => g[0] >= 0);
         }
 
         void PutBagAndHeroes(Character c, JsonObject ans)

@@ -57,9 +57,6 @@ namespace GameServer
         public List<int> Mercenary = new List<int> { 0 };
         public int LeadAt;
         public int PetFeed;
-        /// Per hero_at: the `skill` and `skill_expert` strings that battle_list carries ("id,level;..."), null for none.
-        public string[] HeroSkill = new string[5];
-        public string[] HeroSkillExpert = new string[5];
     }
 
     public sealed partial class GameActions
@@ -107,18 +104,6 @@ namespace GameServer
 
         int TableCount(string table) => mRes.DataAll()?[table] is JsonArray a ? a.Count : 0;
 
-        /// "a,b;c,d" as pairs.
-        static List<int[]> Pairs(string s)
-        {
-            var list = new List<int[]>();
-            if (string.IsNullOrEmpty(s) || s == "-1") return list;
-            foreach (var part in s.Split(';'))
-            {
-                var p = part.Split(',');
-                if (p.Length > 1 && int.TryParse(p[0], out int a) && int.TryParse(p[1], out int b)) list.Add(new[] { a, b });
-            }
-            return list;
-        }
         #endregion
 
         #region the bag
@@ -289,27 +274,7 @@ namespace GameServer
         }
         #endregion
 
-        #region hero stats (SKHeroData: base by char level, hero level and grade, worn equipment, gems, sets, pet)
-        sealed class Stats
-        {
-            public readonly int[] W = new int[29];
-            public int Hp, Sp, Speed, AttMin, AttMax;
-
-            /// SKHeroData.InitDataByWord.
-            public void Word(int id, int v)
-            {
-                switch (id)
-                {
-                    case 4: AttMin += v; break;
-                    case 5: AttMax += v; break;
-                    case 9: Hp += v; break;
-                    case 11: Sp += v; break;
-                    case 19: AttMin += v; AttMax += v; break;
-                    default: if (id >= 0 && id < W.Length) W[id] += v; break;
-                }
-            }
-        }
-
+        #region hero stats: HeroStats (ActionsBattle.cs) with what the hero wears as words (equipment, gems, sets, pet)
         /// InventoryEquip.sGetRareEffect: the rate of the item's quality (its word count).
         int RareRate(InvenItem e)
         {
@@ -320,81 +285,65 @@ namespace GameServer
             return Val(Row("equip_data", e.Id), "set_id", -1) >= 0 ? Static("EQUIP_ORANGE_RATE", 100) : Static("EQUIP_PURPLE_RATE", 100);
         }
 
-        JsonObject HeroStats(Character c, int heroAt, InvenItem hero)
+        /// The words the hero at heroAt wears: each part's main value (a weapon's as min/max attack), its words, gems and
+        /// enchantment, the set bonuses of its worn sets, its pet's level data.
+        List<int[]> GearWords(Character c, int heroAt)
         {
-            var row = Row("hero_data", hero.Id);
-            int grade = int.TryParse(hero.Data, out int g) ? Math.Min(g, 5) : 0;
-            var s = new Stats
-            {
-                Hp = Static("CHAR_HP_INIT") + Static("CHAR_HP_INCRE") * c.Level, Sp = Static("CHAR_MP_INIT"),
-                Speed = Static("CHAR_SPEED_INIT"), AttMin = Static("CHAR_ATT_INIT"), AttMax = Static("CHAR_ATT_INIT"),
-            };
-            int soul = Static("SOUL_COUNT_BASE") + Static("SOUL_COUNT_RATIO") * hero.Level;
-            s.W[0] = Val(row, "base_str") + soul * Val(row, "grow_str") / 100;
-            s.W[1] = Val(row, "base_agi") + soul * Val(row, "grow_agi") / 100;
-            s.W[2] = Val(row, "base_sta") + soul * Val(row, "grow_sta") / 100;
-            foreach (var w in Pairs(Json.Str(row?["level_data"], ""))) s.Word(w[0], w[1] * hero.Level);
-            if (row?["grade_data"] is JsonArray grades)
-                for (int i = 0; i < grade && i < grades.Count; i++)
-                    foreach (var w in Pairs(Json.Str(grades[i], ""))) s.Word(w[0], w[1]);
-
+            var gear = new List<int[]>();
             var sets = new Dictionary<int, int>();
-            InvenItem weapon = null;
             for (int part = 1; part < PART_PET; part++)
             {
                 var e = Worn(c, heroAt, part);
                 if (e == null) continue;
-                if (part == PART_WEAPON) weapon = e;
                 var er = Row("equip_data", e.Id);
                 int rate = RareRate(e);
                 int main = e.Level * Val(er, "power_grow") * rate / 100;
-                if (IsWeaponKind(e.Kind)) { s.AttMin += Val(er, "first_value") * rate / 100 + main; s.AttMax += Val(er, "second_value") * rate / 100 + main; }
-                else s.Word(Val(er, "power_word"), Val(er, "first_value") * rate / 100 + main);
+                if (IsWeaponKind(e.Kind))
+                {
+                    gear.Add(new[] { W_MIN_ATT, Val(er, "first_value") * rate / 100 + main });
+                    gear.Add(new[] { W_MAX_ATT, Val(er, "second_value") * rate / 100 + main });
+                }
+                else gear.Add(new[] { Val(er, "power_word"), Val(er, "first_value") * rate / 100 + main });
                 var data = e.Data.Split('#');
-                foreach (var w in Pairs(data[0])) s.Word(w[0], w[1]);
+                gear.AddRange(Words(data[0]));
                 if (data.Length > 1 && data[1].Contains('@'))
-                    foreach (var gem in Pairs(data[1].Split('@')[1]))
-                        if (gem[0] >= 0) { var gr = Row("gem_data", gem[0]); s.Word(Val(gr, "word_id"), Val(gr, "base") + Val(gr, "grow") * gem[1]); }
-                if (data.Length > 2) foreach (var w in Pairs(data[2])) s.Word(w[0], w[1]);
+                    foreach (var gem in Words(data[1].Split('@')[1]))
+                        if (gem[0] >= 0) { var gr = Row("gem_data", gem[0]); gear.Add(new[] { Val(gr, "word_id"), Val(gr, "base") + Val(gr, "grow") * gem[1] }); }
+                if (data.Length > 2) gear.AddRange(Words(data[2]));
                 int set = Val(er, "set_id", -1);
-                if (set >= 0) sets[set] = sets.TryGetValue(set, out int n) ? n + 1 : 1;
+                if (set >= 0) sets[set] = sets.GetValueOrDefault(set) + 1;
             }
             foreach (var kv in sets)
             {
                 var sr = Row("equip_set_data", kv.Key);
                 for (int i = 0; i + 2 <= kv.Value && i < 6; i++)
-                    if (Val(sr, "word_id_" + i, -1) >= 0) s.Word(Val(sr, "word_id_" + i), Val(sr, "word_value_" + i));
+                    if (Val(sr, "word_id_" + i, -1) >= 0) gear.Add(new[] { Val(sr, "word_id_" + i), Val(sr, "word_value_" + i) });
             }
             var pet = Worn(c, heroAt, PART_PET);
             if (pet != null)
-                foreach (var w in Pairs(Json.Str(Row("pet_data", pet.Id)?["level_data"], ""))) s.Word(w[0], w[1] * pet.Level);
+                foreach (var w in Words(Json.Str(Row("pet_data", pet.Id)?["level_data"], ""))) gear.Add(new[] { w[0], w[1] * pet.Level });
+            return gear;
+        }
 
-            // SKHeroData.GenBattleData
-            int str = s.W[0] * 100 / Math.Max(1, Val(row, "convert_str", 1));
-            int agi = s.W[1] * 100 / Math.Max(1, Val(row, "convert_agi", 1));
-            int sta = s.W[2] * 100 / Math.Max(1, Val(row, "convert_sta", 1));
-            int attMin = s.AttMin * (10000 + str + s.W[3]) / 10000;
-            int attMax = Math.Max(attMin, s.AttMax * (10000 + str + s.W[3]) / 10000);
-            var o = new JsonObject
-            {
-                ["list_id"] = heroAt, ["hero_id"] = hero.Id, ["hero_level"] = hero.Level, ["hero_grade"] = grade,
-                ["weapon_id"] = weapon != null ? weapon.Id : -1, ["is_lead"] = heroAt == c.LeadAt,
-                ["char_name"] = c.NickName, ["char_level"] = c.Level,
-                ["str"] = s.W[0], ["agi"] = s.W[1], ["sta"] = s.W[2],
-                ["hp"] = s.Hp * (10000 + sta + s.W[10]) / 10000, ["sp"] = s.Sp * (10000 + sta + s.W[12]) / 10000,
-                ["att_min"] = attMin, ["att_max"] = attMax, ["speed"] = s.Speed * (10000 + agi + s.W[7]) / 10000,
-                ["pierce"] = s.W[13] + str / 100, ["block"] = s.W[6] + sta / 100, ["hit"] = s.W[14], ["evade"] = s.W[8] + agi / 100,
-                ["brk"] = s.W[15], ["defence"] = s.W[16], ["crit"] = s.W[17], ["tough"] = s.W[18],
-                ["pet_id"] = pet != null ? pet.Id : -1,
-            };
+        /// A team member as battle_list and a battle's hero_list carry it.
+        JsonObject HeroStats(Character c, int heroAt, InvenItem hero)
+        {
+            var o = HeroStats(hero.Id, c.Level, hero.Level, int.TryParse(hero.Data, out int g) ? Math.Min(g, 5) : 0, GearWords(c, heroAt));
+            var weapon = Worn(c, heroAt, PART_WEAPON);
+            var pet = Worn(c, heroAt, PART_PET);
+            o["list_id"] = heroAt;
+            o["weapon_id"] = weapon != null ? weapon.Id : -1;
+            o["is_lead"] = heroAt == c.LeadAt;
+            o["char_name"] = c.NickName;
+            o["char_level"] = c.Level;
+            o["skill"] = heroAt == c.LeadAt ? c.Skill : "-1";
+            o["pet_id"] = pet != null ? pet.Id : -1;
             if (pet != null)
             {
                 var pd = pet.Data.Split('#');
                 o["pet_skill"] = pd.Length > 1 ? pd[1] : "-1";
                 o["pet_level"] = pet.Level;
             }
-            if (c.HeroSkill[heroAt] != null) o["skill"] = c.HeroSkill[heroAt];
-            if (c.HeroSkillExpert[heroAt] != null) o["skill_expert"] = c.HeroSkillExpert[heroAt];
             return o;
         }
         #endregion
