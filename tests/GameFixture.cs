@@ -45,6 +45,21 @@ namespace Tests
             }
         }
 
+        /// The character's client entered into the main scene as KLoginManager does it: the login char info, then
+        /// GoSceneWithLoading with KNetLoader_ToMainScene.
+        public void EnterMainScene(GameServer.Character c)
+        {
+            StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => Player.Program.Find("Button_Login") != null, 40f), Player.Program.Screen());
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = Server.State.FindAccount(c.Uid).Acc;
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && Player.Program.Find("Button_ToBattle") != null, 40f), Player.Program.Screen());
+            Player.Game.Run(0.5f);
+        }
+
         public void Dispose() { }
     }
 }

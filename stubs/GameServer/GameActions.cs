@@ -77,6 +77,7 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            RegisterSocial();
         }
 
         /// The answer to one posted `d` field.
@@ -248,12 +249,12 @@ namespace GameServer
             ans["msg_arr"] = arr;
         }
 
-        static void PutCounters(JsonObject ans)
+        void PutCounters(Character c, JsonObject ans)
         {
-            ans["_frd_request_num"] = 0;
+            ans["_frd_request_num"] = FriendRequestNum(c);
             ans["_acvm_num"] = 0;
             ans["_gift_num"] = 0;
-            ans["_cnt_mailbox"] = 0;
+            ans["_cnt_mailbox"] = UnreadMailNum(c);
             ans["_ntc_num"] = 0;
             ans["_ntc_data"] = new JsonArray();
         }
@@ -379,7 +380,7 @@ namespace GameServer
             var a = mState.FindAccount(c.Uid);
             if (DataHas(r, "record_login_server") && a != null) a.RecentServer = DataInt(r, "record_login_server", c.ServerIndex);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutChat(ans, 0);
             ans["um_rmb_num"] = 0;
             ans["um_gold_num"] = 0;
@@ -400,7 +401,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutChat(ans, DataInt(r, "_lats_global_chat_ts", 0));
         }
 

@@ -47,6 +47,8 @@ namespace GameServer
         /// Used when the data files do not give static_values.CHAR_ACTION_BUY / vip_data[vip].ap_recover.
         public int ApBuyAmount = 60;
         public int ApBuyLimit = 4;
+        /// The GM's greeting: a GM line in the global chat at start and the first mail of each character (empty: none).
+        public string GmGreeting = "欢迎来到三国！有事请回信给GM。";
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -90,6 +92,7 @@ namespace GameServer
             var heroes = Env("GAME_SERVER_START_HEROES");
             if (heroes != null) StartHeroes = ParseHeroes(heroes);
             RandAccHintLevel = EnvInt("GAME_SERVER_RAND_ACC_HINT_LEVEL", RandAccHintLevel);
+            GmGreeting = Environment.GetEnvironmentVariable("GAME_SERVER_GM_GREETING") ?? GmGreeting;
         }
 
         static string Env(string name)
