@@ -262,5 +262,83 @@ namespace Tests
             Click("ChatInputBar");
             Assert.Contains("ChatLine(Clone)/Label_Message \"诸位幸会\"", Screen());
         }
+
+        [Fact]
+        public void J83_ViewAFriendsHeroesAndEquipmentAndAskAPlayerFromTheChat()
+        {
+            const string VIEW = "UI Root/MainScene/HUD/EquipView/Frame";
+            var a = NewChar("soc_a8", 30);
+            var b = NewChar("soc_b8", 30);
+            var d = NewChar("soc_d8", 30);
+            MakeFriends(a, b);
+            lock (game.Server.State.Lock) game.Server.State.GlobalChat.Add(new ChatMessage { CharUid = d.CharUid, NickName = d.NickName, Msg = "求组队", DateTs = (int)ServerState.Now() + 100 });
+            var weapon = game.Server.Actions.Worn(b, 0, GameActions.PART_WEAPON);
+            Enter(a);
+            Click("Button_Friends");
+            Click(FRIENDS + "/Anchor/Main/FriendList/Grid/0");
+            Click("0_Button_ViewChar");
+            Assert.Equal("soc_b8", Text(VIEW + "/Info/NameValue"));
+            Assert.Equal("31", Text(VIEW + "/Info/LevelValue"));
+            Assert.Equal("" + b.CharUid, Text(VIEW + "/Info/IDValue"));
+            Assert.Contains(KMulLanguage.sGetHeroName(b.HeroId), Text(VIEW + "/Info/Hero"));
+            Assert.Equal("切磋", Text(VIEW + "/Button/Label"));
+            var grid = P.Find(VIEW + "/EquipButtons/Weapon").GetComponent<InventoryGrid>();
+            Assert.Equal(weapon.Id, grid.id);
+            Click(VIEW + "/Button_Close");
+            Click(FRIENDS + "/Anchor/Main/Button_Close");
+
+            // a player's line in the chat room: the view offers to ask them for friendship
+            Click("ChatInputBar");
+            var room = (KChatRoomManager)Object.FindObjectOfType(typeof(KChatRoomManager));
+            UICamera.Click(room.mChatContentModules.Last(m => m._mChatContent.char_uid == d.CharUid).label_DateAndNickName.gameObject);
+            WaitFor(() => P.Find(VIEW + "/Info/NameValue") != null);
+            Assert.Equal("soc_d8", Text(VIEW + "/Info/NameValue"));
+            Assert.Equal("加为好友", Text(VIEW + "/Button/Label"));
+            Click(VIEW + "/Button");
+            Assert.Equal("好友申请已发送。", Text(TOAST));
+            Assert.Null(P.Find(VIEW));
+            Assert.Equal(GameActions.OPPOSITE_REQUEST, d.Relations[a.CharUid]);
+        }
+
+        static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.transform.parent = parent.transform;
+            return go.AddComponent<T>();
+        }
+
+        /// Nothing opens the net-friend card: it is built here with the parts its code binds and opened as a button would.
+        [Fact]
+        public void J84_NetFriendCardShowsTheLeadHeroAndAsksForFriendship()
+        {
+            var a = NewChar("soc_a9");
+            var b = NewChar("soc_b9", 12);
+            Enter(a);
+            var go = new GameObject("NetFriendCard");
+            go.SetActive(false);
+            var card = go.AddComponent<KNetFriendCharInfoSubPanel>();
+            card.mButton_Close = Child<UIButton>(go, "Button_Close");
+            card.mButton_PK = Child<UIButton>(go, "Button_PK");
+            Child<UILabel>(card.mButton_PK.gameObject, "Label");
+            card.mLabel_R_NameData = Child<UILabel>(go, "Label_Name");
+            card.mLabel_R1Data = Child<UILabel>(go, "Label_R1");
+            card.mLabel_R2Data = Child<UILabel>(go, "Label_R2");
+            card.mCharPos = new GameObject("CharPos");
+            card.mCharPos.transform.parent = go.transform;
+            card.mConnectPanel = KCoreManager.sGetConnectPanel();
+            bool opened = false;
+            card.OpenPanel(b.CharUid, () => opened = true, KNetFriendCharInfoSubPanel.ButtonType.AddFriend);
+            WaitFor(() => opened);
+            string name = Text("NetFriendCard/Label_Name");
+            Assert.Contains("" + b.CharUid, name);
+            Assert.Contains("soc_b9", name);
+            Assert.Contains("13", name);
+            Assert.StartsWith(KGameDefine.LABEL_COLOR_ATTR_DATA + card.mSKHeroData.hp + "\n", Text("NetFriendCard/Label_R1"));
+            Assert.Equal("加为好友", Text("NetFriendCard/Button_PK/Label"));
+            Click("NetFriendCard/Button_PK");
+            Assert.Equal(KMulLanguage.sGetText("S_K_FRIEND_PANEL_HINT_7"), Text(TOAST));
+            Assert.False(go.activeSelf);
+            Assert.Equal(GameActions.SELF_REQUEST, a.Relations[b.CharUid]);
+        }
     }
 }

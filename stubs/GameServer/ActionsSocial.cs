@@ -60,6 +60,8 @@ namespace GameServer
             mHandlers[NetAction.DELETE_ALL_MAIL_BY_TYPE] = DeleteAllMailByType;
             mHandlers[NetAction.SEND_FRIEND_MESSAGE] = SendFriendMessage;
             mHandlers[NetAction.SEND_EMAIL_TO_GM] = SendEmailToGm;
+            mHandlers[NetAction.GAME_EQUIP_VIEW_OPEN] = EquipViewOpen;
+            mHandlers[NetAction.GET_NET_FRIEND_CHAR_INFO] = GetNetFriendCharInfo;
             if (!string.IsNullOrEmpty(mSettings.GmGreeting) && mState.GlobalChat.Count == 0)
                 mState.GlobalChat.Add(new ChatMessage { CharUid = GM_ID, NickName = GM_NAME, Msg = mSettings.GmGreeting, DateTs = (int)ServerState.Now(), Flag = 2 });
         }
@@ -200,6 +202,36 @@ namespace GameServer
             ans["type"] = type;
             ans["opposite_char_uid"] = oppo;
             ans["_frd_request_num"] = FriendRequestNum(c);
+        }
+        #endregion
+
+        #region another player's heroes and equipment (J83, J84)
+        void EquipViewOpen(Request r, JsonObject ans)
+        {
+            CharOfRequest(r);
+            var t = mState.FindChar(Json.Long(Json.Get(r.Data, "target_cuid")));
+            if (t == null) Fail(NOT_FOUND);
+            ans["id"] = t.CharUid.ToString();
+            ans["char_name"] = t.NickName;
+            // shown as it is: the level as players see it (the HUD adds 1 to the kept level)
+            ans["level"] = t.Level + 1;
+            var merc = new JsonArray();
+            foreach (int m in Team(t)) merc.Add(m);
+            ans["mercen_arr"] = merc;
+            var equips = new JsonArray();
+            foreach (var i in Bag(t).Where(i => i.Slot <= WornSlot(0, 0)).OrderByDescending(i => i.Slot)) equips.Add(i.ToJson());
+            ans["equips"] = equips;
+            PutHeroes(t, ans, "battle_list");
+        }
+
+        void GetNetFriendCharInfo(Request r, JsonObject ans)
+        {
+            CharOfRequest(r);
+            var t = mState.FindChar(Json.Long(Json.Get(r.Data, "f_char_uid")));
+            if (t == null) Fail(NOT_FOUND);
+            var lead = Worn(t, t.LeadAt, PART_HERO);
+            ans["hero_data"] = lead != null ? HeroStats(t, t.LeadAt, lead) : CharTeam(t)["hero_list"][0].DeepClone();
+            ans["encoded_char_uid"] = t.CharUid.ToString();
         }
         #endregion
 
