@@ -51,6 +51,8 @@ namespace GameServer
         public int ApBuyLimit = 4;
         /// The GM's greeting: a GM line in the global chat at start and the first mail of each character (empty: none).
         public string GmGreeting = "欢迎来到三国！有事请回信给GM。";
+        /// Cards that a character may flip in the day's sign-in.
+        public int SigninFlips = 2;
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -96,6 +98,7 @@ namespace GameServer
             if (heroes != null) StartHeroes = ParseHeroes(heroes);
             RandAccHintLevel = EnvInt("GAME_SERVER_RAND_ACC_HINT_LEVEL", RandAccHintLevel);
             GmGreeting = Environment.GetEnvironmentVariable("GAME_SERVER_GM_GREETING") ?? GmGreeting;
+            SigninFlips = EnvInt("GAME_SERVER_SIGNIN_FLIPS", SigninFlips);
         }
 
         static string Env(string name)
