@@ -340,5 +340,44 @@ namespace Tests
             Assert.False(go.activeSelf);
             Assert.Equal(GameActions.SELF_REQUEST, a.Relations[b.CharUid]);
         }
+
+        /// Runs the battle that the client started to its result and leaves it by the result's OK button; its winner.
+        static int PlayBattleToTheEnd()
+        {
+            WaitFor(() => Application.loadedLevelName == "GameBattleScene" && SKBattleDataManager.sGetInst().battleMain != null);
+            var battle = SKBattleDataManager.sGetInst().battleMain;
+            Assert.True(Player.Game.RunUntil(() => battle.state == SKBattleMain.STATE_END && (P.Find("ResultWin") ?? P.Find("ResultLose")) != null, 300f), Screen());
+            Click("Button_OK");
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            Run(0.5f);
+            return battle.winner;
+        }
+
+        [Fact]
+        public void J78_J79_FightAFriendThenTheFriendWatchesTheReplayFromTheMailbox()
+        {
+            var a = NewChar("soc_a10");
+            var b = NewChar("soc_b10");
+            MakeFriends(a, b);
+            Enter(a);
+            Click("Button_Friends");
+            Click(FRIENDS + "/Anchor/Main/FriendList/Grid/0");
+            Click("3_Button_PK");
+            int winner = PlayBattleToTheEnd();
+            // EndBattle of a friend fight comes back to the friend list
+            Assert.NotNull(P.Find(FRIENDS + "/Anchor/Main/FriendList/Grid/0/Label_Name"));
+            var mail = Assert.Single(b.Mails, m => m.Kind == GameActions.KIND_REPLAY);
+
+            Enter(b);
+            Click("Button_MailBox");
+            var record = P.Find(MAILBOX + "/Anchor/Main/MailList/Grid").GetComponentsInChildren<KMailBoxRecordSender>().Single(m => m.mLabelName.text == KMulLanguage.sGetText("S_SYSTEM_INFO"));
+            UICamera.Click(record.gameObject);
+            Run(0.5f);
+            Assert.Equal(mail.Message, Text("Label_Content"));
+            Click("Button_PlayReplay");
+            // the same fight again, and back to the mailbox
+            Assert.Equal(winner, PlayBattleToTheEnd());
+            Assert.NotNull(P.Find(MAILBOX + "/Anchor/Main/Button_ToFriendPanel"));
+        }
     }
 }

@@ -30,6 +30,8 @@ namespace GameServer
 
     public sealed partial class ServerState
     {
+        /// Battles kept for replays (GAME_BATTLE_START REPLAY, rp_id = index + 1): the teams, seed and result as fought.
+        public readonly List<Battle> Replays = new List<Battle>();
         /// Mail to the GM (SEND_EMAIL_TO_GM), for the operators.
         public readonly List<Mail> GmInbox = new List<Mail>();
         long mNextMailId = 1;
@@ -62,6 +64,9 @@ namespace GameServer
             mHandlers[NetAction.SEND_EMAIL_TO_GM] = SendEmailToGm;
             mHandlers[NetAction.GAME_EQUIP_VIEW_OPEN] = EquipViewOpen;
             mHandlers[NetAction.GET_NET_FRIEND_CHAR_INFO] = GetNetFriendCharInfo;
+            mBattleStarts[BattleType.FRIEND] = FriendBattleStart;
+            mBattleResults[BattleType.FRIEND] = FriendBattleResult;
+            mBattleStarts[BattleType.REPLAY] = ReplayStart;
             if (!string.IsNullOrEmpty(mSettings.GmGreeting) && mState.GlobalChat.Count == 0)
                 mState.GlobalChat.Add(new ChatMessage { CharUid = GM_ID, NickName = GM_NAME, Msg = mSettings.GmGreeting, DateTs = (int)ServerState.Now(), Flag = 2 });
         }
@@ -232,6 +237,43 @@ namespace GameServer
             var lead = Worn(t, t.LeadAt, PART_HERO);
             ans["hero_data"] = lead != null ? HeroStats(t, t.LeadAt, lead) : CharTeam(t)["hero_list"][0].DeepClone();
             ans["encoded_char_uid"] = t.CharUid.ToString();
+        }
+        #endregion
+
+        #region fighting a friend, replays (J78, J79)
+        void FriendBattleStart(Request r, Character c, Battle b)
+        {
+            var op = OpChar(r);
+            if (RelationOf(c, op.CharUid) != IS_FRIEND) Fail("对方不是你的好友");
+            b.Op = CharTeam(op);
+        }
+
+        /// The fight is kept as a replay and the friend gets a mail to watch it.
+        void FriendBattleResult(Request r, Character c, Battle b, JsonObject result)
+        {
+            var op = mState.FindChar(Json.Long(Json.Get(b.Request, "op_uid")));
+            int id = KeepReplay(b, result);
+            if (op != null)
+                AddMail(op, MAIL_SYSTEM, KIND_REPLAY, c.NickName + (Json.Int(result["is_win"]) == 1 ? "与你切磋，你输了。" : "与你切磋，你赢了。"), c.CharUid, c.NickName, id.ToString());
+        }
+
+        /// Keeps a fought battle for replays; its rp_id.
+        public int KeepReplay(Battle b, JsonObject result)
+        {
+            mState.Replays.Add(new Battle { Type = BattleType.REPLAY, Seed = b.Seed, BgId = b.BgId, Self = b.Self, Op = b.Op, Result = (JsonObject)result.DeepClone() });
+            return mState.Replays.Count;
+        }
+
+        void ReplayStart(Request r, Character c, Battle b)
+        {
+            int id = DataInt(r, "rp_id");
+            if (id < 1 || id > mState.Replays.Count) Fail("战报不存在");
+            var rec = mState.Replays[id - 1];
+            b.Seed = rec.Seed;
+            b.BgId = rec.BgId;
+            b.Self = rec.Self;
+            b.Op = rec.Op;
+            b.Result = rec.Result;
         }
         #endregion
 
