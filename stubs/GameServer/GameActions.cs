@@ -80,6 +80,7 @@ namespace GameServer
             RegisterBattle();
             RegisterCharge();
             RegisterSignin();
+            RegisterSocial();
         }
 
         /// The answer to one posted `d` field.
@@ -256,12 +257,12 @@ namespace GameServer
             ans["msg_arr"] = arr;
         }
 
-        static void PutCounters(JsonObject ans)
+        void PutCounters(Character c, JsonObject ans)
         {
-            ans["_frd_request_num"] = 0;
+            ans["_frd_request_num"] = FriendRequestNum(c);
             ans["_acvm_num"] = 0;
             ans["_gift_num"] = 0;
-            ans["_cnt_mailbox"] = 0;
+            ans["_cnt_mailbox"] = UnreadMailNum(c);
         }
         #endregion
 
@@ -385,7 +386,7 @@ namespace GameServer
             var a = mState.FindAccount(c.Uid);
             if (DataHas(r, "record_login_server") && a != null) a.RecentServer = DataInt(r, "record_login_server", c.ServerIndex);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutNotices(ans, 0, (int)ServerState.Now() - BRAG_SHOW_SECONDS);
             PutChat(ans, 0);
             ans["um_rmb_num"] = 0;
@@ -407,7 +408,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutNotices(ans, DataInt(r, "_ntc_ts", 0), DataInt(r, "_zb_ts", 0));
             PutChat(ans, DataInt(r, "_lats_global_chat_ts", 0));
         }
