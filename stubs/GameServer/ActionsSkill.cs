@@ -19,6 +19,8 @@ namespace GameServer
         public int SkillSlotNum = GameActions.SKILL_SLOT_INIT;
         public int SkillFreeNum;
         public long SkillFreeDay;
+        /// Per hero_at: its `skill` as battle_list carries it ("id,level;...").
+        public string[] HeroSkill = new string[GameActions.HERO_LIST_MAX];
     }
 
     public sealed partial class GameActions
