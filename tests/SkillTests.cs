@@ -10,6 +10,8 @@ namespace Tests
     public class SkillTests : IClassFixture<GameFixture>
     {
         const string SKILL = "UI Root/MainScene/Modules/SkillWindow(Clone)/Window/";
+        const string PET = "UI Root/MainScene/Modules/PetWindow(Clone)/Window/";
+        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         readonly GameFixture game;
         public SkillTests(GameFixture game) { this.game = game; }
 
@@ -114,6 +116,73 @@ namespace Tests
                 Assert.DoesNotContain("-1", c.HeroSkill[0]);
                 Assert.Equal(GameActions.TableString(c.SkillTable), up["skill_data"]["skill_table"].ToString());
             }
+        }
+
+        [Fact]
+        public void J34_FeedThenLearnThenLockAPetSkill()
+        {
+            var c = EnterMainScene("pet01", gold: 100);
+            P.Click("Button_Pet");
+            Assert.True(Player.Game.RunUntil(() => P.Find(PET + "Others/BG/CloseButton") != null, 10f), Screen());
+            P.Click(PET + "Others/PetInfo/SkillButton");
+            Assert.Equal(KMulLanguage.sGetText("S_PET_NO_SELECT"), Text(TOAST));
+            // the best food for gold, fed: the feed degree goes up and the bowl cools down
+            P.Click(PET + "Others/RightContent/FoodGrid/Food1");
+            P.Click(PET + "FoodInfo/MaxButton");
+            Assert.True(Player.Game.RunUntil(() => Text(PET + "FoodInfo/VipPlus") == "喂食经验:5", 10f), Screen());
+            Assert.Equal(80, c.Gold);
+            P.Click(PET + "FoodInfo/FeedButton");
+            Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/PetInfo/FoodInfo/Word") == "5", 10f), Screen());
+            Assert.True(P.Find(PET + "Others/RightContent/FoodGrid/Food1/Label") != null);
+            // the bag's pet chosen, it learns a skill for the feed
+            P.Click(PET + "Others/PetInfo/PetGrid");
+            P.Click(PET + "PetSelect/EquipContent/Grids/EquipmentGrid1/InventoryGrid1");
+            P.Click(PET + "PetSelect/StretchPart/FilteredEquipment/OperateBtns/ShowBtn");
+            P.Click(PET + "Others/PetInfo/SkillButton");
+            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label") != null, 10f), Screen());
+            InvenItem pet;
+            lock (game.Server.State.Lock) pet = game.Server.Actions.Bag(c).First(i => i.Type == InvenType.PET);
+            int skill = int.Parse(pet.Data.Split('#')[1].Split(',')[0]);
+            Assert.Contains(KMulLanguage.sGetPetSkillName(skill), Text("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label"));
+            Assert.Equal(0, c.FoodExp);
+            // locked
+            P.Click("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/CloseButton");
+            P.Click(PET + "Others/SkillContent/SkillGrid/Skill1");
+            P.Click(PET + "SkillInfo/LockButton");
+            Assert.True(Player.Game.RunUntil(() => pet.Data.EndsWith(skill + ",1"), 10f), pet.Data);
+            Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/SkillContent/LockCost/LockNum") == "锁定消耗：1", 10f), Screen());
+        }
+
+        [Fact]
+        public void J34_BowlsFeedOnceACooldownAndLearningKeepsLockedSkillsForLockItems()
+        {
+            var c = game.NewAccountWithChar("pet02", "pet02", level: 10, gold: 45);
+            var get = Act(c, NetAction.GAME_PET, "{\"inven\":1,\"pet\":1}");
+            Assert.Equal(GameActions.PET_BOWL_INIT, get["foodArray"].AsArray().Count);
+            InvenItem pet;
+            lock (game.Server.State.Lock) pet = game.Server.Actions.Bag(c).First(i => i.Type == InvenType.PET);
+            Assert.Equal("#-1", pet.Data);
+            string learn = "{\"pet_at\":" + pet.Slot + "}";
+            Assert.Contains("饱食度不足", Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
+            // PET_FOOD_LV1 times the VIP level's pet_feed, then the bowl waits
+            Assert.Equal(1, Act(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["foodExp"].GetValue<int>());
+            Assert.Contains("冷却", Act(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["err_message"].ToString());
+            Act(c, NetAction.GAME_PET_RESET_CD, "{\"food_at\":0}");
+            Assert.Equal(25, c.Gold);
+            c.FoodExp = 10;
+            Assert.Equal(5, Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["foodExp"].GetValue<int>());
+            int skill = int.Parse(pet.Data.Split('#')[1].Split(',')[0]);
+            Act(c, NetAction.GAME_PET_SKILL_LOCK, "{\"pet_at\":" + pet.Slot + ",\"skill_at\":0}");
+            Assert.Contains("锁定道具不足", Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
+            lock (game.Server.State.Lock) game.Server.Actions.GiveItem(c, InvenType.ITEM, GameActions.PET_LOCK_ITEM, 2, 0, null, new System.Collections.Generic.List<InvenItem>());
+            var learnt = Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn);
+            Assert.Equal(1, learnt["reduce_num"].GetValue<int>());
+            Assert.Equal("#" + skill + ",1", pet.Data);
+            Assert.Equal(0, c.FoodExp);
+            // a third bowl is free, the fourth needs VIP1; feeding all needs VIP1 too
+            Assert.Equal(3, Act(c, NetAction.GAME_PET_FOOD_ADD)["foodArray"].AsArray().Count);
+            Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FOOD_ADD)["err_message"].ToString());
+            Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FEED_ALL, "{\"inven\":0}")["err_message"].ToString());
         }
     }
 }
