@@ -148,8 +148,9 @@ namespace Tests
             // locked
             P.Click("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/CloseButton");
             P.Click(PET + "Others/SkillContent/SkillGrid/Skill1");
+            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/ConnectPanel/ConnectDialog") == null, 10f), Screen());
             P.Click(PET + "SkillInfo/LockButton");
-            Assert.True(Player.Game.RunUntil(() => pet.Data.EndsWith(skill + ",1"), 10f), pet.Data);
+            Assert.True(Player.Game.RunUntil(() => pet.Data.EndsWith(skill + ",1"), 10f), pet.Data + Screen());
             Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/SkillContent/LockCost/LockNum") == "锁定消耗：1", 10f), Screen());
         }
 
