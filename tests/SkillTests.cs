@@ -185,5 +185,35 @@ namespace Tests
             Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FOOD_ADD)["err_message"].ToString());
             Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FEED_ALL, "{\"inven\":0}")["err_message"].ToString());
         }
+
+        [Fact]
+        public void J35_AChestsExpRaisesTheLevelAndThePopupShowsEachLevelsSkill()
+        {
+            var c = EnterMainScene("lvl02", level: 2);
+            lock (game.Server.State.Lock) game.Server.Actions.GiveItem(c, InvenType.CHEST, 2, 1, 0, null, new System.Collections.Generic.List<InvenItem>());
+            const string BAG = "UI Root/MainScene/Modules/AttributeWindow";
+            const string FRAME = "UI Root/ConnectPanel/Evdevan_LevelUpFrame/Anchor/LevelupFrame/Frame/Window/";
+            P.Click("Button_Inventory");
+            Assert.True(Player.Game.RunUntil(() => P.Find(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox12") != null, 10f), Screen());
+            P.Click(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox12");
+            P.Click(BAG + "/EquipInfo/NudeBody/InnerFrame/EquipButton");
+            Assert.True(Player.Game.RunUntil(() => P.Find(FRAME + "LevelWord") != null, 10f), Screen());
+            // 1000 exp from level 3: two levels, each with its skill point, the popup one level at a time
+            Assert.Equal(4, c.Level);
+            Assert.Equal(c.Level + 1, Points(c.SkillTable));
+            Assert.Equal("等级 4", Text(FRAME + "LevelWord"));
+            var up = KCoreManager.inst.mConnectPanel.mLevelupFrame.messageList[0];
+            Assert.Contains(KMulLanguage.sGetHeroSkillName(up.skill_id), Text(FRAME + "LevelInfo"));
+            Assert.Contains("技能已自动装备", Text(FRAME + "LevelInfo"));
+            Assert.Contains(up.skill_id + ",", c.HeroSkill[0]);
+            // level 4 opens equipment strengthening: the popup holds its confirm and offers to go there
+            Assert.Equal("装备强化已开放", Text(FRAME.Replace("Window/", "GuideInfo/Info")));
+            Player.Game.Run(1.5f);
+            P.Click(FRAME + "Button");
+            Assert.Equal("等级 4", Text(FRAME + "LevelWord"));
+            P.Click(FRAME.Replace("Window/", "GuideInfo/Button"));
+            Assert.True(Player.Game.RunUntil(() => P.Find(FRAME + "LevelWord") == null, 10f), Screen());
+            Assert.Equal(4, ValvaVio_Caches.sCharData.mLevel);
+        }
     }
 }
