@@ -112,8 +112,8 @@ namespace Tests
                 Assert.Equal(c.Level, ups.Count);
                 Assert.Equal(c.Level + 1, Points(c.SkillTable));
                 Assert.Equal(Enumerable.Range(1, c.Level), ups.Select(u => u["to_level"].GetValue<int>()));
-                // the skills of levels 2-5 go into the lead hero's open slots
-                Assert.DoesNotContain("-1", c.HeroSkill[0]);
+                // the skill of level 2 goes into the lead hero's empty slot
+                Assert.StartsWith(ups[1]["skill_id"] + ",", c.HeroSkill[0]);
                 Assert.Equal(GameActions.TableString(c.SkillTable), up["skill_data"]["skill_table"].ToString());
             }
         }
