@@ -213,5 +213,34 @@ namespace Tests
             Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 10f), Screen());
             Assert.True(b.GetFrameCount() < first.Item4);
         }
+    
+
+        [Fact]
+        public void J44_J45_TheAngerButtonStrikesInBattlesWithQTE()
+        {
+            var me = EnterMainScene("bat44", level: 5);
+            var op = game.NewAccountWithChar("bat44op", "bat44op", level: 20);
+            var data = new System.Text.Json.Nodes.JsonObject
+            {
+                ["seed"] = 44, ["self_list"] = game.Server.Actions.CharTeam(me), ["op_list"] = game.Server.Actions.CharTeam(op),
+            };
+            SKBattleDataManager.InitStart();
+            SKBattleDataManager.battle_type = NetActionBattle.MISSION;
+            var b = StartBattle(() => SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}")));
+            // the anger bar fills with actions and hits; when full, the button waits for the player's tap
+            const string HUD = "UI Root/Battle/UIMain/HeroLeft/";
+            Assert.True(Player.Game.RunUntil(() => P.Find(HUD + "Button_Anger") != null, 120f), Screen());
+            Assert.Equal(SKHero.ANGER_MAX, b.selfHero.anger);
+            Player.Game.Run(3f);
+            Assert.Equal(SKHero.ANGER_MAX, b.selfHero.anger);
+            Assert.Equal(1f, P.Find(HUD + "Anger").GetComponent<UISprite>().fillAmount);
+            int recorded = b.actionData.data.Count;
+            P.Click(HUD + "Button_Anger");
+            // the close-up: the HUD hides, the strike is recorded at its frame for the result and replays
+            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/Battle/UIMain") == null, 20f), Screen());
+            Assert.Equal(recorded + 1, b.actionData.data.Count);
+            Assert.Equal(0, b.selfHero.anger);
+            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/Battle/UIMain") != null, 20f), Screen());
+        }
     }
 }
