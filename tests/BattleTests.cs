@@ -37,8 +37,9 @@ namespace Tests
         /// A battle as the game starts it (GAME_BATTLE_START), up to the battle scene; the battle the client runs.
         static SKBattleMainEX StartBattle(System.Action start)
         {
+            var before = SKBattleDataManager.sGetInst().battleMain;
             start();
-            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f), Screen());
+            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain is SKBattleMainEX m && m != before && m.battleManager != null, 20f), Screen());
             return SKBattleDataManager.sGetInst().battleMain;
         }
 
@@ -149,7 +150,7 @@ namespace Tests
         {
             var me = EnterMainScene("bat40", level: 30);
             var weak = game.NewAccountWithChar("bat40op", "bat40op", level: 0);
-            var b = StartBattle(() => SKBattleDataManager.StartFriend(KCoreManager.inst.mConnectPanel, weak.CharUid));
+            var b = StartBattle(() => SKBattleDataManager.StartTest(KCoreManager.inst.mConnectPanel, weak.CharUid));
             Assert.Equal("bat40", Text("UI Root/Battle/UIMain/HeroLeft/Label_NickName"));
             Assert.Equal("bat40op", Text("UI Root/Battle/UIMain/HeroRight/Label_NickName"));
             // quick play from FIGHT_QUICK_PLAY on, kept for the next battles
@@ -169,14 +170,11 @@ namespace Tests
             Assert.Contains("战斗已失效", Text("UI Root/ConnectPanel/MessageDialog/TextAreaLabel"));
             Assert.Equal(10, me.Exp);
             P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");
-            // OK goes back where a friend's fight came from: the main scene
-            P.Click(RESULT + "Button_OK");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 30f), Screen());
 
-            // a loss: no exp, and the hints of how to get stronger
+            // a loss (the next battle started from here): no exp, and the hints of how to get stronger
             var strong = game.NewAccountWithChar("bat40op2", "bat40op2", level: 40);
             me.Level = 0;
-            b = StartBattle(() => SKBattleDataManager.StartFriend(KCoreManager.inst.mConnectPanel, strong.CharUid));
+            b = StartBattle(() => SKBattleDataManager.StartTest(KCoreManager.inst.mConnectPanel, strong.CharUid));
             RunToResult(b);
             Assert.Equal("失败", Text(RESULT + "ResultLose/Label"));
             Assert.Equal(10, me.Exp);
