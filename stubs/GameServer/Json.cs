@@ -12,6 +12,7 @@ namespace GameServer
         {
             if (node is not JsonValue v) return def;
             if (v.TryGetValue<long>(out var l)) return l;
+            if (v.TryGetValue<int>(out var i)) return i;
             if (v.TryGetValue<double>(out var d)) return (long)d;
             if (v.TryGetValue<bool>(out var b)) return b ? 1 : 0;
             if (v.TryGetValue<string>(out var s))
