@@ -45,6 +45,26 @@ namespace Tests
             }
         }
 
+        /// A new character (level 0, tutorial at the first gift unless `step` says otherwise) entered into the main
+        /// scene as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
+        /// `setup` changes the character on the server's side before it enters.
+        public GameServer.Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameServer.GameActions.STEP_TAKE_FIRST_GIFT,
+            Action<GameServer.Character> setup = null)
+        {
+            StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => Player.Program.Find("Button_Login") != null, 40f), Player.Program.Screen());
+            var c = NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10, step: step);
+            setup?.Invoke(c);
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = acc;
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && Player.Program.Find("Button_ToBattle") != null, 40f), Player.Program.Screen());
+            Player.Game.Run(0.5f);
+            return c;
+        }
+
         public void Dispose() { }
     }
 }

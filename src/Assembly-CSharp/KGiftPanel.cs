@@ -142,6 +142,7 @@ public class KGiftPanel : MonoBehaviour, KSubPanelBase
         {
             return;
         }
+        mConnectPanel.Connect(NetAction.TAKE_ALL_GIFT, null, NCDCallback_TakeAll);
     }
     private void BtnCallback_GoInv(GameObject obj)
     {

@@ -77,6 +77,7 @@ namespace GameServer
             mHandlers[NetAction.DO_EXCHANGE_GIFT] = DoExchangeGift;
             mHandlers[NetAction.CHANGE_PASSWORD] = ChangePassword;
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
+            RegisterActivity();
         }
 
         /// The answer to one posted `d` field.
@@ -386,12 +387,9 @@ namespace GameServer
             ans["_rand_acc_hint_level"] = mSettings.RandAccHintLevel;
             ans["fame"] = c.Fame;
             ans["char_moneytree_time"] = 0;
-            ans["daily_ap_rec_data"] = 0;
             ans["_flag_signin"] = 0;
             ans["skill_hint_flag"] = 0;
-            var hints = new JsonArray();
-            for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(0);
-            ans["actvt_hint_num"] = hints;
+            PutActivityCounters(c, ans);
             ans["encoded_char_uid"] = c.CharUid.ToString();
             ans["_zb_data"] = new JsonArray();
         }
@@ -401,6 +399,7 @@ namespace GameServer
             var c = CharOfRequest(r);
             PutCharData(c, ans);
             PutCounters(ans);
+            PutActivityCounters(c, ans);
             PutChat(ans, DataInt(r, "_lats_global_chat_ts", 0));
         }
 
@@ -436,7 +435,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             long giftId = Json.Long(Json.Get(r.Data, "gift_id"));
-            if (giftId != FIRST_GIFT_ID) Fail("礼包不存在");
+            if (giftId != FIRST_GIFT_ID) { TakeBoxGift(c, giftId, ans); return; }
             if (c.FirstGiftTaken) Fail("礼包已领取");
             c.FirstGiftTaken = true;
             c.Money += mSettings.FirstGiftMoney;
@@ -464,7 +463,7 @@ namespace GameServer
             if (c.BuyApTime >= limit) Fail("今日购买体力次数已用完");
             int cost = BuyApGold(c.BuyApTime);
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.AP += mRes.StaticValue("CHAR_ACTION_BUY", mSettings.ApBuyAmount);
             c.BuyApTime++;
             PutCharData(c, ans);
