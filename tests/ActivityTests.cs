@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -28,6 +29,8 @@ namespace Tests
         /// What the server answers to one action of this character (as the client would post it).
         string Post(Character c, NetAction action, string data) =>
             game.Server.Actions.Handle("{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}");
+
+        int Items(Character c, int id) => game.Server.Actions.Bag(c).Where(i => i.Type == InvenType.ITEM && i.Id == id).Sum(i => i.Num);
 
         /// Presses a button even when the client shows it disabled: the server's rule is what answers.
         static void Force(string path)
@@ -151,15 +154,22 @@ namespace Tests
         public void J69_LimitedGiftIsBoughtOnceWithGold()
         {
             var c = Enter("act04", 5, 50);
+            int tonics = Items(c, 0);
             OpenActivity(9, "LimitBuyGift/Main/AwardComps/0/Button");
             Assert.Equal("三十元宝礼包", Text(ACT + "LimitBuyGift/Main/AwardComps/0/Label_Title"));
             P.Click(ACT + "LimitBuyGift/Main/AwardComps/0/Button");
             Until(() => Gold == 20);
             Assert.Equal("已购买", Text(ACT + "LimitBuyGift/Main/AwardComps/0/Button/Label"));
             Assert.Equal(1000 + 10000, c.Money);
+            Assert.Equal(tonics + 5, Items(c, 0));
             P.Click(ACT + "LimitBuyGift/Main/AwardComps/1/Button");
             Dialog("元宝不足");
             Assert.Contains("已经购买过了", Post(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":0}"));
+            // the second gift holds a piece of equipment: with no free slot nothing is bought
+            lock (game.Server.State.Lock) { c.Gold = 200; c.PackageNum = game.Server.Actions.Bag(c).Count(i => i.Slot >= 0); }
+            Assert.Contains("背包已满", Post(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":1}"));
+            Assert.Equal(200, c.Gold);
+            Assert.Equal(1, c.LimitBuyFlags);
         }
 
         [Fact]

@@ -122,25 +122,8 @@ namespace GameServer
             return 1f;
         }
 
-        /// Credits a custom award: what precedes the first '#' is its name; then "ChestType;num" or "ChestType;id;num" parts.
-        public void GiveAward(Character c, string award)
-        {
-            int hash = award.IndexOf('#');
-            foreach (var part in award.Substring(hash + 1).Split('#', StringSplitOptions.RemoveEmptyEntries))
-            {
-                var p = part.Split(';');
-                int type = int.Parse(p[0]), num = int.Parse(p[p.Length - 1]);
-                switch (type)
-                {
-                    case 0: c.Money += num; break;
-                    case 1: c.Gold += num; break;
-                    case 2: c.AP += num; break;
-                    case 20: c.Fame += num; break;
-                    case 24: c.HeroPoint += num; break;
-                    default: Console.WriteLine("GameServer: award part " + part + " is not credited (no item model yet)"); break;
-                }
-            }
-        }
+        /// An award into the character's bag and purse (a custom award's name, before its first '#', gives nothing).
+        JsonObject GiveAward(Character c, string award) => GiveAward(c, award, new List<InvenItem>());
         #endregion
 
         #region state and data
@@ -235,18 +218,17 @@ namespace GameServer
         static bool AllTaken(int flags, int count) => count <= 0 || (flags & (int)((1L << count) - 1)) == (int)((1L << count) - 1);
         static bool Bit(int flags, int i) => (flags >> i & 1) != 0;
 
-        static JsonNode Row(JsonNode arr, int index, string what)
+        static JsonNode RowAt(JsonNode arr, int index, string what)
         {
             var a = arr as JsonArray;
             if (a == null || index < 0 || index >= a.Count) Fail(what + "不存在");
             return a[index];
         }
 
-        void TakeOnce(ref int flags, int index, bool reached, string notReached)
+        static void CheckTake(int flags, int index, bool reached, string notReached)
         {
             if (Bit(flags, index)) Fail("奖励已领取");
             if (!reached) Fail(notReached);
-            flags |= 1 << index;
         }
 
         static int Hour() => LocalNow().Hour;
@@ -410,7 +392,8 @@ namespace GameServer
             var c = ActChar(r);
             int w = RecoverWindow();
             if (w < 0) Fail("现在不是领取体力的时间");
-            TakeOnce(ref c.DailyApRecFlags, w, true, "");
+            CheckTake(c.DailyApRecFlags, w, true, "");
+            c.DailyApRecFlags |= 1 << w;
             c.AP += mRes.StaticValue("ACTIVITIES_ACTION_HARVEST", 10);
             ans["daily_ap_rec_data"] = c.DailyApRecFlags;
             PutCharData(c, ans);
@@ -426,8 +409,9 @@ namespace GameServer
         {
             var c = ActChar(r);
             int i = DataInt(r, "take_type", -1);
-            var row = Row(ActData("level_up"), i, "礼包");
-            TakeOnce(ref c.LevelUpTakeFlags, i, c.Level >= Json.Int(row["level_require"]), "等级不足,还不能领取");
+            var row = RowAt(ActData("level_up"), i, "礼包");
+            CheckTake(c.LevelUpTakeFlags, i, c.Level >= Json.Int(row["level_require"]), "等级不足,还不能领取");
+            c.LevelUpTakeFlags |= 1 << i;
             c.Gold += Json.Int(row["take_gold"]);
             PutCharData(c, ans);
         }
@@ -443,10 +427,10 @@ namespace GameServer
             Character inviter;
             lock (mState.Lock) inviter = mState.CharsByUid.Values.FirstOrDefault(o => InviteCode(o) == code);
             if (inviter == null) Fail("邀请码不存在");
-            c.InviteConfirmed = true;
-            inviter.InvitedNum++;
             string award = Json.Str(ActData("invite_friend")["confirm_award"]);
             GiveAward(c, award);
+            c.InviteConfirmed = true;
+            inviter.InvitedNum++;
             ans["award_data"] = award;
             PutCharData(c, ans);
         }
@@ -455,9 +439,10 @@ namespace GameServer
         {
             var c = ActChar(r);
             int i = DataInt(r, "take_id", -1);
-            var row = Row(ActData("invite_friend")["invite_award"], i, "奖励");
-            TakeOnce(ref c.InviteTakeFlags, i, c.InvitedNum >= Json.Int(row["invite_num"]), "邀请人数不足");
+            var row = RowAt(ActData("invite_friend")["invite_award"], i, "奖励");
+            CheckTake(c.InviteTakeFlags, i, c.InvitedNum >= Json.Int(row["invite_num"]), "邀请人数不足");
             GiveAward(c, Json.Str(row["award_data"]));
+            c.InviteTakeFlags |= 1 << i;
             ans["take_flag"] = c.InviteTakeFlags;
             PutCharData(c, ans);
         }
@@ -497,12 +482,13 @@ namespace GameServer
             var c = ActChar(r);
             var data = ActData("signin");
             int i = DataInt(r, "take_id", -1);
-            string key = Json.Str(Row(data["custom_data_key"], i, "奖励"));
+            string key = Json.Str(RowAt(data["custom_data_key"], i, "奖励"));
             int signed = Enumerable.Range(0, 31).Count(d => Bit(c.SigninFlags, d));
             var now = LocalNow();
-            int need = i < 4 ? Json.Int(Row(data["award_count"], i, "奖励")) : DateTime.DaysInMonth(now.Year, now.Month);
-            TakeOnce(ref c.SigninTakeFlags, i, signed >= need, "签到天数不足");
+            int need = i < 4 ? Json.Int(RowAt(data["award_count"], i, "奖励")) : DateTime.DaysInMonth(now.Year, now.Month);
+            CheckTake(c.SigninTakeFlags, i, signed >= need, "签到天数不足");
             GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][key]["award"]));
+            c.SigninTakeFlags |= 1 << i;
             ans["signin_take_data"] = c.SigninTakeFlags;
             PutCharData(c, ans);
         }
@@ -523,7 +509,7 @@ namespace GameServer
             if (c.LaoHuJiTimes >= costs.Count) Fail("今天的次数已经用完了");
             int cost = Json.Int(costs[c.LaoHuJiTimes]);
             if (c.Gold < cost) Fail("元宝不足");
-            var range = Row(data["get_gold"], c.LaoHuJiTimes, "次数");
+            var range = RowAt(data["get_gold"], c.LaoHuJiTimes, "次数");
             int got = Random.Shared.Next(Json.Int(range[0]), Json.Int(range[1]) + 1);
             SpendGold(c, cost);
             c.Gold += got;
@@ -536,9 +522,10 @@ namespace GameServer
         void TierTake(Character c, int id, int i, string valueKey, int value, ref int flags, JsonObject ans)
         {
             if (!ActivityOpen(c, id)) Fail("活动已结束");
-            var row = Row(ActData(sActivityKeys[id])["awards"], i, "奖励");
-            TakeOnce(ref flags, i, value >= Json.Int(row[valueKey]), "还未达到领取条件");
+            var row = RowAt(ActData(sActivityKeys[id])["awards"], i, "奖励");
+            CheckTake(flags, i, value >= Json.Int(row[valueKey]), "还未达到领取条件");
             GiveAward(c, Json.Str(row["award_data"]));
+            flags |= 1 << i;
             ans["take_flag"] = flags;
             PutCharData(c, ans);
         }
@@ -583,9 +570,10 @@ namespace GameServer
         {
             var c = ActChar(r);
             int i = DataInt(r, "id", -1);
-            var row = Row(ActData("grow_plan")["grow_plan_data"], i, "奖励");
+            var row = RowAt(ActData("grow_plan")["grow_plan_data"], i, "奖励");
             if (!c.GrowPlanBought) Fail("还没有购买成长计划");
-            TakeOnce(ref c.GrowPlanTakeFlags, i, c.Level >= Json.Int(row["level_require"]), "等级不足,还不能领取");
+            CheckTake(c.GrowPlanTakeFlags, i, c.Level >= Json.Int(row["level_require"]), "等级不足,还不能领取");
+            c.GrowPlanTakeFlags |= 1 << i;
             c.Gold += Json.Int(row["take_gold"]);
             ans["take_flag"] = c.GrowPlanTakeFlags;
             PutCharData(c, ans);
@@ -616,9 +604,9 @@ namespace GameServer
             if (Bit(c.LimitBuyFlags, i)) Fail("已经购买过了");
             int cost = Json.Int(ActData("limit_buy_gift")["cost_gold_" + (i + 1)]);
             if (c.Gold < cost) Fail("元宝不足");
+            GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][i == 0 ? "HAPPY_BUY_GIFT30" : "HAPPY_BUY_GIFT100"]["award"]));
             SpendGold(c, cost);
             c.LimitBuyFlags |= 1 << i;
-            GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][i == 0 ? "HAPPY_BUY_GIFT30" : "HAPPY_BUY_GIFT100"]["award"]));
             ans["buy_data"] = c.LimitBuyFlags;
             PutCharData(c, ans);
         }
@@ -639,10 +627,9 @@ namespace GameServer
         {
             var g = c.Gifts.FirstOrDefault(x => x.Id == giftId);
             if (g == null) Fail("礼包不存在");
+            ans["contains"] = GiveAward(c, g.Data);
             c.Gifts.Remove(g);
-            GiveAward(c, g.Data);
             ans["taked_id"] = g.Id;
-            ans["contains"] = new JsonObject();
             PutCharData(c, ans);
         }
 
@@ -650,7 +637,7 @@ namespace GameServer
         {
             var c = ActChar(r);
             if (c.Gifts.Count == 0) Fail("没有可以领取的礼包");
-            foreach (var g in c.Gifts) GiveAward(c, g.Data);
+            GiveAward(c, string.Join("#", c.Gifts.Select(g => g.Data)));
             ans["taked_num"] = c.Gifts.Count;
             c.Gifts.Clear();
             PutCharData(c, ans);
@@ -683,8 +670,8 @@ namespace GameServer
             if (type < 0 || type >= rows.Count) Fail("成就不存在");
             if (rows[type].taken) Fail("奖励已领取");
             if (rows[type].cnt < rows[type].max) Fail("成就还未达成");
-            c.AchievementsTaken.Add(type);
             GiveAward(c, Json.Str(DataTable("achievement_data")[type]["award_data"]));
+            c.AchievementsTaken.Add(type);
             ans["type_id"] = type;
             PutCharData(c, ans);
         }
@@ -744,8 +731,9 @@ namespace GameServer
             int i = DataInt(r, "type", -1);
             if (i < 0 || i >= 4) Fail("宝箱不存在");
             int need = Json.Int(ActData("daily_quest_chest_point")[i]);
-            TakeOnce(ref c.QuestChestFlags, i, QuestPoint(c, out _) >= need, "积分不足");
-            GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][sChestGiftKeys[i]]["award"]));
+            CheckTake(c.QuestChestFlags, i, QuestPoint(c, out _) >= need, "积分不足");
+            ans["contains"] = GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][sChestGiftKeys[i]]["award"]));
+            c.QuestChestFlags |= 1 << i;
             ans["take_flag"] = c.QuestChestFlags;
             PutCharData(c, ans);
         }
@@ -754,11 +742,10 @@ namespace GameServer
         {
             var c = ActChar(r);
             int i = DataInt(r, "take_id", -1);
-            var row = Row(DataTable("day_30_gift_data"), i, "礼包");
-            int flags = c.Day30GiftFlag;
-            TakeOnce(ref flags, i, i < c.Day30GiftDays, "还未到领取的日子");
-            c.Day30GiftFlag = flags;
+            var row = RowAt(DataTable("day_30_gift_data"), i, "礼包");
+            CheckTake(c.Day30GiftFlag, i, i < c.Day30GiftDays, "还未到领取的日子");
             GiveAward(c, Json.Str(row["award"]));
+            c.Day30GiftFlag |= 1 << i;
             PutCharData(c, ans);
         }
         #endregion
