@@ -102,6 +102,19 @@ namespace GameServer
             c.QuestCounts[questType] = (c.QuestCounts.TryGetValue(questType, out int v) ? v : 0) + n;
         }
 
+        /// KDailyPanel.QuestType that a finished battle counts for (stages and the tower only when won).
+        static readonly Dictionary<BattleType, int> sBattleQuests = new Dictionary<BattleType, int>
+        {
+            [BattleType.MISSION] = 0, [BattleType.ARENA] = 1, [BattleType.ARENA_REVENGE] = 1, [BattleType.MINE_ROB] = 3, [BattleType.NEW_MINE_ROB] = 3,
+            [BattleType.TRAINING] = 5, [BattleType.PURGATORY] = 6, [BattleType.ELITE] = 12, [BattleType.TREASURE_CLIP_ROB] = 14,
+            [BattleType.ACBATTLE] = 15, [BattleType.COUNTRY_TOWN] = 16,
+        };
+
+        void CountBattleQuest(Character c, BattleType type, bool win)
+        {
+            if (sBattleQuests.TryGetValue(type, out int quest) && (win || (quest != 0 && quest != 6 && quest != 12))) CountDailyQuest(c, quest);
+        }
+
         /// The progress of an achievement (KAchievementPanel.USER_ACHIVEMENT) reached so far; it never goes back.
         public void NoteAchievement(Character c, int type, int count)
         {

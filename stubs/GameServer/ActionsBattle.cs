@@ -83,6 +83,7 @@ namespace GameServer
             var result = new JsonObject { ["is_win"] = win ? 1 : 0, ["old_level"] = c.Level, ["old_exp"] = c.Exp };
             if (win) AddExp(c, result, BeatenEnemyExp(b.Op));
             if (mBattleResults.TryGetValue(b.Type, out var hook)) hook(r, c, b, result);
+            CountBattleQuest(c, b.Type, win);
             ans["result_data"] = result;
             PutCharData(c, ans);
         }
