@@ -51,7 +51,8 @@ namespace Tests
         Character Enter(string acc, int level, int gold, Action<Character> setup = null)
         {
             var c = game.EnterMainScene(acc, level, gold, 160, setup);
-            if (level > 0) P.Click("UI Root/MainScene/Panels/SigninAndNotice/Button_Close");
+            const string NOTICES = "UI Root/MainScene/Panels/SigninAndNotice/Button_NoticeClose";
+            if (P.Find(NOTICES) != null) P.Click(NOTICES);
             return c;
         }
 
@@ -122,12 +123,12 @@ namespace Tests
             Assert.Equal(1 << today | 1, c.SigninFlags);
             Assert.True(On(ACT + "Signin/Award_2/Button_Take"));
             P.Click(ACT + "Signin/Award_2/Button_Take");
-            Assert.Equal("签到2天礼包", Text(ACT + "Signin/ChestDetail/anchor/Objs/Label_Name"));
-            P.Click(ACT + "Signin/ChestDetail/anchor/Objs/Button_Take");
+            Assert.Equal("签到2天礼包", Text(ACT + "Signin/ChestDetailPanel/anchor/Objs/Label_Name"));
+            P.Click(ACT + "Signin/ChestDetailPanel/anchor/Objs/Button_Take");
             Until(() => Text(ACT + "Signin/Award_2/Button_Take/Label") == "已领取");
             Assert.Equal(2000, c.Money);
             Force(ACT + "Signin/Award_5/Button_Take");
-            Assert.Null(P.Find(ACT + "Signin/ChestDetail/anchor/Objs/Button_Take"));
+            Assert.Null(P.Find(ACT + "Signin/ChestDetailPanel/anchor/Objs/Button_Take"));
             Assert.Contains("签到天数不足", Post(c, NetAction.ACTIVITY_SIGNIN_TAKE, "{\"take_id\":1}"));
         }
 
@@ -210,7 +211,7 @@ namespace Tests
             Dialog("VIP2才能购买成长计划");
             Assert.False(c.GrowPlanBought);
             // a charge that the billing did credit (issue 19's) counts from then on
-            lock (game.Server.State.Lock) c.ChargeTotal += 60;
+            lock (game.Server.State.Lock) c.ChargeTotal += 100000;
             Assert.Contains("\"take_flag\":1", Post(c, NetAction.ACTIVITY_GOLD_CHARGE_TAKE, "{\"id\":0}"));
             Assert.Contains("\"self_rank\":1", Post(c, NetAction.ACTIVITY_GET_CHARGE_RANK_DATA, "{}"));
         }
@@ -275,7 +276,7 @@ namespace Tests
             Until(() => P.Find(GIFT + "List/Grid/GiftRow(Clone)/TakeButton") != null);
             Assert.Equal("开服礼包", Text(GIFT + "List/Grid/GiftRow(Clone)/Label"));
             P.Click(GIFT + "List/Grid/GiftRow(Clone)/TakeButton");
-            const string DETAIL = "UI Root/MainScene/Modules/Panel_Gift(Clone)/ChestDetail/anchor/Objs/";
+            const string DETAIL = "UI Root/MainScene/Modules/Panel_Gift(Clone)/ChestDetailPanel/anchor/Objs/";
             Assert.Equal("开服礼包", Text(DETAIL + "Label_Name"));
             P.Click(DETAIL + "Button_Take");
             Until(() => Gold == 20);

@@ -135,8 +135,6 @@ namespace GameServer
             return 1f;
         }
 
-        /// An award into the character's bag and purse (a custom award's name, before its first '#', gives nothing).
-        JsonObject GiveAward(Character c, string award) => GiveAward(c, award, new List<InvenItem>());
         #endregion
 
         #region state and data
@@ -229,7 +227,6 @@ namespace GameServer
         }
 
         static bool AllTaken(int flags, int count) => count <= 0 || (flags & (int)((1L << count) - 1)) == (int)((1L << count) - 1);
-        static bool Bit(int flags, int i) => (flags >> i & 1) != 0;
 
         static JsonNode RowAt(JsonNode arr, int index, string what)
         {
@@ -441,7 +438,7 @@ namespace GameServer
             lock (mState.Lock) inviter = mState.CharsByUid.Values.FirstOrDefault(o => InviteCode(o) == code);
             if (inviter == null) Fail("邀请码不存在");
             string award = Json.Str(ActData("invite_friend")["confirm_award"]);
-            GiveAward(c, award);
+            GiveCustomAward(c, award);
             c.InviteConfirmed = true;
             inviter.InvitedNum++;
             ans["award_data"] = award;
@@ -454,7 +451,7 @@ namespace GameServer
             int i = DataInt(r, "take_id", -1);
             var row = RowAt(ActData("invite_friend")["invite_award"], i, "奖励");
             CheckTake(c.InviteTakeFlags, i, c.InvitedNum >= Json.Int(row["invite_num"]), "邀请人数不足");
-            GiveAward(c, Json.Str(row["award_data"]));
+            GiveCustomAward(c, Json.Str(row["award_data"]));
             c.InviteTakeFlags |= 1 << i;
             ans["take_flag"] = c.InviteTakeFlags;
             PutCharData(c, ans);
@@ -500,7 +497,7 @@ namespace GameServer
             var now = LocalNow();
             int need = i < 4 ? Json.Int(RowAt(data["award_count"], i, "奖励")) : DateTime.DaysInMonth(now.Year, now.Month);
             CheckTake(c.SigninTakeFlags, i, signed >= need, "签到天数不足");
-            GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][key]["award"]));
+            GiveCustomAward(c, CustomGiftAward(key));
             c.SigninTakeFlags |= 1 << i;
             ans["signin_take_data"] = c.SigninTakeFlags;
             PutCharData(c, ans);
@@ -537,7 +534,7 @@ namespace GameServer
             if (!ActivityOpen(c, id)) Fail("活动已结束");
             var row = RowAt(ActData(sActivityKeys[id])["awards"], i, "奖励");
             CheckTake(flags, i, value >= Json.Int(row[valueKey]), "还未达到领取条件");
-            GiveAward(c, Json.Str(row["award_data"]));
+            GiveCustomAward(c, Json.Str(row["award_data"]));
             flags |= 1 << i;
             ans["take_flag"] = flags;
             PutCharData(c, ans);
@@ -617,7 +614,7 @@ namespace GameServer
             if (Bit(c.LimitBuyFlags, i)) Fail("已经购买过了");
             int cost = Json.Int(ActData("limit_buy_gift")["cost_gold_" + (i + 1)]);
             if (c.Gold < cost) Fail("元宝不足");
-            GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][i == 0 ? "HAPPY_BUY_GIFT30" : "HAPPY_BUY_GIFT100"]["award"]));
+            GiveCustomAward(c, CustomGiftAward(i == 0 ? "HAPPY_BUY_GIFT30" : "HAPPY_BUY_GIFT100"));
             SpendGold(c, cost);
             c.LimitBuyFlags |= 1 << i;
             ans["buy_data"] = c.LimitBuyFlags;
@@ -640,7 +637,7 @@ namespace GameServer
         {
             var g = c.Gifts.FirstOrDefault(x => x.Id == giftId);
             if (g == null) Fail("礼包不存在");
-            ans["contains"] = GiveAward(c, g.Data);
+            GiveCustomAward(c, g.Data);
             c.Gifts.Remove(g);
             ans["taked_id"] = g.Id;
             PutCharData(c, ans);
@@ -650,7 +647,7 @@ namespace GameServer
         {
             var c = ActChar(r);
             if (c.Gifts.Count == 0) Fail("没有可以领取的礼包");
-            GiveAward(c, string.Join("#", c.Gifts.Select(g => g.Data)));
+            GiveCustomAward(c, string.Join("#", c.Gifts.Select(g => g.Data)));
             ans["taked_num"] = c.Gifts.Count;
             c.Gifts.Clear();
             PutCharData(c, ans);
@@ -683,7 +680,7 @@ namespace GameServer
             if (type < 0 || type >= rows.Count) Fail("成就不存在");
             if (rows[type].taken) Fail("奖励已领取");
             if (rows[type].cnt < rows[type].max) Fail("成就还未达成");
-            GiveAward(c, Json.Str(DataTable("achievement_data")[type]["award_data"]));
+            GiveCustomAward(c, Json.Str(DataTable("achievement_data")[type]["award_data"]));
             c.AchievementsTaken.Add(type);
             ans["type_id"] = type;
             PutCharData(c, ans);
@@ -732,7 +729,7 @@ namespace GameServer
             for (int i = 0; i < 4; i++)
             {
                 ans[sChestPointKeys[i]] = Json.Int(pts[i]);
-                awards.Add(Json.Str(mRes.DataAll()["custom_gift_data"][sChestGiftKeys[i]]["award"]));
+                awards.Add(CustomGiftAward(sChestGiftKeys[i]));
             }
             ans["award_data_arr"] = awards;
             ans["take_flag"] = c.QuestChestFlags;
@@ -745,7 +742,7 @@ namespace GameServer
             if (i < 0 || i >= 4) Fail("宝箱不存在");
             int need = Json.Int(ActData("daily_quest_chest_point")[i]);
             CheckTake(c.QuestChestFlags, i, QuestPoint(c, out _) >= need, "积分不足");
-            ans["contains"] = GiveAward(c, Json.Str(mRes.DataAll()["custom_gift_data"][sChestGiftKeys[i]]["award"]));
+            GiveCustomAward(c, CustomGiftAward(sChestGiftKeys[i]));
             c.QuestChestFlags |= 1 << i;
             ans["take_flag"] = c.QuestChestFlags;
             PutCharData(c, ans);
@@ -757,7 +754,7 @@ namespace GameServer
             int i = DataInt(r, "take_id", -1);
             var row = RowAt(DataTable("day_30_gift_data"), i, "礼包");
             CheckTake(c.Day30GiftFlag, i, i < c.Day30GiftDays, "还未到领取的日子");
-            GiveAward(c, Json.Str(row["award"]));
+            GiveCustomAward(c, Json.Str(row["award"]));
             c.Day30GiftFlag |= 1 << i;
             PutCharData(c, ans);
         }
