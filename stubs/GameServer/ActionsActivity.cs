@@ -256,7 +256,7 @@ namespace GameServer
         void PutActivityCounters(Character c, JsonObject ans)
         {
             ResetActivityState(c);
-            PutCharData(c, ans);
+            ans["day_30_gift_days"] = c.Day30GiftDays;
             var hints = new JsonArray();
             for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(i < sActivityKeys.Length && ActivityOpen(c, i) ? ActivityHint(c, i) : 0);
             ans["actvt_hint_num"] = hints;

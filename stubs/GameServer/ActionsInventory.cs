@@ -201,7 +201,7 @@ namespace GameServer
             string[] costs = { "PACKAGE_FIRST_COST", "PACKAGE_SECONED_COST", "PACKAGE_THREE_COST", "PACKAGE_FOUR_COST", "PACKAGE_FIVE_COST" };
             int cost = Static(costs[Math.Clamp((c.PackageNum - Static("PACKAGE_INIT_NUM")) / page, 0, 4)]);
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.PackageNum += page;
             PutCharData(c, ans);
         }
@@ -408,7 +408,7 @@ namespace GameServer
             PutHeroPointShop(c, ans);
             int cost = Static("SOUL_FLASH_COST_GOLD") + Static("SOUL_FLASH_INCRE_GOLD") * c.HeroPointRefreshNum;
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.HeroPointRefreshNum++;
             DrawHeroPointGoods(c);
             PutHeroPointShop(c, ans);
