@@ -50,7 +50,9 @@ namespace Tests
 
         Character Enter(string acc, int level, int gold, Action<Character> setup = null)
         {
-            var c = game.EnterMainScene(acc, level, gold, 160, setup);
+            var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10);
+            setup?.Invoke(c);
+            game.EnterMainScene(c);
             const string NOTICES = "UI Root/MainScene/Panels/SigninAndNotice/Button_NoticeClose";
             if (P.Find(NOTICES) != null) P.Click(NOTICES);
             return c;

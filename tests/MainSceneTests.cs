@@ -17,7 +17,14 @@ namespace Tests
         static string Screen() => P.Screen();
         static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
 
-        Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameActions.STEP_TAKE_FIRST_GIFT) => game.EnterMainScene(acc, level, gold, step);
+        /// A new character (level 0, tutorial at the first gift unless `step` says otherwise) entered into the main
+        /// scene as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
+        Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameActions.STEP_TAKE_FIRST_GIFT)
+        {
+            var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10, step: step);
+            game.EnterMainScene(c);
+            return c;
+        }
 
         [Fact]
         public void J18_FirstGiftButtonTakesTheGiftOnce()

@@ -80,6 +80,7 @@ namespace GameServer
             RegisterBattle();
             RegisterCharge();
             RegisterSignin();
+            RegisterSocial();
             RegisterActivity();
         }
 
@@ -257,12 +258,11 @@ namespace GameServer
             ans["msg_arr"] = arr;
         }
 
-        static void PutCounters(JsonObject ans)
+        void PutCounters(Character c, JsonObject ans)
         {
-            ans["_frd_request_num"] = 0;
-            ans["_acvm_num"] = 0;
-            ans["_gift_num"] = 0;
-            ans["_cnt_mailbox"] = 0;
+            ans["_frd_request_num"] = FriendRequestNum(c);
+            ans["_cnt_mailbox"] = UnreadMailNum(c);
+            PutActivityCounters(c, ans);
         }
         #endregion
 
@@ -386,7 +386,7 @@ namespace GameServer
             var a = mState.FindAccount(c.Uid);
             if (DataHas(r, "record_login_server") && a != null) a.RecentServer = DataInt(r, "record_login_server", c.ServerIndex);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutNotices(ans, 0, (int)ServerState.Now() - BRAG_SHOW_SECONDS);
             PutChat(ans, 0);
             ans["um_rmb_num"] = 0;
@@ -396,7 +396,6 @@ namespace GameServer
             ans["char_moneytree_time"] = 0;
             PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;
-            PutActivityCounters(c, ans);
             ans["encoded_char_uid"] = c.CharUid.ToString();
             ans["_monthly_card_take"] = MonthAllowTake(c);
         }
@@ -405,9 +404,8 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             PutCharData(c, ans);
-            PutCounters(ans);
+            PutCounters(c, ans);
             PutNotices(ans, DataInt(r, "_ntc_ts", 0), DataInt(r, "_zb_ts", 0));
-            PutActivityCounters(c, ans);
             PutChat(ans, DataInt(r, "_lats_global_chat_ts", 0));
         }
 
