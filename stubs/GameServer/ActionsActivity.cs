@@ -91,6 +91,7 @@ namespace GameServer
         /// Spends gold, counted by the gold-consume activity while it runs.
         public void SpendGold(Character c, int gold)
         {
+            ResetActivityState(c);
             c.Gold -= gold;
             if (ActivityOpen(c, 5)) c.GoldConsumed += gold;
         }
@@ -182,7 +183,7 @@ namespace GameServer
                 var items = (JsonArray)ddc["items"];
                 for (int i = 0; i < items.Count; i++)
                 {
-                    if ((c.DayDayChargeSent >> i & 1) != 0 || c.ChargeDays.Count < Json.Int(items[i]["charge_days"])) continue;
+                    if (Bit(c.DayDayChargeSent, i) || c.ChargeDays.Count < Json.Int(items[i]["charge_days"])) continue;
                     c.DayDayChargeSent |= 1 << i;
                     SendGift(c, Json.Str(items[i]["gift_name"]), Json.Int(items[i]["icon_id"]), Json.Str(items[i]["gift"]));
                 }
@@ -241,12 +242,10 @@ namespace GameServer
             if (!reached) Fail(notReached);
         }
 
-        static int Hour() => LocalNow().Hour;
-
         /// KActivity_SubPanel_RecoverAP: 12:00-13:59 is the first window, 18:00-19:59 the second; -1 outside.
         static int RecoverWindow()
         {
-            int h = Hour();
+            int h = LocalNow().Hour;
             return h >= 12 && h <= 13 ? 0 : h >= 18 && h <= 19 ? 1 : -1;
         }
         #endregion
