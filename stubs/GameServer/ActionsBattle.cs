@@ -86,6 +86,7 @@ namespace GameServer
             // a type of its own area's gives its own rewards, else a win gives exp for the heroes beaten
             if (mBattleResults.TryGetValue(b.Type, out var hook)) hook(r, c, b, result);
             else if (win) AddExp(c, result, BeatenExp(b.Op));
+            CountBattleQuest(c, b.Type, win);
             ans["result_data"] = result;
             PutCharData(c, ans);
         }

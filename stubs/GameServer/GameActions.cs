@@ -81,6 +81,7 @@ namespace GameServer
             RegisterCharge();
             RegisterSignin();
             RegisterSocial();
+            RegisterActivity();
         }
 
         /// The answer to one posted `d` field.
@@ -260,9 +261,8 @@ namespace GameServer
         void PutCounters(Character c, JsonObject ans)
         {
             ans["_frd_request_num"] = FriendRequestNum(c);
-            ans["_acvm_num"] = 0;
-            ans["_gift_num"] = 0;
             ans["_cnt_mailbox"] = UnreadMailNum(c);
+            PutActivityCounters(c, ans);
         }
         #endregion
 
@@ -394,12 +394,8 @@ namespace GameServer
             ans["_rand_acc_hint_level"] = mSettings.RandAccHintLevel;
             ans["fame"] = c.Fame;
             ans["char_moneytree_time"] = 0;
-            ans["daily_ap_rec_data"] = 0;
             PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;
-            var hints = new JsonArray();
-            for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(0);
-            ans["actvt_hint_num"] = hints;
             ans["encoded_char_uid"] = c.CharUid.ToString();
             ans["_monthly_card_take"] = MonthAllowTake(c);
         }
@@ -434,7 +430,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             long giftId = Json.Long(Json.Get(r.Data, "gift_id"));
-            if (giftId != FIRST_GIFT_ID) Fail("礼包不存在");
+            if (giftId != FIRST_GIFT_ID) { TakeBoxGift(c, giftId, ans); return; }
             if (c.FirstGiftTaken) Fail("礼包已领取");
             c.FirstGiftTaken = true;
             c.Money += mSettings.FirstGiftMoney;
@@ -461,7 +457,7 @@ namespace GameServer
             if (c.BuyApTime >= limit) Fail("今日购买体力次数已用完");
             int cost = BuyApGold(c.BuyApTime);
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.AP += mRes.StaticValue("CHAR_ACTION_BUY", mSettings.ApBuyAmount);
             c.BuyApTime++;
             PutCharData(c, ans);
