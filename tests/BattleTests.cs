@@ -169,9 +169,9 @@ namespace Tests
             Assert.Contains("战斗已失效", Text("UI Root/ConnectPanel/MessageDialog/TextAreaLabel"));
             Assert.Equal(10, me.Exp);
             P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");
-            // OK goes back where a friend's fight came from: the main scene
+            // OK goes back where a friend's fight came from: the friend list in the main scene
             P.Click(RESULT + "Button_OK");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 30f), Screen());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("UI Root/MainScene/Modules/Panel_Friends(Clone)/Anchor/Main/Title/Label") != null, 30f), Screen());
 
             // a loss: no exp, and the hints of how to get stronger
             var strong = game.NewAccountWithChar("bat40op2", "bat40op2", level: 40);

@@ -367,6 +367,7 @@ namespace Tests
             // EndBattle of a friend fight comes back to the friend list
             Assert.NotNull(P.Find(FRIENDS + "/Anchor/Main/FriendList/Grid/0/Label_Name"));
             var mail = Assert.Single(b.Mails, m => m.Kind == GameActions.KIND_REPLAY);
+            Assert.Equal(winner == SKBattleMain.WINNER_SELF ? "soc_a10与你切磋，你输了。" : "soc_a10与你切磋，你赢了。", mail.Message);
 
             Enter(b);
             Click("Button_MailBox");

@@ -64,7 +64,6 @@ namespace GameServer
             mHandlers[NetAction.SEND_EMAIL_TO_GM] = SendEmailToGm;
             mHandlers[NetAction.GAME_EQUIP_VIEW_OPEN] = EquipViewOpen;
             mHandlers[NetAction.GET_NET_FRIEND_CHAR_INFO] = GetNetFriendCharInfo;
-            mBattleStarts[BattleType.FRIEND] = FriendBattleStart;
             mBattleResults[BattleType.FRIEND] = FriendBattleResult;
             mBattleStarts[BattleType.REPLAY] = ReplayStart;
             if (!string.IsNullOrEmpty(mSettings.GmGreeting) && mState.GlobalChat.Count == 0)
@@ -240,21 +239,17 @@ namespace GameServer
         }
         #endregion
 
-        #region fighting a friend, replays (J78, J79)
-        void FriendBattleStart(Request r, Character c, Battle b)
-        {
-            var op = OpChar(r);
-            if (RelationOf(c, op.CharUid) != IS_FRIEND) Fail("对方不是你的好友");
-            b.Op = CharTeam(op);
-        }
-
-        /// The fight is kept as a replay and the friend gets a mail to watch it.
+        #region a friend's fight kept for replays (J78, J79)
+        /// A win gives exp for the heroes beaten, as other fights do; the fight is kept as a replay and the friend
+        /// gets a mail to watch it.
         void FriendBattleResult(Request r, Character c, Battle b, JsonObject result)
         {
+            bool win = DataInt(r, "is_win") == 1;
+            if (win) AddExp(c, result, BeatenExp(b.Op));
             var op = mState.FindChar(Json.Long(Json.Get(b.Request, "op_uid")));
             int id = KeepReplay(b, result);
             if (op != null)
-                AddMail(op, MAIL_SYSTEM, KIND_REPLAY, c.NickName + (Json.Int(result["is_win"]) == 1 ? "与你切磋，你输了。" : "与你切磋，你赢了。"), c.CharUid, c.NickName, id.ToString());
+                AddMail(op, MAIL_SYSTEM, KIND_REPLAY, c.NickName + (win ? "与你切磋，你输了。" : "与你切磋，你赢了。"), c.CharUid, c.NickName, id.ToString());
         }
 
         /// Keeps a fought battle for replays; its rp_id.
