@@ -1,5 +1,6 @@
 // The player: starts the game at its first scene and takes typed commands for what a finger would do.
-//   click <path>          tap the object (NGUI's camera sends it press and click), then half a second passes
+//   click <path>          tap the object (NGUI's camera sends it press and click), then half a second passes;
+//                         <path>#n is the n-th object of that path
 //   type <path> <text>    type text into the UIInput at path
 //   screen                print the active widgets as the screen shows them
 //   wait <seconds>        let the game run
@@ -121,14 +122,20 @@ namespace Player
             input.text = text;
         }
 
-        /// An active object by its full path from a root, or by its name alone when that name is unique on screen.
+        /// An active object by its full path from a root, or by its name alone when that name is unique on screen;
+        /// `path#n` is the n-th of the objects with that path (copies of one prefab share their names).
         public static GameObject Find(string path)
         {
+            var nth = System.Text.RegularExpressions.Regex.Match(path, @"^(.+)#(\d+)$");
+            int n = nth.Success ? int.Parse(nth.Groups[2].Value) : 1;
+            if (nth.Success) path = nth.Groups[1].Value;
             var found = new List<(GameObject go, string path)>();
             foreach (var root in Engine.RootObjects())
                 Walk(root.transform, root.name, (go, p) => { if (p == path || go.name == path) found.Add((go, p)); });
-            foreach (var f in found) if (f.path == path) return f.go;
-            return found.Count == 1 ? found[0].go : null;
+            var exact = found.FindAll(f => f.path == path);
+            if (exact.Count > 0) found = exact;
+            else if (found.Count != 1 && !nth.Success) return null;
+            return n <= found.Count ? found[n - 1].go : null;
         }
 
         public static string Screen()

@@ -80,6 +80,7 @@ namespace GameServer
             RegisterBattle();
             RegisterCharge();
             RegisterSignin();
+            RegisterShop();
         }
 
         /// The answer to one posted `d` field.
@@ -392,7 +393,8 @@ namespace GameServer
             ans["um_gold_num"] = 0;
             ans["_rand_acc_hint_level"] = mSettings.RandAccHintLevel;
             ans["fame"] = c.Fame;
-            ans["char_moneytree_time"] = 0;
+            ans["char_moneytree_time"] = MoneyTreeToday(c);
+            ans["_allow_free_lottery"] = FreeLotteryReady(c) ? 1 : 0;
             ans["daily_ap_rec_data"] = 0;
             PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;

@@ -1,0 +1,264 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using P = Player.Program;
+
+namespace Tests
+{
+    /// Area 17: black market (J61), item store (J62), money tree (J63), lottery and the hero-point exchange (J64).
+    public class ShopTests : IClassFixture<GameFixture>
+    {
+        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
+        const string DIALOG = "UI Root/ConnectPanel/MessageDialog/TextAreaLabel";
+        const string PAY_OK = "UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton";
+        const string MARKET = "UI Root/MainScene/Modules/Panel_BlackMarket(Clone)";
+        const string STORE = "UI Root/MainScene/Modules/Panel_ItemStore(Clone)/Anchor/offset/CenterObjs";
+        const string LOTTERY = "UI Root/MainScene/Modules/Panel_Lottery(Clone)";
+        const string TREE = "UI Root/MainScene/Panels/MoneyTree/Anchor";
+        readonly GameFixture game;
+        public ShopTests(GameFixture game) { this.game = game; }
+
+        static string Screen() => P.Screen();
+        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
+        static void Until(System.Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), Screen());
+
+        /// A character past the level gates in the main scene, as KLoginManager enters it.
+        Character EnterMainScene(string acc, int gold, int money = 1000)
+        {
+            game.StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            var c = game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
+            c.Money = money;
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = acc;
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            Player.Game.Run(0.5f);
+            KPayConfirmPanel.sCleanAllPayconfirm();  // other tests tick "don't ask again"
+            return c;
+        }
+
+        /// A character on the server only, for the rules.
+        Character NewChar(string acc, int gold = 50) => game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
+
+        /// One action as the client posts it; the answer.
+        JsonObject Post(Character c, NetAction action, string data = "{}")
+        {
+            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
+            return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
+        }
+
+        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
+
+        InvenItem BagItem(Character c, int type, int id) => game.Server.Actions.Bag(c).FirstOrDefault(i => i.Slot >= 0 && i.Type == type && i.Id == id);
+
+        [Fact]
+        public void J61_BlackMarketSellsEquipmentWithWordsAndItemsIntoTheBag()
+        {
+            var c = EnterMainScene("shop01", gold: 100, money: 5000);
+            P.Click("Building_BlackMarket");
+            Until(() => P.Find(MARKET + "/Anchor/Layer_0/CenterObjs/Grids/Grid2") != null);
+            int equip = c.MarketEquip[2];
+            P.Click("Grid2");
+            Assert.Equal(KMulLanguage.sGetEquipName(equip), Text(MARKET + "/Anchor/Layer_0/CenterObjs/InfoComps/NameFrame/Label_Name"));
+            P.Click("Button_Buy");
+            Until(() => P.Find(MARKET + "/EquipDescPopMenu") != null);
+            Assert.Equal(-1, c.MarketEquip[2]);
+            var bought = game.Server.Actions.FindBagItem(c, KBlackMarketPanelSlot());
+            Assert.Equal(equip, bought.Id);
+            int words = bought.Data.Split('#')[0].Split(';').Length;
+            Assert.Equal(words, Text(MARKET + "/EquipDescPopMenu/Label_Detail").Split('\n').Count(l => l.Contains("(")));
+            int buy = KGameData.sJSData_EquipInfo[equip]["buy_price"].toInt(), sell = KGameData.sJSData_EquipInfo[equip]["sell_price"].toInt();
+            Assert.Equal(5000 - buy, c.Money);
+            // the card sells it back at once
+            P.Click("Button_Sell");
+            if (P.Find(DIALOG) != null) P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");  // a purple one asks first
+            Until(() => ValvaVio_Caches.sCharData.mMoney == 5000 - buy + sell);
+            Assert.Equal("出售成功，获得" + sell + "银两。", Text(TOAST));
+            Assert.Null(game.Server.Actions.FindBagItem(c, bought.Slot));
+
+            // an item, for gold or money as its row says
+            P.Click("Button_Tag_Item");
+            var item = c.MarketItem[0].Split(':').Select(int.Parse).ToArray();
+            P.Click("Grid0");
+            P.Click("Button_Buy");
+            Until(() => P.Find(TOAST) != null && Text(TOAST) == "物品已放入行囊。");
+            Assert.NotNull(BagItem(c, item[0], item[1]));
+            Assert.True(c.Gold < 100 || c.Money < 5000 - buy + sell);
+        }
+
+        int KBlackMarketPanelSlot() => ((KBlackMarketPanel)Object.FindObjectOfType(typeof(KBlackMarketPanel))).mBuyNewEquipSlotID;
+
+        [Fact]
+        public void J62_ItemStoreBuysAQuantityForGoldAndAnItemForMoney()
+        {
+            var c = EnterMainScene("shop02", gold: 100);
+            int pills = BagItem(c, InvenType.ITEM, 0).Num, stones = BagItem(c, InvenType.ITEM, 1).Num;
+            P.Click("Button_ItemStore");
+            Until(() => P.Find(STORE + "/Label_ItemName") != null);
+            Assert.Equal("体力丹", Text(STORE + "/Label_ItemName"));
+            P.Click("Button_Increase");
+            P.Click("Button_Increase");
+            Assert.Equal("60", Text(STORE + "/BuyComps/Label_Price"));
+            P.Click("Button_Buy");
+            P.Click(PAY_OK);
+            Until(() => ValvaVio_Caches.sCharData.mGold == 40);
+            Assert.Equal(pills + 3, BagItem(c, InvenType.ITEM, 0).Num);
+            Assert.EndsWith("40", Text("UI Root/MainScene/Modules/Panel_ItemStore(Clone)/Anchor/offset/Label_Gold"));
+
+            P.Click("Button_Tag_Money");
+            Until(() => Text(STORE + "/Label_ItemName") == "强化石");
+            // the VIP good shows locked and cannot be bought
+            P.Click("InventoryGrid#2");
+            Assert.Equal("???", Text(STORE + "/BuyComps/Label_Price"));
+            Assert.False(P.Find("Button_Buy").GetComponent<UIButton>().isEnabled);
+            P.Click("InventoryGrid#1");
+            P.Click("Button_Buy");
+            Until(() => ValvaVio_Caches.sCharData.mMoney == 500);
+            Assert.Equal(stones + 1, BagItem(c, InvenType.ITEM, 1).Num);
+        }
+
+        [Fact]
+        public void J63_MoneyTreeShakesGoldIntoMoneyUntilTheGoldRunsOut()
+        {
+            var c = EnterMainScene("shop03", gold: 60);
+            P.Click("Button_MoneyTree");
+            Assert.Equal("1", Text(TREE + "/Label_ChangeNum"));
+            P.Click("Button_Increase");
+            P.Click("Button_Increase");
+            P.Click("Button_Shake");
+            P.Click(PAY_OK);
+            int rate = KGameData.sjsData_MoneyTree_Data[30].toInt();
+            Until(() => ValvaVio_Caches.sCharData.mMoney == 1000 + 3 * rate);
+            Assert.Equal(60 - GameActions.ShakeGold(3), c.Gold);
+            Assert.Equal(3, c.MoneyTreeTime);
+            Assert.Contains("7", Text(TREE + "/Label_Text"));
+            Assert.EndsWith("" + (1000 + 3 * rate), Text("Label_Money"));
+            // four more cost 20 + 20 + 40 + 40: more than the gold left
+            for (int i = 0; i < 3; i++) P.Click("Button_Increase");
+            P.Click("Button_Shake");
+            Assert.Contains("元宝不足", Text(DIALOG));
+            Assert.Equal(3, c.MoneyTreeTime);
+        }
+
+        [Fact]
+        public void J64_LotteryFreeGoldAndTenDrawsDecomposeAndTheHeroPointMarket()
+        {
+            var c = EnterMainScene("shop04", gold: 200);
+            System.Func<int> heroes = () => game.Server.Actions.Bag(c).Count(i => i.Slot >= 0 && i.Type == InvenType.HERO);
+            int before = heroes();
+            P.Click("Building_Lottery");
+            Until(() => P.Find(LOTTERY + "/Anchor/main/Label_Gold") != null);
+            P.Click("Button_Hero_Free");
+            Until(() => P.Find(LOTTERY + "/LotteryTake/Button_OK") != null);
+            var drawn = game.Server.Actions.Bag(c).Last();
+            Assert.Equal(before + 1, heroes());
+            Assert.Equal(KGameData.sJSData_HeroData[drawn.Id]["name"].toString(), Text(LOTTERY + "/LotteryTake/Items/Grid/ItemBase(Clone)/Name"));
+            P.Click("Button_OK");
+            // the free draw cools down
+            Assert.False(P.Find("Button_Hero_Free").GetComponent<UIButton>().isEnabled);
+            Assert.EndsWith("后免费", Text(LOTTERY + "/Anchor/main/centerObjs/Lottery_Gold/Hero/Button_Hero_Free/Label"));
+
+            P.Click("Button_Hero_10_Time");
+            P.Click(PAY_OK);
+            Until(() => P.Find(LOTTERY + "/LotteryTake/Button_OK") != null);
+            Assert.Equal(20, c.Gold);
+            Assert.Equal(10, P.Find(LOTTERY + "/LotteryTake/Items/Grid").transform.childCount);
+            Assert.Equal(before + 11, heroes());
+            // the blue and lower ones of the ten go into hero points
+            P.Click("Button_Decompose");
+            Until(() => P.Find(LOTTERY + "/DecomposePanel/Label") != null);
+            Assert.True(c.HeroPoint > 0);
+            Assert.Equal("分解获得" + c.HeroPoint, Text(LOTTERY + "/DecomposePanel/Label"));
+            Assert.True(heroes() < before + 11);
+            P.Click(LOTTERY + "/DecomposePanel/Button_OK");
+            // ten more with the gold left: refused on the client
+            P.Click("Button_Hero_10_Time");
+            Assert.Contains("元宝不足", Text(DIALOG));
+            P.Click("UI Root/ConnectPanel/MessageDialog/CloseButton");
+
+            // the hero-point market: its goods, bought with the decomposed points
+            lock (game.Server.State.Lock) c.HeroPoint = 100;
+            P.Click("Button_Fame_Tag");
+            Until(() => P.Find(LOTTERY + "/Anchor/main/centerObjs/ExchangeWindow/Grid/000/0") != null);
+            Assert.Equal("魂晶:100", Text("Label_Currency"));
+            var goods = c.HeroPointExchange.Goods[0];
+            P.Click(LOTTERY + "/Anchor/main/centerObjs/ExchangeWindow/Grid/000/0");
+            Until(() => ValvaVio_Caches.sCharData.mHeroPoint == 100 - goods[4]);
+            Assert.Equal("已兑换", Text(LOTTERY + "/Anchor/main/centerObjs/ExchangeWindow/Grid/000/0/Label"));
+            Assert.Equal("" + (100 - goods[4]), Text(LOTTERY + "/Anchor/main/Label_HeroPoint"));
+        }
+
+        [Fact]
+        public void Lottery_FreeDrawCoolsDownPetsWaitForTheirLevelAndTenDrawsNeedTenSlots()
+        {
+            var c = NewChar("shop05", gold: 500);
+            string free = "{\"currency_type\":0,\"lottery_type\":0,\"time\":1,\"free_type\":0}";
+            var ans = Post(c, NetAction.LOTTERY, free);
+            Assert.InRange(Json.Long(ans["hero_free_ts"]) - ServerState.Now(), GameActions.HERO_FREE_SECONDS - 2, GameActions.HERO_FREE_SECONDS);
+            Assert.Equal(500, c.Gold);
+            Assert.Equal("免费时间未到", Error(Post(c, NetAction.LOTTERY, free)));
+            // a free draw of the other kind is still there; the pet waits for its level
+            c.Level = 5;
+            Assert.EndsWith("级后开放", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":1,\"time\":1,\"free_type\":1}")));
+            c.Level = 30;
+            Assert.Equal(0, Json.Int(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":1,\"time\":1,\"free_type\":1}")["err_code"]));
+            // ten draws into a bag with fewer free slots: refused, nothing spent
+            int slots = c.PackageNum - game.Server.Actions.Bag(c).Count(i => i.Slot >= 0);
+            game.Server.Actions.GiveItem(c, InvenType.EQUIP, 0, slots - 9, 0, null, new System.Collections.Generic.List<InvenItem>());
+            Assert.Equal("背包已满", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":0,\"time\":10,\"free_type\":-1}")));
+            Assert.Equal(500, c.Gold);
+            // a draw of fame needs the fame
+            Assert.Equal("声望不足", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":2,\"lottery_type\":0}")));
+            c.Fame = 100;
+            ans = Post(c, NetAction.LOTTERY, "{\"currency_type\":2,\"lottery_type\":2}");
+            Assert.NotNull(BagItem(c, Json.Int(ans["item_type"]), Json.Int(ans["item_id"])));
+            Assert.Equal(100 - game.Server.Resources.StaticValue("REWARD_SENIOR_COST", 0), c.Fame);
+        }
+
+        [Fact]
+        public void BlackMarket_RestocksCostMoreEachTimeAndAGridSellsOnce()
+        {
+            var c = NewChar("shop06", gold: 100);
+            Post(c, NetAction.GET_BLACK_MARKET_DATA);
+            var ans = Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":1}");
+            Assert.Equal(1, Json.Int(ans["item_reset_cnt"]));
+            Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":1}");
+            Assert.Equal(100 - 30 - 40, c.Gold);
+            Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":0}");
+            Assert.Equal(1000 - 4 * 20, c.Money);
+            Assert.Equal(0, Json.Int(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")["err_code"]));
+            Assert.Equal("该商品已售出", Error(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")));
+            c.Money = 10;
+            int bag = game.Server.Actions.Bag(c).Count;
+            Assert.Equal("银两不足", Error(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":2,\"buy_type\":0}")));
+            Assert.Equal(bag, game.Server.Actions.Bag(c).Count);
+            Assert.StartsWith("银两不足", Error(Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":0}")));
+        }
+
+        [Fact]
+        public void MoneyTreeItemStoreAndExchange_RefuseWhatTheRulesForbid()
+        {
+            var c = NewChar("shop07", gold: 10000);
+            Assert.Equal(0, Json.Int(Post(c, NetAction.MONEY_TREE_SHAKE, "{\"change_num\":10}")["err_code"]));
+            Assert.Equal(10000 - GameActions.ShakeGold(10), c.Gold);
+            Assert.Equal("今日兑换次数已用完", Error(Post(c, NetAction.MONEY_TREE_SHAKE, "{\"change_num\":1}")));
+            Assert.Equal("VIP等级不足", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":0,\"inv_type\":3,\"inv_id\":0,\"num\":1}")));
+            Assert.Equal("购买数量不正确", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":0,\"inv_type\":2,\"inv_id\":0,\"num\":100}")));
+            Assert.Equal("商品不存在", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":1,\"inv_type\":2,\"inv_id\":0,\"num\":1}")));
+            Post(c, NetAction.HERO_POINT_EXCHANGE_ENTER);
+            Assert.Equal("魂晶不足", Error(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")));
+            c.HeroPoint = 100;
+            Assert.Equal(0, Json.Int(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")["err_code"]));
+            Assert.Equal("该商品已兑换", Error(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")));
+            // a refresh brings new goods, all to be had again
+            var ans = Post(c, NetAction.HERO_POINT_EXCHANGE_REFRESH);
+            Assert.Equal(0, Json.Int(ans["buy_flag"]));
+            Assert.Equal(GameActions.EXCHANGE_GOODS, ((JsonArray)ans["goods"]).Count);
+        }
+    }
+}
