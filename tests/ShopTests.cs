@@ -27,17 +27,9 @@ namespace Tests
         /// A character past the level gates in the main scene, as KLoginManager enters it.
         Character EnterMainScene(string acc, int gold, int money = 1000)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
             c.Money = money;
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Player.Game.Run(0.5f);
+            game.EnterMainScene(c);
             KPayConfirmPanel.sCleanAllPayconfirm();  // other tests tick "don't ask again"
             return c;
         }
