@@ -80,6 +80,7 @@ namespace GameServer
             RegisterBattle();
             RegisterCharge();
             RegisterSignin();
+            RegisterShop();
             RegisterSocial();
             RegisterActivity();
         }
@@ -393,7 +394,8 @@ namespace GameServer
             ans["um_gold_num"] = 0;
             ans["_rand_acc_hint_level"] = mSettings.RandAccHintLevel;
             ans["fame"] = c.Fame;
-            ans["char_moneytree_time"] = 0;
+            ans["char_moneytree_time"] = MoneyTreeToday(c);
+            ans["_allow_free_lottery"] = FreeLotteryReady(c) ? 1 : 0;
             PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;
             ans["encoded_char_uid"] = c.CharUid.ToString();
