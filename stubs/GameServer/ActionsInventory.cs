@@ -92,7 +92,9 @@ namespace GameServer
 
         void WholeInventory(Request r, JsonObject ans)
         {
-            PutBagAndHeroes(CharOfRequest(r), ans);
+            var c = CharOfRequest(r);
+            PutBagAndHeroes(c, ans);
+            PutForgeCount(c, ans);
         }
 
         /// Puts a bag item on (hero, pet or equipment), the worn one going back to its bag slot.
@@ -213,9 +215,7 @@ namespace GameServer
             switch (i.Type)
             {
                 case InvenType.EQUIP:
-                    int need = Val(Row("equip_data", i.Id), "level_require");
-                    string cost = need < 10 ? "STRENGTHEN_LV1_COST" : need >= 80 ? "STRENGTHEN_LV81_COST" : "STRENGTHEN_LV" + (need / 10 * 10 + 1) + "_COST";
-                    return (Val(Row("equip_data", i.Id), "sell_price") + i.Level * Static(cost), 0, 0);
+                    return (Val(Row("equip_data", i.Id), "sell_price") + i.Level * StrengthenCost(LevelRequire(i)), 0, 0);
                 case InvenType.ITEM: return (Val(Row("item_data", i.Id), "sell_money_price") * i.Num, 0, 0);
                 case InvenType.GEM: return (Val(Row("gem_data", i.Id), "sell_money_price") * i.Num, 0, 0);
                 case InvenType.CHEST: return (Val(Row("chest_data", i.Id), "sell_money_price") * i.Num, 0, 0);

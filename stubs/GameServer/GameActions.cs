@@ -38,6 +38,8 @@ namespace GameServer
         public const int FIRST_GIFT_ID = -1000;
         const int MAX_CHARS_PER_SERVER = 9;
         const int ACTIVITY_HINT_NUM = 16;
+        /// The weights of a hero's battle point (SKHeroData.GetBattlePoint): rare, hp, sp, att, speed, pierce, block, hit, evade, brk, defence, crit, tough.
+        const string BATTLE_POINT_RATIO = "100,1,1,2,1,2,2,2,2,2,2,2,2";
 
         static readonly JsonSerializerOptions sJsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         static readonly Regex sAccRule = new Regex("^[0-9a-zA-Z_]{3,12}$");
@@ -79,6 +81,7 @@ namespace GameServer
             mHandlers[NetAction.SEND_BUG_OR_ADVICE_REPORT] = SendBugOrAdviceReport;
             RegisterInventory();
             RegisterBattle();
+            RegisterForge();
         }
 
         /// The answer to one posted `d` field.
@@ -395,6 +398,7 @@ namespace GameServer
             for (int i = 0; i < ACTIVITY_HINT_NUM; i++) hints.Add(0);
             ans["actvt_hint_num"] = hints;
             ans["encoded_char_uid"] = c.CharUid.ToString();
+            ans["battle_point_ratio"] = BATTLE_POINT_RATIO;
             ans["_zb_data"] = new JsonArray();
         }
 

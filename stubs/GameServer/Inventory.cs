@@ -131,7 +131,7 @@ namespace GameServer
             var weapon = Row("equip_data", c.WeaponId);
             int kind = Val(weapon, "equip_kind", -1);
             if (weapon != null && kind == Val(Row("hero_data", c.HeroId), "weapon_type", -2))
-                c.Inven.Add(new InvenItem { Slot = WornSlot(0, PART_WEAPON), Type = InvenType.EQUIP, Id = c.WeaponId, Kind = kind });
+                c.Inven.Add(new InvenItem { Slot = WornSlot(0, PART_WEAPON), Type = InvenType.EQUIP, Id = c.WeaponId, Kind = kind, Data = NewEquipData(c.WeaponId) });
             else if (weapon != null) GiveItem(c, InvenType.EQUIP, c.WeaponId, 1, 0, null, new List<InvenItem>());
             GiveAward(c, mSettings.StartBag, new List<InvenItem>());
             return c.Inven;
@@ -175,7 +175,7 @@ namespace GameServer
                 var item = new InvenItem
                 {
                     Slot = slot, Type = type, Id = id, Kind = kind, Level = level, Num = Stacks(type) ? num : 1,
-                    Data = data ?? (type == InvenType.HERO ? "0" : ""),
+                    Data = data ?? (type == InvenType.HERO ? "0" : type == InvenType.EQUIP ? NewEquipData(id) : ""),
                 };
                 Bag(c).Add(item);
                 changed.Add(item);

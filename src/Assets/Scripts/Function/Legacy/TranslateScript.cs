@@ -624,6 +624,7 @@ public class TranslateScript : ModuleWindowBase
 				UIEventListener.Get(translate_temp.gameObject).onClick = InvenOnClick;
 			}
 		}else{
+			_hero_list = GetFilteredInventory(KGameDefine.InventoryType.HERO);
 			int gridNum = (_hero_list.Count / 9 ) + 1;
 			if(_hero_list.Count <= 0){
 				gridNum = 0;
@@ -682,6 +683,7 @@ public class TranslateScript : ModuleWindowBase
 		int index = int.Parse(sender.name.Substring ("Grid".Length));
 		InventoryBase saveBase = null;
 		if(_leftType == LeftType.HERO){
+			index = int.Parse(sender.transform.parent.name.Substring("Grids".Length)) * 9 + index - 1;
 			if(index < _hero_list.Count)
 				saveBase = _hero_list[index];
 		}else{
