@@ -16,16 +16,9 @@ namespace Tests
         /// A character in the main scene, as KLoginManager enters it.
         Character EnterMainScene(string acc, int level = 5, string skill = "-1")
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, level: level);
             c.Skill = skill;
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            game.EnterMainScene(c, acc);
             return c;
         }
 

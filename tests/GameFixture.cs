@@ -45,6 +45,19 @@ namespace Tests
             }
         }
 
+        /// Enters the main scene with the character as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
+        public void EnterMainScene(GameServer.Character c, string acc)
+        {
+            StartAtSplash();
+            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
+            KDebug.USE_ZIP_COMPRESS = false;
+            Assert.True(Player.Game.RunUntil(() => Player.Program.Find("Button_Login") != null, 40f), Player.Program.Screen());
+            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
+            KCoreManager.inst.mLogin_Acc = acc;
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
+            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && Player.Program.Find("Button_ToBattle") != null, 40f), Player.Program.Screen());
+        }
+
         public void Dispose() { }
     }
 }

@@ -21,15 +21,8 @@ namespace Tests
         /// scene as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
         Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameActions.STEP_TAKE_FIRST_GIFT)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10, step: step);
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            game.EnterMainScene(c, acc);
             Run(0.5f);
             return c;
         }

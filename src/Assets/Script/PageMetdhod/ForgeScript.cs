@@ -2722,7 +2722,7 @@ public class ForgeScript : ModuleWindowBase
 			break;
 		case SubType.FORGE_HERO_UP:
 		case SubType.FORGE_GRADE_UP:
-			InventoryBase[] material = GetMaterial();
+			InventoryBase[] material = _subType == SubType.FORGE_GRADE_UP ? GetGradeUpMaterial() : GetMaterial();
 			if(senderName == "UpEquipment")
 			{
 				invenData = GetNowInvenData();
@@ -2736,7 +2736,7 @@ public class ForgeScript : ModuleWindowBase
 			}
 			else
 			{
-				int matIndex = int.Parse(senderName.Substring("Material".Length));
+				int matIndex = int.Parse(senderName.Substring("mat".Length)) - (_material_list.Count - material.Length);
 				invenData = material[matIndex];
 			}
 			break;
