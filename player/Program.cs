@@ -1,9 +1,11 @@
 // The player: starts the game at its first scene and takes typed commands for what a finger would do.
-//   click <path>          tap the object (NGUI's camera sends it press and click), then half a second passes
+//   click <path>          tap the object (NGUI's camera sends it press and click), then half a second passes;
+//                         <path>#n is the n-th object of that path
 //   type <path> <text>    type text into the UIInput at path
 //   screen                print the active widgets as the screen shows them
 //   wait <seconds>        let the game run
 //   drag <x1> <y1> <x2> <y2>  a finger pressed at a screen point, moved to another and lifted
+//   tap                   a finger touches the screen (its middle) and lifts, then half a second passes
 //   back                  press the device's back key
 //   pause / resume        send the app to the background and bring it back
 //   quit
@@ -66,13 +68,14 @@ namespace Player
                     case "click": Click(parts[1]); Game.Run(0.5f, true); break;
                     case "type": TypeLine(parts[1]); break;
                     case "drag": Drag(parts[1].Split(' ', StringSplitOptions.RemoveEmptyEntries)); break;
+                    case "tap": Drag(new[] { "480", "320", "480", "320" }); break;
                     case "back":
                         Input.HostKey(KeyCode.Escape, true); Game.Run(Game.FRAME);
                         Input.HostKey(KeyCode.Escape, false); Game.Run(Game.FRAME);
                         break;
                     case "pause": Engine.SendToAll("OnApplicationPause", true); break;
                     case "resume": Engine.SendToAll("OnApplicationPause", false); Game.Run(Game.FRAME); break;
-                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | drag <x1> <y1> <x2> <y2> | back | pause | resume | quit"); break;
+                    default: Console.WriteLine("? commands: click <path> | type <path> <text> | screen | wait <seconds> | drag <x1> <y1> <x2> <y2> | tap | back | pause | resume | quit"); break;
                 }
             }
             catch (Exception e) { Console.WriteLine("! " + e.Message); }
@@ -121,14 +124,20 @@ namespace Player
             input.text = text;
         }
 
-        /// An active object by its full path from a root, or by its name alone when that name is unique on screen.
+        /// An active object by its full path from a root, or by its name alone when that name is unique on screen;
+        /// `path#n` is the n-th of the objects with that path (copies of one prefab share their names).
         public static GameObject Find(string path)
         {
+            var nth = System.Text.RegularExpressions.Regex.Match(path, @"^(.+)#(\d+)$");
+            int n = nth.Success ? int.Parse(nth.Groups[2].Value) : 1;
+            if (nth.Success) path = nth.Groups[1].Value;
             var found = new List<(GameObject go, string path)>();
             foreach (var root in Engine.RootObjects())
                 Walk(root.transform, root.name, (go, p) => { if (p == path || go.name == path) found.Add((go, p)); });
-            foreach (var f in found) if (f.path == path) return f.go;
-            return found.Count == 1 ? found[0].go : null;
+            var exact = found.FindAll(f => f.path == path);
+            if (exact.Count > 0) found = exact;
+            else if (found.Count != 1 && !nth.Success) return null;
+            return n <= found.Count ? found[n - 1].go : null;
         }
 
         public static string Screen()

@@ -26,6 +26,9 @@ namespace Tests
             Player.Game.Run(0.3f);
         }
 
+        /// A cost as the running bonus-rate events change it (the server's and the client's rule).
+        int Ratio(RatioActivtyType type, int cost) => (int)(game.Server.Actions.RatioOf((int)type) * 100f) * cost / 100;
+
         Character NewChar(string acc, int level = 30)
         {
             var c = game.NewAccountWithChar(acc, acc, level: level);
@@ -35,7 +38,7 @@ namespace Tests
 
         void OpenForge(Character c, string tab)
         {
-            game.EnterMainScene(c, c.NickName);
+            game.EnterMainScene(c);
             Click("Building_Forge");
             Until(() => P.Find(RIGHT + "/SubStatus/" + tab) != null);
             Click(RIGHT + "/SubStatus/" + tab);
@@ -52,7 +55,9 @@ namespace Tests
         public void J31_StrengthenTakesStonesThenMoneyAndIsRefusedWhenTheMoneyIsShort()
         {
             var c = NewChar("forge01");
-            c.Money = 30;
+            // a level paid in money: STRENGTHEN_LV1_COST (20) as a running bonus-rate event changes it; money for one and a half
+            int cost = Ratio(RatioActivtyType.EquipUpMoneyRatio, 20);
+            c.Money = cost * 3 / 2;
             var weapon = game.Server.Actions.Worn(c, 0, GameActions.PART_WEAPON);
             OpenForge(c, "EquipUp");
             Click("Weapon");
@@ -61,18 +66,18 @@ namespace Tests
             // the level the answer gives, and the main word it makes: level × power_grow (5) × the white rate (50%)
             Until(() => Text(RIGHT + "/EquipUp/UpEquipment/TopLabel/Label") == "+1");
             Assert.Equal("攻击: +2", Text(RIGHT + "/EquipUp/LaterValue"));
-            Assert.Equal(30, c.Money);
-            // one key: the four stones left, then one level for 20 of the 30 money
+            Assert.Equal(cost * 3 / 2, c.Money);
+            // one key: the four stones left, then one level for money
             Click(RIGHT + "/EquipUp/MultiUpButton");
             Until(() => Text(RIGHT + "/EquipUp/UpEquipment/TopLabel/Label") == "+6");
             Assert.Equal("攻击: +15", Text(RIGHT + "/EquipUp/LaterValue"));
-            Assert.Equal("10", Text(RIGHT + "/CostPanel/Money/MoneyWord"));
-            Assert.Equal("20", Text(RIGHT + "/EquipUp/CostWord"));
+            Assert.Equal("" + (cost * 3 / 2 - cost), Text(RIGHT + "/CostPanel/Money/MoneyWord"));
+            Assert.Equal("" + cost, Text(RIGHT + "/EquipUp/CostWord"));
             Click(RIGHT + "/EquipUp/UpButton");
             Until(() => P.Find(DIALOG) != null);
             Assert.Contains("银两不足", Text(DIALOG + "/TextAreaLabel"));
             Assert.Equal(6, weapon.Level);
-            Assert.Equal(10, c.Money);
+            Assert.Equal(cost * 3 / 2 - cost, c.Money);
         }
 
         [Fact]
@@ -80,12 +85,13 @@ namespace Tests
         {
             var c = NewChar("convert01");
             var pet = game.Server.Actions.Bag(c).Single(i => i.Type == InvenType.PET);
-            game.EnterMainScene(c, c.NickName);
+            game.EnterMainScene(c);
             Click("Building_ConvertRoom");
             Until(() => P.Find(CONVERT + "/Inventory/HeroPet/Grid0") != null);
             Assert.Equal("小狼", Text(CONVERT + "/Inventory/HeroPet/Grid0/Name"));
             Click(CONVERT + "/Inventory/HeroPet/Grid0");
-            Assert.Equal("20", Text(CONVERT + "/RightContent/CostWord"));
+            int cost = Ratio(RatioActivtyType.TranslateMoneyRatio, 20);
+            Assert.Equal("" + cost, Text(CONVERT + "/RightContent/CostWord"));
             // the pet it already is: refused before any request
             Click(CONVERT + "/RightContent/AutoTarget");
             Click(CONVERT + "/TargetSelect/Content/Grid/Target0");
@@ -101,9 +107,9 @@ namespace Tests
             Click("UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton");
             Until(() => Text(CONVERT + "/Inventory/HeroPet/Grid0/Name") == "野猪");
             Assert.Equal(6, pet.Id);
-            Assert.Equal("980", Text(CONVERT + "/MoneyWord"));
+            Assert.Equal("" + (1000 - cost), Text(CONVERT + "/MoneyWord"));
             // each conversion of the day costs more
-            Assert.Equal("40", Text(CONVERT + "/RightContent/CostWord"));
+            Assert.Equal("" + Ratio(RatioActivtyType.TranslateMoneyRatio, 40), Text(CONVERT + "/RightContent/CostWord"));
         }
 
         [Fact]
@@ -123,8 +129,8 @@ namespace Tests
             Player.Game.Run(1.5f);
             Assert.Equal(1, soldiers[0].Level);
             Assert.DoesNotContain(soldiers[1], game.Server.Actions.Bag(c));
-            Assert.Equal((90, 980), (c.HeroPoint, c.Money));
-            Assert.Equal("40", Text(RIGHT + "/HeroUp/CostMoney/CostWord"));
+            Assert.Equal((90, 1000 - Ratio(RatioActivtyType.CombineRatio, 20)), (c.HeroPoint, c.Money));
+            Assert.Equal("" + Ratio(RatioActivtyType.CombineRatio, 40), Text(RIGHT + "/HeroUp/CostMoney/CostWord"));
             // a star takes grade + 1 unmerged heroes of its kind: one now, then two, which the bag no longer holds
             Click(RIGHT + "/SubStatus/GradeUp");
             Click(FORGE + "/Inventory/Drag/InvenSlot/EquipmentGrid1/InventoryGrid1");
@@ -188,7 +194,7 @@ namespace Tests
         public void J31_J32_LevelGatesKeepTabsAndTheConvertRoomClosed()
         {
             var c = NewChar("forge04", level: 5);
-            game.EnterMainScene(c, c.NickName);
+            game.EnterMainScene(c);
             Click("Building_ConvertRoom");
             Assert.Contains(KGameData.sJsObjData_GameStaticValues["CHANGE_LV_LIMIT"].toInt() + "级", Text(TOAST));
             Player.Game.Run(2f);

@@ -22,8 +22,7 @@ namespace Tests
         Character EnterMainScene(string acc, int level = 0, int gold = 50, int step = GameActions.STEP_TAKE_FIRST_GIFT)
         {
             var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10, step: step);
-            game.EnterMainScene(c, acc);
-            Run(0.5f);
+            game.EnterMainScene(c);
             return c;
         }
 

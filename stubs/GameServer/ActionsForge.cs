@@ -24,6 +24,8 @@ namespace GameServer
         /// The forge's items, one per level band (level_require below 30, 60, else): ForgeScript.Get*ItemID.
         const int ITEM_STRENGTHEN = 0, ITEM_REFRESH = 3, ITEM_MAGIC = 6, ITEM_HOLE = 9;
         const int HERO_GRADE_MAX = 5;
+        /// RatioActivtyType and KDailyPanel.QuestType of the forge and the convert.
+        const int RATIO_EQUIP_UP = 1, RATIO_TRANSLATE = 2, RATIO_COMBINE = 5, QUEST_EQUIP_UP = 7, QUEST_COMBINE = 9, QUEST_TRANSLATE = 10;
         /// KGameDefine.EquipWordEN 0..28, the words with a range in word_volatility_data ("<name>_max").
         static readonly string[] sWordNames = { "str", "agi", "sta", "att_pct", "min_att", "max_att", "block", "speed_pct", "evade", "hp",
             "hp_pct", "sp", "sp_pct", "pierce", "hit", "brk", "defence", "crit", "tough", "att", "speed", "block_pct", "evade_pct",
@@ -74,6 +76,9 @@ namespace GameServer
         int StrengthenCost(int need) =>
             Static(need < 10 ? "STRENGTHEN_LV1_COST" : need >= 80 ? "STRENGTHEN_LV81_COST" : "STRENGTHEN_LV" + (need / 10 * 10 + 1) + "_COST");
 
+        /// A cost as an open bonus-rate event changes it (RatioActivityManager.GetRatioValue; RatioActivtyType).
+        int RatioCost(int ratioType, int cost) => (int)(RatioOf(ratioType) * 100f) * cost / 100;
+
         /// "<key>LV1/31/61_COST" by the band.
         int BandCost(InvenItem e, string key) => Static(key + new[] { 1, 31, 61 }[Band(e)] + "_COST");
 
@@ -83,7 +88,7 @@ namespace GameServer
             if (TakeItem(c, InvenType.ITEM, item, 1, changed)) return true;
             if (c.Money < money || c.Gold < gold) return false;
             c.Money -= money;
-            c.Gold -= gold;
+            SpendGold(c, gold);
             return true;
         }
 
@@ -117,7 +122,7 @@ namespace GameServer
                 {
                     var g = p[1].Split('@');
                     int.TryParse(g[0], out Holes);
-                    if (g.Length > 1) Gems = Pairs(g[1]);
+                    if (g.Length > 1) Gems = Words(g[1]);
                 }
                 if (p.Length > 2) Enchant = p[2];
             }
@@ -143,8 +148,9 @@ namespace GameServer
         /// One level: a forge stone or the money of the equipment's level.
         bool StrengthenOnce(Character c, InvenItem e, List<InvenItem> changed)
         {
-            if (!PayItemOr(c, ITEM_STRENGTHEN + Band(e), StrengthenCost(LevelRequire(e)), 0, changed)) return false;
+            if (!PayItemOr(c, ITEM_STRENGTHEN + Band(e), RatioCost(RATIO_EQUIP_UP, StrengthenCost(LevelRequire(e))), 0, changed)) return false;
             e.Level++;
+            CountDailyQuest(c, QUEST_EQUIP_UP);
             return true;
         }
 
@@ -221,7 +227,7 @@ namespace GameServer
                     return;
             }
             if (t.Level >= limit) Fail("已经到最高等级");
-            int cost = Static("SYNTHESIS_INIT_COST") + c.ForgeUpNum * Static("SYNTHESIS_COST_INCRE");
+            int cost = RatioCost(RATIO_COMBINE, Static("SYNTHESIS_INIT_COST") + c.ForgeUpNum * Static("SYNTHESIS_COST_INCRE"));
             var mats = t.Type == InvenType.GEM ? new List<InvenItem>() : MergeMaterials(c, t, i => true).Take(need).ToList();
             var gems = Bag(c).Where(i => i.Slot >= 0 && i.Type == InvenType.GEM && i.Id == t.Id && i.Level == t.Level).OrderBy(i => i.Slot).ToList();
             if (mats.Count < need || t.Type == InvenType.GEM && gems.Sum(i => i.Num) < 2) Fail("材料不足");
@@ -255,8 +261,9 @@ namespace GameServer
             foreach (var m in mats) { Bag(c).Remove(m); costMat.Add(new JsonObject { ["sid"] = m.Slot }); }
             c.Money -= cost;
             c.HeroPoint -= point;
-            if (protect) c.Gold -= Static("SYNTHESIS_PROTECT");
+            if (protect) SpendGold(c, Static("SYNTHESIS_PROTECT"));
             c.ForgeUpNum++;
+            CountDailyQuest(c, QUEST_COMBINE);
             ans["result"] = 1;
             ans["cost_mat"] = costMat;
             PutForgeAnswer(c, ans, changed);
@@ -415,7 +422,7 @@ namespace GameServer
             var t = FindBagItem(c, DataInt(r, "slot_at", -99));
             if (t == null || t.Type != InvenType.HERO && t.Type != InvenType.PET || t.Level != 0) Fail("请选择要转换的武将或宠物");
             bool hero = t.Type == InvenType.HERO;
-            int cost = Static("CHANGE_INIT_COST") + c.TranslateNum * Static("CHANGE_COST_INCRE");
+            int cost = RatioCost(RATIO_TRANSLATE, Static("CHANGE_INIT_COST") + c.TranslateNum * Static("CHANGE_COST_INCRE"));
             if (c.Money < cost) Fail("银两不足");
             int rare = Val(Row(hero ? "hero_data" : "pet_data", t.Id), "rare");
             var list = mRes.DataAll()?[hero ? "hero_convert_data" : "pet_convert_data"]?["rare_" + rare] as JsonArray;
@@ -433,6 +440,7 @@ namespace GameServer
             if (!hero) t.Data = "";
             c.Money -= cost;
             c.TranslateNum++;
+            CountDailyQuest(c, QUEST_TRANSLATE);
             UpdateFace(c);
             PutForgeAnswer(c, ans, new List<InvenItem> { t });
         }

@@ -81,7 +81,7 @@ namespace GameServer
         static bool HasGems(InvenItem i)
         {
             var data = i.Data.Split('#');
-            return data.Length > 1 && data[1].Contains('@') && Pairs(data[1].Split('@')[1]).Any(g => g[0] >= 0);
+            return data.Length > 1 && data[1].Contains('@') && Words(data[1].Split('@')[1]).Any(g => g[0] >= 0);
         }
 
         void PutBagAndHeroes(Character c, JsonObject ans)
@@ -203,7 +203,7 @@ namespace GameServer
             string[] costs = { "PACKAGE_FIRST_COST", "PACKAGE_SECONED_COST", "PACKAGE_THREE_COST", "PACKAGE_FOUR_COST", "PACKAGE_FIVE_COST" };
             int cost = Static(costs[Math.Clamp((c.PackageNum - Static("PACKAGE_INIT_NUM")) / page, 0, 4)]);
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.PackageNum += page;
             PutCharData(c, ans);
         }
@@ -301,8 +301,11 @@ namespace GameServer
             var row = Row("fragment_data", id);
             if (row == null) Fail("碎片不存在");
             int need = Val(row, "exchange_need");
+            int have = Bag(c).Where(i => i.Slot >= 0 && i.Type == InvenType.FRAGMENT && i.Id == id).Sum(i => i.Num);
+            if (have < need) Fail("碎片数量需要达到" + need);
+            if (have > need && FreeSlot(c) < 0) Fail("背包已满");
             var changed = new List<InvenItem>();
-            if (!TakeItem(c, InvenType.FRAGMENT, id, need, changed)) Fail("碎片数量需要达到" + need);
+            TakeItem(c, InvenType.FRAGMENT, id, need, changed);
             int[] types = { InvenType.HERO, InvenType.EQUIP, InvenType.PET, InvenType.CHEST };
             var made = new List<InvenItem>();
             GiveItem(c, types[Math.Clamp(Val(row, "type"), 0, 3)], Json.Int(row["exchange"]?[0]), 1, 0, null, made);
@@ -405,7 +408,7 @@ namespace GameServer
             PutHeroPointShop(c, ans);
             int cost = Static("SOUL_FLASH_COST_GOLD") + Static("SOUL_FLASH_INCRE_GOLD") * c.HeroPointRefreshNum;
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.HeroPointRefreshNum++;
             DrawHeroPointGoods(c);
             PutHeroPointShop(c, ans);
