@@ -134,6 +134,7 @@ namespace Tests
             P.Click(PET + "FoodInfo/FeedButton");
             Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/PetInfo/FoodInfo/Word") == "5", 10f), Screen());
             Assert.True(P.Find(PET + "Others/RightContent/FoodGrid/Food1/Label") != null);
+            Assert.Equal(1, c.QuestCounts[11]);
             // the bag's pet chosen, it learns a skill for the feed
             P.Click(PET + "Others/PetInfo/PetGrid");
             P.Click(PET + "PetSelect/EquipContent/Grids/EquipmentGrid1/InventoryGrid1");

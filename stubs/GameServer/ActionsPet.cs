@@ -30,8 +30,8 @@ namespace GameServer
         public const int PET_LOCK_ITEM = 17;
         /// KNewbieTeach.New_ClickMaxRefresh: the tutorial's free refresh of a bowl.
         public const int STEP_PET_MAX_REFRESH = 120;
-        /// The kinds of food (PET_FOOD_LV1..5).
-        const int PET_FOOD_KINDS = 5;
+        /// The kinds of food (PET_FOOD_LV1..5); KDailyPanel.QuestType.FeedPet.
+        const int PET_FOOD_KINDS = 5, QUEST_FEED_PET = 11;
 
         void RegisterPet()
         {
@@ -172,7 +172,7 @@ namespace GameServer
         void Pay(Character c, int cost)
         {
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
         }
 
         /// Feeding: the bowl's food (PET_FOOD_LV<n>, times the VIP level's pet_feed) goes to the feed degree; the bowl cools down.
@@ -184,6 +184,7 @@ namespace GameServer
             c.FoodExp += Static("PET_FOOD_LV" + (bowl.Selected + 1)) * mRes.VipValue(c.VipLevel, "pet_feed", 1);
             bowl.Selected = 0;
             bowl.CdEnd = ServerState.Now() + PET_FEED_CD;
+            CountDailyQuest(c, QUEST_FEED_PET);
             PutPetFood(c, ans);
         }
 
@@ -233,6 +234,7 @@ namespace GameServer
             Pay(c, ready.Count * Static("MAX_FEED_COST"));
             c.FoodExp += ready.Count * Static("PET_FOOD_LV5");
             foreach (var b in ready) { b.Selected = 0; b.CdEnd = ServerState.Now() + PET_FEED_CD; }
+            CountDailyQuest(c, QUEST_FEED_PET, ready.Count);
             PetGet(r, ans);
             PutCharData(c, ans);
         }

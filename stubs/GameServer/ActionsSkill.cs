@@ -198,7 +198,7 @@ namespace GameServer
             if (c.SkillSlotNum >= Math.Min(SKILL_SLOT_MAX, mRes.VipValue(c.VipLevel, "skill_slot", SKILL_SLOT_INIT))) Fail("VIP等级不足");
             int cost = Static("SKILL_EXTENSION_COST");
             if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            SpendGold(c, cost);
             c.SkillSlotNum++;
             SyncHeroSkills(c);
             PutCharData(c, ans);
@@ -215,7 +215,7 @@ namespace GameServer
             {
                 int cost = Static("SKILL_RESET_COST");
                 if (c.Gold < cost) Fail("元宝不足");
-                c.Gold -= cost;
+                SpendGold(c, cost);
             }
             c.SkillFreeNum++;
             var levels = t.Where(lv => lv >= 0).ToList();
