@@ -151,21 +151,91 @@ namespace Tests
             }
         }
 
+        /// Taps the buttons that the tutorial layer holds up, one a step ("~": past a hint, "Name*": the one so named).
+        static void Walk(string buttons)
+        {
+            foreach (string name in buttons.Split(' '))
+            {
+                int step = ValvaVio_Caches.sKCharInfo.mStep;
+                if (name == "~")
+                {
+                    Assert.True(Until(() => P.Find(TEACH + "/Guide/TextArea/Label_TeachHint") != null, 3f), "step " + step + ": no hint");
+                    Input.HostMouseButton(0, true);
+                    Player.Game.Run(0.1f);
+                    Input.HostMouseButton(0, false);
+                    Player.Game.Run(0.1f);
+                    continue;
+                }
+                GameObject held = null;
+                Assert.True(Until(() => (held = Held(name)) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
+                UICamera.Click(held);
+                Assert.True(Until(() => ValvaVio_Caches.sKCharInfo.mStep != step, 3f), "step " + step + ": " + name + " did not go on");
+            }
+        }
+
+        static GameObject Held(string name) => Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>())
+            .FirstOrDefault(t => t.parent != null && t.parent.name == "Highlight" && (t.name == name || name.EndsWith("*") && t.name.StartsWith(name.TrimEnd('*'))))?.gameObject;
+
+        /// A new start of the game (the client's step from the server's), past the notice board.
+        void Restart(Character c)
+        {
+            EnterMainScene(c.NickName, fromLogin: false, c: c);
+            if (P.Find("Button_NoticeClose") != null) P.Click("Button_NoticeClose");
+        }
+
+        /// The chain at which the tutorial waits (of an area not joined yet) passed by setting the server's step to its last.
+        void PassOnTheServer(Character c, int waiting, int done)
+        {
+            Restart(c);
+            Assert.Equal(waiting, c.Step);
+            lock (game.Server.State.Lock) c.Step = done;
+            Restart(c);
+        }
+
         [Fact]
-        public void J77_FirstGiftStepGoesOnToTheLotteryAndTheServerKeepsTheStep()
+        public void J77_TheTutorialRunsFromTheFirstGiftThroughTheChainsOfTheJoinedAreasAndRestartsResume()
         {
             var c = EnterMainScene("teach01", level: 0, step: GameActions.STEP_TAKE_FIRST_GIFT);
-            Assert.NotNull(P.Find(TEACH + HIGHLIGHT + "FirstGift"));
-            P.Click("FirstGift");
-            string lottery = "UI Root/MainScene/BG_UIRoot/NewbieTeach" + HIGHLIGHT + "Building_Lottery";
-            Assert.True(Until(() => P.Find(lottery) != null), Screen());
-            Assert.Equal(GameActions.STEP_LOTTERY_KISS_INIT, ValvaVio_Caches.sKCharInfo.mStep);
-            Assert.Equal(GameActions.STEP_LOTTERY_KISS_INIT, c.Step);
+            Walk("FirstGift Building_Lottery Button_Hero_Free");
             Assert.Equal("RightTop", KCoreManager.inst.mMainSceneManager.mFirstGiftObj.transform.parent.name);
-
-            EnterMainScene("teach01", c: c);
-            Assert.NotNull(P.Find(lottery));
-            Assert.Null(P.Find("FirstGift"));
+            // the draw kept: a restart skips the lottery's OK and close and resumes at the lead hero's change
+            Restart(c);
+            Walk("Button_Inventory Avator EquipBtn CloseButton Building_BlackMarket Button_Buy Button_GoInventory Weapon InventoryGrid* EquipBtn CloseButton");
+            var weapon = game.Server.Actions.Worn(c, 0, GameActions.PART_WEAPON);
+            Assert.Equal(KGameData.sJSData_HeroData[c.HeroId]["weapon_type"].toInt(), weapon.Kind);
+            Assert.NotNull(Held("Button_ToBattle"));
+            // the next chain waits for the level that opens its module
+            Restart(c);
+            Assert.Equal(66, c.Step);
+            lock (game.Server.State.Lock) c.Level = 29;
+            Restart(c);
+            Walk("Button_Event 10 Button_Take Button_Close");
+            game.Server.Actions.GiveItem(c, InvenType.HERO, c.HeroId, 1, 0, null, new System.Collections.Generic.List<InvenItem>());
+            Restart(c);
+            Walk("Button_Inventory ~ InventoryBox* SellButton Avator EquipedForgeButton ~ UpButton ~ CloseButton");
+            // hard mode (area 13) and robbing treasure clips (area 17) are not joined yet: their steps passed on the server
+            PassOnTheServer(c, 84, 102);
+            Walk("Building_Forge ~ Weapon MultiUpButton CloseButton");
+            Restart(c);
+            Walk("Building_Lottery Button_Pet_Free Button_OK Button_Close Button_Inventory Pet InventoryGrid* EquipBtn CloseButton");
+            Restart(c);
+            int gold = c.Gold;
+            Walk("Button_Pet ~ ~ Food1 ~ MaxButton FeedButton ~ PetGrid InventoryGrid* ShowBtn SkillButton CloseButton CloseButton");
+            // the mine (16); the skill refresh's button is on the stage map (13), its hints in the skill window
+            PassOnTheServer(c, 129, 132);
+            P.Click("Button_Skill");
+            Walk("~ ~");
+            // the elite stages (13) and the arena (14)
+            PassOnTheServer(c, 137, 143);
+            Walk("Button_Inventory ~ ~ Hero2 ~ Avator");
+            Restart(c);
+            Walk("Button_MoneyTree ~ Button_Shake");
+            Assert.Equal(gold, c.Gold);
+            Restart(c);
+            Walk("Building_Forge ~ EquipRefresh Weapon RefreshButton ~ AddButton CloseButton");
+            // the expedition (15) is the last
+            Restart(c);
+            Assert.NotNull(Held("Building_Purgatory"));
         }
 
         [Fact]

@@ -28,8 +28,8 @@ namespace GameServer
         public const int PET_FEED_CD = 1800;
         /// The item that locks a pet's skill (PetScript).
         public const int PET_LOCK_ITEM = 17;
-        /// KNewbieTeach.New_ClickMaxRefresh: the tutorial's free refresh of a bowl.
-        public const int STEP_PET_MAX_REFRESH = 120;
+        /// KNewbieTeach.New_ClickPetHouse, the server's step while the pet house's tutorial runs: its refresh of a bowl is free.
+        public const int STEP_PET_MAX_REFRESH = 118;
         /// The kinds of food (PET_FOOD_LV1..5); KDailyPanel.QuestType.FeedPet.
         const int PET_FOOD_KINDS = 5, QUEST_FEED_PET = 11;
 

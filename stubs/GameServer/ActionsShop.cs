@@ -41,8 +41,8 @@ namespace GameServer
         public const int HERO_FREE_SECONDS = 24 * 3600;
         public const int PET_FREE_SECONDS = 24 * 3600;
         public const int EXCHANGE_GOODS = 6;
-        /// KNewbieTeach.New2_ClickMoneyTreeClickShake: the tutorial's shake is free.
-        public const int STEP_MONEY_TREE_SHAKE = 149;
+        /// KNewbieTeach.New2_ClickMoneyTree, the server's step while the money tree's tutorial runs: its shake is free.
+        public const int STEP_MONEY_TREE_SHAKE = 148;
         const int CURRENCY_GOLD = 0, CURRENCY_MONEY = 1, CURRENCY_FAME = 2;
         static readonly string[] sItemTables = { null, null, "item_data", "gem_data", null, null, "chest_data" };
 
@@ -130,6 +130,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             NeedLevel(c, "BLACKMARKET_LEVEL");
+            TeachMarketWeapon(c);
             PutMarket(c, ans);
         }
 

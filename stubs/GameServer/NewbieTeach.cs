@@ -1,7 +1,11 @@
 // Area 20 of the game's server stand-in: the newbie tutorial's step (J77). The client moves KCharInfo.mStep on by
 // itself and sends no step; the server keeps the step that the client goes on to with each action it sees, so that
-// the next entry (the answers' "step") resumes there.
+// the next entry (the answers' "step") resumes there. The steps run in chains, each of a module: the first gift
+// leads into the first one; once a chain is done, the server moves the step to the next chain's first step when the
+// character's level opens its module (KCharInfo takes only those steps from an answer).
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json.Nodes;
 
 namespace GameServer
@@ -10,21 +14,85 @@ namespace GameServer
     {
         /// KNewbieTeachManager.KNewbieTeach.New_LotteryKiss_Init (= New_ClickLotteryPanel).
         public const int STEP_LOTTERY_KISS_INIT = 49;
+        /// KNewbieTeach.New_ClickBlackMarket.
+        public const int STEP_CLICK_BLACK_MARKET = 57;
 
-        /// (action, the step at which the client sends it) -> the step that the client goes on to.
+        /// (action, the character's step when it comes) -> the step that the client goes on to, where a restart resumes
+        /// (a step that a main-scene button shows, or the chain's last).
         static readonly Dictionary<(NetAction, int), int> sTeachSteps = new Dictionary<(NetAction, int), int>
         {
             // KMainSceneManager.NCDCallback_FirstGift
             [(NetAction.TAKE_GIFT, STEP_TAKE_FIRST_GIFT)] = STEP_LOTTERY_KISS_INIT,
+            // KLotteryPanel's free hero drawn: its OK and close lead to New_ClickLeftTopHead
+            [(NetAction.LOTTERY, STEP_LOTTERY_KISS_INIT)] = 53,
+            // EquipScript: the lead hero's equipment put on; closing leads to New_ClickBlackMarket
+            [(NetAction.GAME_EQUIPMENT, 53)] = STEP_CLICK_BLACK_MARKET,
+            // KBlackMarketPanel: the weapon bought; going to the bag is New_ClickLeftTopHead_FromBlackMarket
+            [(NetAction.BLACK_MARKET_BUY, STEP_CLICK_BLACK_MARKET)] = 61,
+            // EquipScript: the bought weapon put on (New_ChangeEquipDone)
+            [(NetAction.GAME_EQUIPMENT, 61)] = 66,
+            // KAcitvity_LevelUp_Content_Comp: the level-up gift taken; closing the activities is New2_ClickCloseActivityLevelUpDone
+            [(NetAction.ACTIVITY_LEVEL_UP_TAKE, 71)] = 75,
+            // ForgeScript: the lead hero's level up; closing the forge is New_HeroUpDone
+            [(NetAction.GAME_HERO_UP, 76)] = 83,
+            // ForgeScript: the weapon strengthened; closing the forge is New_ForgeDone
+            [(NetAction.GAME_MULTI_EQUIP_UP, 103)] = 107,
+            // KLotteryPanel's free pet drawn: its OK and close lead to New_ClickLeftTopHead_FromLotteryFreePet
+            [(NetAction.LOTTERY, 108)] = 112,
+            // EquipScript: the pet put on the lead hero (New_PetTakeDone)
+            [(NetAction.GAME_EQUIPMENT, 112)] = 117,
+            // PetScript: the pet's skills learnt; closing their info and the pet house is New_PetDone
+            [(NetAction.GAME_PET_SKILL_REFRESH, STEP_PET_MAX_REFRESH)] = 128,
+            // SkillScript, opened from the main scene: its hints lead to New_RefreshSkillClickDone
+            [(NetAction.GAME_SKILL, 133)] = 136,
+            // AttributeScript: the bag opened for the second hero; the rest of the chain (New_SecondHeroTeachDone) only shows
+            [(NetAction.GAME_WHOLE_INVENTORY, 144)] = 147,
+            // KMoneyTreePanel: the free shake (New2_ClickMoneyTreeDone)
+            [(NetAction.MONEY_TREE_SHAKE, STEP_MONEY_TREE_SHAKE)] = 150,
+            // ForgeScript: the re-rolled words kept; closing the forge is New_RefreshDone
+            [(NetAction.GAME_FORGE_EQUIP_REFRESH_ADD, 151)] = 157,
         };
 
-        /// After an action went through: the character's step moves on as the client's does.
+        /// The chains in the code's order: first step, the static value of the level that opens the module, last step.
+        static readonly (int start, string gate, int done)[] sTeachChains =
+        {
+            (STEP_LOTTERY_KISS_INIT, "REWARD_SOUL_LEVEL", 66), (71, "ACT_LEVEL_UP", 75), (76, "SYNTHESIS_LEVEL", 83),
+            (84, "FB_HARD_LEVEL", 89), (90, "TREASURE_ROB_LEVEL", 102), (103, "STRENGTHEN_LEVEL", 107),
+            (108, "REWARD_PET_LEVEL", 117), (118, "PET_LEVEL_LIMIT", 128), (129, "MINE_LV_LIMIT", 132),
+            (133, "SKILL_REMOVE_LEVEL", 136), (137, "STAGE_ELITE_LV", 140), (141, "ARENA_LV_LIMIT", 143),
+            (144, "MERCENARY_LV_LIMIT", 147), (148, "ROLL_OPEN_LEVEL", 150), (151, "FLASH_LEVEL", 157),
+            (158, "TOWER_LV_LIMIT", 160),
+        };
+
+        /// The first equipment of the hero's weapon_type that the character's level wears (-1 when none).
+        int TeachWeapon(Character c, int heroId) => Enumerable.Range(0, TableCount("equip_data")).Where(i =>
+            Val(Row("equip_data", i), "equip_kind") == Val(Row("hero_data", heroId), "weapon_type")
+            && Val(Row("equip_data", i), "level_require") <= c.Level).DefaultIfEmpty(-1).First();
+
+        /// KNewbieTeach.New_ClickBlackMarket: the market's first goods are a weapon that the lead hero wears,
+        /// which the next steps buy and put on (EquipScript looks for the hero's weapon_type).
+        void TeachMarketWeapon(Character c)
+        {
+            if (c.Step != STEP_CLICK_BLACK_MARKET) return;
+            MarketGoods(c);
+            int weapon = TeachWeapon(c, c.HeroId), grid = Array.FindIndex(c.MarketEquip, id => id >= 0);
+            if (weapon >= 0 && grid >= 0) c.MarketEquip[grid] = weapon;
+        }
+
+        /// After an action went through: the character's step moves on as the client's does, or on to the next chain.
         void SaveTeachStep(Request r, JsonObject ans)
         {
             var c = mState.FindChar(r.CharUid);
-            if (c == null || !sTeachSteps.TryGetValue((r.Action, c.Step), out int next)) return;
-            c.Step = next;
-            if (ans.ContainsKey("step")) ans["step"] = next;
+            if (c == null) return;
+            c.Step = sTeachSteps.TryGetValue((r.Action, c.Step), out int next) ? next : NextTeachChain(c);
+            if (ans.ContainsKey("step")) ans["step"] = c.Step;
+        }
+
+        /// The first step of the chain after a done one, once the character's level opens it.
+        int NextTeachChain(Character c)
+        {
+            int at = Array.FindIndex(sTeachChains, t => t.done == c.Step) + 1;
+            return at > 0 && at < sTeachChains.Length && c.Level >= Static(sTeachChains[at].gate) - 1 ? sTeachChains[at].start : c.Step;
         }
     }
 }
