@@ -325,10 +325,10 @@ namespace GameServer
             return gear;
         }
 
-        /// A team member as battle_list and a battle's hero_list carry it.
-        JsonObject HeroStats(Character c, int heroAt, InvenItem hero)
+        /// A team member as battle_list and a battle's hero_list carry it (with `extra` words, e.g. the expedition's points).
+        JsonObject HeroStats(Character c, int heroAt, InvenItem hero, List<int[]> extra = null)
         {
-            var o = HeroStats(hero.Id, c.Level, hero.Level, int.TryParse(hero.Data, out int g) ? Math.Min(g, 5) : 0, GearWords(c, heroAt));
+            var o = HeroStats(hero.Id, c.Level, hero.Level, int.TryParse(hero.Data, out int g) ? Math.Min(g, 5) : 0, GearWords(c, heroAt).Concat(extra ?? new List<int[]>()).ToList());
             var weapon = Worn(c, heroAt, PART_WEAPON);
             var pet = Worn(c, heroAt, PART_PET);
             o["list_id"] = heroAt;

@@ -1,0 +1,265 @@
+using System.Linq;
+using System.Text.Json.Nodes;
+using GameServer;
+using UnityEngine;
+using Xunit;
+using P = Player.Program;
+
+namespace Tests
+{
+    /// Area 14: the expedition (J55) from the hub's purgatory building: levels, attribute points, main hero, skills,
+    /// fights and the way back, chests, restarts and the coin shop.
+    public class ExpeditionTests : IClassFixture<GameFixture>
+    {
+        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
+        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
+        const string PAY_OK = "UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton";
+        const string EXP = "UI Root/MainScene/Modules/15_Panel_Expedition(Clone)";
+        const string LEVEL = EXP + "/LevelPanel/Offset";
+        const string ATTR = EXP + "/LevelPanel/AttrPanel";
+        const string SHOP = EXP + "/ExchangeWindow";
+        const string MAP = "UI Root/MainScene/BG_UIRoot/15_Panel_Expedition_Map(Clone)/Anchor/StageArea";
+        const string RESULT = "UI Root/Battle/MenuResult/Menu/";
+        readonly GameFixture game;
+        public ExpeditionTests(GameFixture game) { this.game = game; }
+
+        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
+        static void Until(System.Func<bool> done, float s = 10f) => Assert.True(Player.Game.RunUntil(done, s), P.Screen());
+
+        /// A character past the tower's level gate in the main scene, with the expedition open.
+        Character OpenExpedition(string acc, int gold = 50)
+        {
+            var c = game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
+            game.EnterMainScene(c);
+            KPayConfirmPanel.sCleanAllPayconfirm();
+            P.Click("Building_Purgatory");
+            Until(() => P.Find(EXP + "/Offset/Main/Label_RemainTime") != null);
+            return c;
+        }
+
+        JsonObject Post(Character c, NetAction action, string data = "{}")
+        {
+            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
+            lock (game.Server.State.Lock) return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
+        }
+
+        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
+
+        /// A fight of the run's next level, ended on the server as the client's simulation would end it.
+        JsonObject Fight(Character c, bool win)
+        {
+            var start = Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.EXPEDITION + "}");
+            if (!start.ContainsKey("battle_data")) return start;
+            long seed = Json.Long(start["battle_data"]["seed"]);
+            return Post(c, NetAction.GAME_BATTLE_RESULT, "{\"battle_type\":" + (int)BattleType.EXPEDITION + ",\"seed\":" + seed + ",\"is_win\":" + (win ? 1 : 0) + "}");
+        }
+
+        [Fact]
+        public void J55_PointsAFightWonAndItsChestOpenTheNextLevel()
+        {
+            var c = OpenExpedition("exp01");
+            Assert.Equal("今日剩余次数:5", Text(EXP + "/Offset/Main/Label_RemainTime"));
+            P.Click(MAP + "/Stage_1");
+            Assert.Null(P.Find(LEVEL));
+            P.Click(MAP + "/Stage_0");
+            Assert.Equal("小兵", Text(LEVEL + "/InnerComps/EnemyComps/Name/Label"));
+            Assert.Equal("关羽", Text(LEVEL + "/InnerComps/SelfComps/Name/Label"));
+            // QIANLI_ATT points: two on HP, a third is refused
+            P.Click(LEVEL + "/Button_SetAttr");
+            Assert.Equal("2", Text(ATTR + "/HintArea/remain_Num"));
+            P.Click(ATTR + "/AttrSetGrid/10/Buttons/UpButton");
+            P.Click(ATTR + "/AttrSetGrid/10/Buttons/UpButton");
+            P.Click(ATTR + "/AttrSetGrid/3/Buttons/UpButton");
+            Assert.Equal("属性点已用完!", Text(TOAST));
+            Assert.Equal("3.1%", Text(ATTR + "/AttrSetGrid/10/AttrNumber/AttrName"));
+            P.Click(ATTR + "/Button_Close");
+            Until(() => P.Find(ATTR) == null);
+            Assert.Equal(2, c.Expedition.Attr[System.Array.IndexOf(GameActions.EXPEDITION_ATTR_WORDS, 10)]);
+
+            // the fight, against a level-0 enemy, is won; the result's OK goes back to the expedition
+            lock (game.Server.State.Lock) c.Expedition.CharLevel = 0;
+            P.Click(LEVEL + "/Button_StartBattle");
+            Until(() => P.Find(RESULT + "ResultWin") != null || P.Find(RESULT + "ResultLose") != null, 300f);
+            Assert.Contains("属性点", Text(RESULT + "ResultList/ResultData(Clone)/Label_Left"));
+            Assert.Equal("+1", Text(RESULT + "ResultList/ResultData(Clone)/Label_Right"));
+            P.Click(RESULT + "Button_OK");
+            Until(() => Application.loadedLevelName == "GameMainScene" && P.Find(EXP + "/Offset/Main/Label_RemainTime") != null, 60f);
+            Assert.Equal(1, c.Expedition.Level);
+
+            // the next level waits for the chest; an unreached chest shows what it holds
+            P.Click(MAP + "/Stage_1");
+            Assert.Equal("请先领取过关宝箱！", Text(TOAST));
+            P.Click(MAP + "/Treasure_1");
+            Assert.StartsWith("1500", Text(EXP + "/ChestInfo/Word"));
+            P.Click(MAP + "/Treasure_0");
+            Until(() => P.Find(EXP + "/ChestDetailPanel/anchor/Objs/Label_Name") != null);
+            Assert.Equal("银两1000", Text(EXP + "/ChestDetailPanel/anchor/Objs/Drag/ChestContain/Grid/Contain0/Word"));
+            Assert.Equal("试炼币+10", Text(EXP + "/ChestDetailPanel/anchor/Objs/Drag/ChestContain/Grid/Contain1/Word"));
+            Assert.Equal(2000, c.Money);
+            Assert.Equal(10, c.Expedition.Coin);
+            P.Click(EXP + "/ChestDetailPanel/anchor/Objs/Button_Take");
+            P.Click(MAP + "/Stage_1");
+            Assert.NotNull(P.Find(LEVEL + "/Button_StartBattle"));
+            // the level won gave a point more, not used yet
+            Assert.NotNull(P.Find(LEVEL + "/Button_SetAttr/Hint"));
+        }
+
+        [Fact]
+        public void J55_MainHeroAndTheCoinShop()
+        {
+            var c = game.NewAccountWithChar("exp02", "exp02", level: 30, gold: 50);
+            lock (game.Server.State.Lock)
+                game.Server.Actions.Bag(c).Add(new InvenItem { Slot = GameActions.WornSlot(1, GameActions.PART_HERO), Type = InvenType.HERO, Id = 3, Data = "0" });
+            game.EnterMainScene(c);
+            KPayConfirmPanel.sCleanAllPayconfirm();
+            P.Click("Building_Purgatory");
+            Until(() => P.Find(EXP + "/Offset/Main/Label_RemainTime") != null);
+            P.Click(MAP + "/Stage_0");
+            P.Click(LEVEL + "/Button_SetHero");
+            const string HEROES = EXP + "/LevelPanel/HeroSetPanel/Offset";
+            Assert.Equal("LV40", Text(HEROES + "/Heros/Hero4/LimitWord"));
+            // an empty place is refused by the server; the second hero is taken
+            P.Click(HEROES + "/Heros/Hero2");
+            P.Click(HEROES + "/Button_SetHeroPos");
+            Until(() => P.Find(DIALOG) != null);
+            Assert.Contains("该位置没有武将", Text(DIALOG + "/TextAreaLabel"));
+            P.Click(DIALOG + "/OkButton");
+            P.Click(HEROES + "/Heros/Hero1");
+            Assert.EndsWith("黄忠", Text(HEROES + "/NowUseHeroLabel"));
+            P.Click(HEROES + "/Button_SetHeroPos");
+            Until(() => P.Find(HEROES) == null);
+            Assert.Equal("武将已设置！", Text(TOAST));
+            Assert.Equal("黄忠", Text(LEVEL + "/InnerComps/SelfComps/Name/Label"));
+            Assert.Equal(1, c.Expedition.HeroAt);
+            P.Click(LEVEL + "/Button_Close");
+
+            // the shop: no coins yet, then coins from chests buy one of the goods; a refresh costs gold
+            P.Click(EXP + "/Offset/Main/Button_Shop");
+            Until(() => P.Find(SHOP + "/Grid/000/0") != null);
+            Assert.Equal("试炼币:0", Text(SHOP + "/Label_Currency"));
+            P.Click(SHOP + "/Grid/000/0");
+            Assert.Contains("不足", Text(TOAST));
+            lock (game.Server.State.Lock) c.Expedition.Coin = 200;
+            P.Click(EXP + "/Offset/Main/Button_Shop");
+            Until(() => Text(SHOP + "/Label_Currency") == "试炼币:200");
+            var goods = c.Expedition.Shop.Goods[0];
+            P.Click(SHOP + "/Grid/000/0");
+            Until(() => Text(SHOP + "/Label_Currency") == "试炼币:" + (200 - goods[4]));
+            Assert.Equal("已兑换", Text(SHOP + "/Grid/000/0/Label"));
+            Assert.Equal(200 - goods[4], c.Expedition.Coin);
+            Assert.Contains(game.Server.Actions.Bag(c), i => i.Slot >= 0 && i.Type == goods[0] && i.Id == goods[1]);
+            Assert.Equal("10", Text(SHOP + "/Label_RefreshGold"));
+            P.Click(SHOP + "/Button_Refresh");
+            P.Click(PAY_OK);
+            Until(() => Text(SHOP + "/Label_RefreshGold") == "20");
+            Assert.Equal(40, c.Gold);
+            Assert.Equal("兑换", Text(SHOP + "/Grid/000/0/Label"));
+        }
+
+        [Fact]
+        public void J55_RestartBeginsANewRunWhileTheDaysRestartsLast()
+        {
+            var c = OpenExpedition("exp03");
+            lock (game.Server.State.Lock) { c.Expedition.Level = 1; c.Expedition.Coin = 30; }
+            P.Click(EXP + "/Offset/Main/Button_Restart");
+            Assert.Equal("本次挑战尚未通关，是否确定重置?", Text(DIALOG + "/TextAreaLabel"));
+            P.Click(DIALOG + "/OkButton");
+            Until(() => Text(EXP + "/Offset/Main/Label_RemainTime") == "今日剩余次数:4");
+            Assert.Equal("千里走单骑已重置！", Text(TOAST));
+            Assert.Equal((0, 30), (c.Expedition.Level, c.Expedition.Coin));
+            // the day's restarts used up: below QIANLI_FIGHT_VIP the panel asks for VIP instead
+            lock (game.Server.State.Lock) c.Expedition.Restarts = 5;
+            P.Click("Building_Purgatory");
+            Until(() => Text(EXP + "/Offset/Main/Label_RemainTime") == "今日剩余次数:0");
+            P.Click(EXP + "/Offset/Main/Button_Restart");
+            Assert.Contains("才有多次的挑战机会", Text(DIALOG + "/TextAreaLabel"));
+            Assert.Equal(5, c.Expedition.Restarts);
+        }
+
+        [Fact]
+        public void Expedition_PointsFightsAndChestsFollowTheRun()
+        {
+            var c = game.NewAccountWithChar("exp04", "exp04", level: 30);
+            var data = Post(c, NetAction.GET_EXPEDITION_DATA);
+            Assert.Equal((0, 10, "0#1#-1#-1#-1#-1#-1"), (Json.Int(data["now_level"]), ((JsonArray)data["enemy_data"]).Count, Json.Str(data["set_skill"], "")));
+            // points: no more than the run has, at most four on a word, only the run's words
+            string Points(string d) => Error(Post(c, NetAction.EXPEDITION_UPDATE_ATTR_DATA, "{\"update_attr_data\":\"" + d + "\"}"));
+            Assert.Equal("属性点不足", Points("3,2#6,1"));
+            Assert.Equal("属性数据错误", Points("3,5"));
+            Assert.Equal("属性数据错误", Points("0,1"));
+            Assert.Equal("属性数据错误", Points("3,1#3,1"));
+            Assert.Equal("", Points("10,2"));
+
+            // the fight is the main hero's with the points and the run's skills, against the level's enemy
+            int plainHp = Json.Int(game.Server.Actions.CharTeam(c)["hero_list"][0]["hp"]);
+            var start = Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.EXPEDITION + "}");
+            var self = start["battle_data"]["self_list"]["hero_list"][0];
+            Assert.True(Json.Int(self["hp"]) > plainHp);
+            Assert.Equal("0,0;1,0", Json.Str(self["skill"], ""));
+            Assert.Equal(4, Json.Int(start["battle_data"]["op_list"]["hero_list"][0]["hero_id"]));
+            // a loss keeps the level, a win opens the next one after its chest
+            Assert.Equal(0, Json.Int(Fight(c, false)["result_data"]["is_win"]));
+            Assert.Equal(0, c.Expedition.Level);
+            Fight(c, true);
+            Assert.Equal(1, c.Expedition.Level);
+            Assert.Equal("请先领取过关宝箱！", Error(Fight(c, true)));
+            Assert.Equal("尚未通过该关", Error(Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":1}")));
+            var chest = Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":0}");
+            Assert.StartsWith("千里走单骑宝箱#0;1000#25;10#", Json.Str(chest["award_data"], ""));
+            Assert.Equal((1, 10, 2000), (Json.Int(chest["take_flag"]), Json.Int(chest["coin"]), c.Money));
+            Assert.Equal("宝箱已领取", Error(Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":0}")));
+            Assert.Equal(2000, c.Money);
+            // the level won gave one more point
+            Assert.Equal("", Points("10,2#3,1"));
+            Assert.Equal("该位置没有武将", Error(Post(c, NetAction.EXPEDITION_SET_HERO, "{\"set_hero_id\":1}")));
+        }
+
+        [Fact]
+        public void Expedition_SkillLevelsRestartsAndTheShopHaveTheirCosts()
+        {
+            var c = game.NewAccountWithChar("exp05", "exp05", level: 30, gold: 5);
+            string Refresh(int max) => Error(Post(c, NetAction.EXPEDITION_REFRESH_SKILL_DATA, "{\"is_max\":" + max + "}"));
+            // money: ((level + 1) * QIANLI_SKILL_MONEY); the first raise always succeeds
+            var up = Post(c, NetAction.EXPEDITION_REFRESH_SKILL_DATA, "{\"is_max\":0}");
+            Assert.Equal((1, 1, 1000 - 31 * 10), (Json.Int(up["success"]), Json.Int(up["skill_level"]), c.Money));
+            Assert.StartsWith("0,1;1,1;2,1", Json.Str(up["skill_data"], ""));
+            c.Money = 100;
+            Assert.Equal("银两不足", Refresh(0));
+            // to the top: from VIP QIANLI_VIP_SKILL, for QIANLI_SKILL_GOLD
+            Assert.Equal("VIP等级不足", Refresh(1));
+            c.VipLevel = 10;
+            Assert.Equal("元宝不足", Refresh(1));
+            c.Gold = 50;
+            Assert.Equal("", Refresh(1));
+            Assert.Equal((4, 40), (c.Expedition.SkillLevel, c.Gold));
+            Assert.Equal("技能等级已到最高级", Refresh(0));
+            // skills: each once, locked slots dropped
+            Assert.Equal("技能重复", Error(Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"1,1,-99\"}")));
+            var set = Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"2,-1,1,-99,-99,-99,-99\"}");
+            Assert.Equal("2#-1#-1#-1#-1#-1#-1", Json.Str(set["set_skill"], ""));
+
+            // restarts: QIANLI_FIGHT a day and one more from VIP QIANLI_FIGHT_VIP; a new run keeps the coins
+            lock (game.Server.State.Lock) { c.Expedition.Level = 3; c.Expedition.TakeFlag = 7; c.Expedition.Coin = 25; }
+            for (int i = 0; i < 6; i++) Assert.Equal("", Error(Post(c, NetAction.EXPEDITION_RESTART)));
+            Assert.Equal("今日次数已用完", Error(Post(c, NetAction.EXPEDITION_RESTART)));
+            var x = c.Expedition;
+            Assert.Equal((0, 0, 0, 25), (x.Level, x.TakeFlag, x.SkillLevel, x.Coin));
+            x.Day--;
+            Assert.Equal(1, Json.Int(Post(c, NetAction.EXPEDITION_RESTART)["start_time"]));
+
+            // the shop: coins pay, each of the goods once; refreshes cost more each time
+            var shop = Post(c, NetAction.EXPEDITION_GET_SHOP_DATA);
+            int cheap = Enumerable.Range(0, 6).First(i => Json.Int(shop["goods"][i]["price"]) <= 25);
+            int dear = Enumerable.Range(0, 6).First(i => Json.Int(shop["goods"][i]["price"]) > 25);
+            Assert.Equal("试炼币不足", Error(Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + dear + "}")));
+            var bought = Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + cheap + "}");
+            Assert.Equal(1 << cheap, Json.Int(bought["shop_take_flag"]));
+            Assert.Equal("该商品已兑换", Error(Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + cheap + "}")));
+            var again = Post(c, NetAction.EXPEDITION_SHOP_REFRESH);
+            Assert.Equal((0, 1, 30), (Json.Int(again["shop_take_flag"]), Json.Int(again["shop_gold_refresh_time"]), c.Gold));
+            Post(c, NetAction.EXPEDITION_SHOP_REFRESH);
+            Assert.Equal(10, c.Gold);
+            Assert.Equal("元宝不足", Error(Post(c, NetAction.EXPEDITION_SHOP_REFRESH)));
+        }
+    }
+}
