@@ -64,6 +64,9 @@ namespace Tests
             P.Click(MAP + "/Stage_0");
             Assert.Equal("小兵", Text(LEVEL + "/InnerComps/EnemyComps/Name/Label"));
             Assert.Equal("关羽", Text(LEVEL + "/InnerComps/SelfComps/Name/Label"));
+            P.Click(LEVEL + "/Button_EnemyDetail");
+            Assert.Equal("小兵", Text("UI Root/MainScene/HUD/EquipView/Frame/Info/NameValue"));
+            P.Click("UI Root/MainScene/HUD/EquipView/Frame/Button_Close");
             // QIANLI_ATT points: two on HP, a third is refused
             P.Click(LEVEL + "/Button_SetAttr");
             Assert.Equal("2", Text(ATTR + "/HintArea/remain_Num"));
@@ -202,6 +205,7 @@ namespace Tests
             Assert.Equal(0, c.Expedition.Level);
             Fight(c, true);
             Assert.Equal(1, c.Expedition.Level);
+            Assert.Equal(1, c.QuestCounts[(int)KDailyPanel.QuestType.PurgatoryChallengeEnd]);
             Assert.Equal("请先领取过关宝箱！", Error(Fight(c, true)));
             Assert.Equal("尚未通过该关", Error(Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":1}")));
             var chest = Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":0}");
