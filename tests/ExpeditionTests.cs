@@ -79,10 +79,15 @@ namespace Tests
             Until(() => P.Find(ATTR) == null);
             Assert.Equal(2, c.Expedition.Attr[System.Array.IndexOf(GameActions.EXPEDITION_ATTR_WORDS, 10)]);
 
-            // the fight, against a level-0 enemy, is won; the result's OK goes back to the expedition
-            lock (game.Server.State.Lock) c.Expedition.CharLevel = 0;
+            // against a far stronger enemy the fight is lost and may be retried; against a level-0 one it is won,
+            // and the result's OK goes back to the expedition
+            lock (game.Server.State.Lock) c.Expedition.CharLevel = 90;
             P.Click(LEVEL + "/Button_StartBattle");
-            Until(() => P.Find(RESULT + "ResultWin") != null || P.Find(RESULT + "ResultLose") != null, 300f);
+            Until(() => P.Find(RESULT + "ResultLose") != null, 300f);
+            Assert.Equal(0, c.Expedition.Level);
+            lock (game.Server.State.Lock) c.Expedition.CharLevel = 0;
+            P.Click(RESULT + "Button_Next");
+            Until(() => P.Find(RESULT + "ResultWin") != null, 300f);
             Assert.Contains("属性点", Text(RESULT + "ResultList/ResultData(Clone)/Label_Left"));
             Assert.Equal("+1", Text(RESULT + "ResultList/ResultData(Clone)/Label_Right"));
             P.Click(RESULT + "Button_OK");
