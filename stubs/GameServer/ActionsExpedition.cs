@@ -37,7 +37,7 @@ namespace GameServer
         public const int EXPEDITION_LEVELS = 10, EXPEDITION_ATTR_MAX = 12, EXPEDITION_ATTR_POINT_MAX = 4;
         /// KExpeditionAttrPanel.map_indexs: the words that the points go to.
         public static readonly int[] EXPEDITION_ATTR_WORDS = { 3, 6, 7, 8, 10, 12, 13, 14, 15, 16, 17, 18 };
-        const int EXPEDITION_SKILL_SLOTS = 7, EXPEDITION_SKILL_LEVEL_MAX = 4, QUEST_TOWER = 6;
+        const int QUEST_TOWER = 6;
 
         void RegisterExpedition()
         {
@@ -65,22 +65,18 @@ namespace GameServer
 
         JsonNode ExpeditionLevelRow(int level) => (ExpeditionData()["levels"] as JsonArray)?[level];
 
-        int SkillTableCount() => Math.Min(40, TableCount("skill_data"));
-
         /// The character's run: the first one begins on first use; today's restarts and shop refreshes.
         ExpeditionRun ExpeditionOf(Character c)
         {
             if (c.Expedition == null)
             {
                 c.Expedition = new ExpeditionRun { HeroAt = c.LeadAt, CharLevel = c.Level };
-                c.Expedition.SetSkill = Enumerable.Range(0, EXPEDITION_SKILL_SLOTS).Select(i => i < SkillTableCount() && i < ExpeditionSkillSlots(c) ? i : -1).ToArray();
+                c.Expedition.SetSkill = Enumerable.Range(0, SKILL_SLOT_MAX).Select(i => i < SkillCount() && i < c.SkillSlotNum ? i : -1).ToArray();
             }
             var x = c.Expedition;
             if (x.Day != Today()) { x.Day = Today(); x.Restarts = 0; x.ShopRefresh = 0; }
             return x;
         }
-
-        int ExpeditionSkillSlots(Character c) => 2;
 
         int ExpeditionTotalPoints(ExpeditionRun x) => Math.Min(EXPEDITION_ATTR_MAX, Static("QIANLI_ATT") + x.Level);
 
@@ -93,7 +89,7 @@ namespace GameServer
 
         string ExpeditionSkill(Character c, ExpeditionRun x)
         {
-            var set = x.SetSkill.Take(ExpeditionSkillSlots(c)).Where(id => id >= 0).Select(id => id + "," + x.SkillLevel).ToList();
+            var set = x.SetSkill.Take(c.SkillSlotNum).Where(id => id >= 0).Select(id => id + "," + x.SkillLevel).ToList();
             return set.Count > 0 ? string.Join(";", set) : "-1";
         }
 
@@ -148,10 +144,10 @@ namespace GameServer
             ans["self_heros_data"] = heroes;
             ans["now_hero_pos"] = Worn(c, x.HeroAt, PART_HERO) != null ? x.HeroAt : c.LeadAt;
             ans["skill_level"] = x.SkillLevel;
-            ans["skill_data"] = string.Join(";", Enumerable.Range(0, SkillTableCount()).Select(id => id + "," + x.SkillLevel));
+            ans["skill_data"] = string.Join(";", Enumerable.Range(0, SkillCount()).Select(id => id + "," + x.SkillLevel));
             ans["skill_expert_data"] = "0,0,0,0";
             ans["set_skill"] = string.Join("#", x.SetSkill);
-            ans["slot_num"] = ExpeditionSkillSlots(c);
+            ans["slot_num"] = c.SkillSlotNum;
             ans["refresh_skill_time"] = x.SkillRefresh;
             ans["coin"] = x.Coin;
             ans["shop_gold_refresh_time"] = x.ShopRefresh;
@@ -199,8 +195,8 @@ namespace GameServer
         void SetExpeditionSkill(Character c, ExpeditionRun x, string data)
         {
             var ids = data.Split(',').Select(s => int.TryParse(s.Trim(), out int v) ? v : -2).ToArray();
-            if (ids.Length > EXPEDITION_SKILL_SLOTS || ids.Any(id => id < -1 && id != -99 || id >= SkillTableCount())) Fail("技能数据错误");
-            var set = Enumerable.Range(0, EXPEDITION_SKILL_SLOTS).Select(i => i < ids.Length && i < ExpeditionSkillSlots(c) ? Math.Max(-1, ids[i]) : -1).ToArray();
+            if (ids.Length > SKILL_SLOT_MAX || ids.Any(id => id < -1 && id != -99 || id >= SkillCount())) Fail("技能数据错误");
+            var set = Enumerable.Range(0, SKILL_SLOT_MAX).Select(i => i < ids.Length && i < c.SkillSlotNum ? Math.Max(-1, ids[i]) : -1).ToArray();
             if (set.Where(id => id >= 0).GroupBy(id => id).Any(g => g.Count() > 1)) Fail("技能重复");
             x.SetSkill = set;
         }
@@ -219,7 +215,7 @@ namespace GameServer
             var c = CharOfRequest(r);
             var x = ExpeditionOf(c);
             if (DataHas(r, "set_skill")) SetExpeditionSkill(c, x, DataStr(r, "set_skill"));
-            if (x.SkillLevel >= EXPEDITION_SKILL_LEVEL_MAX) Fail("技能等级已到最高级");
+            if (x.SkillLevel >= SKILL_LEVEL_MAX) Fail("技能等级已到最高级");
             bool raised;
             if (DataInt(r, "is_max") == 1)
             {
@@ -227,7 +223,7 @@ namespace GameServer
                 int gold = Static("QIANLI_SKILL_GOLD");
                 if (c.Gold < gold) Fail("元宝不足");
                 SpendGold(c, gold);
-                x.SkillLevel = EXPEDITION_SKILL_LEVEL_MAX;
+                x.SkillLevel = SKILL_LEVEL_MAX;
                 raised = true;
             }
             else

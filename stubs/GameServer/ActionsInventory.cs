@@ -287,7 +287,6 @@ namespace GameServer
             chest.Num--;
             if (chest.Num > 0 && !changed.Contains(chest)) changed.Add(chest);
             if (chest.Num <= 0) { Bag(c).Remove(chest); changed.Remove(chest); }
-            if (contains.ContainsKey("exp")) contains["skill_update"] = new JsonArray();
             ans["contains"] = contains;
             PutUpdateInven(ans, changed);
             PutCharData(c, ans);

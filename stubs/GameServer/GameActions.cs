@@ -86,6 +86,8 @@ namespace GameServer
             RegisterSocial();
             RegisterActivity();
             RegisterForge();
+            RegisterSkill();
+            RegisterPet();
             RegisterExpedition();
         }
 
