@@ -270,5 +270,36 @@ namespace Tests
             Assert.Equal(10, c.Gold);
             Assert.Equal("元宝不足", Error(Post(c, NetAction.EXPEDITION_SHOP_REFRESH)));
         }
+
+        [Fact]
+        public void J55_SkillsOfTheRunAreSetAndRaisedTogether()
+        {
+            var c = OpenExpedition("exp06");
+            const string SK = EXP + "/LevelPanel/SkillSetPanel/";
+            const string SELF = LEVEL + "/InnerComps/SelfComps/SkillComps/SkillGrids/";
+            P.Click(MAP + "/Stage_0");
+            P.Click(LEVEL + "/Button_SetSkill");
+            Until(() => P.Find(SK + "BG/CloseButton") != null);
+            Assert.Equal("310", Text(SK + "SkillLayout/SkillSlotBar/RefreshButtonComps/FreeInfo/Word"));
+            // the third skill dragged onto the second slot (screen points of the window's layout), kept on closing
+            P.Drag(new[] { "280", "520", "320", "120" });
+            P.Click(SK + "BG/CloseButton");
+            Until(() => P.Find(SK + "BG/CloseButton") == null);
+            Assert.Equal(new[] { 0, 2 }, c.Expedition.SetSkill.Take(2));
+            Assert.Equal(SkillGrid.GetSpriteName(2), P.Find(SELF + "1").GetComponent<SkillGrid>().SkillImg.spriteName);
+            // all skills one level up for money; to the top only from VIP QIANLI_VIP_SKILL
+            P.Click(LEVEL + "/Button_SetSkill");
+            P.Click(SK + "SkillLayout/SkillSlotBar/ToMaxSkillButtonComps/RefreshButton");
+            Assert.Contains("VIP10", Text(DIALOG + "/TextAreaLabel"));
+            P.Click(DIALOG + "/CloseButton");
+            P.Click(SK + "SkillLayout/SkillSlotBar/RefreshButtonComps/RefreshButton");
+            Until(() => P.Find(TOAST) != null && Text(TOAST) == "恭喜，全技能等级已提升到2级！");
+            Assert.Equal("LV2", Text(SK + "SkillLayout/SkillGrid/SkillBox40/LevelLabel"));
+            Assert.Equal("LV2", Text(SELF + "1/LevelLabel"));
+            P.Click(SK + "SkillLayout/SkillGrid/SkillBox3");
+            Assert.Equal("LV2", Text(SK + "SkillInfo/SkillBox/LevelLabel"));
+            Assert.Equal(SKSkill.CreateSkill(2, 1, new[] { 0, 0, 0, 0 }).GetSkillDesc(), Text(SK + "SkillInfo/InfoLabel"));
+            Assert.Equal(1000 - 310, c.Money);
+        }
     }
 }
