@@ -296,6 +296,12 @@ namespace Tests
             Until(() => P.Find(TOAST) != null && Text(TOAST) == "恭喜，全技能等级已提升到2级！");
             Assert.Equal("LV2", Text(SK + "SkillLayout/SkillGrid/SkillBox40/LevelLabel"));
             Assert.Equal("LV2", Text(SELF + "1/LevelLabel"));
+            // a third slot bought as the skill window buys it (GAME_SKILL_EXPAND) opens in the run too
+            P.Click(SK + "SkillLayout/SkillSlotBar/Slots/Slot3");
+            P.Click(DIALOG + "/OkButton");
+            Until(() => c.SkillSlotNum == 3 && P.Find(DIALOG) == null);
+            Assert.Equal(3, Json.Int(Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"0,2,5\"}")["slot_num"]));
+            Assert.Equal(new[] { 0, 2, 5 }, c.Expedition.SetSkill.Take(3));
             P.Click(SK + "SkillLayout/SkillGrid/SkillBox3");
             Assert.Equal("LV2", Text(SK + "SkillInfo/SkillBox/LevelLabel"));
             Assert.Equal(SKSkill.CreateSkill(2, 1, new[] { 0, 0, 0, 0 }).GetSkillDesc(), Text(SK + "SkillInfo/InfoLabel"));
