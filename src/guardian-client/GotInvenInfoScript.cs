@@ -129,8 +129,10 @@ public class GotInvenInfoScript : MonoBehaviour
                 return KMulLanguage.sGetHeroDesc(invent.id);
             case KGameDefine.InventoryType.CHEST:
                 return KMulLanguage.sGetChestDesc(invent.id);
+            case KGameDefine.InventoryType.CLIP:
+                return InventoryClip.sGetDesc(invent.id);
             case KGameDefine.InventoryType.TREASURE:
-                return KMulLanguage.sGetTreasureAoYiDesc(invent.id);
+                return Treasure.sGetDesc(invent.id);
         }
         return string.Empty;
     }

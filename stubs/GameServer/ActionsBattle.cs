@@ -133,6 +133,7 @@ namespace GameServer
                 if (Worn(c, -m, PART_HERO) is InvenItem hero) list.Add(HeroStats(c, -m, hero));
             var team = new JsonObject { ["hero_list"] = list };
             if (c.WinRoar != "-1") team["win_word"] = c.WinRoar;
+            PutAoYi(c, team);
             return team;
         }
 

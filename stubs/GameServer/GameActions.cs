@@ -83,6 +83,7 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterTreasure();
         }
 
         /// The answer to one posted `d` field.

@@ -145,6 +145,7 @@ namespace GameServer
         public void GiveItem(Character c, int type, int id, int num, int level, string data, List<InvenItem> changed)
         {
             if (num <= 0) return;
+            if (type == InvenType.CLIP || type == InvenType.TREASURE) { GiveTreasurePart(c, type, id, num); return; }
             var stack = StackOf(c, type, id, level);
             if (stack != null)
             {
@@ -211,7 +212,8 @@ namespace GameServer
         public JsonObject GiveAward(Character c, string award, List<InvenItem> changed)
         {
             var items = AwardItems(award);
-            int need = items.Count(i => StackOf(c, i[0], i[1], i[3]) == null && i[2] > 0) + items.Where(i => !Stacks(i[0])).Sum(i => Math.Max(0, i[2] - 1));
+            var bagItems = items.Where(i => i[0] != InvenType.CLIP && i[0] != InvenType.TREASURE).ToList();
+            int need = bagItems.Count(i => StackOf(c, i[0], i[1], i[3]) == null && i[2] > 0) + bagItems.Where(i => !Stacks(i[0])).Sum(i => Math.Max(0, i[2] - 1));
             if (need > FreeSlotCount(c)) Fail("背包已满");
             var sums = new Dictionary<string, int>();
             var given = new JsonArray();

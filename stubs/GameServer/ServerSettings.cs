@@ -32,7 +32,7 @@ namespace GameServer
         /// A new character's level (past the level gates of later areas).
         public int StartLevel = 0;
         /// What a new character's bag holds besides its hero (an award string, KGameDefine.ChestType parts: 4;item;num ...).
-        public string StartBag = "6;4;1#7;0;1#3;1;1#3;2;1#3;3;1#3;4;1#5;0;2#4;0;5#4;1;3#8;0;2#32;0;5";
+        public string StartBag = "6;4;1#7;0;1#3;1;1#3;2;1#3;3;1#3;4;1#5;0;2#4;0;5#4;1;3#8;0;2#32;0;5#23;6#23;3#23;0#23;0#22;36#22;37#22;38#22;39";
         /// -1: the max AP.
         public int StartAP = -1;
         /// Used when the data files do not give static_values.CHAR_ACTION_LIMIT.
