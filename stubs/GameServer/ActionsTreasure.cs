@@ -318,7 +318,7 @@ namespace GameServer
             int clipId = DataInt(r, "clip_id", -1);
             ClipTreasure(clipId);
             var list = new JsonArray();
-            var holders = mState.CharsByUid.Values.Where(o => o != c && o.Clips.GetValueOrDefault(clipId) > 0)
+            var holders = mState.CharsByUid.Values.Where(o => o != c && o.ServerIndex == c.ServerIndex && o.Clips.GetValueOrDefault(clipId) > 0)
                 .OrderBy(o => Math.Abs(o.Level - c.Level)).ThenBy(o => o.CharUid).Take(ROB_LIST_NUM / 2);
             foreach (var o in holders)
             {
