@@ -159,7 +159,8 @@ namespace GameServer
             var x = ExpeditionOf(c);
             if (x.Level >= EXPEDITION_LEVELS) Fail("已全部通关");
             if (x.Level > 0 && (x.TakeFlag >> (x.Level - 1) & 1) == 0) Fail("请先领取过关宝箱！");
-            b.Self = new JsonObject { ["hero_list"] = new JsonArray(ExpeditionHero(c, x)) };
+            // the character's team (win word, AoYi) with the main hero alone
+            b.Self["hero_list"] = new JsonArray(ExpeditionHero(c, x));
             b.Op = new JsonObject { ["hero_list"] = ExpeditionEnemy(x, x.Level)["battle_list"].DeepClone() };
         }
 

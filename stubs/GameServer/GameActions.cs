@@ -88,6 +88,7 @@ namespace GameServer
             RegisterForge();
             RegisterSkill();
             RegisterPet();
+            RegisterTreasure();
             RegisterExpedition();
         }
 
