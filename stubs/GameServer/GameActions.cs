@@ -88,6 +88,8 @@ namespace GameServer
             RegisterForge();
             RegisterSkill();
             RegisterPet();
+            RegisterTreasure();
+            RegisterExpedition();
         }
 
         /// The answer to one posted `d` field.
