@@ -170,6 +170,7 @@ namespace Tests
                 Assert.True(Until(() => (held = Held(name)) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
                 UICamera.Click(held);
                 Assert.True(Until(() => ValvaVio_Caches.sKCharInfo.mStep != step, 3f), "step " + step + ": " + name + " did not go on");
+                Player.Game.Run(0.5f);
             }
         }
 
@@ -209,12 +210,23 @@ namespace Tests
             Assert.Equal(66, c.Step);
             lock (game.Server.State.Lock) c.Level = 29;
             Restart(c);
+            // an AoYi put on, then its battle waits for the stage map (13)
+            Walk("Button_Aoyi ~ InventoryGrid* Button_0 Button_Close");
+            PassOnTheServer(c, 45, 48);
             Walk("Button_Event 10 Button_Take Button_Close");
             game.Server.Actions.GiveItem(c, InvenType.HERO, c.HeroId, 1, 0, null, new System.Collections.Generic.List<InvenItem>());
             Restart(c);
             Walk("Button_Inventory ~ InventoryBox* SellButton Avator EquipedForgeButton ~ UpButton ~ CloseButton");
-            // hard mode (area 13) and robbing treasure clips (area 17) are not joined yet: their steps passed on the server
-            PassOnTheServer(c, 84, 102);
+            // hard mode (13); then a clip robbed from an NPC in a battle, combined, and the worn AoYi advanced
+            PassOnTheServer(c, 84, 89);
+            game.Server.Actions.Worn(c, 0, GameActions.PART_HERO).Level = 30;
+            Walk("Building_RobAoYiClip ~ InventoryGrid* Clip_4 Button_OK");
+            Assert.True(Until(() => Held("Button_Rob") != null), Screen());
+            UICamera.Click(Held("Button_Rob"));
+            Assert.True(Until(() => P.Find("ResultWin") != null, 300f), Screen());
+            P.Click("UI Root/Battle/MenuResult/Menu/Button_OK");
+            Walk("Button_Combine CloseButton Button_ToAy ~ 0 Button_2 Button_1 Button_Close");
+            Restart(c);
             Walk("Building_Forge ~ Weapon MultiUpButton CloseButton");
             Restart(c);
             Walk("Building_Lottery Button_Pet_Free Button_OK Button_Close Button_Inventory Pet InventoryGrid* EquipBtn CloseButton");
@@ -226,16 +238,17 @@ namespace Tests
             P.Click("Button_Skill");
             Walk("~ ~");
             // the elite stages (13) and the arena (14)
-            PassOnTheServer(c, 137, 143);
+            PassOnTheServer(c, 137, 140);
+            PassOnTheServer(c, 141, 143);
             Walk("Button_Inventory ~ ~ Hero2 ~ Avator");
             Restart(c);
             Walk("Button_MoneyTree ~ Button_Shake");
             Assert.Equal(gold, c.Gold);
             Restart(c);
             Walk("Building_Forge ~ EquipRefresh Weapon RefreshButton ~ AddButton CloseButton");
-            // the expedition (15) is the last
             Restart(c);
-            Assert.NotNull(Held("Building_Purgatory"));
+            Walk("Building_Purgatory ~ ~");
+            Assert.Equal(GameActions.STEP_TEACH_END, c.Step);
         }
 
         [Fact]

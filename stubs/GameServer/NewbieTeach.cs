@@ -10,12 +10,20 @@ using System.Text.Json.Nodes;
 
 namespace GameServer
 {
+    public sealed partial class Character
+    {
+        /// The tutorial's chains that ran (their first steps).
+        public HashSet<int> TeachChainsRun = new HashSet<int>();
+    }
+
     public sealed partial class GameActions
     {
         /// KNewbieTeachManager.KNewbieTeach.New_LotteryKiss_Init (= New_ClickLotteryPanel).
         public const int STEP_LOTTERY_KISS_INIT = 49;
         /// KNewbieTeach.New_ClickBlackMarket.
         public const int STEP_CLICK_BLACK_MARKET = 57;
+        /// KNewbieTeach.New_Teach_End.
+        public const int STEP_TEACH_END = 160;
 
         /// (action, the character's step when it comes) -> the step that the client goes on to, where a restart resumes
         /// (a step that a main-scene button shows, or the chain's last).
@@ -23,6 +31,8 @@ namespace GameServer
         {
             // KMainSceneManager.NCDCallback_FirstGift
             [(NetAction.TAKE_GIFT, STEP_TAKE_FIRST_GIFT)] = STEP_LOTTERY_KISS_INIT,
+            // SKTreasureMain: an AoYi put on; closing leads to New_Treasure_AY_Battle
+            [(NetAction.GET_TREASURE_EQUIPT, 41)] = 45,
             // KLotteryPanel's free hero drawn: its OK and close lead to New_ClickLeftTopHead
             [(NetAction.LOTTERY, STEP_LOTTERY_KISS_INIT)] = 53,
             // EquipScript: the lead hero's equipment put on; closing leads to New_ClickBlackMarket
@@ -35,6 +45,10 @@ namespace GameServer
             [(NetAction.ACTIVITY_LEVEL_UP_TAKE, 71)] = 75,
             // ForgeScript: the lead hero's level up; closing the forge is New_HeroUpDone
             [(NetAction.GAME_HERO_UP, 76)] = 83,
+            // SKTreasureBattle: the rob of a clip started (New_TreasureClip_Rob_Npc), which the clip window goes on from
+            [(NetAction.GAME_BATTLE_START, 90)] = 94,
+            // SKTreasureInfo: the worn AoYi advanced; closing it is New_AoyiClip_Done
+            [(NetAction.GET_TREASURE_ADVANCE, 94)] = 102,
             // ForgeScript: the weapon strengthened; closing the forge is New_ForgeDone
             [(NetAction.GAME_MULTI_EQUIP_UP, 103)] = 107,
             // KLotteryPanel's free pet drawn: its OK and close lead to New_ClickLeftTopHead_FromLotteryFreePet
@@ -51,12 +65,14 @@ namespace GameServer
             [(NetAction.MONEY_TREE_SHAKE, STEP_MONEY_TREE_SHAKE)] = 150,
             // ForgeScript: the re-rolled words kept; closing the forge is New_RefreshDone
             [(NetAction.GAME_FORGE_EQUIP_REFRESH_ADD, 151)] = 157,
+            // KExpeditionPanel: its hints lead to New_Teach_End
+            [(NetAction.GET_EXPEDITION_DATA, 158)] = STEP_TEACH_END,
         };
 
         /// The chains in the code's order: first step, the static value of the level that opens the module, last step.
         static readonly (int start, string gate, int done)[] sTeachChains =
         {
-            (STEP_LOTTERY_KISS_INIT, "REWARD_SOUL_LEVEL", 66), (71, "ACT_LEVEL_UP", 75), (76, "SYNTHESIS_LEVEL", 83),
+            (41, "TREASURE_USE_LEVEL", 48), (STEP_LOTTERY_KISS_INIT, "REWARD_SOUL_LEVEL", 66), (71, "ACT_LEVEL_UP", 75), (76, "SYNTHESIS_LEVEL", 83),
             (84, "FB_HARD_LEVEL", 89), (90, "TREASURE_ROB_LEVEL", 102), (103, "STRENGTHEN_LEVEL", 107),
             (108, "REWARD_PET_LEVEL", 117), (118, "PET_LEVEL_LIMIT", 128), (129, "MINE_LV_LIMIT", 132),
             (133, "SKILL_REMOVE_LEVEL", 136), (137, "STAGE_ELITE_LV", 140), (141, "ARENA_LV_LIMIT", 143),
@@ -88,11 +104,16 @@ namespace GameServer
             if (ans.ContainsKey("step")) ans["step"] = c.Step;
         }
 
-        /// The first step of the chain after a done one, once the character's level opens it.
+        /// Once a chain is done: the first step of the first chain in the code's order that has not run and whose
+        /// module the character's level opens. New_Teach_End ends the tutorial.
         int NextTeachChain(Character c)
         {
-            int at = Array.FindIndex(sTeachChains, t => t.done == c.Step) + 1;
-            return at > 0 && at < sTeachChains.Length && c.Level >= Static(sTeachChains[at].gate) - 1 ? sTeachChains[at].start : c.Step;
+            int done = Array.FindIndex(sTeachChains, t => t.done == c.Step);
+            if (done < 0 || c.Step >= STEP_TEACH_END) return c.Step;
+            c.TeachChainsRun.Add(sTeachChains[done].start);
+            foreach (var t in sTeachChains)
+                if (!c.TeachChainsRun.Contains(t.start) && c.Level >= Static(t.gate) - 1) return t.start;
+            return c.Step;
         }
     }
 }
