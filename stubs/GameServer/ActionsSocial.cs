@@ -261,7 +261,8 @@ namespace GameServer
 
         void ReplayStart(Request r, Character c, Battle b)
         {
-            int id = DataInt(r, "rp_id");
+            // BattleReplayType.PURGATORY: the character's lost auto battle of the tower
+            int id = DataInt(r, "type") == 1 ? c.PurgatoryFailedReplay : DataInt(r, "rp_id");
             if (id < 1 || id > mState.Replays.Count) Fail("战报不存在");
             var rec = mState.Replays[id - 1];
             b.Seed = rec.Seed;

@@ -83,6 +83,10 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterArena();
+            RegisterPurgatory();
+            RegisterTraining();
+            RegisterMatch();
         }
 
         /// The answer to one posted `d` field.

@@ -53,6 +53,10 @@ namespace GameServer
         public string GmGreeting = "欢迎来到三国！有事请回信给GM。";
         /// Cards that a character may flip in the day's sign-in.
         public int SigninFlips = 2;
+        /// Characters seeded on each server at start (the arena's and the world match's opponents).
+        public int SeedChars = 0;
+        /// The world match's rounds: sign-up, top 8, top 4, final, each this long.
+        public int MatchRoundSeconds = 1800;
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -99,6 +103,8 @@ namespace GameServer
             RandAccHintLevel = EnvInt("GAME_SERVER_RAND_ACC_HINT_LEVEL", RandAccHintLevel);
             GmGreeting = Environment.GetEnvironmentVariable("GAME_SERVER_GM_GREETING") ?? GmGreeting;
             SigninFlips = EnvInt("GAME_SERVER_SIGNIN_FLIPS", SigninFlips);
+            SeedChars = EnvInt("GAME_SERVER_SEED_CHARS", SeedChars);
+            MatchRoundSeconds = EnvInt("GAME_SERVER_MATCH_ROUND_SECONDS", MatchRoundSeconds);
         }
 
         static string Env(string name)

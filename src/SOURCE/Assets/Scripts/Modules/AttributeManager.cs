@@ -147,6 +147,7 @@ public class AttributeManager : MonoBehaviour {
 			_petScript.InitPet();
 			break;
 		case WindowStatus.WINDOW_TRAINING:
+			if(_trainingScript == null) _trainingScript = transform.parent.GetComponentInChildren<TrainingScript>();
 			_trainingScript.InitTraining();
 			break;
 		case WindowStatus.WINDOW_MONTH:
