@@ -103,7 +103,7 @@ namespace GameServer
         static int RoundOf(int battle) => battle < 4 ? 1 : battle < 6 ? 2 : 3;
 
         /// The two players of a battle (MatchCache.GetBattlePlayers); 0 while the battles before it are not fought.
-        static (long left, long right) MatchPair(WorldMatch m, int battle)
+        public static (long left, long right) MatchPair(WorldMatch m, int battle)
         {
             int round = RoundOf(battle), at = battle - RoundStart(round);
             if (round == 1) return (m.Players[at * 2], m.Players[at * 2 + 1]);
@@ -111,7 +111,7 @@ namespace GameServer
             return (MatchWinner(m, pre), MatchWinner(m, pre + 1));
         }
 
-        static long MatchWinner(WorldMatch m, int battle)
+        public static long MatchWinner(WorldMatch m, int battle)
         {
             if (m.LeftWin[battle] < 0) return 0;
             var (left, right) = MatchPair(m, battle);

@@ -126,8 +126,7 @@ namespace GameServer
             var c = TrainingChar(r);
             if (Training(c)) Fail("正在闭关中");
             if (c.TrainingType != TRAINING_NONE) Fail("请先领取闭关经验");
-            int room = DataInt(r, "room_id", -1), seat = DataInt(r, "spot_id", -1);
-            c.TrainingType = TRAINING_PERSONAL;
+            int room = DataInt(r, "room_id", -1), seat = DataInt(r, "spot_id", -1), type = TRAINING_PERSONAL;
             if (DataHas(r, "room_id"))
             {
                 var spots = Spots(c);
@@ -135,12 +134,13 @@ namespace GameServer
                 if (Training(mState.FindChar(spots[room * Seats() + seat]))) Fail("该位置已有人闭关");
                 c.TrainingSpot = room * Seats() + seat;
                 spots[c.TrainingSpot] = c.CharUid;
-                c.TrainingType = seat < TRAINING_SPECIAL_SEATS ? TRAINING_SPECIAL_ROOM : TRAINING_ROOM;
-                PutRoom(c, ans, room);
+                type = seat < TRAINING_SPECIAL_SEATS ? TRAINING_SPECIAL_ROOM : TRAINING_ROOM;
             }
+            c.TrainingType = type;
             c.TrainingStart = ServerState.Now();
             c.TrainingExpire = c.TrainingStart + Static("TRAINING_TRAINING_TIME", 8) * 3600L;
             CountDailyQuest(c, 4);
+            if (room >= 0) PutRoom(c, ans, room);
             PutTraining(c, ans);
         }
 
