@@ -52,7 +52,6 @@ namespace GameServer
         const int ARENA_LOG_MAX = 10, ARENA_RANK_VIEW = 10;
         /// The fame price of a good: its gold price times this.
         public const int FAME_PER_GOLD = 10;
-        const string BATTLE_POINT_RATIO = "100,1,1,2,1,2,2,2,2,2,2,2,2";
 
         void RegisterArena()
         {

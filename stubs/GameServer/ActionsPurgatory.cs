@@ -120,7 +120,7 @@ namespace GameServer
             c.PurgatoryFloor = 0;
             c.PurgatoryAuto = false;
             c.PurgatoryFailedReplay = 0;
-            ans["skill_update"] = GiveExp(c, exp);
+            ans["skill_update"] = GainExp(c, exp) ?? NoLevelUp(c);
             PutPurgatory(c, ans);
             PutCharData(c, ans);
         }
@@ -167,14 +167,6 @@ namespace GameServer
             {
                 ["rank"] = i + 1, ["icon"] = o.HeroId, ["name"] = o.NickName, ["level"] = "第" + o.PurgatoryBest + "层", ["char_uid"] = o.CharUid,
             }).ToArray());
-        }
-
-        /// Exp given outside a battle: skill_update as LevelUpFrameScript reads it (up_data of the levels gained).
-        JsonObject GiveExp(Character c, int exp)
-        {
-            var result = new JsonObject();
-            AddExp(c, result, exp);
-            return result["level_up"] is JsonObject up ? (JsonObject)up.DeepClone() : new JsonObject { ["up_data"] = new JsonArray() };
         }
     }
 }

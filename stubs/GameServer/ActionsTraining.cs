@@ -155,7 +155,7 @@ namespace GameServer
             c.TrainingSpot = -1;
             c.TrainingStart = c.TrainingExpire = 0;
             ans["gain_exp"] = exp;
-            ans["skill_update"] = GiveExp(c, exp);
+            ans["skill_update"] = GainExp(c, exp) ?? NoLevelUp(c);
             PutTraining(c, ans);
             PutCharData(c, ans);
         }

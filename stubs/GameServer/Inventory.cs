@@ -6,7 +6,8 @@
 //   read:  Bag(c) — the items (made with the starting bag on first use); Worn(c, heroAt, part); FindBagItem(c, slot)
 //   give:  GiveAward(c, "ChestType;..#..", changed) — an award string (KGameDefine.ChestType: 0;money, 1;gold,
 //          4;itemId;num ...) adds money/gold/ap/exp/fame/hero point/pet feed and items; the bag slots it changed go
-//          to `changed`; it returns what it gave in GAME_CHEST_OPEN's `contains` form; refused when the bag is full.
+//          to `changed`; it returns what it gave in GAME_CHEST_OPEN's `contains` form (exp: its skill_update, ActionsSkill.cs);
+//          refused when the bag is full.
 //          GiveItem(c, type, id, num, level, data, changed) — one item.
 //   send:  PutBag(c, ans) — `invenArray` {inven, mercenary} and `battle_list` (GAME_WHOLE_INVENTORY's form);
 //          PutUpdateInven(ans, changed) — `update_inven`; PutHeroes(c, ans, "update_hero") — the team's stats.
@@ -116,7 +117,7 @@ namespace GameServer
             var weapon = Row("equip_data", c.WeaponId);
             int kind = Val(weapon, "equip_kind", -1);
             if (weapon != null && kind == Val(Row("hero_data", c.HeroId), "weapon_type", -2))
-                c.Inven.Add(new InvenItem { Slot = WornSlot(0, PART_WEAPON), Type = InvenType.EQUIP, Id = c.WeaponId, Kind = kind });
+                c.Inven.Add(new InvenItem { Slot = WornSlot(0, PART_WEAPON), Type = InvenType.EQUIP, Id = c.WeaponId, Kind = kind, Data = NewEquipData(c.WeaponId) });
             else if (weapon != null) GiveItem(c, InvenType.EQUIP, c.WeaponId, 1, 0, null, new List<InvenItem>());
             GiveAward(c, mSettings.StartBag, new List<InvenItem>());
             return c.Inven;
@@ -160,7 +161,7 @@ namespace GameServer
                 var item = new InvenItem
                 {
                     Slot = slot, Type = type, Id = id, Kind = kind, Level = level, Num = Stacks(type) ? num : 1,
-                    Data = data ?? (type == InvenType.HERO ? "0" : ""),
+                    Data = data ?? (type == InvenType.HERO ? "0" : type == InvenType.EQUIP ? NewEquipData(id) : type == InvenType.PET ? NewPetData(id, level) : ""),
                 };
                 Bag(c).Add(item);
                 changed.Add(item);
@@ -215,6 +216,7 @@ namespace GameServer
             if (need > FreeSlotCount(c)) Fail("背包已满");
             var sums = new Dictionary<string, int>();
             var given = new JsonArray();
+            var contains = new JsonObject();
             void Add(string key, int v) => sums[key] = sums.GetValueOrDefault(key) + v;
             foreach (var part in (award ?? "").Split('#', StringSplitOptions.RemoveEmptyEntries))
             {
@@ -225,7 +227,7 @@ namespace GameServer
                     case AwardType.MONEY: c.Money += p[1]; Add("money", p[1]); break;
                     case AwardType.GOLD: c.Gold += p[1]; Add("gold", p[1]); break;
                     case AwardType.STAMINA: c.AP += p[1]; Add("ap", p[1]); break;
-                    case AwardType.EXP: c.Exp += p[1]; Add("exp", p[1]); break;
+                    case AwardType.EXP: contains["skill_update"] = GainExp(c, p[1]) ?? NoLevelUp(c); Add("exp", p[1]); break;
                     case AwardType.FAME: c.Fame += p[1]; Add("fame", p[1]); break;
                     case AwardType.HERO_POINT: c.HeroPoint += p[1]; Add("hero_point", p[1]); break;
                     case AwardType.PET_FOOD: c.PetFeed += p[1]; Add("pet_feed", p[1]); break;
@@ -236,7 +238,6 @@ namespace GameServer
                 GiveItem(c, i[0], i[1], i[2], i[3], null, changed);
                 given.Add(new JsonObject { ["id"] = i[1], ["type"] = i[0], ["num"] = i[2] });
             }
-            var contains = new JsonObject();
             foreach (var kv in sums) contains[kv.Key] = kv.Value;
             contains["inven"] = given;
             return contains;
@@ -336,12 +337,11 @@ namespace GameServer
             o["is_lead"] = heroAt == c.LeadAt;
             o["char_name"] = c.NickName;
             o["char_level"] = c.Level;
-            o["skill"] = heroAt == c.LeadAt ? c.Skill : "-1";
+            o["skill"] = heroAt == c.LeadAt ? c.Skill : c.HeroSkill[heroAt] ?? "-1";
             o["pet_id"] = pet != null ? pet.Id : -1;
             if (pet != null)
             {
-                var pd = pet.Data.Split('#');
-                o["pet_skill"] = pd.Length > 1 ? pd[1] : "-1";
+                o["pet_skill"] = PetBattleSkills(pet);
                 o["pet_level"] = pet.Level;
             }
             return o;
