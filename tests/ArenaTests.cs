@@ -107,27 +107,34 @@ namespace Tests
         public void J51_FameMarketSellsForFameAndRefusesWhatTheFameDoesNotReach()
         {
             var c = Enter("arena02");
-            c.Fame = 160;
+            var goods = Post(c, NetAction.GAME_FAME_EXCHANGE_ENTER)["goods"].AsArray().Select(g => new[] { Json.Int(g["type"]), Json.Int(g["id"]), 1, 0, Json.Int(g["price"]) }).ToList();
+            int cheap = goods.FindIndex(g => g[4] == goods.Min(o => o[4])), dear = goods.FindIndex(g => g[4] > goods[cheap][4]);
+            c.Fame = goods[cheap][4];
             Click("Building_Arena");
             Click(ARENA + "/UserInfo/FameExchangeButton");
             Until(() => P.Find(ARENA + "/ExchangeWindow/Grid/000/Price/Label") != null);
-            Assert.Equal("声望:160", Text(ARENA + "/ExchangeWindow/Label_Currency"));
-            var goods = c.FameExchange.Goods;
-            int cheap = goods.FindIndex(g => g[4] <= 160), dear = goods.FindIndex(g => g[4] > 160);
+            Assert.Equal("声望:" + c.Fame, Text(ARENA + "/ExchangeWindow/Label_Currency"));
             Click(ARENA + "/ExchangeWindow/Grid/00" + dear + "/" + dear);
             Assert.Equal("声望不足。", Text(TOAST));
             Click(ARENA + "/ExchangeWindow/Grid/00" + cheap + "/" + cheap);
-            Until(() => c.Fame == 160 - goods[cheap][4]);
+            Until(() => c.Fame == 0);
             Assert.Equal("声望:" + c.Fame, Text(ARENA + "/ExchangeWindow/Label_Currency"));
             Assert.Contains(game.Server.Actions.Bag(c), i => i.Slot >= 0 && i.Type == goods[cheap][0] && i.Id == goods[cheap][1]);
             Assert.False(P.Find(ARENA + "/ExchangeWindow/Grid/00" + cheap + "/" + cheap).GetComponent<UIButton>().isEnabled);
         }
 
         [Fact]
-        public void ArenaChallengesPastTheFreeOnesCostGoldUpToTheVipLimitAndRevengeNeedsALoss()
+        public void ArenaRewardsTheRankDailyChallengesPastTheFreeOnesCostGoldUpToTheVipLimitAndRevengeNeedsALoss()
         {
             var c = NewChar("arena03", gold: 100);
             Post(c, NetAction.GAME_ARENA);
+            // the rank's reward of the day, once its hour passed since the last
+            c.ArenaSettled -= 2 * 86400;
+            Post(c, NetAction.GAME_ARENA);
+            Post(c, NetAction.GAME_ARENA);
+            var reward = Assert.Single(c.Gifts);
+            var row = KGameData.sJSData_ArenaRewardData[Enumerable.Range(0, 3).First(i => Ladder(c).IndexOf(c.CharUid) < KGameData.sJSData_ArenaRewardData[i]["rank"].toInt())];
+            Assert.EndsWith("名奖励#20;" + row["fame"].toInt() + "#1;" + row["gold"].toInt() + "#0;" + row["money"].toInt(), reward.Data);
             string Fight() => Error(Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.ARENA + ",\"rank\":" + c.ArenaEnemies[0] + "}"));
             c.ArenaChallenges = 10;
             Assert.Equal("今日挑战次数已用完，提升VIP等级可增加次数。", Fight());

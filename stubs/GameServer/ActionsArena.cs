@@ -2,7 +2,8 @@
 // the client shows a guard with the challenger's own hero, and it fights with the challenger's own team). Four
 // opponents drawn among the ranks just above; a challenge is a battle (paid past the free ones of the day, then a
 // cooldown) and a win takes the opponent's rank, gives fame and, past the best rank, gold and money; the defender
-// keeps a log line with the replay. The rank list, an opponent's team, the fame exchange market (ExchangeWindow).
+// keeps a log line with the replay. The daily rank reward, the rank list, an opponent's team, the fame exchange
+// market (ExchangeWindow).
 // GAME_SERVER_SEED_CHARS characters are seeded on each server: opponents for the arena and the world match.
 using System;
 using System.Collections.Generic;
@@ -34,6 +35,8 @@ namespace GameServer
         public int ArenaEnemiesOf;
         public List<ArenaLog> ArenaLogs = new List<ArenaLog>();
         public ExchangeShop FameExchange = new ExchangeShop();
+        /// When the last daily rank reward was settled (unix seconds).
+        public long ArenaSettled;
     }
 
     public sealed partial class ServerState
@@ -78,6 +81,7 @@ namespace GameServer
             {
                 ladder.Add(c.CharUid);
                 c.ArenaBest = ladder.Count;
+                c.ArenaSettled = ServerState.Now();
             }
             return ladder;
         }
@@ -89,7 +93,24 @@ namespace GameServer
             var c = CharOfRequest(r);
             NeedLevel(c, "ARENA_LV_LIMIT");
             if (c.ArenaDay != Today()) { c.ArenaDay = Today(); c.ArenaChallenges = 0; }
+            ArenaSettle(c);
             return c;
+        }
+
+        /// The daily rank reward (arena_reward_data: a row's rank and the ranks below the row before) into the gift box,
+        /// once the ARENA_REWARD_REFRESH_TIME o'clock passed since the last.
+        void ArenaSettle(Character c)
+        {
+            int rank = ArenaRank(c);
+            var now = DateTimeOffset.FromUnixTimeSeconds(ServerState.Now()).ToLocalTime();
+            var at = new DateTimeOffset(now.Date, now.Offset).AddHours(Static("ARENA_REWARD_REFRESH_TIME"));
+            if (at > now) at = at.AddDays(-1);
+            if (c.ArenaSettled >= at.ToUnixTimeSeconds()) return;
+            c.ArenaSettled = ServerState.Now();
+            var row = (mRes.DataAll()?["arena_reward_data"] as JsonArray ?? new JsonArray()).FirstOrDefault(o => rank <= Val(o, "rank"));
+            if (row == null) return;
+            string name = "竞技场第" + rank + "名奖励";
+            SendGift(c, name, 0, name + "#" + AwardType.FAME + ";" + Val(row, "fame") + "#" + AwardType.GOLD + ";" + Val(row, "gold") + "#" + AwardType.MONEY + ";" + Val(row, "money"));
         }
 
         /// Four ranks drawn among the eight just above (the nearest ones near the top), kept until the rank changes.
