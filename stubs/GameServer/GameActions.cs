@@ -90,6 +90,10 @@ namespace GameServer
             RegisterPet();
             RegisterTreasure();
             RegisterExpedition();
+            RegisterArena();
+            RegisterPurgatory();
+            RegisterTraining();
+            RegisterMatch();
         }
 
         /// The answer to one posted `d` field.
