@@ -151,7 +151,8 @@ namespace Tests
             }
         }
 
-        /// Taps the buttons that the tutorial layer holds up, one a step ("~": past a hint, "Name*": the one so named).
+        /// Taps the buttons that the tutorial layer holds up, one a step ("~": past a hint, "Name*": the one so named,
+        /// "Name/Part": a part of it).
         static void Walk(string buttons)
         {
             foreach (string name in buttons.Split(' '))
@@ -167,8 +168,9 @@ namespace Tests
                     continue;
                 }
                 GameObject held = null;
-                Assert.True(Until(() => (held = Held(name)) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
-                UICamera.Click(held);
+                string[] part = name.Split('/');
+                Assert.True(Until(() => (held = Held(part[0])) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
+                UICamera.Click(part.Length > 1 ? held.transform.FindChild(part[1]).gameObject : held);
                 Assert.True(Until(() => ValvaVio_Caches.sKCharInfo.mStep != step, 3f), "step " + step + ": " + name + " did not go on");
                 Player.Game.Run(0.5f);
             }
@@ -233,15 +235,19 @@ namespace Tests
             Restart(c);
             int gold = c.Gold;
             Walk("Button_Pet ~ ~ Food1 ~ MaxButton FeedButton ~ PetGrid InventoryGrid* ShowBtn SkillButton CloseButton CloseButton");
+            Assert.Equal(gold, c.Gold);
             // the mine (16); the skill refresh's button is on the stage map (13), its hints in the skill window
             PassOnTheServer(c, 129, 132);
             P.Click("Button_Skill");
             Walk("~ ~");
-            // the elite stages (13) and the arena (14)
+            // the elite stages (13); an arena fight
             PassOnTheServer(c, 137, 140);
-            PassOnTheServer(c, 141, 143);
+            Walk("Building_Arena ~ ~ ChallengeBtn/Challenge");
+            Assert.True(Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f), Screen());
+            Restart(c);
             Walk("Button_Inventory ~ ~ Hero2 ~ Avator");
             Restart(c);
+            gold = c.Gold;
             Walk("Button_MoneyTree ~ Button_Shake");
             Assert.Equal(gold, c.Gold);
             Restart(c);

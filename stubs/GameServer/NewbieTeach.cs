@@ -59,6 +59,8 @@ namespace GameServer
             [(NetAction.GAME_PET_SKILL_REFRESH, STEP_PET_MAX_REFRESH)] = 128,
             // SkillScript, opened from the main scene: its hints lead to New_RefreshSkillClickDone
             [(NetAction.GAME_SKILL, 133)] = 136,
+            // ArenaScript: the fight of the tutorial's challenge started (New_ArenaDone)
+            [(NetAction.GAME_BATTLE_START, 141)] = 143,
             // AttributeScript: the bag opened for the second hero; the rest of the chain (New_SecondHeroTeachDone) only shows
             [(NetAction.GAME_WHOLE_INVENTORY, 144)] = 147,
             // KMoneyTreePanel: the free shake (New2_ClickMoneyTreeDone)
