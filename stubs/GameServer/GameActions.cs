@@ -83,6 +83,7 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterMission();
         }
 
         /// The answer to one posted `d` field.
