@@ -293,7 +293,7 @@ namespace GameServer
             var changed = new List<InvenItem>();
             GiveDrops(c, StageRow(stage, diff), result, changed);
             CountDailyQuest(c, 0);
-            ans["skill_update"] = result["level_up"]?.DeepClone() ?? new JsonObject { ["up_data"] = new JsonArray() };
+            ans["skill_update"] = result["level_up"]?.DeepClone() ?? NoLevelUp(c);
             if (changed.Count > 0) PutUpdateInven(ans, changed);
             PutCharData(c, ans);
         }

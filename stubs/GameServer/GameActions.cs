@@ -38,6 +38,8 @@ namespace GameServer
         public const int FIRST_GIFT_ID = -1000;
         const int MAX_CHARS_PER_SERVER = 9;
         const int ACTIVITY_HINT_NUM = 16;
+        /// The weights of a hero's battle point (SKHeroData.GetBattlePoint): rare, hp, sp, att, speed, pierce, block, hit, evade, brk, defence, crit, tough.
+        const string BATTLE_POINT_RATIO = "100,1,1,2,1,2,2,2,2,2,2,2,2";
 
         static readonly JsonSerializerOptions sJsonOut = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
         static readonly Regex sAccRule = new Regex("^[0-9a-zA-Z_]{3,12}$");
@@ -83,6 +85,9 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterForge();
+            RegisterSkill();
+            RegisterPet();
             RegisterMission();
         }
 
@@ -400,6 +405,7 @@ namespace GameServer
             PutSigninOnEnter(r, c, ans);
             ans["skill_hint_flag"] = 0;
             ans["encoded_char_uid"] = c.CharUid.ToString();
+            ans["battle_point_ratio"] = BATTLE_POINT_RATIO;
             ans["_monthly_card_take"] = MonthAllowTake(c);
         }
 
