@@ -88,6 +88,8 @@ namespace GameServer
             RegisterForge();
             RegisterSkill();
             RegisterPet();
+            RegisterTreasure();
+            RegisterExpedition();
             RegisterMission();
         }
 
