@@ -94,6 +94,7 @@ namespace GameServer
             RegisterPurgatory();
             RegisterTraining();
             RegisterMatch();
+            RegisterMission();
         }
 
         /// The answer to one posted `d` field.
