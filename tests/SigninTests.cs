@@ -160,7 +160,7 @@ namespace Tests
                 int step = ValvaVio_Caches.sKCharInfo.mStep;
                 if (name == "~")
                 {
-                    Assert.True(Until(() => P.Find(TEACH + "/Guide/TextArea/Label_TeachHint") != null, 3f), "step " + step + ": no hint");
+                    Assert.True(Until(() => P.Find("Label_TeachHint") != null, 60f), "step " + step + ": no hint");
                     Input.HostMouseButton(0, true);
                     Player.Game.Run(0.1f);
                     Input.HostMouseButton(0, false);
@@ -178,6 +178,24 @@ namespace Tests
 
         static GameObject Held(string name) => Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>())
             .FirstOrDefault(t => t.parent != null && t.parent.name == "Highlight" && (t.name == name || name.EndsWith("*") && t.name.StartsWith(name.TrimEnd('*'))))?.gameObject;
+
+        static void AtStageMap() => Assert.True(Until(() => Application.loadedLevelName == "StageScene" && P.Find("Stage1") != null, 40f), Screen());
+
+        static void ToStageMap()
+        {
+            P.Click("Button_ToBattle");
+            AtStageMap();
+        }
+
+        static void FightUntilTheResult() => Assert.True(Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f), Screen());
+
+        /// A held button that starts a fight (the step goes on after it).
+        static void TapHeldToFight(string name)
+        {
+            Assert.True(Until(() => Held(name) != null), Screen());
+            UICamera.Click(Held(name));
+            FightUntilTheResult();
+        }
 
         /// A new start of the game (the client's step from the server's), past the notice board.
         void Restart(Character c)
@@ -210,22 +228,48 @@ namespace Tests
             // the next chain waits for the level that opens its module
             Restart(c);
             Assert.Equal(66, c.Step);
-            lock (game.Server.State.Lock) c.Level = 29;
+            // the levels and the first mission that the fights leading there would bring
+            lock (game.Server.State.Lock) { c.Level = 29; c.MaxMission = 1; }
             Restart(c);
-            // an AoYi put on, then its battle waits for the stage map (13)
-            Walk("Button_Aoyi ~ InventoryGrid* Button_0 Button_Close");
-            PassOnTheServer(c, 45, 48);
+            // a skill dragged into a slot as the finger shows, then the stage map's second mission, whose fight raises
+            // the level: the level-up's OK leads to the next fight and its guides
+            P.Click("Button_Skill");
+            Walk("~");
+            P.Drag(new[] { "120", "520", "240", "120" });
+            Walk("CloseButton");
+            ToStageMap();
+            P.Click("Stage1");
+            Walk("MissionSprite2");
+            lock (game.Server.State.Lock) c.Exp = KGameData.sGetLevelUpExp(c.Level) - 1;
+            TapHeldToFight("FightButton");
+            const string LEVEL_UP_OK = "UI Root/ConnectPanel/Evdevan_LevelUpFrame/Anchor/LevelupFrame/Frame/Window/Button";
+            Assert.True(Until(() => P.Find(LEVEL_UP_OK) != null), Screen());
+            P.Click(LEVEL_UP_OK);
+            Walk("Button_Next ~ Button_Property");
+            FightUntilTheResult();
+            Restart(c);
+            // an AoYi put on, then a mission's fight (long enough for the anger) with the AoYi's guide
+            Walk("Button_Aoyi ~ InventoryGrid* Button_0 Button_Close ~ Button_ToBattle");
+            AtStageMap();
+            P.Click("Stage1");
+            Assert.True(Until(() => P.Find("MissionSprite2") != null), Screen());
+            P.Click("MissionSprite2");
+            P.Click("FightButton");
+            Walk("~ Button_Anger ~ 0");
+            FightUntilTheResult();
+            Restart(c);
             Walk("Button_Event 10 Button_Take Button_Close");
             game.Server.Actions.GiveItem(c, InvenType.HERO, c.HeroId, 1, 0, null, new System.Collections.Generic.List<InvenItem>());
             Restart(c);
             Walk("Button_Inventory ~ InventoryBox* SellButton Avator EquipedForgeButton ~ UpButton ~ CloseButton");
-            // hard mode (13); then a clip robbed from an NPC in a battle, combined, and the worn AoYi advanced
-            PassOnTheServer(c, 84, 89);
+            // hard mode's hints on the stage map; then a clip robbed from an NPC in a battle, combined, and the worn AoYi advanced
+            Restart(c);
+            ToStageMap();
+            Walk("~ Stage1 ~ ~");
+            Restart(c);
             game.Server.Actions.Worn(c, 0, GameActions.PART_HERO).Level = 30;
             Walk("Building_RobAoYiClip ~ InventoryGrid* Clip_4 Button_OK");
-            Assert.True(Until(() => Held("Button_Rob") != null), Screen());
-            UICamera.Click(Held("Button_Rob"));
-            Assert.True(Until(() => P.Find("ResultWin") != null, 300f), Screen());
+            TapHeldToFight("Button_Rob");
             P.Click("UI Root/Battle/MenuResult/Menu/Button_OK");
             Walk("Button_Combine CloseButton Button_ToAy ~ 0 Button_2 Button_1 Button_Close");
             Restart(c);
@@ -236,14 +280,18 @@ namespace Tests
             int gold = c.Gold;
             Walk("Button_Pet ~ ~ Food1 ~ MaxButton FeedButton ~ PetGrid InventoryGrid* ShowBtn SkillButton CloseButton CloseButton");
             Assert.Equal(gold, c.Gold);
-            // the mine (16); the skill refresh's button is on the stage map (13), its hints in the skill window
+            // the mine (16) is not joined yet: its steps passed on the server; the skill refresh and an elite fight from the
+            // stage map, an arena fight
             PassOnTheServer(c, 129, 132);
-            P.Click("Button_Skill");
-            Walk("~ ~");
-            // the elite stages (13); an arena fight
-            PassOnTheServer(c, 137, 140);
+            ToStageMap();
+            Walk("~ Button_Skill ~ ~");
+            Restart(c);
+            ToStageMap();
+            Walk("~ Button_Elite ~ Stage1");
+            TapHeldToFight("FightButton");
+            Restart(c);
             Walk("Building_Arena ~ ~ ChallengeBtn/Challenge");
-            Assert.True(Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f), Screen());
+            FightUntilTheResult();
             Restart(c);
             Walk("Button_Inventory ~ ~ Hero2 ~ Avator");
             Restart(c);

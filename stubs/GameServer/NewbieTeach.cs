@@ -31,8 +31,14 @@ namespace GameServer
         {
             // KMainSceneManager.NCDCallback_FirstGift
             [(NetAction.TAKE_GIFT, STEP_TAKE_FIRST_GIFT)] = STEP_LOTTERY_KISS_INIT,
+            // SkillScript: a skill put into a slot (the finger's drag); then the stage map's chain, New_SkillClickStage
+            [(NetAction.GAME_SKILL_CHANGE_SLOT, 31)] = 34,
+            // KMissionScript: the second mission's fight (then the next fight's guides up to New_Battle_PlayQuick_DONE)
+            [(NetAction.GAME_BATTLE_START, 34)] = 40,
             // SKTreasureMain: an AoYi put on; closing leads to New_Treasure_AY_Battle
             [(NetAction.GET_TREASURE_EQUIPT, 41)] = 45,
+            // SKHeroUI, SKBattleScreenAction: the mission's fight with the AoYi's guide started (New_Treasure_Use_Done)
+            [(NetAction.GAME_BATTLE_START, 45)] = 48,
             // KLotteryPanel's free hero drawn: its OK and close lead to New_ClickLeftTopHead
             [(NetAction.LOTTERY, STEP_LOTTERY_KISS_INIT)] = 53,
             // EquipScript: the lead hero's equipment put on; closing leads to New_ClickBlackMarket
@@ -45,6 +51,8 @@ namespace GameServer
             [(NetAction.ACTIVITY_LEVEL_UP_TAKE, 71)] = 75,
             // ForgeScript: the lead hero's level up; closing the forge is New_HeroUpDone
             [(NetAction.GAME_HERO_UP, 76)] = 83,
+            // KMissionScript: the stage map entered, where hard mode's hints show (New_HardModeDone)
+            [(NetAction.GAME_MISSION, 84)] = 89,
             // SKTreasureBattle: the rob of a clip started (New_TreasureClip_Rob_Npc), which the clip window goes on from
             [(NetAction.GAME_BATTLE_START, 90)] = 94,
             // SKTreasureInfo: the worn AoYi advanced; closing it is New_AoyiClip_Done
@@ -57,8 +65,10 @@ namespace GameServer
             [(NetAction.GAME_EQUIPMENT, 112)] = 117,
             // PetScript: the pet's skills learnt; closing their info and the pet house is New_PetDone
             [(NetAction.GAME_PET_SKILL_REFRESH, STEP_PET_MAX_REFRESH)] = 128,
-            // SkillScript, opened from the main scene: its hints lead to New_RefreshSkillClickDone
+            // SkillScript, opened from the stage map: its hints lead to New_RefreshSkillClickDone
             [(NetAction.GAME_SKILL, 133)] = 136,
+            // EliteScript: the elite stage's fight started; the server ends the chain (New_EliteStageDone)
+            [(NetAction.GAME_BATTLE_START, 137)] = 140,
             // ArenaScript: the fight of the tutorial's challenge started (New_ArenaDone)
             [(NetAction.GAME_BATTLE_START, 141)] = 143,
             // AttributeScript: the bag opened for the second hero; the rest of the chain (New_SecondHeroTeachDone) only shows
@@ -71,10 +81,11 @@ namespace GameServer
             [(NetAction.GET_EXPEDITION_DATA, 158)] = STEP_TEACH_END,
         };
 
-        /// The chains in the code's order: first step, the static value of the level that opens the module, last step.
+        /// The chains in the code's order: first step, the static value of the level that opens the module (none: the
+        /// first level-up, whose popup holds the skill button), last step.
         static readonly (int start, string gate, int done)[] sTeachChains =
         {
-            (41, "TREASURE_USE_LEVEL", 48), (STEP_LOTTERY_KISS_INIT, "REWARD_SOUL_LEVEL", 66), (71, "ACT_LEVEL_UP", 75), (76, "SYNTHESIS_LEVEL", 83),
+            (31, "", 40), (41, "TREASURE_USE_LEVEL", 48), (STEP_LOTTERY_KISS_INIT, "REWARD_SOUL_LEVEL", 66), (71, "ACT_LEVEL_UP", 75), (76, "SYNTHESIS_LEVEL", 83),
             (84, "FB_HARD_LEVEL", 89), (90, "TREASURE_ROB_LEVEL", 102), (103, "STRENGTHEN_LEVEL", 107),
             (108, "REWARD_PET_LEVEL", 117), (118, "PET_LEVEL_LIMIT", 128), (129, "MINE_LV_LIMIT", 132),
             (133, "SKILL_REMOVE_LEVEL", 136), (137, "STAGE_ELITE_LV", 140), (141, "ARENA_LV_LIMIT", 143),
@@ -114,7 +125,7 @@ namespace GameServer
             if (done < 0 || c.Step >= STEP_TEACH_END) return c.Step;
             c.TeachChainsRun.Add(sTeachChains[done].start);
             foreach (var t in sTeachChains)
-                if (!c.TeachChainsRun.Contains(t.start) && c.Level >= Static(t.gate) - 1) return t.start;
+                if (!c.TeachChainsRun.Contains(t.start) && c.Level >= Static(t.gate, 2) - 1) return t.start;
             return c.Step;
         }
     }
