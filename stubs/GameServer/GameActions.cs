@@ -83,6 +83,8 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterMine();
+            RegisterCountry();
         }
 
         /// The answer to one posted `d` field.

@@ -53,6 +53,8 @@ namespace GameServer
         public string GmGreeting = "欢迎来到三国！有事请回信给GM。";
         /// Cards that a character may flip in the day's sign-in.
         public int SigninFlips = 2;
+        /// How long a mine's exploit runs; 0: MINE_EXPLOIT_TIME minutes of the static values.
+        public int MineExploitSeconds;
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -99,6 +101,7 @@ namespace GameServer
             RandAccHintLevel = EnvInt("GAME_SERVER_RAND_ACC_HINT_LEVEL", RandAccHintLevel);
             GmGreeting = Environment.GetEnvironmentVariable("GAME_SERVER_GM_GREETING") ?? GmGreeting;
             SigninFlips = EnvInt("GAME_SERVER_SIGNIN_FLIPS", SigninFlips);
+            MineExploitSeconds = EnvInt("GAME_SERVER_MINE_EXPLOIT_SECONDS", MineExploitSeconds);
         }
 
         static string Env(string name)
