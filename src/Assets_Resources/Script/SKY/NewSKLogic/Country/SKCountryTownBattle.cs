@@ -88,7 +88,7 @@ public class SKCountryTownBattle : MonoBehaviour, KSubPanelBase
         }
 
         btnAttack.gameObject.SetActive(!isMine && !isSameCountry);
-        btnRepulse.gameObject.SetActive(!isMine && !isSameCountry && !_town.IsNpc());
+        btnRepulse.gameObject.SetActive(!isMine && !isSameCountry && _town.char_uid > 0);
         btnGarrison.gameObject.SetActive(!isMine && isSameCountry && _town.char_uid <= 0);
     }
 
