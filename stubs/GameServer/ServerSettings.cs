@@ -32,7 +32,7 @@ namespace GameServer
         /// A new character's level (past the level gates of later areas).
         public int StartLevel = 0;
         /// What a new character's bag holds besides its hero (an award string, KGameDefine.ChestType parts: 4;item;num ...).
-        public string StartBag = "6;4;1#7;0;1#3;1;1#3;2;1#3;3;1#3;4;1#5;0;2#4;0;5#4;1;3#8;0;2#32;0;5";
+        public string StartBag = "6;4;1#7;0;1#3;1;1#3;2;1#3;3;1#3;4;1#5;0;2#4;0;5#4;1;3#8;0;2#32;0;5#23;6#23;3#23;0#23;0#22;36#22;37#22;38#22;39";
         /// -1: the max AP.
         public int StartAP = -1;
         /// Used when the data files do not give static_values.CHAR_ACTION_LIMIT.
@@ -55,6 +55,10 @@ namespace GameServer
         public int SigninFlips = 2;
         /// How long a mine's exploit runs; 0: MINE_EXPLOIT_TIME minutes of the static values.
         public int MineExploitSeconds;
+        /// Characters seeded on each server at start (the arena's and the world match's opponents).
+        public int SeedChars = 0;
+        /// The world match's rounds: sign-up, top 8, top 4, final, each this long.
+        public int MatchRoundSeconds = 1800;
 
         public static ServerSettings FromEnvironmentAndArgs(string[] args)
         {
@@ -102,6 +106,8 @@ namespace GameServer
             GmGreeting = Environment.GetEnvironmentVariable("GAME_SERVER_GM_GREETING") ?? GmGreeting;
             SigninFlips = EnvInt("GAME_SERVER_SIGNIN_FLIPS", SigninFlips);
             MineExploitSeconds = EnvInt("GAME_SERVER_MINE_EXPLOIT_SECONDS", MineExploitSeconds);
+            SeedChars = EnvInt("GAME_SERVER_SEED_CHARS", SeedChars);
+            MatchRoundSeconds = EnvInt("GAME_SERVER_MATCH_ROUND_SECONDS", MatchRoundSeconds);
         }
 
         static string Env(string name)
