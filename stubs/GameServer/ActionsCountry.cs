@@ -331,7 +331,7 @@ namespace GameServer
             c.AttCount--;
             c.AttTime = ServerState.Now();
             var guard = t.CharUid > 0 ? mState.FindChar(t.CharUid) : null;
-            b.Op = guard != null ? CharTeam(guard) : NpcTeam(NpcEnemies(Json.Long(Json.Get(b.Request, "seed")), t.Type == TOWN_BIG ? 2 : 1), c.Level);
+            b.Op = guard != null ? CharTeam(guard) : NpcTeam(c, Json.Long(Json.Get(b.Request, "seed")));
         }
 
         /// A win takes the town (or, repulsing, drives its guard out) and gives feats and money; both sides get a log with the replay.

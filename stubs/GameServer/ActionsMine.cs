@@ -2,9 +2,9 @@
 // An exploit runs MINE_EXPLOIT_TIME minutes (or GAME_SERVER_MINE_EXPLOIT_SECONDS) and then yields
 // (char level + 1) x MINE_HARVEST_RATIO x the mine's ratio (MINE_*_RATIO, tin 1) in money, less what robbers took.
 // Gold raises the mine first (MINE_FLASH_COST x refreshes, MINE_ONEKEY_COST for gold) or buys a defence. Robbing a
-// miner (another character, or one of the NPC mines dealt to each character) is a battle; a win takes MINE_ROB_LOSE %
-// of that mine's yield. Each day: MINE_EXPLOIT_NUM exploits, MINE_ROB_TIMES robs, then VIP level + 1 robs for gold;
-// a mine is robbed at most MINE_ROB_NUM times.
+// miner (another character, or one of the NPC mines dealt to each character: NpcTeam, ActionsTreasure.cs) is a
+// battle; a win takes MINE_ROB_LOSE % of that mine's yield. Each day: MINE_EXPLOIT_NUM exploits, MINE_ROB_TIMES robs,
+// then VIP level + 1 robs for gold; a mine is robbed at most MINE_ROB_NUM times.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +20,7 @@ namespace GameServer
         public int CharLevel;
         public long EndTs;
         public int Robbed;
-        public int[] Enemies;
+        public JsonObject Team;
     }
 
     public sealed partial class Character
@@ -99,31 +99,14 @@ namespace GameServer
             while (c.NpcMines.Count < NPC_MINES)
             {
                 long seed = rnd.Next(1, int.MaxValue);
-                int level = rnd.Next(MINE_MAX_LEVEL + 1);
+                var team = NpcTeam(c, seed);
                 c.NpcMines.Add(new NpcMine
                 {
-                    Seed = seed, Name = sNpcMinerNames[rnd.Next(sNpcMinerNames.Length)], Level = level,
-                    CharLevel = Math.Max(0, c.Level + rnd.Next(-2, 2)), EndTs = now + rnd.Next(MineExploitSeconds() / 4, MineExploitSeconds() + 1),
-                    Enemies = NpcEnemies(seed, 1 + level / 3),
+                    Seed = seed, Name = sNpcMinerNames[rnd.Next(sNpcMinerNames.Length)], Level = rnd.Next(MINE_MAX_LEVEL + 1), Team = team,
+                    CharLevel = Json.Int(team["hero_list"][0]["char_level"]), EndTs = now + rnd.Next(MineExploitSeconds() / 4, MineExploitSeconds() + 1),
                 });
             }
             return c.NpcMines;
-        }
-
-        /// `n` enemy_data rows picked by the seed.
-        int[] NpcEnemies(long seed, int n)
-        {
-            var rnd = new Random((int)(seed % int.MaxValue));
-            int rows = Math.Max(1, TableCount("enemy_data"));
-            return Enumerable.Range(0, n).Select(_ => rnd.Next(rows)).ToArray();
-        }
-
-        /// NPCs of a character's level: their stats grow by 1 % a level.
-        JsonObject NpcTeam(int[] enemies, int charLevel)
-        {
-            var team = EnemyTeam(enemies, 100 + charLevel);
-            foreach (var h in (JsonArray)team["hero_list"]) h["char_level"] = charLevel;
-            return team;
         }
         #endregion
 
@@ -144,12 +127,15 @@ namespace GameServer
             };
         }
 
-        JsonObject NpcMinerJson(NpcMine m) => new JsonObject
+        JsonObject NpcMinerJson(NpcMine m)
         {
-            ["char_uid"] = 0, ["char_name"] = m.Name, ["char_level"] = m.CharLevel, ["exploit_end_ts"] = m.EndTs, ["mine_level"] = m.Level,
-            ["robbed_time"] = m.Robbed, ["seed"] = m.Seed, ["main_hero_id"] = Val(Row("enemy_data", m.Enemies[0]), "hero_id", -1),
-            ["hero_arr"] = new JsonArray(m.Enemies.Select(e => (JsonNode)Val(Row("enemy_data", e), "hero_id")).ToArray()),
-        };
+            var heroes = m.Team["hero_list"].AsArray().Select(h => (JsonNode)Json.Int(h["hero_id"])).ToArray();
+            return new JsonObject
+            {
+                ["char_uid"] = 0, ["char_name"] = m.Name, ["char_level"] = m.CharLevel, ["exploit_end_ts"] = m.EndTs, ["mine_level"] = m.Level,
+                ["robbed_time"] = m.Robbed, ["seed"] = m.Seed, ["main_hero_id"] = heroes[0].DeepClone(), ["hero_arr"] = new JsonArray(heroes),
+            };
+        }
 
         /// The area: the character's mine and counts, the other miners of its server (and, in the new area, its NPC mines).
         void PutMineArea(Request r, JsonObject ans, bool withNpc)
@@ -281,7 +267,7 @@ namespace GameServer
                 c.MineVipRobUsed++;
             }
             else Fail("今日掠夺次数已用完。");
-            b.Op = t != null ? CharTeam(t) : NpcTeam(npc.Enemies, npc.CharLevel);
+            b.Op = t != null ? CharTeam(t) : (JsonObject)npc.Team.DeepClone();
         }
 
         /// A win takes MINE_ROB_LOSE % of the mine's yield from the miner.
