@@ -9,7 +9,7 @@ using P = Player.Program;
 namespace Tests
 {
     /// Area 15: the mine area, new (J56) and old (J57), and the country war (J58).
-    public class MineCountryTests : IClassFixture<GameFixture>
+    public class MineCountryTests : IClassFixture<GameFixture>, IDisposable
     {
         const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
@@ -17,11 +17,15 @@ namespace Tests
         const string GROUND = "UI Root/MainScene/BG_UIRoot/17_Panel_MineArea_Map_New(Clone)/GroundComps/";
         const string COUNTRY = "UI Root/MainScene/Modules/SKWindowManager/CountryMain(Clone)/";
         readonly GameFixture game;
+        readonly int flips;
         public MineCountryTests(GameFixture game)
         {
             this.game = game;
+            flips = game.Server.Settings.SigninFlips;
             game.Server.Settings.SigninFlips = 0;
         }
+
+        public void Dispose() => game.Server.Settings.SigninFlips = flips;
 
         static void Run(float s) => Player.Game.Run(s);
         static string Screen() => P.Screen();
