@@ -96,6 +96,7 @@ namespace GameServer
             RegisterPurgatory();
             RegisterTraining();
             RegisterMatch();
+            RegisterMission();
         }
 
         /// The answer to one posted `d` field.
