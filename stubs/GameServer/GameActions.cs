@@ -85,6 +85,8 @@ namespace GameServer
             RegisterShop();
             RegisterSocial();
             RegisterActivity();
+            RegisterMine();
+            RegisterCountry();
             RegisterForge();
             RegisterSkill();
             RegisterPet();
