@@ -204,15 +204,6 @@ namespace Tests
             if (P.Find("Button_NoticeClose") != null) P.Click("Button_NoticeClose");
         }
 
-        /// The chain at which the tutorial waits (of an area not joined yet) passed by setting the server's step to its last.
-        void PassOnTheServer(Character c, int waiting, int done)
-        {
-            Restart(c);
-            Assert.Equal(waiting, c.Step);
-            lock (game.Server.State.Lock) c.Step = done;
-            Restart(c);
-        }
-
         [Fact]
         public void J77_TheTutorialRunsFromTheFirstGiftThroughTheChainsOfTheJoinedAreasAndRestartsResume()
         {
@@ -280,9 +271,10 @@ namespace Tests
             int gold = c.Gold;
             Walk("Button_Pet ~ ~ Food1 ~ MaxButton FeedButton ~ PetGrid InventoryGrid* ShowBtn SkillButton CloseButton CloseButton");
             Assert.Equal(gold, c.Gold);
-            // the mine (16) is not joined yet: its steps passed on the server; the skill refresh and an elite fight from the
-            // stage map, an arena fight
-            PassOnTheServer(c, 129, 132);
+            // the mine; the skill refresh and an elite fight from the stage map, an arena fight
+            Restart(c);
+            Walk("Building_MineArea");
+            Restart(c);
             ToStageMap();
             Walk("~ Button_Skill ~ ~");
             Restart(c);

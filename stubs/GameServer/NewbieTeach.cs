@@ -65,6 +65,8 @@ namespace GameServer
             [(NetAction.GAME_EQUIPMENT, 112)] = 117,
             // PetScript: the pet's skills learnt; closing their info and the pet house is New_PetDone
             [(NetAction.GAME_PET_SKILL_REFRESH, STEP_PET_MAX_REFRESH)] = 128,
+            // KNewMineAreaPanel opened (its New_MineAreaShowDetail goes on only in the old mine panel, which nothing opens)
+            [(NetAction.Get_NewMineAreaData, 129)] = 132,
             // SkillScript, opened from the stage map: its hints lead to New_RefreshSkillClickDone
             [(NetAction.GAME_SKILL, 133)] = 136,
             // EliteScript: the elite stage's fight started; the server ends the chain (New_EliteStageDone)
