@@ -4,6 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -11,26 +12,13 @@ namespace Tests
     /// daily quests and the 30-day gift (J69-J74).
     public class ActivityTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string ACT = "UI Root/MainScene/Modules/Panel_Activity(Clone)/Anchor/Main/";
         const string GIFT = "UI Root/MainScene/Modules/Panel_Gift(Clone)/Anchor/offset/Main/";
         const string DAILY = "UI Root/MainScene/Modules/Panel_DailyQuest(Clone)/Anchor/";
         readonly GameFixture game;
         public ActivityTests(GameFixture game) { this.game = game; }
 
-        static void Run(float s) => Player.Game.Run(s);
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static bool On(string path) => P.Find(path).GetComponent<UIButton>().isEnabled;
-        static void Until(Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), Screen());
         static int Gold => ValvaVio_Caches.sCharData.mGold;
-
-        /// What the server answers to one action of this character (as the client would post it).
-        string Post(Character c, NetAction action, string data) =>
-            game.Server.Actions.Handle("{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}");
-
-        int Items(Character c, int id) => game.Server.Actions.Bag(c).Where(i => i.Type == InvenType.ITEM && i.Id == id).Sum(i => i.Num);
 
         /// Presses a button even when the client shows it disabled: the server's rule is what answers.
         static void Force(string path)
@@ -39,22 +27,14 @@ namespace Tests
             UIEventListener.Get(go).onClick(go);
         }
 
-        static void Dialog(string text)
-        {
-            Until(() => P.Find(DIALOG) != null);
-            Run(0.5f);
-            Assert.Contains(text, Text(DIALOG + "/TextAreaLabel"));
-            P.Click(DIALOG + (P.Find(DIALOG + "/CloseButton") != null ? "/CloseButton" : "/OkButton"));
-            Until(() => P.Find(DIALOG) == null);
-        }
+        static void Dialog(string text) => Assert.Contains(text, DialogText());
 
         Character Enter(string acc, int level, int gold, Action<Character> setup = null)
         {
             var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold, ap: 10);
             setup?.Invoke(c);
             game.EnterMainScene(c);
-            const string NOTICES = "UI Root/MainScene/Panels/SigninAndNotice/Button_NoticeClose";
-            if (P.Find(NOTICES) != null) P.Click(NOTICES);
+            CloseNotices();
             return c;
         }
 
@@ -84,12 +64,12 @@ namespace Tests
             var c = Enter("act01", 10, 0);
             P.Click("Button_ActivityMain");
             Until(() => P.Find(ACT + "LevelUp/Content_0/Label_Name")?.GetComponent<UILabel>().text == "5级礼包");
-            Assert.True(On(ACT + "LevelUp/Content_1/Button_Take"));
-            Assert.False(On(ACT + "LevelUp/Content_2/Button_Take"));
+            Assert.True(Enabled(ACT + "LevelUp/Content_1/Button_Take"));
+            Assert.False(Enabled(ACT + "LevelUp/Content_2/Button_Take"));
             P.Click(ACT + "LevelUp/Content_1/Button_Take");
             Until(() => Gold == 50);
             Assert.Equal("已领取", Text(ACT + "LevelUp/Content_1/Button_Take/Label"));
-            Assert.False(On(ACT + "LevelUp/Content_1/Button_Take"));
+            Assert.False(Enabled(ACT + "LevelUp/Content_1/Button_Take"));
             Assert.EndsWith("50", Text("Label_Gold"));
             Force(ACT + "LevelUp/Content_1/Button_Take");
             Dialog("奖励已领取");
@@ -106,12 +86,12 @@ namespace Tests
             OpenActivity(3, "Signin/Button_Signin");
             Assert.Equal("累计签到2天", Text(ACT + "Signin/Award_2/Title"));
             P.Click(ACT + "Signin/Button_Signin");
-            Until(() => !On(ACT + "Signin/Button_Signin"));
+            Until(() => !Enabled(ACT + "Signin/Button_Signin"));
             Assert.Equal(1 << today, c.SigninFlags);
-            Assert.False(On(ACT + "Signin/Award_2/Button_Take"));
+            Assert.False(Enabled(ACT + "Signin/Award_2/Button_Take"));
             if (today == 0)
             {
-                Assert.False(On(ACT + "Signin/Button_Fixsignin"));
+                Assert.False(Enabled(ACT + "Signin/Button_Fixsignin"));
                 return;
             }
             // a missed day costs 20 gold: 10 is too little, the client says so
@@ -123,7 +103,7 @@ namespace Tests
             P.Click(DIALOG + "/OkButton");
             Until(() => Gold == 10);
             Assert.Equal(1 << today | 1, c.SigninFlags);
-            Assert.True(On(ACT + "Signin/Award_2/Button_Take"));
+            Assert.True(Enabled(ACT + "Signin/Award_2/Button_Take"));
             P.Click(ACT + "Signin/Award_2/Button_Take");
             Assert.Equal("签到2天礼包", Text(ACT + "Signin/ChestDetailPanel/anchor/Objs/Label_Name"));
             P.Click(ACT + "Signin/ChestDetailPanel/anchor/Objs/Button_Take");
@@ -131,7 +111,7 @@ namespace Tests
             Assert.Equal(2000, c.Money);
             Force(ACT + "Signin/Award_5/Button_Take");
             Assert.Null(P.Find(ACT + "Signin/ChestDetailPanel/anchor/Objs/Button_Take"));
-            Assert.Contains("签到天数不足", Post(c, NetAction.ACTIVITY_SIGNIN_TAKE, "{\"take_id\":1}"));
+            Assert.Contains("签到天数不足", Send(c, NetAction.ACTIVITY_SIGNIN_TAKE, "{\"take_id\":1}"));
         }
 
         [Fact]
@@ -167,10 +147,10 @@ namespace Tests
             Assert.Equal(tonics + 5, Items(c, 0));
             P.Click(ACT + "LimitBuyGift/Main/AwardComps/1/Button");
             Dialog("元宝不足");
-            Assert.Contains("已经购买过了", Post(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":0}"));
+            Assert.Contains("已经购买过了", Send(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":0}"));
             // the second gift holds a piece of equipment: with no free slot nothing is bought
             lock (game.Server.State.Lock) { c.Gold = 200; c.PackageNum = game.Server.Actions.Bag(c).Count(i => i.Slot >= 0); }
-            Assert.Contains("背包已满", Post(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":1}"));
+            Assert.Contains("背包已满", Send(c, NetAction.ACTIVITY_BUY_LIMIT_GIFT, "{\"buy_id\":1}"));
             Assert.Equal(200, c.Gold);
             Assert.Equal(1, c.LimitBuyFlags);
         }
@@ -190,11 +170,11 @@ namespace Tests
             P.Find(ACT + "InviteFriend/Input_Code").GetComponent<UIInput>().text = inviter.CharUid.ToString("X");
             P.Click(ACT + "InviteFriend/Button_Confirm");
             Until(() => Gold == 10);
-            Assert.False(On(ACT + "InviteFriend/Button_Confirm"));
+            Assert.False(Enabled(ACT + "InviteFriend/Button_Confirm"));
             Assert.Equal(1, inviter.InvitedNum);
-            Assert.Contains("已经输入过邀请码", Post(c, NetAction.ACTIVITY_INVITE_FRIEND_CONFIRM_CODE, "{\"code\":\"" + inviter.CharUid.ToString("X") + "\"}"));
-            Assert.Contains("邀请人数不足", Post(c, NetAction.ACTIVITY_INVITE_FRIEND_TAKE, "{\"take_id\":0}"));
-            Assert.Contains("\"take_flag\":1", Post(inviter, NetAction.ACTIVITY_INVITE_FRIEND_TAKE, "{\"take_id\":0}"));
+            Assert.Contains("已经输入过邀请码", Send(c, NetAction.ACTIVITY_INVITE_FRIEND_CONFIRM_CODE, "{\"code\":\"" + inviter.CharUid.ToString("X") + "\"}"));
+            Assert.Contains("邀请人数不足", Send(c, NetAction.ACTIVITY_INVITE_FRIEND_TAKE, "{\"take_id\":0}"));
+            Assert.Contains("\"take_flag\":1", Send(inviter, NetAction.ACTIVITY_INVITE_FRIEND_TAKE, "{\"take_id\":0}"));
             Assert.Equal(20, inviter.Gold - 50);
         }
 
@@ -204,7 +184,7 @@ namespace Tests
             var c = Enter("act06", 10, 1000);
             OpenActivity(7, "GoldCharge/Main/Labels/Label_ChargeValue");
             Assert.Equal("0", Text(ACT + "GoldCharge/Main/Labels/Label_ChargeValue"));
-            Assert.False(On(ACT + "GoldCharge/Main/List/Grid/AwardRow(Clone)/0"));
+            Assert.False(Enabled(ACT + "GoldCharge/Main/List/Grid/AwardRow(Clone)/0"));
             Force(ACT + "GoldCharge/Main/List/Grid/AwardRow(Clone)/0");
             Dialog("还未达到领取条件");
             OpenActivity(6, "GrowPlan/Button_Buy");
@@ -214,8 +194,8 @@ namespace Tests
             Assert.False(c.GrowPlanBought);
             // a charge that the billing did credit (issue 19's) counts from then on
             lock (game.Server.State.Lock) c.ChargeTotal += 100000;
-            Assert.Contains("\"take_flag\":1", Post(c, NetAction.ACTIVITY_GOLD_CHARGE_TAKE, "{\"id\":0}"));
-            Assert.Contains("\"self_rank\":1", Post(c, NetAction.ACTIVITY_GET_CHARGE_RANK_DATA, "{}"));
+            Assert.Contains("\"take_flag\":1", Send(c, NetAction.ACTIVITY_GOLD_CHARGE_TAKE, "{\"id\":0}"));
+            Assert.Contains("\"self_rank\":1", Send(c, NetAction.ACTIVITY_GET_CHARGE_RANK_DATA, "{}"));
         }
 
         [Fact]
@@ -225,7 +205,7 @@ namespace Tests
             OpenActivity(0, "RecoverAP/Button_Recover");
             int hour = KDateUtil.sGetNowHourByTS(ValvaVio_Caches.sGetServerTS());
             bool inWindow = hour == 12 || hour == 13 || hour == 18 || hour == 19;
-            Assert.Equal(inWindow, On(ACT + "RecoverAP/Button_Recover"));
+            Assert.Equal(inWindow, Enabled(ACT + "RecoverAP/Button_Recover"));
             Force(ACT + "RecoverAP/Button_Recover");
             if (!inWindow)
             {
@@ -233,7 +213,7 @@ namespace Tests
                 return;
             }
             Until(() => c.AP == 20);
-            Assert.False(On(ACT + "RecoverAP/Button_Recover"));
+            Assert.False(Enabled(ACT + "RecoverAP/Button_Recover"));
             Force(ACT + "RecoverAP/Button_Recover");
             Dialog("奖励已领取");
         }
@@ -284,13 +264,13 @@ namespace Tests
             Until(() => Gold == 20);
             Assert.Equal(6000, c.Money);
             Assert.Equal("体力礼包", Text(GIFT + "List/Grid/GiftRow(Clone)/Label"));
-            Assert.Contains("礼包不存在", Post(c, NetAction.TAKE_GIFT, "{\"gift_id\":" + c.Gifts[0].Id + "9}"));
+            Assert.Contains("礼包不存在", Send(c, NetAction.TAKE_GIFT, "{\"gift_id\":" + c.Gifts[0].Id + "9}"));
             P.Click(GIFT + "Button_TakeAll");
             Until(() => P.Find(GIFT + "List/Grid/GiftRow(Clone)") == null);
             Assert.Equal("礼包已全部领取。", Text(TOAST));
             Assert.Equal(10 + 30, c.AP);
             Assert.Empty(c.Gifts);
-            Assert.Contains("没有可以领取的礼包", Post(c, NetAction.TAKE_ALL_GIFT, "{}"));
+            Assert.Contains("没有可以领取的礼包", Send(c, NetAction.TAKE_ALL_GIFT, "{}"));
         }
 
         [Fact]
@@ -308,8 +288,8 @@ namespace Tests
             Until(() => Gold == 20);
             Assert.Equal("已领取", Text(ROW + "Button_Take/Label"));
             Assert.Equal(0, ValvaVio_Caches.sAchievementAllowTakeNum);
-            Assert.Contains("奖励已领取", Post(c, NetAction.TAKE_ACHIEVEMENT_AWARD, "{\"type_id\":1}"));
-            Assert.Contains("成就还未达成", Post(c, NetAction.TAKE_ACHIEVEMENT_AWARD, "{\"type_id\":0}"));
+            Assert.Contains("奖励已领取", Send(c, NetAction.TAKE_ACHIEVEMENT_AWARD, "{\"type_id\":1}"));
+            Assert.Contains("成就还未达成", Send(c, NetAction.TAKE_ACHIEVEMENT_AWARD, "{\"type_id\":0}"));
         }
 
         [Fact]
@@ -321,16 +301,16 @@ namespace Tests
             Assert.Equal("当前积分：10/100", Text(DAILY + "Label_Point"));
             Assert.Contains("通关普通关卡 已完成", Screen());
             Assert.Contains("挑战精英关卡 (2/3)", Screen());
-            Assert.False(On(DAILY + "Button_TakeAward_Small"));
+            Assert.False(Enabled(DAILY + "Button_TakeAward_Small"));
             game.Server.Actions.CountDailyQuest(c, 12);
             P.Click(DAILY + "Button_Close");
             P.Click("Button_DailyQuest");
-            Until(() => P.Find(DAILY + "Button_TakeAward_Small") != null && On(DAILY + "Button_TakeAward_Small"));
+            Until(() => P.Find(DAILY + "Button_TakeAward_Small") != null && Enabled(DAILY + "Button_TakeAward_Small"));
             P.Click(DAILY + "Button_TakeAward_Small");
             Until(() => Text(DAILY + "Button_TakeAward_Small/Label") == "已领取");
             Assert.Equal(1000 + 2000, c.Money);
-            Assert.Contains("积分不足", Post(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":1}"));
-            Assert.Contains("奖励已领取", Post(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":0}"));
+            Assert.Contains("积分不足", Send(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":1}"));
+            Assert.Contains("奖励已领取", Send(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":0}"));
         }
 
         [Fact]
@@ -341,7 +321,7 @@ namespace Tests
             const string ROW = "UI Root/MainScene/Modules/Panel_30Day(Clone)/Anchor/List/Grid/DayRow(Clone)/";
             Until(() => P.Find(ROW + "0") != null);
             Assert.Equal("1/7", Text("UI Root/MainScene/Modules/Panel_30Day(Clone)/Anchor/Label_Days"));
-            Assert.False(On(ROW + "1"));
+            Assert.False(Enabled(ROW + "1"));
             P.Click(ROW + "0");
             Until(() => Text(ROW + "0/Label") == "已领取");
             Assert.Equal(2000, c.Money);
@@ -353,17 +333,17 @@ namespace Tests
         public void ANewDayResetsTheDailyCountersAndAddsAThirtyDayGiftDay()
         {
             var c = game.NewAccountWithChar("newday", "newday");
-            Assert.Contains("等级不足", Post(c, NetAction.GET_DAILY_QUEST_DATA, "{}"));
+            Assert.Contains("等级不足", Send(c, NetAction.GET_DAILY_QUEST_DATA, "{}"));
             lock (game.Server.State.Lock) c.Level = 3;
             game.Server.Actions.CountDailyQuest(c, 0, 5);
             game.Server.Actions.CountDailyQuest(c, 12, 3);
-            Assert.Contains("\"take_flag\":1", Post(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":0}"));
-            Assert.Contains("\"day_30_gift_days\":1", Post(c, NetAction.TAKE_30_DAY_GIFT, "{\"take_id\":0}"));
+            Assert.Contains("\"take_flag\":1", Send(c, NetAction.TAKE_DAILY_QUEST_AWARD, "{\"type\":0}"));
+            Assert.Contains("\"day_30_gift_days\":1", Send(c, NetAction.TAKE_30_DAY_GIFT, "{\"take_id\":0}"));
             lock (game.Server.State.Lock) c.ActDay--;
-            string quests = Post(c, NetAction.GET_DAILY_QUEST_DATA, "{}");
+            string quests = Send(c, NetAction.GET_DAILY_QUEST_DATA, "{}");
             Assert.Contains("\"point\":0", quests);
             Assert.Contains("\"take_flag\":0", quests);
-            Assert.Contains("\"day_30_gift_days\":2", Post(c, NetAction.TAKE_30_DAY_GIFT, "{\"take_id\":1}"));
+            Assert.Contains("\"day_30_gift_days\":2", Send(c, NetAction.TAKE_30_DAY_GIFT, "{\"take_id\":1}"));
         }
     }
 }

@@ -5,27 +5,19 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 13: arena (J51), world match and betting (J52), purgatory tower (J53), training room (J54).
     public class ArenaTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string ARENA = "UI Root/MainScene/Modules/ArenaWindow(Clone)/Window";
         const string MATCH = "UI Root/MainScene/Modules/SKWindowManager/MatchManager(Clone)";
         const string TOWER = "UI Root/MainScene/Modules/Panel_Purgatory(Clone)";
         const string TRAINING = "UI Root/MainScene/Modules/TrainingWindow(Clone)";
-        const string PAY_OK = "UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton";
         readonly GameFixture game;
         public ArenaTests(GameFixture game) { this.game = game; }
-
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static void Click(string path) { P.Click(path); Player.Game.Run(0.5f); }
-        static void Until(System.Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), Screen());
-        static void Ok() { Until(() => P.Find(DIALOG + "/OkButton") != null); Click(DIALOG + "/OkButton"); }
 
         Character NewChar(string acc, int level = 30, int gold = 200, int money = 1000)
         {
@@ -45,27 +37,6 @@ namespace Tests
             game.Server.Settings.SigninFlips = flips;
             KPayConfirmPanel.sCleanAllPayconfirm();
             return c;
-        }
-
-        JsonObject Post(Character c, NetAction action, string data = "{}")
-        {
-            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
-        }
-
-        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
-
-        /// Runs the battle that the client started to its result screen; leaves it by OK; the winner.
-        static int PlayBattle()
-        {
-            Until(() => Application.loadedLevelName == "GameBattleScene" && SKBattleDataManager.sGetInst().battleMain != null);
-            var battle = SKBattleDataManager.sGetInst().battleMain;
-            Assert.True(Player.Game.RunUntil(() => battle.state == SKBattleMain.STATE_END && P.Find("Button_OK") != null, 300f), Screen());
-            Player.Game.Run(1f);
-            Click("Button_OK");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Player.Game.Run(1f);
-            return battle.winner;
         }
 
         List<long> Ladder(Character c) => game.Server.State.ArenaLadders[c.ServerIndex];

@@ -2,6 +2,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -11,42 +12,31 @@ namespace Tests
         readonly GameFixture game;
         public BattleTests(GameFixture game) { this.game = game; }
 
-        static string Screen() => P.Screen();
-
         /// A character in the main scene, as KLoginManager enters it.
         Character EnterMainScene(string acc, int level = 5, string skill = "-1")
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, level: level);
             c.Skill = skill;
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
+            game.EnterMainScene(c);
             return c;
         }
 
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         const string CONSOLE = "UI Root/Battle/UIMain/Console/";
         const string RESULT = "UI Root/Battle/MenuResult/Menu/";
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
 
         /// A battle as the game starts it (GAME_BATTLE_START), up to the battle scene; the battle the client runs.
         static SKBattleMainEX StartBattle(System.Action start)
         {
             var before = SKBattleDataManager.sGetInst().battleMain;
             start();
-            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain is SKBattleMainEX m && m != before && m.battleManager != null, 20f), Screen());
+            Until(() => SKBattleDataManager.sGetInst().battleMain is SKBattleMainEX m && m != before && m.battleManager != null, 20f);
             return SKBattleDataManager.sGetInst().battleMain;
         }
 
         static void RunToResult(SKBattleMainEX b)
         {
-            Assert.True(Player.Game.RunUntil(() => b.state == SKBattleMain.STATE_END, 300f), Screen());
-            Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 20f), Screen());
+            Until(() => b.state == SKBattleMain.STATE_END, 300f);
+            Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 20f);
         }
 
         /// A battle of two characters' teams with a chosen seed, begun as the client begins one from GAME_BATTLE_START's
@@ -60,20 +50,20 @@ namespace Tests
             SKBattleDataManager.InitStart();
             SKBattleDataManager.battle_type = NetActionBattle.FRIEND;
             SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + ",\"result_data\":{\"is_win\":1}}"));
-            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f), Screen());
+            Until(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f);
             var b = SKBattleDataManager.sGetInst().battleMain;
             bool paralysed = false;
             string words = "";
-            Assert.True(Player.Game.RunUntil(() =>
+            Until(() =>
             {
                 paralysed |= b.opHero.IsExistBuff(1);  // SKDefBuff.MA_BI
                 var word = P.Find("UI Root/Battle/UIMain/HeroLeft/SkillWord/Label");
                 if (word != null && !words.Contains(word.GetComponent<UILabel>().text)) words += word.GetComponent<UILabel>().text + ";";
                 return b.state == SKBattleMain.STATE_END;
-            }, 300f), Screen());
+            }, 300f);
             var r = (b.winner, b.selfHero.hp, b.opHero.hp, b.GetFrameCount(), paralysed, words);
             // the result known at the start shows, and the next battle begins from here
-            Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null, 10f), Screen());
+            Until(() => P.Find("ResultWin") != null);
             return r;
         }
 
@@ -99,9 +89,9 @@ namespace Tests
         static void Tap()
         {
             Input.HostMouseButton(0, true);
-            Player.Game.Run(0.1f);
+            Run(0.1f);
             Input.HostMouseButton(0, false);
-            Player.Game.Run(0.5f);
+            Run(0.5f);
         }
 
         [Fact]
@@ -110,21 +100,21 @@ namespace Tests
             game.StartAtSplash();
             KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
             KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            Until(() => P.Find("Button_Login") != null, 40f);
             var c = game.NewAccountWithChar("open01", "open01", level: 0, step: 18);
             ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
             KCoreManager.inst.mLogin_Acc = "open01";
             KLoadManager.GoSceneWithLoading(XS_Scene.OPENNING);
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "OpenScene" && P.Find("Label_Skip") != null, 30f), Screen());
+            Until(() => Application.loadedLevelName == "OpenScene" && P.Find("Label_Skip") != null, 30f);
             Tap();
-            Assert.True(Player.Game.RunUntil(() => P.Find("Comic_3") != null && P.Find("Label_Skip") != null, 20f), Screen());
+            Until(() => P.Find("Comic_3") != null && P.Find("Label_Skip") != null, 20f);
             Tap();
-            Assert.True(Player.Game.RunUntil(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f), Screen());
+            Until(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f);
             // J43: the story's lines are spoken over the heroes; the story battle has no console and jumps its result
             var b = SKBattleDataManager.sGetInst().battleMain;
             Assert.Null(P.Find("Button_Stop"));
             string words = "";
-            Assert.True(Player.Game.RunUntil(() =>
+            Until(() =>
             {
                 foreach (var side in new[] { "HeroLeft", "HeroRight" })
                 {
@@ -132,15 +122,15 @@ namespace Tests
                     if (word != null && !words.Contains(word.GetComponent<UILabel>().text)) words += word.GetComponent<UILabel>().text + ";";
                 }
                 return Application.loadedLevelName == "OpenScene";
-            }, 300f), Screen());
+            }, 300f);
             Assert.Contains("苍天已死", words);
             Assert.Contains("吾乃吕布", words);
             // back in the story: the credits, the last words, then the main scene
-            Assert.True(Player.Game.RunUntil(() => P.Find("Label_Skip") != null, 20f), Screen());
+            Until(() => P.Find("Label_Skip") != null, 20f);
             Tap();
-            Assert.True(Player.Game.RunUntil(() => P.Find("Label_End") != null && P.Find("Label_Skip") != null, 20f), Screen());
+            Until(() => P.Find("Label_End") != null && P.Find("Label_Skip") != null, 20f);
             Tap();
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Label_NickName") != null, 40f), Screen());
+            Until(() => Application.loadedLevelName == "GameMainScene" && P.Find("Label_NickName") != null, 40f);
             Assert.Equal(0, game.Server.State.FindAccount("open01").RecentServer);
         }
     
@@ -166,10 +156,10 @@ namespace Tests
             Assert.Equal("0/" + b.opHero.hpMax, Text("UI Root/Battle/UIMain/HeroRight/HP/Label_HP"));
             // the same battle's result again (a retried request) is refused and gives nothing
             SKBattleDataManager.SendBattleResult(KCoreManager.inst.mConnectPanel, null, null);
-            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/ConnectPanel/MessageDialog") != null, 10f), Screen());
-            Assert.Contains("战斗已失效", Text("UI Root/ConnectPanel/MessageDialog/TextAreaLabel"));
+            Until(() => P.Find("UI Root/ConnectPanel/MessageDialog") != null);
+            Assert.Contains("战斗已失效", Text(DIALOG + "/TextAreaLabel"));
             Assert.Equal(10, me.Exp);
-            P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");
+            P.Click(DIALOG + "/OkButton");
 
             // a loss (the next battle started from here): no exp, and the hints of how to get stronger
             var strong = game.NewAccountWithChar("bat40op2", "bat40op2", level: 40);
@@ -206,9 +196,9 @@ namespace Tests
             RunToResult(b);
             Assert.Equal(first, (b.winner, b.selfHero.hp, b.opHero.hp, b.GetFrameCount()));
             P.Click(RESULT + "Button_Replay");
-            Player.Game.Run(1f);
+            Run(1f);
             P.Click(CONSOLE + "Button_Stop");
-            Assert.True(Player.Game.RunUntil(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 10f), Screen());
+            Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null);
             Assert.True(b.GetFrameCount() < first.Item4);
         }
     
@@ -227,18 +217,18 @@ namespace Tests
             var b = StartBattle(() => SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}")));
             // the anger bar fills with actions and hits; when full, the button waits for the player's tap
             const string HUD = "UI Root/Battle/UIMain/HeroLeft/";
-            Assert.True(Player.Game.RunUntil(() => P.Find(HUD + "Button_Anger") != null, 120f), Screen());
+            Until(() => P.Find(HUD + "Button_Anger") != null, 120f);
             Assert.Equal(SKHero.ANGER_MAX, b.selfHero.anger);
-            Player.Game.Run(3f);
+            Run(3f);
             Assert.Equal(SKHero.ANGER_MAX, b.selfHero.anger);
             Assert.Equal(1f, P.Find(HUD + "Anger").GetComponent<UISprite>().fillAmount);
             int recorded = b.actionData.data.Count;
             P.Click(HUD + "Button_Anger");
             // the close-up: the HUD hides, the strike is recorded at its frame for the result and replays
-            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/Battle/UIMain") == null, 20f), Screen());
+            Until(() => P.Find("UI Root/Battle/UIMain") == null, 20f);
             Assert.Equal(recorded + 1, b.actionData.data.Count);
             Assert.Equal(0, b.selfHero.anger);
-            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/Battle/UIMain") != null, 20f), Screen());
+            Until(() => P.Find("UI Root/Battle/UIMain") != null, 20f);
         }
     }
 }

@@ -3,13 +3,13 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 18: charge and VIP (J65), first-charge gift (J66), monthly card (J67), platform SDK glue (J68).
     public class ChargeTests : IClassFixture<GameFixture>
     {
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string CHARGE = "UI Root/MainScene/Panels/Charge/Anchor/offset/All";
         const string PACKS = CHARGE + "/Frame_Charge/Packs/Grid/";
         const string MONTH = "UI Root/MainScene/Modules/MonthlyGoldWindow(Clone)/Window";
@@ -17,21 +17,10 @@ namespace Tests
         readonly GameFixture game;
         public ChargeTests(GameFixture game) { this.game = game; }
 
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static bool Enabled(string path) => P.Find(path).GetComponent<UIButton>().isEnabled;
-
         Character EnterMainScene(string acc, int gold = 50)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, gold: gold);
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Player.Game.Run(0.5f);
+            game.EnterMainScene(c);
             return c;
         }
 
@@ -41,12 +30,7 @@ namespace Tests
         static string DialogAfterCall(System.Action call)
         {
             call();
-            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 10f), Screen());
-            string text = Text(DIALOG + "/TextAreaLabel");
-            Player.Game.Run(0.2f);
-            P.Click(DIALOG + (P.Find(DIALOG + "/CloseButton") != null ? "/CloseButton" : "/OkButton"));
-            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) == null, 5f), Screen());
-            return text;
+            return DialogText();
         }
 
         /// A pack bought with the payment service set to pay (charge panel open), as the test's own call.
@@ -55,11 +39,6 @@ namespace Tests
             GHallTotalPay.sTestReceipt = "test-receipt";
             try { return DialogAfter(PACKS + pack); }
             finally { GHallTotalPay.sTestReceipt = null; }
-        }
-
-        int ItemNum(Character c, int id)
-        {
-            lock (game.Server.State.Lock) return game.Server.Actions.Bag(c).Where(i => i.Type == InvenType.ITEM && i.Id == id).Sum(i => i.Num);
         }
 
         [Fact]
@@ -95,13 +74,13 @@ namespace Tests
             P.Click(CHARGE + "/Frame_Charge/ChargeGiftComps");
             string row = "UI Root/MainScene/Panels/Charge/VipAwardSubPanel/List/Grid/AwardOne(Clone)/";
             Assert.False(Enabled(row + "2"));
-            int stones = ItemNum(c, 1);
+            int stones = Items(c, 1);
             P.Click(row + "1");
-            Assert.True(Player.Game.RunUntil(() => c.ChargeGiftFlag == 1, 10f), Screen());
-            Player.Game.Run(0.5f);
+            Until(() => c.ChargeGiftFlag == 1);
+            Run(0.5f);
             Assert.Equal(410, c.Gold);
             Assert.Equal(11000, c.Money);
-            Assert.Equal(stones + 2, ItemNum(c, 1));
+            Assert.Equal(stones + 2, Items(c, 1));
             Assert.False(Enabled(row + "1"));
             Assert.Equal("已领取", Text(row + "1/Label"));
         }
@@ -118,10 +97,10 @@ namespace Tests
             {
                 Input.mousePosition = new Vector3(x1, 320, 0);
                 Input.HostMouseButton(0, true);
-                Player.Game.Run(0.1f);
+                Run(0.1f);
                 Input.mousePosition = new Vector3(x2, 320, 0);
                 Input.HostMouseButton(0, false);
-                Player.Game.Run(0.5f);
+                Run(0.5f);
             }
             Swipe(300, 700);
             Assert.Equal("VIP1特权", Text(page));
@@ -172,12 +151,12 @@ namespace Tests
             P.Click(CHARGE + "/Button_Close");
             P.Click("Button_FirstCharge");
             Assert.True(Enabled(FIRST + "/Button_TakeAward"));
-            int pills = ItemNum(c, 0);
+            int pills = Items(c, 0);
             P.Click(FIRST + "/Button_TakeAward");
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_FirstCharge") == null, 10f), Screen());
+            Until(() => P.Find("Button_FirstCharge") == null);
             Assert.Equal(650 + 100, c.Gold);
             Assert.Equal(1000 + 5000, c.Money);
-            Assert.Equal(pills + 5, ItemNum(c, 0));
+            Assert.Equal(pills + 5, Items(c, 0));
             Assert.False(Enabled(FIRST + "/Button_TakeAward"));
             Assert.Equal("首充礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
         }
@@ -187,7 +166,7 @@ namespace Tests
         {
             var c = EnterMainScene("chg06");
             P.Click("Button_MonthlyGold");
-            Assert.True(Player.Game.RunUntil(() => P.Find(MONTH + "/Rest/Value") != null, 10f), Screen());
+            Until(() => P.Find(MONTH + "/Rest/Value") != null);
             Assert.Equal("剩余0天", Text(MONTH + "/Rest/Value"));
             Assert.False(Enabled(MONTH + "/GetButton"));
             var get = P.Find(MONTH + "/GetButton");
@@ -200,7 +179,7 @@ namespace Tests
             Assert.Equal("剩余30天", Text(MONTH + "/Rest/Value"));
             Assert.True(Enabled(MONTH + "/GetButton"));
             P.Click(MONTH + "/GetButton");
-            Assert.True(Player.Game.RunUntil(() => Text(MONTH + "/Rest/Value") == "剩余29天", 10f), Screen());
+            Until(() => Text(MONTH + "/Rest/Value") == "剩余29天");
             Assert.Equal(50 + 300 + 150, c.Gold);
             Assert.False(Enabled(MONTH + "/GetButton"));
             Assert.Equal("今日已领取", DialogAfterCall(() => UIEventListener.Get(get).onClick(get)));
@@ -211,7 +190,7 @@ namespace Tests
         {
             EnterMainScene("chg07");
             new GameObject("AnySDK").AddComponent<AnySDKCallbackManager>().gameObject.SendMessage("sLogout", "channel", SendMessageOptions.RequireReceiver);
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "LoginScene" && P.Find("Button_Login") != null, 40f), Screen());
+            Until(() => Application.loadedLevelName == "LoginScene" && P.Find("Button_Login") != null, 40f);
             Assert.True(AnySDKSDK.isSwitchAccount);
         }
     }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using CYRORIA;
 using Xunit;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -14,7 +15,7 @@ namespace Tests
         void ToLoginPanel()
         {
             game.StartAtSplash();
-            Assert.True(Player.Game.RunUntil(() => Player.Program.Find("Panel_Login") != null, 60f), Player.Program.Screen());
+            Until(() => Player.Program.Find("Panel_Login") != null, 60f);
         }
 
         [Fact]
@@ -58,7 +59,7 @@ namespace Tests
                 if (text != "" && !shown.Contains(text)) shown.Add(text);
                 return KLoadManager._s_GlobalDataLoader.IsFinished();
             }, 30f), string.Join(", ", shown));
-            Player.Game.Run(Player.Game.FRAME);
+            Run(Player.Game.FRAME);
             shown.Add(Player.Program.Find("Label_DynamicData").GetComponent<UILabel>().text);
 
             Assert.Equal("DynamicLoad:0%", shown[0]);

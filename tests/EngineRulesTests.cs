@@ -1,6 +1,7 @@
 using UnityEngine;
 using CYRORIA;
 using Xunit;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -16,14 +17,14 @@ namespace Tests
             game.StartAtSplash();
             int fired = 0;
             KDelayEventExecutor.sDelayExecute(() => fired++, 1.5f);
-            Player.Game.Run(1.4f);
+            Run(1.4f);
             Assert.Equal(0, fired);
-            Player.Game.Run(0.2f);
+            Run(0.2f);
             Assert.Equal(1, fired);
 
             KDelayEventExecutor.sDelayExecute(() => fired++, 0.5f);
             Application.LoadLevel("LoadingScene");
-            Player.Game.Run(1f);
+            Run(1f);
             Assert.Equal(1, fired);
         }
 
@@ -32,7 +33,7 @@ namespace Tests
         {
             Engine.Reset();
             Engine.LoadScene("LoginScene");
-            Player.Game.Run(Player.Game.FRAME);
+            Run(Player.Game.FRAME);
             var dialog = ((KConnectPanel)Object.FindObjectOfType(typeof(KConnectPanel))).messageDialog;
             var copy = ((GameObject)Object.Instantiate(dialog.gameObject)).GetComponent<KMessageDialog>();
 
@@ -40,7 +41,7 @@ namespace Tests
             Assert.Same(copy.transform, copy.okButton.transform.parent);
             Assert.Equal("OkButton", copy.okButton.name);
             Object.Destroy(copy.gameObject);
-            Player.Game.Run(Player.Game.FRAME);
+            Run(Player.Game.FRAME);
             Assert.True(copy == null);
         }
 

@@ -4,6 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -11,9 +12,6 @@ namespace Tests
     /// fights and the way back, chests, restarts and the coin shop.
     public class ExpeditionTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
-        const string PAY_OK = "UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton";
         const string EXP = "UI Root/MainScene/Modules/15_Panel_Expedition(Clone)";
         const string LEVEL = EXP + "/LevelPanel/Offset";
         const string ATTR = EXP + "/LevelPanel/AttrPanel";
@@ -22,9 +20,6 @@ namespace Tests
         const string RESULT = "UI Root/Battle/MenuResult/Menu/";
         readonly GameFixture game;
         public ExpeditionTests(GameFixture game) { this.game = game; }
-
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static void Until(System.Func<bool> done, float s = 10f) => Assert.True(Player.Game.RunUntil(done, s), P.Screen());
 
         /// A character past the tower's level gate in the main scene, with the expedition open.
         Character OpenExpedition(string acc, int gold = 50)
@@ -36,14 +31,6 @@ namespace Tests
             Until(() => P.Find(EXP + "/Offset/Main/Label_RemainTime") != null);
             return c;
         }
-
-        JsonObject Post(Character c, NetAction action, string data = "{}")
-        {
-            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            lock (game.Server.State.Lock) return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
-        }
-
-        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
 
         /// A fight of the run's next level, ended on the server as the client's simulation would end it.
         JsonObject Fight(Character c, bool win)

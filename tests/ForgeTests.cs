@@ -3,28 +3,18 @@ using System.Linq;
 using GameServer;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 07: the forge (J31) and the hero/pet convert (J32), from the hub's buildings.
     public class ForgeTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string FORGE = "UI Root/MainScene/Modules/ForgeWindow/Window";
         const string RIGHT = FORGE + "/RightContent";
         const string CONVERT = "UI Root/MainScene/Modules/TranslateWindow(Clone)/Window";
         readonly GameFixture game;
         public ForgeTests(GameFixture game) { this.game = game; }
-
-        static string Text(string path) => P.Find(path)?.GetComponent<UILabel>().text;
-        static void Until(System.Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), P.Screen());
-
-        static void Click(string path)
-        {
-            P.Click(path);
-            Player.Game.Run(0.3f);
-        }
 
         /// A cost as the running bonus-rate events change it (the server's and the client's rule).
         int Ratio(RatioActivtyType type, int cost) => (int)(game.Server.Actions.RatioOf((int)type) * 100f) * cost / 100;
@@ -42,13 +32,6 @@ namespace Tests
             Click("Building_Forge");
             Until(() => P.Find(RIGHT + "/SubStatus/" + tab) != null);
             Click(RIGHT + "/SubStatus/" + tab);
-        }
-
-        static void ConfirmDialog(string text)
-        {
-            Until(() => P.Find(DIALOG + "/OkButton") != null);
-            Assert.Contains(text, Text(DIALOG + "/TextAreaLabel"));
-            Click(DIALOG + "/OkButton");
         }
 
         [Fact]
@@ -104,7 +87,7 @@ namespace Tests
             Click(CONVERT + "/TargetSelect/Content/Grid/Target1");
             Click(CONVERT + "/TargetSelect/ConfirmButton");
             Click(CONVERT + "/RightContent/RefreshButton");
-            Click("UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton");
+            Click(PAY_OK);
             Until(() => Text(CONVERT + "/Inventory/HeroPet/Grid0/Name") == "野猪");
             Assert.Equal(6, pet.Id);
             Assert.Equal("" + (1000 - cost), Text(CONVERT + "/MoneyWord"));
@@ -126,7 +109,7 @@ namespace Tests
             Assert.EndsWith("魂晶[-][f5ea28]×10", Text(RIGHT + "/HeroUp/Materials/mat0/Name"));
             Click(RIGHT + "/HeroUp/UpButton");
             Until(() => Text(RIGHT + "/HeroUp/ResultLabel") == "升级成功");
-            Player.Game.Run(1.5f);
+            Run(1.5f);
             Assert.Equal(1, soldiers[0].Level);
             Assert.DoesNotContain(soldiers[1], game.Server.Actions.Bag(c));
             Assert.Equal((90, 1000 - Ratio(RatioActivtyType.CombineRatio, 20)), (c.HeroPoint, c.Money));
@@ -136,7 +119,7 @@ namespace Tests
             Click(FORGE + "/Inventory/Drag/InvenSlot/EquipmentGrid1/InventoryGrid1");
             Click(RIGHT + "/GradeUp/UpButton");
             Until(() => Text(RIGHT + "/GradeUp/ResultLabel") == "升级成功");
-            Player.Game.Run(1.5f);
+            Run(1.5f);
             Assert.Equal("1", soldiers[0].Data);
             Assert.DoesNotContain(soldiers[2], game.Server.Actions.Bag(c));
             Click(RIGHT + "/GradeUp/UpButton");
@@ -164,7 +147,7 @@ namespace Tests
 
             Click(RIGHT + "/SubStatus/Gem");
             Click(RIGHT + "/Gem/GemInfo/Gem1/ActionButton");
-            ConfirmDialog("10元宝");
+            Ok("10元宝");
             Until(() => P.Find(RIGHT + "/Gem/GemInfo/Gem1/SelectButton") != null);
             Assert.Equal(40, c.Gold);
             Click(RIGHT + "/Gem/GemInfo/Gem1/SelectButton");
@@ -174,7 +157,7 @@ namespace Tests
             Assert.EndsWith("#2@0,0", weapon.Data);
             Assert.Equal(1, gems.Num);
             Click(RIGHT + "/Gem/GemInfo/Gem1/ActionButton");
-            ConfirmDialog("20银两");
+            Ok("20银两");
             Until(() => P.Find(RIGHT + "/Gem/GemInfo/Gem1/SelectButton") != null);
             Assert.EndsWith("#2@-1,0", weapon.Data);
             Assert.Equal((2, 960), (gems.Num, c.Money));
@@ -183,7 +166,7 @@ namespace Tests
             ((AttributeManager)UnityEngine.Object.FindObjectOfType(typeof(AttributeManager))).EnterForgeWindow(ForgeScript.SubType.FORGE_EQUIP_MAGIC, weapon.Slot);
             Until(() => P.Find(RIGHT + "/EquipMagic/RefreshButton") != null);
             Click(RIGHT + "/EquipMagic/RefreshButton");
-            ConfirmDialog("10");
+            Ok("10");
             Until(() => Text(RIGHT + "/EquipMagic/AfterValue") != "");
             Assert.Contains("最高", Text(RIGHT + "/EquipMagic/AfterValue"));
             Assert.Equal(3, weapon.Data.Split('#').Length);
@@ -197,7 +180,7 @@ namespace Tests
             game.EnterMainScene(c);
             Click("Building_ConvertRoom");
             Assert.Contains(KGameData.sJsObjData_GameStaticValues["CHANGE_LV_LIMIT"].toInt() + "级", Text(TOAST));
-            Player.Game.Run(2f);
+            Run(2f);
             Click("Building_Forge");
             Until(() => P.Find(RIGHT + "/SubStatus/HeroUp") != null);
             Click(RIGHT + "/SubStatus/HeroUp");

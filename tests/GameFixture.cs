@@ -11,7 +11,7 @@ namespace Tests
     /// that the resource check gave it), boots the player, and starts the game at its first scene.
     public sealed class GameFixture : IDisposable
     {
-        static GameServer.GameServerHost sServer;
+        internal static GameServer.GameServerHost sServer;
         public GameServer.GameServerHost Server => sServer;
 
         public GameFixture()
@@ -46,17 +46,17 @@ namespace Tests
         }
 
         /// The character's client entered into the main scene as KLoginManager does it: the login char info, then
-        /// GoSceneWithLoading with KNetLoader_ToMainScene.
-        public void EnterMainScene(GameServer.Character c)
+        /// GoSceneWithLoading with KNetLoader_ToMainScene (fromLogin: recording the login server, as after a login).
+        public void EnterMainScene(GameServer.Character c, bool fromLogin = false)
         {
             StartAtSplash();
             KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
             KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => Player.Program.Find("Button_Login") != null, 40f), Player.Program.Screen());
+            Ui.Until(() => Player.Program.Find("Button_Login") != null, 40f);
             ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
             KCoreManager.inst.mLogin_Acc = Server.State.FindAccount(c.Uid).Acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && Player.Program.Find("Button_ToBattle") != null, 40f), Player.Program.Screen());
+            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene { mRecordLoginServer = fromLogin });
+            Ui.Until(() => Application.loadedLevelName == "GameMainScene" && Player.Program.Find("Button_ToBattle") != null, 40f);
             Player.Game.Run(0.5f);
         }
 

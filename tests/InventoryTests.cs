@@ -4,6 +4,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -17,12 +18,8 @@ namespace Tests
         const string W = "UI Root/MainScene/Modules/AttributeWindow";
         const string NUDE = W + "/EquipInfo/NudeBody/InnerFrame";
         const string WORN = W + "/EquipInfo/EquipedBody/InnerFrame";
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
 
-        static bool Until(System.Func<bool> done, float s = 10f) => Player.Game.RunUntil(done, s);
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static string[] Lines(string path) => System.Text.RegularExpressions.Regex.Replace(Text(path), @"\[([0-9a-fA-F]{6}|-)\]", "").Split('\n');
+        static string[] Lines(string path) => Plain(Text(path)).Split('\n');
         /// The bag box of a slot (pages of twelve).
         static string Box(int slot) => W + "/Window/Inventory/Drag/InvenSlot/InventoryGrid" + (slot / 12 + 1) + "/InventoryBox" + (slot % 12 + 1);
         InvenItem Item(Character c, int slot) { lock (game.Server.State.Lock) return game.Server.Actions.FindBagItem(c, slot); }
@@ -30,24 +27,13 @@ namespace Tests
         /// A character (hero 关羽 with its 青铜刀 worn, and the starting bag) in the main scene with its bag open.
         Character OpenBag(string acc, int level = 0, int vip = 0)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Until(() => P.Find("Button_Login") != null, 40f), P.Screen());
             var c = game.NewAccountWithChar(acc, acc, level: level);
             c.VipLevel = vip;
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Until(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_Inventory") != null, 40f), P.Screen());
-            Run(0.5f);
+            game.EnterMainScene(c);
             P.Click("Button_Inventory");
-            Assert.True(Until(() => P.Find(Box(0)) != null), P.Screen());
+            Until(() => P.Find(Box(0)) != null);
             return c;
         }
-
-        JsonObject Act(Character c, NetAction nid, string data) =>
-            JsonNode.Parse(game.Server.Actions.Handle("{\"_nid\":" + (int)nid + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}")).AsObject();
 
         [Fact]
         public void J23_BagShowsTheStartingBagAndSellsItems()
@@ -58,7 +44,7 @@ namespace Tests
             P.Click(Box(7));
             Assert.Equal("体力丹", Text(NUDE + "/ItemData/NameLabel"));
             P.Click(NUDE + "/SellButton");
-            Assert.True(Until(() => P.Find(TOAST) != null), P.Screen());
+            Until(() => P.Find(TOAST) != null);
             Assert.Equal("获得50银两。", Text(TOAST));
             Assert.EndsWith("1050", Text("Label_Money"));
             Assert.Null(Item(c, 7));
@@ -66,7 +52,7 @@ namespace Tests
             // a low hero is resolved into hero points at once
             P.Click(Box(0));
             P.Click(WORN + "/SellButton");
-            Assert.True(Until(() => ValvaVio_Caches.sCharData.mHeroPoint == 10), P.Screen());
+            Until(() => ValvaVio_Caches.sCharData.mHeroPoint == 10);
             Assert.Equal(10, c.HeroPoint);
         }
 
@@ -76,7 +62,7 @@ namespace Tests
             var c = OpenBag("bag02");
             P.Click(Box(4));
             P.Click(NUDE + "/EquipButton");
-            Assert.True(Until(() => Summer_Cache.inventoryData.GetEquipedAt(GameActions.WornSlot(0, 4))?.id == 3), P.Screen());
+            Until(() => Summer_Cache.inventoryData.GetEquipedAt(GameActions.WornSlot(0, 4))?.id == 3);
             P.Click(W + "/Window/HeroBtn/InvOrAttrButton");
             // the armor's defence (first_value 30 at the white rate 50%) shows in the attributes
             Assert.Equal("15", Lines(W + "/Window/AtrributeData/Info/SecondValue2")[2]);
@@ -92,13 +78,13 @@ namespace Tests
         {
             OpenBag("bag03");
             P.Click(W + "/Window/Inventory/Drag/InvenSlot/InventoryGrid3/PageLock");
-            Assert.True(Until(() => P.Find(DIALOG) != null), P.Screen());
+            Until(() => P.Find(DIALOG) != null);
             Assert.Equal("开启第3页行囊需要VIP1。", Text(DIALOG + "/TextAreaLabel"));
             var c = OpenBag("bag04", vip: 1);
             P.Click(W + "/Window/Inventory/Drag/InvenSlot/InventoryGrid3/PageLock");
             Assert.Contains("20元宝", Text(DIALOG + "/TextAreaLabel"));
             P.Click(DIALOG + "/OkButton");
-            Assert.True(Until(() => P.Find(W + "/Window/Inventory/Drag/InvenSlot/InventoryGrid3/PageLock") == null), P.Screen());
+            Until(() => P.Find(W + "/Window/Inventory/Drag/InvenSlot/InventoryGrid3/PageLock") == null);
             Assert.Equal(36, c.PackageNum);
             Assert.Equal(30, c.Gold);
             Assert.EndsWith("30", Text("Label_Gold"));
@@ -110,18 +96,18 @@ namespace Tests
             var c = OpenBag("bag05");
             P.Click(W + "/Window/Hero/Helmet");
             const string EW = "UI Root/MainScene/Modules/EquipWindow(Clone)/Window";
-            Assert.True(Until(() => P.Find(EW) != null), P.Screen());
+            Until(() => P.Find(EW) != null);
             Assert.Equal("皮盔", Text(EW + "/StretchPart/SelectedData/EquipedItemData/NameLabel"));
             Assert.Equal("未装备头盔", Text(EW + "/OldDragInfo/Content/InfoLabel"));
             P.Click(EW + "/StretchPart/FilteredEquipment/OperateBtns/EquipBtn");
-            Assert.True(Until(() => P.Find(W + "/Window/AtrributeData/Info/SecondValue") != null), P.Screen());
+            Until(() => P.Find(W + "/Window/AtrributeData/Info/SecondValue") != null);
             Assert.Equal(GameActions.WornSlot(0, 1), Item(c, GameActions.WornSlot(0, 1))?.Slot);
             // the worn helmet (20 at the white rate 50%) adds 10 HP before 关羽's stamina rate: (300 + 10) * 1.32
             Assert.Equal("409", Lines(W + "/Window/AtrributeData/Info/SecondValue")[0]);
             P.Click(W + "/Window/Hero/Helmet");
-            Assert.True(Until(() => P.Find(EW + "/StretchPart/FilteredEquipment/OperateBtns/UnloadBtn") != null), P.Screen());
+            Until(() => P.Find(EW + "/StretchPart/FilteredEquipment/OperateBtns/UnloadBtn") != null);
             P.Click(EW + "/StretchPart/FilteredEquipment/OperateBtns/UnloadBtn");
-            Assert.True(Until(() => Summer_Cache.inventoryData.inventoryList[5]?.id == 4), P.Screen());
+            Until(() => Summer_Cache.inventoryData.inventoryList[5]?.id == 4);
             Assert.Null(Item(c, GameActions.WornSlot(0, 1)));
             Assert.Equal("未装备头盔", Text(EW + "/OldDragInfo/Content/InfoLabel"));
         }
@@ -132,9 +118,9 @@ namespace Tests
             var c = OpenBag("bag06", level: 10);
             ((AttributeManager)Object.FindObjectOfType(typeof(AttributeManager))).EnterWindow(AttributeManager.WindowStatus.WINDOW_MERCENARY);
             const string MW = "UI Root/MainScene/Modules/MercenaryWindow(Clone)/Window";
-            Assert.True(Until(() => P.Find(MW + "/MercenaryLayout/Page/Word") != null), P.Screen());
+            Until(() => P.Find(MW + "/MercenaryLayout/Page/Word") != null);
             Assert.Equal("关羽", Text(MW + "/MercenaryLayout/MercenaryGrids/Mercenary1/MercenaryInfo"));
-            Assert.True(Text(MW + "/MercenaryLayout/FriendGrid/Hero1/MercenaryInfo") == "小兵", P.Screen());
+            Assert.True(Text(MW + "/MercenaryLayout/FriendGrid/Hero1/MercenaryInfo") == "小兵", Screen());
             Run(0.5f);
             // the finger drags the bag's hero onto the second place
             var hero = P.Find(MW + "/MercenaryLayout/FriendGrid/Hero1");
@@ -143,10 +129,10 @@ namespace Tests
             UIEventListener.Get(hero).onPress(hero, false);
             Assert.Equal("小兵", Text(MW + "/MercenaryLayout/MercenaryGrids/Mercenary2/MercenaryInfo"));
             P.Click(MW + "/BG/CloseButton");
-            Assert.True(Until(() => P.Find(MW) == null), P.Screen());
+            Until(() => P.Find(MW) == null);
             Assert.Equal(4, Item(c, GameActions.WornSlot(1, 0)).Id);
             P.Click("Button_Inventory");
-            Assert.True(Until(() => Sky_Caches.heroCache.GetHeroData(1)?.hero_id == 4), P.Screen());
+            Until(() => Sky_Caches.heroCache.GetHeroData(1)?.hero_id == 4);
         }
 
         [Fact]
@@ -156,17 +142,17 @@ namespace Tests
             var attr = KCoreManager.inst.mMainSceneManager.mAttributeManager._attributeScript;
             attr.hpwindow.EnterWindow(KCoreManager.inst.mConnectPanel);
             const string HW = W + "/HeroPointWindow";
-            Assert.True(Until(() => P.Find(HW + "/HeroPoint/PriceWord") != null), P.Screen());
+            Until(() => P.Find(HW + "/HeroPoint/PriceWord") != null);
             Assert.Equal("0", Text(HW + "/HeroPoint/PriceWord"));
             P.Click(HW + "/Goods/Grids/Goods1/BuyButton");
             Assert.Equal("魂晶不足，分解武将可获得魂晶。", Text(TOAST));
             lock (game.Server.State.Lock) c.HeroPoint = 100;
             P.Click(HW + "/RefreshCD/RefreshButton");
-            Assert.True(Until(() => c.Gold == 30 && Text(HW + "/HeroPoint/PriceWord") == "100"), P.Screen());
+            Until(() => c.Gold == 30 && Text(HW + "/HeroPoint/PriceWord") == "100");
             int id = c.HeroPointGoods[0];
             Run(2f);
             P.Click(HW + "/Goods/Grids/Goods1/BuyButton");
-            Assert.True(Until(() => P.Find(TOAST) != null && Text(TOAST) == "兑换成功！"), P.Screen());
+            Until(() => P.Find(TOAST) != null && Text(TOAST) == "兑换成功！");
             Assert.Equal(80, c.HeroPoint);
             Assert.Equal("-", Text(HW + "/Goods/Grids/Goods1/PriceWord"));
             Assert.Contains(Summer_Cache.inventoryData.inventoryList, i => i != null && i.type == KGameDefine.InventoryType.HERO && i.id == id && i.slot_id == 11);
@@ -183,17 +169,17 @@ namespace Tests
             }
             P.Click(W + "/Window/Inventory/SortButton");
             // heroes first, then pets, equipment ...; the two stacks of 体力丹 are one
-            Assert.True(Until(() => Summer_Cache.inventoryData.inventoryList[7]?.num == 9), P.Screen());
+            Until(() => Summer_Cache.inventoryData.inventoryList[7]?.num == 9);
             Assert.Equal(4, Item(c, 0).Id);
             Assert.Null(Item(c, 20));
             Assert.Equal(KGameDefine.InventoryType.FRAGMENT, Summer_Cache.inventoryData.inventoryList[10].type);
             Assert.Null(Summer_Cache.inventoryData.inventoryList[11]);
             P.Click(W + "/Window/Inventory/AllEquipButton");
-            Assert.True(Until(() => Summer_Cache.inventoryData.GetEquipedAt(GameActions.WornSlot(0, 1)) != null), P.Screen());
+            Until(() => Summer_Cache.inventoryData.GetEquipedAt(GameActions.WornSlot(0, 1)) != null);
             Assert.Equal(3, Item(c, GameActions.WornSlot(0, 4)).Id);
             Assert.Equal(4, Item(c, GameActions.WornSlot(0, 1)).Id);
             P.Click(W + "/Window/Inventory/AllEquipButton");
-            Assert.True(Until(() => P.Find(DIALOG) != null), P.Screen());
+            Until(() => P.Find(DIALOG) != null);
             Assert.Equal("没有可以更换的装备", Text(DIALOG + "/TextAreaLabel"));
         }
 
@@ -208,7 +194,7 @@ namespace Tests
                 e.Data = "9,10;19,2";
             }
             P.Click(W + "/Window/Inventory/SortButton");
-            Assert.True(Until(() => P.Find(Box(3) + "/TopLabel/Label") != null), P.Screen());
+            Until(() => P.Find(Box(3) + "/TopLabel/Label") != null);
             var grid = P.Find(Box(3)).GetComponent<InventoryGrid>();
             Assert.Equal("+3", Text(Box(3) + "/TopLabel/Label"));
             Assert.Equal("rare_1", grid.BGImg.spriteName);
@@ -227,7 +213,7 @@ namespace Tests
             Assert.Equal("银两2000", Text(W + "/EquipInfo/NudeBody/DragInfo/ChestContain/Grid/Contain1/Word"));
             P.Click(NUDE + "/EquipButton");
             const string AWARD = "UI Root/ConnectPanel/TempPanelNode/KAwardShowUnit(Clone)/ShowComps";
-            Assert.True(Until(() => P.Find(AWARD) != null), P.Screen());
+            Until(() => P.Find(AWARD) != null);
             Assert.Equal(4000, c.Money);
             Assert.Equal("银两", Text(AWARD + "/Label_Name"));
             Assert.Equal("+3000", Text(AWARD + "/Label_Text"));
@@ -243,7 +229,7 @@ namespace Tests
         public void Rules_EquipRefusesWrongPlaceLevelSameHeroAndAHerolessPlace()
         {
             var c = OpenBag("bag11", level: 10);
-            string Refusal(string data) => Act(c, NetAction.GAME_EQUIPMENT, data)["err_message"]?.ToString();
+            string Refusal(string data) => Post(c, NetAction.GAME_EQUIPMENT, data)["err_message"]?.ToString();
             Assert.Equal("无法装备到该位置", Refusal("{\"equip_slot_at\":4,\"to_slot\":-13}"));
             Assert.Equal("请先上阵武将", Refusal("{\"equip_slot_at\":4,\"to_slot\":-24}"));
             Assert.Equal("无法装备到该位置", Refusal("{\"equip_slot_at\":0,\"to_slot\":-30}"));
@@ -251,7 +237,7 @@ namespace Tests
             Assert.Equal("等级不足", Refusal("{\"equip_slot_at\":0,\"to_slot\":-20}"));
             lock (game.Server.State.Lock) { var h = game.Server.Actions.FindBagItem(c, 0); h.Level = 0; h.Id = 1; }
             Assert.Equal("相同武将不可以同时上场哦", Refusal("{\"equip_slot_at\":0,\"to_slot\":-20}"));
-            Assert.Equal("该位置没有武将", Act(c, NetAction.GAME_LORD, "{\"hero_at\":1}")["err_message"]?.ToString());
+            Assert.Equal("该位置没有武将", Post(c, NetAction.GAME_LORD, "{\"hero_at\":1}")["err_message"]?.ToString());
             Assert.Equal(1, c.HeroId);
             Assert.Equal(0, Item(c, 0).Slot);
         }
@@ -261,11 +247,11 @@ namespace Tests
         {
             var c = OpenBag("bag12");
             lock (game.Server.State.Lock) game.Server.Actions.FindBagItem(c, 4).Data = "9,10#2@0,3;-1,0";
-            Assert.Equal("装备中还镶嵌有宝石哦", Act(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":4}")["err_message"]?.ToString());
-            Assert.Equal("物品不存在", Act(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":-10}")["err_message"]?.ToString());
-            Assert.Equal("碎片数量需要达到10", Act(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}")["err_message"]?.ToString());
+            Assert.Equal("装备中还镶嵌有宝石哦", Post(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":4}")["err_message"]?.ToString());
+            Assert.Equal("物品不存在", Post(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":-10}")["err_message"]?.ToString());
+            Assert.Equal("碎片数量需要达到10", Post(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}")["err_message"]?.ToString());
             lock (game.Server.State.Lock) game.Server.Actions.FindBagItem(c, 10).Num = 12;
-            var made = Act(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}");
+            var made = Post(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}");
             Assert.Equal(5, made["update_inven"][0]["id"].GetValue<int>());
             Assert.Equal(2, Item(c, 10).Num);
             // a full bag takes no part of an award; what stacks goes onto its stack
@@ -283,7 +269,5 @@ namespace Tests
                 Assert.Equal(7, c.HeroPoint);
             }
         }
-
-        static void Run(float s) => Player.Game.Run(s);
     }
 }

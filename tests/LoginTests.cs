@@ -3,13 +3,13 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Areas 02 and 03: the server pipeline and its dialogs, login, account and settings (J09-J17).
     public class LoginTests : IClassFixture<GameFixture>, System.IDisposable
     {
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         readonly GameFixture game;
         public LoginTests(GameFixture game) { this.game = game; }
         /// the saved login would take the next test's start straight into the main scene, and KCharInfo takes the
@@ -20,9 +20,6 @@ namespace Tests
             ValvaVio_Caches.sKCharInfo = new KCharInfo();
         }
 
-        static void Click(string path) => P.Click(path);
-        static void Run(float s) => Player.Game.Run(s);
-        static string Screen() => P.Screen();
         static KConnectPanel Panel => KCoreManager.inst.mConnectPanel;
         static string PathOf(GameObject go) => go.transform.parent == null ? go.name : PathOf(go.transform.parent.gameObject) + "/" + go.name;
 
@@ -38,7 +35,7 @@ namespace Tests
         {
             game.StartAtSplash();
             ForgetLogin();
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            Until(() => P.Find("Button_Login") != null, 40f);
         }
 
         /// Logs the client in as that character without a scene (what the login scene leaves behind).
@@ -58,7 +55,7 @@ namespace Tests
             game.StartAtSplash();
             ForgetLogin();
             LoginAs(c, acc);
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && KCoreManager.inst.mMainSceneManager != null, 40f));
+            Until(() => Application.loadedLevelName == "GameMainScene" && KCoreManager.inst.mMainSceneManager != null, 40f);
             Run(0.5f);
         }
 
@@ -66,25 +63,25 @@ namespace Tests
         public void J13_QuickRegisterCreatesACharacterThatPlaysIntoTheMainScene()
         {
             ToLoginPanel();
-            Click("Button_QuickRegister");
+            P.Click("Button_QuickRegister");
             Run(0.5f);
             string acc = KCoreManager.inst.mLogin_Acc;
             Assert.Contains("您的账号：" + acc, Screen());
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Run(1.5f);
             Assert.DoesNotContain("MessageDialog", Screen());
             Assert.Contains("Grid/0/Label \"[0]S1\"", Screen());
 
-            Click("0");
+            P.Click("0");
             Run(0.5f);
             Assert.Contains("HeroList/Grid/2/Label \"张飞\"", Screen());
-            Click("1");
+            P.Click("1");
             Assert.Contains("Label_CharType \"力量型\"", Screen());
-            Click("Button_RandomName");
+            P.Click("Button_RandomName");
             Assert.NotEqual("", P.Find("Input_NickName").GetComponent<UIInput>().text);
             P.TypeText("Input_NickName", "关云长");
-            Click("Button_Create");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "OpenScene", 20f));
+            P.Click("Button_Create");
+            Until(() => Application.loadedLevelName == "OpenScene", 20f);
             Run(0.5f);
             Assert.Contains("Label_Start \"东汉末年", Screen());
             var made = game.Server.State.CharsOf(game.Server.State.FindAccount(acc).Uid, 0).Single();
@@ -95,14 +92,14 @@ namespace Tests
             ToLoginPanel();
             P.TypeText("Input_Acc", acc);
             P.TypeText("Input_Pass", game.Server.State.FindAccount(acc).Pass);
-            Click("Button_Login");
+            P.Click("Button_Login");
             Run(0.5f);
             Assert.Contains("Grid/0/NumLabel \"1\"", Screen());
-            Click("0");
+            P.Click("0");
             Run(0.5f);
             Assert.Contains("Label_CharName \"关云长\"", Screen());
-            Click("Button_PlayGame2");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && KCoreManager.inst.mMainSceneManager != null, 30f));
+            P.Click("Button_PlayGame2");
+            Until(() => Application.loadedLevelName == "GameMainScene" && KCoreManager.inst.mMainSceneManager != null, 30f);
             Assert.Equal(0, PlayerPrefs.GetInt(KCoreManager.sGetPersistDataKey(Local_Persist_Key.PREV_LOGIN_SERVER_ID), -1));
         }
 
@@ -110,28 +107,28 @@ namespace Tests
         public void J13_RegisterChecksTheFormAndRefusesATakenAccount()
         {
             ToLoginPanel();
-            Click("Button_Register");
+            P.Click("Button_Register");
             P.TypeText("Input_Acc", "zhaoyun");
             P.TypeText("Input_Pass", "pass123");
             P.TypeText("Input_Confirm_Pass", "pass124");
-            Click("Button_Register");
+            P.Click("Button_Register");
             Assert.Contains("两次输入的密码不一致。", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
             P.TypeText("Input_Confirm_Pass", "pass123");
-            Click("Button_Register");
+            P.Click("Button_Register");
             Run(0.5f);
             Assert.Contains("注册成功！", Screen());
             Assert.Equal("pass123", game.Server.State.FindAccount("zhaoyun").Pass);
 
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Run(1.2f);
-            Click("Button_Back");
-            Click("Button_Register");
+            P.Click("Button_Back");
+            P.Click("Button_Register");
             P.TypeText("Input_Acc", "zhaoyun");
             P.TypeText("Input_Pass", "other12");
             P.TypeText("Input_Confirm_Pass", "other12");
-            Click("Button_Register");
+            P.Click("Button_Register");
             Run(0.5f);
             Assert.Contains("账号已存在", Screen());
         }
@@ -140,9 +137,9 @@ namespace Tests
         public void J09_ServerErrorsOpenTheMessageBoxAndASecondRequestWaits()
         {
             ToLoginPanel();
-            Click("Button_Login");
+            P.Click("Button_Login");
             Assert.Contains("请输入账号和密码。", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
             Assert.Null(P.Find("MessageDialog"));
 
@@ -155,19 +152,19 @@ namespace Tests
             Assert.Contains("操作过于频繁，请稍候。", Screen());
             Run(0.5f);
             Assert.Contains("TextAreaLabel \"密码错误\"", Screen());
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Run(1.2f);
 
             string address = KPlatformConfig.SERVER_ADDRESS;
             try
             {
                 KPlatformConfig.SERVER_ADDRESS = "http://127.0.0.1:1/";
-                Click("Button_Login");
+                P.Click("Button_Login");
                 Run(0.5f);
                 Assert.Contains(KGameDefine.STR_HINT_CANNOT_CONNECT_TO_HOST, Screen());
             }
             finally { KPlatformConfig.SERVER_ADDRESS = address; }
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Run(1.2f);
 
             // RE_LOGIN: the box's OK logs out to the login scene
@@ -175,9 +172,9 @@ namespace Tests
             Panel.Connect(NetAction.GET_CHARS_INFO, () => "{\"server_id\":0}", d => { });
             Run(0.3f);
             Assert.Contains("登录已失效,请重新登录", Screen());
-            Click(DIALOG + "/OkButton");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "LoadingScene", 5f));
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 30f), Screen());
+            P.Click(DIALOG + "/OkButton");
+            Until(() => Application.loadedLevelName == "LoadingScene", 5f);
+            Until(() => P.Find("Button_Login") != null, 30f);
         }
 
         [Fact]
@@ -187,7 +184,7 @@ namespace Tests
             KDebug.USE_ZIP_COMPRESS = true;
             try
             {
-                Click("Button_QuickRegister");
+                P.Click("Button_QuickRegister");
                 Run(0.5f);
                 string acc = KCoreManager.inst.mLogin_Acc;
                 Assert.NotNull(game.Server.State.FindAccount(acc));
@@ -213,7 +210,7 @@ namespace Tests
             Assert.Null(P.Find("MessageDialog"));
             Assert.Null(P.Find("ConnectDialog"));
 
-            Click("Button_QuickRegister");
+            P.Click("Button_QuickRegister");
             int before = game.Server.State.AccountsByName.Count;
             got = null;
             Panel.BackgroundConnect(NetAction.QUICK_REGISTER, null, d => got = d);
@@ -230,8 +227,8 @@ namespace Tests
             Input.HostKey(KeyCode.Escape, true);
             Input.HostKey(KeyCode.Escape, false);
             Run(0.1f);
-            Assert.Contains("确定要退出游戏吗？", P.Screen());
-            Click(DIALOG + "/OkButton");
+            Assert.Contains("确定要退出游戏吗？", Screen());
+            P.Click(DIALOG + "/OkButton");
             Assert.True(Engine.QuitRequested);
 
             int toLogin = KCoreManager.inst.pauseToLogin;
@@ -241,7 +238,7 @@ namespace Tests
                 Engine.SendToAll("OnApplicationPause", true);
                 System.Threading.Thread.Sleep(2100);
                 Engine.SendToAll("OnApplicationPause", false);
-                Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "LoginScene", 20f));
+                Until(() => Application.loadedLevelName == "LoginScene", 20f);
             }
             finally { KCoreManager.inst.pauseToLogin = toLogin; }
         }
@@ -254,7 +251,7 @@ namespace Tests
             Panel.messageDialog.Show("提示一", () => ok++);
             Run(0.2f);
             Assert.Contains("TextAreaLabel \"提示一\"", Screen());
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Assert.Equal(1, ok);
             Run(1.2f);
             Assert.DoesNotContain("提示一", Screen());
@@ -270,8 +267,8 @@ namespace Tests
             var pay = Panel.GetPayConfirmPanel();
             pay.OpenOnce(key, "确定花费10元宝吗?", () => { ok++; Panel.GetPayConfirmPanel().Close(); });
             Assert.Contains("Content \"确定花费10元宝吗?\"", Screen());
-            Click("CheckBox");
-            Click(PathOf(pay.okButton.gameObject));
+            P.Click("CheckBox");
+            P.Click(PathOf(pay.okButton.gameObject));
             Assert.Equal(2, ok);
             Run(0.1f);
             Assert.DoesNotContain("确定花费", Screen());
@@ -289,31 +286,31 @@ namespace Tests
             finally { game.Server.Settings.RandAccHintLevel = hintLevel; }
             Assert.NotNull(P.Find("Button_Change"));
             P.TypeText("Input_Acc", "ab");
-            Click("Button_Change");
+            P.Click("Button_Change");
             Assert.Contains("账号格式不正确", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
             P.TypeText("Input_Acc", "machao");
             P.TypeText("Input_Pass1", "newpass1");
             P.TypeText("Input_Pass2", "newpass2");
-            Click("Button_Change");
+            P.Click("Button_Change");
             Assert.Contains("两次输入的密码不一致。", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
             P.TypeText("Input_Pass2", "newpass1");
-            Click("Button_Change");
+            P.Click("Button_Change");
             Run(0.3f);
             Assert.Contains("账号绑定成功！", Screen());
             Assert.Null(P.Find("Button_Change"));
             Assert.Null(game.Server.State.FindAccount("k99990001"));
             Assert.Equal(2, game.Server.State.FindAccount("machao").RandomAccFlag);
 
-            Click("Head");
-            Click("Button_Setting");
-            Click("7_Button_BackToLogin");
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 30f), Screen());
+            P.Click("Head");
+            P.Click("Button_Setting");
+            P.Click("7_Button_BackToLogin");
+            Until(() => P.Find("Button_Login") != null, 30f);
             Assert.Contains("Input_Pass [input] \"newpass1\"", Screen());
-            Click("Button_Login");
+            P.Click("Button_Login");
             Run(0.5f);
             Assert.Contains("Grid/0/NumLabel \"1\"", Screen());
         }
@@ -322,8 +319,8 @@ namespace Tests
         void OpenSettings(Character c, string acc)
         {
             ToMainScene(c, acc);
-            Click("Head");
-            Click("Button_Setting");
+            P.Click("Head");
+            P.Click("Button_Setting");
         }
 
         [Fact]
@@ -333,31 +330,31 @@ namespace Tests
             OpenSettings(c, "huangzhong");
             bool sound = KCoreManager.inst.mSoundSwitch;
             Assert.Contains("声音：" + (sound ? "ON" : "OFF"), Screen());
-            Click("6_Button_Sound_Switch");
+            P.Click("6_Button_Sound_Switch");
             Assert.Contains("声音：" + (sound ? "OFF" : "ON"), Screen());
             Assert.Equal(sound ? 0f : 1f, AudioListener.volume);
-            Click("6_Button_Sound_Switch");
+            P.Click("6_Button_Sound_Switch");
 
             P.TypeText("Input", "ABC");
-            Click("Button_Change");
+            P.Click("Button_Change");
             Assert.Contains("兑换码无效。", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
             P.TypeText("Input", game.Server.Settings.GiftCode);
-            Click("Button_Change");
+            P.Click("Button_Change");
             Run(0.3f);
             Assert.Contains("兑换成功，礼品已放入", Screen());
             Assert.Equal(50 + game.Server.Settings.GiftCodeGold, c.Gold);
             Run(1f);
             P.TypeText("Input", game.Server.Settings.GiftCode);
-            Click("Button_Change");
+            P.Click("Button_Change");
             Run(0.3f);
             Assert.Contains("该兑换码已使用", Screen());
-            Click(DIALOG + "/OkButton");
+            P.Click(DIALOG + "/OkButton");
             Run(1.2f);
 
-            Click("5_Button_ChangeChar");
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_PlayGame2") != null, 30f), Screen());
+            P.Click("5_Button_ChangeChar");
+            Until(() => P.Find("Button_PlayGame2") != null, 30f);
             Assert.Contains("Label_CharName \"黄忠\"", Screen());
         }
 
@@ -367,8 +364,8 @@ namespace Tests
             var c = game.NewAccountWithChar("weiyan", "魏延");
             OpenSettings(c, "weiyan");
             Assert.Contains("7_Button_BackToLogin/Label \"返回登录\"", Screen());
-            Click("7_Button_BackToLogin");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "LoginScene" && P.Find("Button_Login") != null, 30f), Screen());
+            P.Click("7_Button_BackToLogin");
+            Until(() => Application.loadedLevelName == "LoginScene" && P.Find("Button_Login") != null, 30f);
             Assert.Contains("Input_Acc [input] \"weiyan\"", Screen());
         }
 
@@ -377,7 +374,7 @@ namespace Tests
         {
             var c = game.NewAccountWithChar("zhaoyun2", "赵云");
             OpenSettings(c, "zhaoyun2");
-            Click("2_Button_Help");
+            P.Click("2_Button_Help");
             Assert.Contains("Label_Text \"帮助\"", Screen());
             Assert.Contains("Label_Content \"" + KMulLanguage.sGetHelpContent(0).Replace("\n", " / ") + "\"", Screen());
             Assert.Contains("Label \"" + KMulLanguage.sGetHelpTitle(1) + "\"", Screen());
@@ -390,14 +387,14 @@ namespace Tests
         {
             var c = game.NewAccountWithChar("pangtong", "庞统");
             OpenSettings(c, "pangtong");
-            Click("4_Button_BugReport");
-            Click("Button_Send");
+            P.Click("4_Button_BugReport");
+            P.Click("Button_Send");
             Assert.Contains("请输入内容。", Screen());
-            Click(DIALOG + "/CloseButton");
+            P.Click(DIALOG + "/CloseButton");
             Run(1.2f);
-            Click("Button_Type_Bug");
+            P.Click("Button_Type_Bug");
             P.TypeText("Input_Content", "战斗中卡住了");
-            Click("Button_Send");
+            P.Click("Button_Send");
             Run(0.3f);
             Assert.Contains("感谢您的反馈！", Screen());
             Assert.Null(P.Find("Button_Send"));

@@ -2,20 +2,15 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 04 and the background services of area 01: the main scene hub, map, HUD, window hosts (J06-J08, J18-J22).
     public class MainSceneTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         readonly GameFixture game;
         public MainSceneTests(GameFixture game) { this.game = game; }
-
-        static void Run(float s) => Player.Game.Run(s);
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
 
         /// A new character (level 0, tutorial at the first gift unless `step` says otherwise) entered into the main
         /// scene as KLoginManager does it: the login char info, then GoSceneWithLoading with KNetLoader_ToMainScene.
@@ -35,12 +30,12 @@ namespace Tests
             var gift = KCoreManager.inst.mMainSceneManager.mFirstGiftObj;
             Assert.Same(gift, P.Find("FirstGift"));
             P.Click("FirstGift");
-            Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sCharData.mGold == 50 + game.Server.Settings.FirstGiftGold, 10f), Screen());
+            Until(() => ValvaVio_Caches.sCharData.mGold == 50 + game.Server.Settings.FirstGiftGold);
             Assert.Contains("" + (50 + game.Server.Settings.FirstGiftGold), Text("Label_Gold"));
             Assert.True(c.FirstGiftTaken);
             // a second take is refused by the server's rule
             UIEventListener.Get(gift).onClick(gift);
-            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 10f), Screen());
+            Until(() => P.Find(DIALOG) != null);
             Assert.Contains("礼包已领取", Text(DIALOG + "/TextAreaLabel"));
         }
 
@@ -83,10 +78,10 @@ namespace Tests
         {
             var c = EnterMainScene("hub04", level: 4, gold: 60, step: 160);
             P.Click("Button_BuyAP");
-            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 5f), Screen());
+            Until(() => P.Find(DIALOG) != null, 5f);
             Assert.Contains("25", Text(DIALOG + "/TextAreaLabel"));
             P.Click(DIALOG + "/OkButton");
-            Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sCharData.mGold == 35, 10f), Screen());
+            Until(() => ValvaVio_Caches.sCharData.mGold == 35);
             Assert.Contains("体力增加了", Text(TOAST));
             Assert.StartsWith(c.AP + "/", Text("Label_AP"));
             // the card: ID, level and the EXP needed for the next level (from the loaded tables)
@@ -102,7 +97,7 @@ namespace Tests
         {
             EnterMainScene("hub05", gold: 10, step: 160);
             P.Click("Button_BuyAP");
-            Assert.True(Player.Game.RunUntil(() => P.Find(DIALOG) != null, 5f), Screen());
+            Until(() => P.Find(DIALOG) != null, 5f);
             Assert.Contains("不足", Text(DIALOG + "/TextAreaLabel"));
             Assert.Equal(10, ValvaVio_Caches.sCharData.mGold);
         }
@@ -125,7 +120,7 @@ namespace Tests
             var c = EnterMainScene("hub07", step: 160);
             lock (game.Server.State.Lock) c.Gold = 777;
             KCoreManager.inst.mBackgroundAutoConnectRate = 1;
-            Assert.True(Player.Game.RunUntil(() => Text("Label_Gold").EndsWith("777"), 10f), Screen());
+            Until(() => Text("Label_Gold").EndsWith("777"));
         }
 
         [Fact]
@@ -151,11 +146,11 @@ namespace Tests
         public void J08_AssetsLoaderReadsADownloadedBundleAndRefusesAnUnknownOne()
         {
             game.StartAtSplash();
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
+            Until(() => P.Find("Button_Login") != null, 40f);
             var loader = new GameObject("AssetsLoader").AddComponent<KAssetsLoader>();
             string text = null;
             Assert.True(loader.LoadAssetFile("MiscData/char_surname.ab", o => text = ((TextAsset)o).text));
-            Assert.True(Player.Game.RunUntil(() => text != null, 5f));
+            Until(() => text != null, 5f);
             Assert.Contains(text.Split(',')[0], KLoginManagerSurnames());
             Assert.False(loader.LoadAssetFile("MiscData/no_such_file.ab", o => text = "loaded"));
         }

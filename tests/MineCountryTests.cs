@@ -5,14 +5,13 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 15: the mine area, new (J56) and old (J57), and the country war (J58).
     public class MineCountryTests : IClassFixture<GameFixture>, IDisposable
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string MINE = "UI Root/MainScene/Modules/Panel_MineArea_New(Clone)/";
         const string GROUND = "UI Root/MainScene/BG_UIRoot/17_Panel_MineArea_Map_New(Clone)/GroundComps/";
         const string COUNTRY = "UI Root/MainScene/Modules/SKWindowManager/CountryMain(Clone)/";
@@ -27,14 +26,7 @@ namespace Tests
 
         public void Dispose() => game.Server.Settings.SigninFlips = flips;
 
-        static void Run(float s) => Player.Game.Run(s);
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static void Until(Func<bool> done, float s = 10f) => Assert.True(Player.Game.RunUntil(done, s), Screen());
         static long Now => ServerState.Now();
-
-        JsonObject Post(Character c, NetAction action, string data) =>
-            JsonNode.Parse(game.Server.Actions.Handle("{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}")).AsObject();
 
         static string Refused(JsonObject ans) => Json.Int(ans["err_code"]) == ErrCode.NONE ? null : Json.Str(ans["err_message"]);
 
@@ -47,21 +39,8 @@ namespace Tests
             var c = NewChar(acc, level, gold);
             setup?.Invoke(c);
             game.EnterMainScene(c);
-            const string NOTICES = "UI Root/MainScene/Panels/SigninAndNotice/Button_NoticeClose";
-            if (P.Find(NOTICES) != null) P.Click(NOTICES);
+            CloseNotices();
             return c;
-        }
-
-        /// Plays the started battle to its result and leaves it by OK, back to the main scene; whether it was won.
-        static bool PlayBattle()
-        {
-            Until(() => Application.loadedLevelName == "GameBattleScene" && SKBattleDataManager.sGetInst().battleMain != null, 20f);
-            var battle = SKBattleDataManager.sGetInst().battleMain;
-            Until(() => battle.state == SKBattleMain.STATE_END && (P.Find("ResultWin") ?? P.Find("ResultLose")) != null, 300f);
-            P.Click("Button_OK");
-            Until(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f);
-            Run(1f);
-            return battle.winner == SKBattleMain.WINNER_SELF;
         }
 
         /// The miner's place on the mine area's ground (other tests' miners may be there too).
@@ -80,7 +59,7 @@ namespace Tests
             Assert.StartsWith("锡矿\n", Text(MINE + "ExploitPanel/Label_Data"));
             // one refresh for 20 gold (pay confirm) makes an iron mine; the next costs 40
             P.Click(MINE + "ExploitPanel/Button_Refresh");
-            P.Click("UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton");
+            P.Click(PAY_OK);
             Until(() => Text(MINE + "ExploitPanel/Label_CostGold") == "40");
             Assert.Equal("铁矿\n每次开采需要60分钟\n4200", Text(MINE + "ExploitPanel/Label_Data"));
             Assert.Equal((30, 1), (c.Gold, c.MineLevel));
@@ -112,7 +91,7 @@ namespace Tests
             // the miner's card: name, level, copper mine, 10 % of (25 + 1) x 100 x 3, robbed 0 of 5
             Assert.Equal("mine02b\n26\n铜矿\n       780银两\n       0/5", Text(MINE + "RobPanel/Label_MineInfo"));
             P.Click(MINE + "RobPanel/Button_Rob");
-            bool won = PlayBattle();
+            bool won = PlayBattle() == SKBattleMain.WINNER_SELF;
             Assert.Equal((won ? 1780 : 1000, won ? 1 : 0, won ? 780 : 0), (a.Money, b.MineRobbed, b.MineLost));
             // the battle ends back in the mine area with one rob less
             Until(() => P.Find(MINE + "Anchor/SelfExploit/Label_Data") != null);
@@ -227,7 +206,7 @@ namespace Tests
             Until(() => P.Find(OLD + "SubPanel_Rob/Anchor/offset/Label_HintData") != null);
             Assert.Equal("mine06b\n21\n银矿\n       840\n       0/5", Text(OLD + "SubPanel_Rob/Anchor/offset/Label_HintData"));
             P.Click(OLD + "SubPanel_Rob/Anchor/offset/Button_Rob");
-            bool won = PlayBattle();
+            bool won = PlayBattle() == SKBattleMain.WINNER_SELF;
             Assert.Equal((won ? 1840 : 1000, won ? 1 : 0, 1), (a.Money, b.MineRobbed, a.MineRobUsed));
         }
         #endregion
@@ -251,7 +230,7 @@ namespace Tests
             Until(() => P.Find(COUNTRY + "AreaTown/TownBattle/Button_Attack") != null);
             Assert.Equal("吴郡小城2", Text(COUNTRY + "AreaTown/TownBattle/Label_Title"));
             P.Click(COUNTRY + "AreaTown/TownBattle/Button_Attack");
-            bool won = PlayBattle();
+            bool won = PlayBattle() == SKBattleMain.WINNER_SELF;
             var town = game.Server.Actions.CountryMap(c.ServerIndex)[29][1];
             Assert.Equal(won ? (1, c.CharUid) : (-1, -1L), (town.Country, town.CharUid));
             Assert.Equal((4, won ? 10 : 0, won ? 29 : -1), (c.AttCount, c.Feat, c.PosArea));

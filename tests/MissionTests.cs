@@ -4,24 +4,20 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 09: the stage map (J36, J37), the mission / elite fight dialog (J38) and the trial battles (J39).
     public class MissionTests : IClassFixture<GameFixture>
     {
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog/TextAreaLabel";
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
+        const string DIALOG_TEXT = DIALOG + "/TextAreaLabel";
         const string STAGE = "UI Root/Mission/StageWindow/StagePanel/StageBtns/";
         const string GRID = "UI Root/Mission/MissionWindow/MissionScroll/MissionGrid/";
         const string ELITE = "UI Root/Mission/EliteWindow/";
         const string AC = "UI Root/MainScene/Modules/ACBattleWindow(Clone)/Window/";
         readonly GameFixture game;
         public MissionTests(GameFixture game) { this.game = game; }
-
-        static string Screen() => P.Screen();
-        static string Text(string path) => (P.Find(path) ?? throw new System.Exception(path + " not on screen:\n" + Screen())).GetComponent<UILabel>().text;
-        static void Until(System.Func<bool> done, float seconds = 20f) => Assert.True(Player.Game.RunUntil(done, seconds), Screen());
 
         /// A character past the level gates, with the progress given, in the main scene.
         Character EnterMainScene(string acc, int maxStage = 0, int maxMission = 0, int ap = 60)
@@ -36,13 +32,13 @@ namespace Tests
         static void ToStageMap()
         {
             P.Click("Button_ToBattle");
-            Until(() => Application.loadedLevelName == "StageScene" && P.Find(STAGE + "Stage1") != null);
+            Until(() => Application.loadedLevelName == "StageScene" && P.Find(STAGE + "Stage1") != null, 20f);
         }
 
         static void OpenStage(string stage)
         {
             P.Click(stage);
-            Until(() => P.Find("UI Root/Mission/MissionWindow/StarReward/StarInfo/NowNum") != null);
+            Until(() => P.Find("UI Root/Mission/MissionWindow/StarReward/StarInfo/NowNum") != null, 20f);
         }
 
         /// The fight as the dialog's button starts it, played out; whether it was won; then back where the battle returns.
@@ -51,18 +47,11 @@ namespace Tests
             P.Click("FightButton");
             Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f);
             bool win = P.Find("ResultWin") != null;
-            Player.Game.Run(2f);
+            Run(2f);
             P.Click("Button_OK");
             Until(() => Application.loadedLevelName == scene && P.Find("UI Root/ConnectPanel/ConnectDialog") == null, 40f);
-            Player.Game.Run(1f);
+            Run(1f);
             return win;
-        }
-
-        /// One action as the client posts it; the answer.
-        JsonObject Post(Character c, NetAction action, string data = "{}")
-        {
-            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
         }
 
         /// A battle started and its result sent as the client would; the result's answer, or the start's when refused.
@@ -77,9 +66,7 @@ namespace Tests
         }
 
         static string Mission(int stage, int m, int diff = 0) => "{\"battle_type\":3,\"stage\":" + stage + ",\"m_id\":" + m + ",\"diff\":" + diff + "}";
-        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
         static int Int(JsonNode n) => Json.Int(n);
-        static string Plain(string text) => System.Text.RegularExpressions.Regex.Replace(text, @"\[([0-9a-fA-F]{6}|-)\]", "");
 
         [Fact]
         public void J36_ToBattleShowsTheStagesAndStarsTheServerKeepsAndBackReturns()
@@ -118,14 +105,14 @@ namespace Tests
             P.Click(GRID + "MissionSprite1/RewardButton");
             Assert.Equal("银两100", Text("UI Root/Mission/RewardInfoWindow/DragInfo/ChestContain/Grid/Contain0/Word"));
             P.Click("GetButton");
-            Until(() => Text(GRID + "MissionSprite1/RewardButton/Label") == "已领取");
+            Until(() => Text(GRID + "MissionSprite1/RewardButton/Label") == "已领取", 20f);
             Assert.Equal(money + 200, c.Money);
             // the next mission with too little AP: the server refuses it and the client offers AP
             c.AP = 3;
             P.Click(GRID + "MissionSprite2");
             P.Click("FightButton");
-            Until(() => P.Find(DIALOG) != null);
-            Assert.Equal("体力不足\n是否购买体力?", Text(DIALOG));
+            Until(() => P.Find(DIALOG_TEXT) != null, 20f);
+            Assert.Equal("体力不足\n是否购买体力?", Text(DIALOG_TEXT));
             Assert.Equal("StageScene", Application.loadedLevelName);
         }
 
@@ -173,22 +160,22 @@ namespace Tests
         {
             var c = EnterMainScene("mis05");
             P.Click("Building_Pet");
-            Until(() => P.Find(AC + "BattleBtns/AnimalButton") != null);
+            Until(() => P.Find(AC + "BattleBtns/AnimalButton") != null, 20f);
             P.Click("AnimalButton");
-            Until(() => P.Find(AC + "BattleInfo/Stages/MissionSprite0") != null);
+            Until(() => P.Find(AC + "BattleInfo/Stages/MissionSprite0") != null, 20f);
             Assert.Equal("今日挑战次数:3", Text(AC + "BattleInfo/RestNum/ChallengeNum"));
             Assert.Equal("Lv25", Text(AC + "BattleInfo/Stages/MissionSprite1/HeroName/Label"));
             P.Click(AC + "BattleInfo/Stages/MissionSprite0");
             Assert.Equal("生肖大战", Text(AC + "BattleWindow/StageName/NameLabel"));
             bool win = FightAndReturn("GameMainScene");
-            Until(() => P.Find(AC + "BattleInfo/RestNum/ChallengeNum") != null);
+            Until(() => P.Find(AC + "BattleInfo/RestNum/ChallengeNum") != null, 20f);
             Assert.Equal("今日挑战次数:2", Text(AC + "BattleInfo/RestNum/ChallengeNum"));
             Assert.Equal(win ? 1 : 0, c.AcLevel[0]);
             // the other trial opens on its open_weekday only; on other days its notice tells them and its title reward
             int today = System.DateTime.Now.DayOfWeek == System.DayOfWeek.Sunday ? 7 : (int)System.DateTime.Now.DayOfWeek;
             P.Click(AC + "BattleInfo/BGPanel/CloseButton");
             P.Click("ChipButton");
-            if (today % 2 == 0 && today < 7) Until(() => P.Find(AC + "BattleInfo/RestNum/ChallengeNum") != null);
+            if (today % 2 == 0 && today < 7) Until(() => P.Find(AC + "BattleInfo/RestNum/ChallengeNum") != null, 20f);
             else
             {
                 Assert.Equal("每周二、四、六开启", Plain(Text(AC + "BattleNotice/OpenTime")));

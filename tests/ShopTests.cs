@@ -4,25 +4,20 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 17: black market (J61), item store (J62), money tree (J63), lottery and the hero-point exchange (J64).
     public class ShopTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog/TextAreaLabel";
-        const string PAY_OK = "UI Root/ConnectPanel/PayConfirmPanel(Clone)/OkButton";
+        const string DIALOG_TEXT = DIALOG + "/TextAreaLabel";
         const string MARKET = "UI Root/MainScene/Modules/Panel_BlackMarket(Clone)";
         const string STORE = "UI Root/MainScene/Modules/Panel_ItemStore(Clone)/Anchor/offset/CenterObjs";
         const string LOTTERY = "UI Root/MainScene/Modules/Panel_Lottery(Clone)";
         const string TREE = "UI Root/MainScene/Panels/MoneyTree/Anchor";
         readonly GameFixture game;
         public ShopTests(GameFixture game) { this.game = game; }
-
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static void Until(System.Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), Screen());
 
         /// A character past the level gates in the main scene, as KLoginManager enters it.
         Character EnterMainScene(string acc, int gold, int money = 1000)
@@ -36,15 +31,6 @@ namespace Tests
 
         /// A character on the server only, for the rules.
         Character NewChar(string acc, int gold = 50) => game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
-
-        /// One action as the client posts it; the answer.
-        JsonObject Post(Character c, NetAction action, string data = "{}")
-        {
-            var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            return (JsonObject)JsonNode.Parse(game.Server.Actions.Handle(head));
-        }
-
-        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
 
         InvenItem BagItem(Character c, int type, int id) => game.Server.Actions.Bag(c).FirstOrDefault(i => i.Slot >= 0 && i.Type == type && i.Id == id);
 
@@ -68,7 +54,7 @@ namespace Tests
             Assert.Equal(5000 - buy, c.Money);
             // the card sells it back at once
             P.Click("Button_Sell");
-            if (P.Find(DIALOG) != null) P.Click("UI Root/ConnectPanel/MessageDialog/OkButton");  // a purple one asks first
+            if (P.Find(DIALOG_TEXT) != null) P.Click(DIALOG + "/OkButton");  // a purple one asks first
             Until(() => ValvaVio_Caches.sCharData.mMoney == 5000 - buy + sell);
             Assert.Equal("出售成功，获得" + sell + "银两。", Text(TOAST));
             Assert.Null(game.Server.Actions.FindBagItem(c, bought.Slot));
@@ -133,7 +119,7 @@ namespace Tests
             // four more cost 20 + 20 + 40 + 40: more than the gold left
             for (int i = 0; i < 3; i++) P.Click("Button_Increase");
             P.Click("Button_Shake");
-            Assert.Contains("元宝不足", Text(DIALOG));
+            Assert.Contains("元宝不足", Text(DIALOG_TEXT));
             Assert.Equal(3, c.MoneyTreeTime);
         }
 
@@ -170,8 +156,8 @@ namespace Tests
             P.Click(LOTTERY + "/DecomposePanel/Button_OK");
             // ten more with the gold left: refused on the client
             P.Click("Button_Hero_10_Time");
-            Assert.Contains("元宝不足", Text(DIALOG));
-            P.Click("UI Root/ConnectPanel/MessageDialog/CloseButton");
+            Assert.Contains("元宝不足", Text(DIALOG_TEXT));
+            P.Click(DIALOG + "/CloseButton");
 
             // the hero-point market: its goods, bought with the decomposed points
             lock (game.Server.State.Lock) c.HeroPoint = 100;

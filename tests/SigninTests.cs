@@ -3,6 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -13,7 +14,6 @@ namespace Tests
         const string CARDS = PANEL + "/Signin/Cards/";
         const string CLOSE = PANEL + "/Button_NoticeClose";
         const string TITLE = PANEL + "/BG_Layer/title/Label";
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
         const string TICKER = "UI Root/ConnectPanel/RealTimeNotice/Label_RealTimeNotice";
         const string TEACH = "UI Root/ConnectPanel/NewbieTeachBase/NewbieTeach";
         const string HIGHLIGHT = "/HighlightAnchor/HighlightPanel/Highlight/";
@@ -21,24 +21,12 @@ namespace Tests
         public SigninTests(GameFixture game) { this.game = game; }
         public void Dispose() => ValvaVio_Caches.sKCharInfo = new KCharInfo();
 
-        static bool Until(System.Func<bool> done, float s = 10f) => Player.Game.RunUntil(done, s);
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-
         /// Into the main scene as KLoginManager goes (fromLogin: record_login_server) or as a return from a battle goes.
         Character EnterMainScene(string acc, int level = 8, int step = 160, bool fromLogin = true, Character c = null)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Until(() => P.Find("Button_Login") != null, 40f), Screen());
             c = c ?? game.NewAccountWithChar(acc, acc, level: level, step: step);
             ValvaVio_Caches.sKCharInfo = new KCharInfo();
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KCoreManager.inst.mLogin_Acc = acc;
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene { mRecordLoginServer = fromLogin });
-            Assert.True(Until(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Player.Game.Run(0.5f);
+            game.EnterMainScene(c, fromLogin);
             return c;
         }
 
@@ -46,12 +34,12 @@ namespace Tests
         static string[] NoticeTitles() => KCoreManager.inst.mMainSceneManager.mSigninAndNoticeCtrlPanel.mNoticePanel.mTableObj
             .GetComponentsInChildren<KNoticeVisibleItem>().Select(i => i.mLabel_Title.text).ToArray();
 
-        int Held(Character c, SigninCard card) => game.Server.Actions.Bag(c).Where(i => i.Type == card.Type && i.Id == card.Id).Sum(i => i.Num);
+        int Held(Character c, SigninCard card) => Items(c, card.Id, card.Type);
 
         static void Flip(Character c, int idx)
         {
             P.Click(CARDS + idx);
-            Assert.True(Until(() => c.SigninCards[idx].Taken && P.Find(CARDS + idx + "/Front/Taked") != null), Screen());
+            Until(() => c.SigninCards[idx].Taken && P.Find(CARDS + idx + "/Front/Taked") != null);
         }
 
         [Fact]
@@ -70,12 +58,12 @@ namespace Tests
             Assert.Null(P.Find(CARDS + "5/Front"));
             Flip(c, 5);
             // the last flip shows every card's award, the untaken ones unstamped, and lets the panel close
-            Assert.True(Until(() => P.Find(CLOSE) != null), Screen());
+            Until(() => P.Find(CLOSE) != null);
             Assert.NotNull(P.Find(CARDS + "8/Front/Label_Name"));
             Assert.Null(P.Find(CARDS + "8/Front/Taked"));
             Assert.Contains(game.Server.State.Brags, b => b.Message.StartsWith("【sign01】"));
             P.Click(CARDS + "8");
-            Player.Game.Run(1f);
+            Run(1f);
             Assert.False(c.SigninCards[8].Taken);
 
             P.Click(CLOSE);
@@ -103,16 +91,16 @@ namespace Tests
                 c.PackageNum = game.Server.Actions.Bag(c).Count(i => i.Slot >= 0);
             }
             P.Click(CARDS + "2");
-            Assert.True(Until(() => P.Find(DIALOG) != null), Screen());
+            Until(() => P.Find(DIALOG) != null);
             Assert.Contains("背包已满", Text(DIALOG + "/TextAreaLabel"));
             Assert.False(c.SigninCards[2].Taken);
             c.PackageNum = packageNum;
-            Player.Game.Run(0.5f);
+            Run(0.5f);
             P.Click(DIALOG + "/OkButton");
-            Assert.True(Until(() => P.Find(PANEL + "/Signin/Collider") == null), Screen());
+            Until(() => P.Find(PANEL + "/Signin/Collider") == null);
             Flip(c, 2);
             Flip(c, 4);
-            Assert.True(Until(() => P.Find(CLOSE) != null), Screen());
+            Until(() => P.Find(CLOSE) != null);
 
             // with no flip left the next login shows the notice board
             EnterMainScene("sign03", c: c);
@@ -132,17 +120,17 @@ namespace Tests
                 lock (state.Lock) state.Notices.Add(new Notice { Title = "停服补偿", Content = "补偿已发放。", DateTs = (int)ServerState.Now() });
                 KCoreManager.inst.mBackgroundAutoConnectRate = 1;
                 var ticker = KCoreManager.inst.mConnectPanel.mRealTimeNoticeComp;
-                Assert.True(Until(() => ticker.mIsShow), Screen());
+                Until(() => ticker.mIsShow);
                 // the open notice board pauses the ticker until it closes
                 Assert.Null(P.Find(TICKER));
                 P.Click(CLOSE);
                 Assert.NotNull(P.Find(TICKER));
-                Assert.True(Until(() => P.Find(TICKER) != null && Text(TICKER) == "【张翼德】在每日翻牌中获得了红宝石×2", 200f), Screen());
+                Until(() => P.Find(TICKER) != null && Text(TICKER) == "【张翼德】在每日翻牌中获得了红宝石×2", 200f);
 
                 KCoreManager.inst.mMainSceneManager.mSigninAndNoticeCtrlPanel.OpenPanel(null, false);
                 Assert.Equal("停服补偿", NoticeTitles()[0]);
                 lock (state.Lock) state.TempNotice = null;
-                Assert.True(Until(() => P.Find("Label_TempNotice") == null), Screen());
+                Until(() => P.Find("Label_TempNotice") == null);
             }
             finally
             {
@@ -160,26 +148,26 @@ namespace Tests
                 int step = ValvaVio_Caches.sKCharInfo.mStep;
                 if (name == "~")
                 {
-                    Assert.True(Until(() => P.Find("Label_TeachHint") != null, 60f), "step " + step + ": no hint");
+                    Assert.True(Player.Game.RunUntil(() => P.Find("Label_TeachHint") != null, 60f), "step " + step + ": no hint");
                     Input.HostMouseButton(0, true);
-                    Player.Game.Run(0.1f);
+                    Run(0.1f);
                     Input.HostMouseButton(0, false);
-                    Player.Game.Run(0.1f);
+                    Run(0.1f);
                     continue;
                 }
                 GameObject held = null;
                 string[] part = name.Split('/');
-                Assert.True(Until(() => (held = Held(part[0])) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
+                Assert.True(Player.Game.RunUntil(() => (held = Held(part[0])) != null, 3f), "step " + step + ": " + name + " is not held up\n" + Screen());
                 UICamera.Click(part.Length > 1 ? held.transform.FindChild(part[1]).gameObject : held);
-                Assert.True(Until(() => ValvaVio_Caches.sKCharInfo.mStep != step, 3f), "step " + step + ": " + name + " did not go on");
-                Player.Game.Run(0.5f);
+                Assert.True(Player.Game.RunUntil(() => ValvaVio_Caches.sKCharInfo.mStep != step, 3f), "step " + step + ": " + name + " did not go on");
+                Run(0.5f);
             }
         }
 
         static GameObject Held(string name) => Engine.RootObjects().SelectMany(r => r.GetComponentsInChildren<Transform>())
             .FirstOrDefault(t => t.parent != null && t.parent.name == "Highlight" && (t.name == name || name.EndsWith("*") && t.name.StartsWith(name.TrimEnd('*'))))?.gameObject;
 
-        static void AtStageMap() => Assert.True(Until(() => Application.loadedLevelName == "StageScene" && P.Find("Stage1") != null, 40f), Screen());
+        static void AtStageMap() => Until(() => Application.loadedLevelName == "StageScene" && P.Find("Stage1") != null, 40f);
 
         static void ToStageMap()
         {
@@ -187,12 +175,12 @@ namespace Tests
             AtStageMap();
         }
 
-        static void FightUntilTheResult() => Assert.True(Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f), Screen());
+        static void FightUntilTheResult() => Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 300f);
 
         /// A held button that starts a fight (the step goes on after it).
         static void TapHeldToFight(string name)
         {
-            Assert.True(Until(() => Held(name) != null), Screen());
+            Until(() => Held(name) != null);
             UICamera.Click(Held(name));
             FightUntilTheResult();
         }
@@ -234,7 +222,7 @@ namespace Tests
             lock (game.Server.State.Lock) c.Exp = KGameData.sGetLevelUpExp(c.Level) - 1;
             TapHeldToFight("FightButton");
             const string LEVEL_UP_OK = "UI Root/ConnectPanel/Evdevan_LevelUpFrame/Anchor/LevelupFrame/Frame/Window/Button";
-            Assert.True(Until(() => P.Find(LEVEL_UP_OK) != null), Screen());
+            Until(() => P.Find(LEVEL_UP_OK) != null);
             P.Click(LEVEL_UP_OK);
             Walk("Button_Next ~ Button_Property");
             FightUntilTheResult();
@@ -243,7 +231,7 @@ namespace Tests
             Walk("Button_Aoyi ~ InventoryGrid* Button_0 Button_Close ~ Button_ToBattle");
             AtStageMap();
             P.Click("Stage1");
-            Assert.True(Until(() => P.Find("MissionSprite2") != null), Screen());
+            Until(() => P.Find("MissionSprite2") != null);
             P.Click("MissionSprite2");
             P.Click("FightButton");
             Walk("~ Button_Anger ~ 0");
@@ -304,9 +292,9 @@ namespace Tests
             Assert.Equal(KMulLanguage.sGetText("S_K_MAINSCENE_NEWBIE_TEACH_HINT2"), Text(TEACH + "/Guide/TextArea/Label_TeachHint"));
             Assert.Null(P.Find(TEACH + HIGHLIGHT + "Button_ToBattle"));
             Input.HostMouseButton(0, true);
-            Player.Game.Run(0.1f);
+            Run(0.1f);
             Input.HostMouseButton(0, false);
-            Player.Game.Run(0.1f);
+            Run(0.1f);
             Assert.NotNull(P.Find(TEACH + HIGHLIGHT + "Button_ToBattle"));
             Assert.Null(P.Find(TEACH + "/Guide"));
         }

@@ -3,6 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -11,32 +12,14 @@ namespace Tests
     {
         const string SKILL = "UI Root/MainScene/Modules/SkillWindow(Clone)/Window/";
         const string PET = "UI Root/MainScene/Modules/PetWindow(Clone)/Window/";
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         readonly GameFixture game;
         public SkillTests(GameFixture game) { this.game = game; }
 
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-
         Character EnterMainScene(string acc, int level = 10, int gold = 50)
         {
-            game.StartAtSplash();
-            KLoginManager.sInitPanel = KLoginManager.InitPanel.CHECK_RES;
-            KDebug.USE_ZIP_COMPRESS = false;
-            Assert.True(Player.Game.RunUntil(() => P.Find("Button_Login") != null, 40f), Screen());
             var c = game.NewAccountWithChar(acc, acc, level: level, gold: gold);
-            ValvaVio_Caches.sLoginCharInfo = KLoginCharInfo.DecodeInfo(c.CharUid);
-            KLoadManager.GoSceneWithLoading(XS_Scene.GAME_MAIN, null, new KNetLoader_ToMainScene());
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Player.Game.Run(0.5f);
+            game.EnterMainScene(c);
             return c;
-        }
-
-        /// Posts one action as the client does and gives the answer.
-        System.Text.Json.Nodes.JsonObject Act(Character c, NetAction a, string data = "{}")
-        {
-            var d = "{\"_nid\":" + (int)a + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            return (System.Text.Json.Nodes.JsonObject)System.Text.Json.Nodes.JsonNode.Parse(game.Server.Actions.Handle(d));
         }
 
         static int Points(int[] table) => table.Where(lv => lv >= 0).Sum(lv => lv + 1);
@@ -46,14 +29,14 @@ namespace Tests
         {
             var c = EnterMainScene("skl01");
             P.Click("Button_Skill");
-            Assert.True(Player.Game.RunUntil(() => P.Find(SKILL + "BG/CloseButton") != null, 10f), Screen());
+            Until(() => P.Find(SKILL + "BG/CloseButton") != null);
             Assert.Equal("LV" + (c.SkillTable[0] + 1), Text(SKILL + "SkillLayout/SkillGrid/SkillBox1/LevelLabel"));
             // SkillBox1 (skill 0) onto Slot1, SkillBox2 (skill 1) onto Slot2: screen points of the window's layout
             P.Drag(new[] { "120", "520", "240", "120" });
             P.Drag(new[] { "200", "520", "320", "120" });
             Assert.Equal("LV" + (c.SkillTable[1] + 1), Text(SKILL + "SkillLayout/SkillSlotBar/SlotsData/SkillBox2/LevelLabel"));
             P.Click(SKILL + "BG/CloseButton");
-            Assert.True(Player.Game.RunUntil(() => P.Find(SKILL + "BG/CloseButton") == null, 10f), Screen());
+            Until(() => P.Find(SKILL + "BG/CloseButton") == null);
             string skills = "0," + c.SkillTable[0] + ";1," + c.SkillTable[1];
             Assert.Equal(skills, c.HeroSkill[0]);
             lock (game.Server.State.Lock) Assert.Equal(skills, (string)game.Server.Actions.CharTeam(c)["hero_list"][0]["skill"]);
@@ -63,39 +46,39 @@ namespace Tests
         public void J33_SlotsTakeOnlyLearnedSkillsOnceInOpenSlots()
         {
             var c = game.NewAccountWithChar("skl02", "skl02", level: 3);
-            Assert.Equal(0, Act(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0;1\"}]}")["err_code"].GetValue<int>());
+            Assert.Equal(0, Post(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0;1\"}]}")["err_code"].GetValue<int>());
             int unlearned = System.Array.IndexOf(c.SkillTable, -1);
-            Assert.Contains("未领悟", Act(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"" + unlearned + "\"}]}")["err_message"].ToString());
-            Assert.Contains("相同", Act(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0;0\"}]}")["err_message"].ToString());
-            Assert.Contains("未开启", Act(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"-1;-1;0\"}]}")["err_message"].ToString());
+            Assert.Contains("未领悟", Post(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"" + unlearned + "\"}]}")["err_message"].ToString());
+            Assert.Contains("相同", Post(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0;0\"}]}")["err_message"].ToString());
+            Assert.Contains("未开启", Post(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"-1;-1;0\"}]}")["err_message"].ToString());
             Assert.Equal("0," + c.SkillTable[0] + ";1," + c.SkillTable[1], c.HeroSkill[0]);
             // a third slot for gold, up to the VIP level's skill_slot
-            Assert.Equal(3, Act(c, NetAction.GAME_SKILL_EXPAND)["slot_num"].GetValue<int>());
+            Assert.Equal(3, Post(c, NetAction.GAME_SKILL_EXPAND)["slot_num"].GetValue<int>());
             Assert.Equal(30, c.Gold);
-            Assert.Contains("VIP", Act(c, NetAction.GAME_SKILL_EXPAND)["err_message"].ToString());
+            Assert.Contains("VIP", Post(c, NetAction.GAME_SKILL_EXPAND)["err_message"].ToString());
         }
 
         [Fact]
         public void J33_ReRollKeepsTheLevelsFreeThenForGoldAndEmptiesTheSlots()
         {
             var c = game.NewAccountWithChar("skl03", "skl03", level: 7, gold: 25);
-            Assert.Contains("等级不足", Act(c, NetAction.GAME_SKILL_REFRESH)["err_message"].ToString());
+            Assert.Contains("等级不足", Post(c, NetAction.GAME_SKILL_REFRESH)["err_message"].ToString());
             c.Level = 12;
             c.SkillTable = null;
-            Act(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0\"}]}");
+            Post(c, NetAction.GAME_SKILL_CHANGE_SLOT, "{\"update_skill\":[{\"index\":0,\"skill\":\"0\"}]}");
             var levels = c.SkillTable.Where(lv => lv >= 0).OrderBy(lv => lv).ToList();
-            var free = Act(c, NetAction.GAME_SKILL_REFRESH);
+            var free = Post(c, NetAction.GAME_SKILL_REFRESH);
             Assert.Equal(1, free["free_num"].GetValue<int>());
             Assert.Equal(25, c.Gold);
             Assert.Equal(levels, c.SkillTempTable.Where(lv => lv >= 0).OrderBy(lv => lv).ToList());
-            Act(c, NetAction.GAME_SKILL_REFRESH);
+            Post(c, NetAction.GAME_SKILL_REFRESH);
             Assert.Equal(5, c.Gold);
-            Assert.Contains("元宝不足", Act(c, NetAction.GAME_SKILL_REFRESH)["err_message"].ToString());
-            var set = Act(c, NetAction.GAME_REFRESH_SKILL_SET);
+            Assert.Contains("元宝不足", Post(c, NetAction.GAME_SKILL_REFRESH)["err_message"].ToString());
+            var set = Post(c, NetAction.GAME_REFRESH_SKILL_SET);
             Assert.Equal(levels, c.SkillTable.Where(lv => lv >= 0).OrderBy(lv => lv).ToList());
             Assert.Equal("-1,-1;-1,-1", c.HeroSkill[0]);
             Assert.Equal(set["skill_table"].ToString().Split(';').Length, levels.Count);
-            Assert.Contains("没有", Act(c, NetAction.GAME_REFRESH_SKILL_SET)["err_message"].ToString());
+            Assert.Contains("没有", Post(c, NetAction.GAME_REFRESH_SKILL_SET)["err_message"].ToString());
         }
 
         [Fact]
@@ -123,16 +106,16 @@ namespace Tests
         {
             var c = EnterMainScene("pet01", gold: 100);
             P.Click("Button_Pet");
-            Assert.True(Player.Game.RunUntil(() => P.Find(PET + "Others/BG/CloseButton") != null, 10f), Screen());
+            Until(() => P.Find(PET + "Others/BG/CloseButton") != null);
             P.Click(PET + "Others/PetInfo/SkillButton");
             Assert.Equal(KMulLanguage.sGetText("S_PET_NO_SELECT"), Text(TOAST));
             // the best food for gold, fed: the feed degree goes up and the bowl cools down
             P.Click(PET + "Others/RightContent/FoodGrid/Food1");
             P.Click(PET + "FoodInfo/MaxButton");
-            Assert.True(Player.Game.RunUntil(() => Text(PET + "FoodInfo/VipPlus") == "喂食经验:5", 10f), Screen());
+            Until(() => Text(PET + "FoodInfo/VipPlus") == "喂食经验:5");
             Assert.Equal(80, c.Gold);
             P.Click(PET + "FoodInfo/FeedButton");
-            Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/PetInfo/FoodInfo/Word") == "5", 10f), Screen());
+            Until(() => Text(PET + "Others/PetInfo/FoodInfo/Word") == "5");
             Assert.True(P.Find(PET + "Others/RightContent/FoodGrid/Food1/Label") != null);
             Assert.Equal(1, c.QuestCounts[11]);
             // the bag's pet chosen, it learns a skill for the feed
@@ -140,7 +123,7 @@ namespace Tests
             P.Click(PET + "PetSelect/EquipContent/Grids/EquipmentGrid1/InventoryGrid1");
             P.Click(PET + "PetSelect/StretchPart/FilteredEquipment/OperateBtns/ShowBtn");
             P.Click(PET + "Others/PetInfo/SkillButton");
-            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label") != null, 10f), Screen());
+            Until(() => P.Find("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label") != null);
             InvenItem pet;
             lock (game.Server.State.Lock) pet = game.Server.Actions.Bag(c).First(i => i.Type == InvenType.PET);
             int skill = int.Parse(pet.Data.Split('#')[1].Split(',')[0]);
@@ -149,42 +132,42 @@ namespace Tests
             // locked
             P.Click("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/CloseButton");
             P.Click(PET + "Others/SkillContent/SkillGrid/Skill1");
-            Assert.True(Player.Game.RunUntil(() => P.Find("UI Root/ConnectPanel/ConnectDialog") == null, 10f), Screen());
+            Until(() => P.Find("UI Root/ConnectPanel/ConnectDialog") == null);
             P.Click(PET + "SkillInfo/LockButton");
             Assert.True(Player.Game.RunUntil(() => pet.Data.EndsWith(skill + ",1"), 10f), pet.Data + Screen());
-            Assert.True(Player.Game.RunUntil(() => Text(PET + "Others/SkillContent/LockCost/LockNum") == "锁定消耗：1", 10f), Screen());
+            Until(() => Text(PET + "Others/SkillContent/LockCost/LockNum") == "锁定消耗：1");
         }
 
         [Fact]
         public void J34_BowlsFeedOnceACooldownAndLearningKeepsLockedSkillsForLockItems()
         {
             var c = game.NewAccountWithChar("pet02", "pet02", level: 10, gold: 45);
-            var get = Act(c, NetAction.GAME_PET, "{\"inven\":1,\"pet\":1}");
+            var get = Post(c, NetAction.GAME_PET, "{\"inven\":1,\"pet\":1}");
             Assert.Equal(GameActions.PET_BOWL_INIT, get["foodArray"].AsArray().Count);
             InvenItem pet;
             lock (game.Server.State.Lock) pet = game.Server.Actions.Bag(c).First(i => i.Type == InvenType.PET);
             Assert.Equal("#-1", pet.Data);
             string learn = "{\"pet_at\":" + pet.Slot + "}";
-            Assert.Contains("饱食度不足", Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
+            Assert.Contains("饱食度不足", Post(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
             // PET_FOOD_LV1 times the VIP level's pet_feed, then the bowl waits
-            Assert.Equal(1, Act(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["foodExp"].GetValue<int>());
-            Assert.Contains("冷却", Act(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["err_message"].ToString());
-            Act(c, NetAction.GAME_PET_RESET_CD, "{\"food_at\":0}");
+            Assert.Equal(1, Post(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["foodExp"].GetValue<int>());
+            Assert.Contains("冷却", Post(c, NetAction.GAME_PET_FEED, "{\"food_at\":0}")["err_message"].ToString());
+            Post(c, NetAction.GAME_PET_RESET_CD, "{\"food_at\":0}");
             Assert.Equal(25, c.Gold);
             c.FoodExp = 10;
-            Assert.Equal(5, Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["foodExp"].GetValue<int>());
+            Assert.Equal(5, Post(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["foodExp"].GetValue<int>());
             int skill = int.Parse(pet.Data.Split('#')[1].Split(',')[0]);
-            Act(c, NetAction.GAME_PET_SKILL_LOCK, "{\"pet_at\":" + pet.Slot + ",\"skill_at\":0}");
-            Assert.Contains("锁定道具不足", Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
+            Post(c, NetAction.GAME_PET_SKILL_LOCK, "{\"pet_at\":" + pet.Slot + ",\"skill_at\":0}");
+            Assert.Contains("锁定道具不足", Post(c, NetAction.GAME_PET_SKILL_REFRESH, learn)["err_message"].ToString());
             lock (game.Server.State.Lock) game.Server.Actions.GiveItem(c, InvenType.ITEM, GameActions.PET_LOCK_ITEM, 2, 0, null, new System.Collections.Generic.List<InvenItem>());
-            var learnt = Act(c, NetAction.GAME_PET_SKILL_REFRESH, learn);
+            var learnt = Post(c, NetAction.GAME_PET_SKILL_REFRESH, learn);
             Assert.Equal(1, learnt["reduce_num"].GetValue<int>());
             Assert.Equal("#" + skill + ",1", pet.Data);
             Assert.Equal(0, c.FoodExp);
             // a third bowl is free, the fourth needs VIP1; feeding all needs VIP1 too
-            Assert.Equal(3, Act(c, NetAction.GAME_PET_FOOD_ADD)["foodArray"].AsArray().Count);
-            Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FOOD_ADD)["err_message"].ToString());
-            Assert.Contains("VIP", Act(c, NetAction.GAME_PET_FEED_ALL, "{\"inven\":0}")["err_message"].ToString());
+            Assert.Equal(3, Post(c, NetAction.GAME_PET_FOOD_ADD)["foodArray"].AsArray().Count);
+            Assert.Contains("VIP", Post(c, NetAction.GAME_PET_FOOD_ADD)["err_message"].ToString());
+            Assert.Contains("VIP", Post(c, NetAction.GAME_PET_FEED_ALL, "{\"inven\":0}")["err_message"].ToString());
         }
 
         [Fact]
@@ -195,10 +178,10 @@ namespace Tests
             const string BAG = "UI Root/MainScene/Modules/AttributeWindow";
             const string FRAME = "UI Root/ConnectPanel/Evdevan_LevelUpFrame/Anchor/LevelupFrame/Frame/Window/";
             P.Click("Button_Inventory");
-            Assert.True(Player.Game.RunUntil(() => P.Find(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox12") != null, 10f), Screen());
+            Until(() => P.Find(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox12") != null);
             P.Click(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox12");
             P.Click(BAG + "/EquipInfo/NudeBody/InnerFrame/EquipButton");
-            Assert.True(Player.Game.RunUntil(() => P.Find(FRAME + "LevelWord") != null, 10f), Screen());
+            Until(() => P.Find(FRAME + "LevelWord") != null);
             // 1000 exp from level 3: two levels, each with its skill point, the popup one level at a time
             Assert.Equal(4, c.Level);
             Assert.Equal(c.Level + 1, Points(c.SkillTable));
@@ -209,11 +192,11 @@ namespace Tests
             Assert.Contains(up.skill_id + ",", c.HeroSkill[0]);
             // level 4 opens equipment strengthening: the popup holds its confirm and offers to go there
             Assert.Equal("装备强化已开放", Text(FRAME.Replace("Window/", "GuideInfo/Info")));
-            Player.Game.Run(1.5f);
+            Run(1.5f);
             P.Click(FRAME + "Button");
             Assert.Equal("等级 4", Text(FRAME + "LevelWord"));
             P.Click(FRAME.Replace("Window/", "GuideInfo/Button"));
-            Assert.True(Player.Game.RunUntil(() => P.Find(FRAME + "LevelWord") == null, 10f), Screen());
+            Until(() => P.Find(FRAME + "LevelWord") == null);
             Assert.Equal(4, ValvaVio_Caches.sCharData.mLevel);
         }
     }

@@ -3,6 +3,7 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
@@ -10,21 +11,12 @@ namespace Tests
     /// what one sends through its client, the other's client receives through the server.
     public class SocialTests : IClassFixture<GameFixture>
     {
-        const string DIALOG = "UI Root/ConnectPanel/MessageDialog";
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         const string FRIENDS = "UI Root/MainScene/Modules/Panel_Friends(Clone)";
         const string MAILBOX = "UI Root/MainScene/Modules/Panel_MailBox(Clone)";
         const string CHAT_BAR = "UI Root/MainScene/HUD/GlobalChatBar/ChatInputBar/Label";
         const string GM_PANEL = "UI Root/MainScene/HUD/SendEmailToGM";
         readonly GameFixture game;
         public SocialTests(GameFixture game) { this.game = game; }
-
-        static void Run(float s) => Player.Game.Run(s);
-        static string Screen() => P.Screen();
-        static string Text(string path) => P.Find(path).GetComponent<UILabel>().text;
-        static void Click(string path) { P.Click(path); Run(0.5f); }
-        static void WaitFor(System.Func<bool> done) => Assert.True(Player.Game.RunUntil(done, 10f), Screen());
-        static void Ok() { WaitFor(() => P.Find(DIALOG + "/OkButton") != null); Click(DIALOG + "/OkButton"); }
 
         /// Level 0 keeps the sign-in panel shut; the chat needs CHAT_TALK_LEVEL.
         Character NewChar(string name, int level = 0) => game.NewAccountWithChar(name, name, level: level);
@@ -291,7 +283,7 @@ namespace Tests
             Click("ChatInputBar");
             var room = (KChatRoomManager)Object.FindObjectOfType(typeof(KChatRoomManager));
             UICamera.Click(room.mChatContentModules.Last(m => m._mChatContent.char_uid == d.CharUid).label_DateAndNickName.gameObject);
-            WaitFor(() => P.Find(VIEW + "/Info/NameValue") != null);
+            Until(() => P.Find(VIEW + "/Info/NameValue") != null);
             Assert.Equal("soc_d8", Text(VIEW + "/Info/NameValue"));
             Assert.Equal("加为好友", Text(VIEW + "/Button/Label"));
             Click(VIEW + "/Button");
@@ -328,7 +320,7 @@ namespace Tests
             card.mConnectPanel = KCoreManager.sGetConnectPanel();
             bool opened = false;
             card.OpenPanel(b.CharUid, () => opened = true, KNetFriendCharInfoSubPanel.ButtonType.AddFriend);
-            WaitFor(() => opened);
+            Until(() => opened);
             string name = Text("NetFriendCard/Label_Name");
             Assert.Contains("" + b.CharUid, name);
             Assert.Contains("soc_b9", name);
@@ -341,18 +333,6 @@ namespace Tests
             Assert.Equal(GameActions.SELF_REQUEST, a.Relations[b.CharUid]);
         }
 
-        /// Runs the battle that the client started to its result and leaves it by the result's OK button; its winner.
-        static int PlayBattleToTheEnd()
-        {
-            WaitFor(() => Application.loadedLevelName == "GameBattleScene" && SKBattleDataManager.sGetInst().battleMain != null);
-            var battle = SKBattleDataManager.sGetInst().battleMain;
-            Assert.True(Player.Game.RunUntil(() => battle.state == SKBattleMain.STATE_END && (P.Find("ResultWin") ?? P.Find("ResultLose")) != null, 300f), Screen());
-            Click("Button_OK");
-            Assert.True(Player.Game.RunUntil(() => Application.loadedLevelName == "GameMainScene" && P.Find("Button_ToBattle") != null, 40f), Screen());
-            Run(0.5f);
-            return battle.winner;
-        }
-
         [Fact]
         public void J78_J79_FightAFriendThenTheFriendWatchesTheReplayFromTheMailbox()
         {
@@ -363,7 +343,7 @@ namespace Tests
             Click("Button_Friends");
             Click(FRIENDS + "/Anchor/Main/FriendList/Grid/0");
             Click("3_Button_PK");
-            int winner = PlayBattleToTheEnd();
+            int winner = PlayBattle();
             // EndBattle of a friend fight comes back to the friend list
             Assert.NotNull(P.Find(FRIENDS + "/Anchor/Main/FriendList/Grid/0/Label_Name"));
             var mail = Assert.Single(b.Mails, m => m.Kind == GameActions.KIND_REPLAY);
@@ -377,7 +357,7 @@ namespace Tests
             Assert.Equal(mail.Message, Text("Label_Content"));
             Click("Button_PlayReplay");
             // the same fight again, and back to the mailbox
-            Assert.Equal(winner, PlayBattleToTheEnd());
+            Assert.Equal(winner, PlayBattle());
             Assert.NotNull(P.Find(MAILBOX + "/Anchor/Main/Button_ToFriendPanel"));
         }
     }

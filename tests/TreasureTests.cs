@@ -5,13 +5,13 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 using P = Player.Program;
+using static Tests.Ui;
 
 namespace Tests
 {
     /// Area 16: AoYi treasures (J59), clips and robbing (J60), and the worn AoYi in battle (J44).
     public class TreasureTests : IClassFixture<GameFixture>
     {
-        const string TOAST = "UI Root/ConnectPanel/SimpleMessageDialog/Label";
         const string MAIN = "UI Root/MainScene/Modules/SKWindowManager/TreasureMain(Clone)/";
         const string INFO = MAIN + "TreasureInfo/";
         const string CLIPS = "UI Root/MainScene/Modules/SKWindowManager/TreasureClipMain(Clone)/";
@@ -19,9 +19,8 @@ namespace Tests
         readonly GameFixture game;
         public TreasureTests(GameFixture game) { this.game = game; }
 
-        static string Screen() => P.Screen();
-        static string Text(string path) => System.Text.RegularExpressions.Regex.Replace(P.Find(path).GetComponent<UILabel>().text, @"\[([0-9a-fA-F]{6}|-)\]", "");
-        static void Until(System.Func<bool> done, float seconds = 10f) => Assert.True(Player.Game.RunUntil(done, seconds), Screen());
+        /// A label's text without its colour codes.
+        static string Text(string path) => Plain(Ui.Text(path));
 
         /// A character past the treasure gates with the starting bag (a fire and a metal AoYi, two small stives,
         /// four of the five clips of the five-element spirit).
@@ -34,11 +33,6 @@ namespace Tests
         }
 
         TreasureItem Trea(Character c, int listId) => c.Treasures.FirstOrDefault(t => t.ListId == listId);
-
-        JsonObject Post(Character c, NetAction action, string data = "{}") =>
-            (JsonObject)JsonNode.Parse(game.Server.Actions.Handle("{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}"));
-
-        static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
 
         void OpenAoYi(Character c)
         {

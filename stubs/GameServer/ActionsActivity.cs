@@ -96,6 +96,13 @@ namespace GameServer
             if (ActivityOpen(c, 5)) c.GoldConsumed += gold;
         }
 
+        /// Spends gold that the character must have.
+        public void PayGold(Character c, int gold)
+        {
+            if (c.Gold < gold) Fail("元宝不足");
+            SpendGold(c, gold);
+        }
+
         /// One more of a daily quest (KDailyPanel.QuestType) done today.
         public void CountDailyQuest(Character c, int questType, int n = 1)
         {
@@ -479,8 +486,7 @@ namespace GameServer
             var c = ActChar(r);
             int day = FirstMissedDay(c), cost = Json.Int(ActData("signin")["fix_signin_gold"]);
             if (day < 0) Fail("没有需要补签的日子");
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.SigninFlags |= 1 << day;
             ans["signin_data"] = c.SigninFlags;
             PutCharData(c, ans);
@@ -568,8 +574,7 @@ namespace GameServer
             if (c.GrowPlanBought) Fail("已经购买过成长计划");
             if (c.VipLevel < Json.Int(data["vip_require"])) Fail("VIP等级不足");
             int cost = Json.Int(data["buy_gold"]);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.GrowPlanBought = true;
             PutGrowPlan(c, ans);
             PutCharData(c, ans);

@@ -181,8 +181,7 @@ namespace GameServer
             var c = ArenaChar(r);
             if (c.ArenaCdTs <= ServerState.Now()) Fail("暂时无法刷新。");
             int cost = Static("ARENA_COOLDOWN_COST");
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.ArenaCdTs = 0;
             PutArena(c, ans);
             PutCharData(c, ans);
@@ -235,8 +234,7 @@ namespace GameServer
             if (c.ArenaChallenges >= free)
             {
                 int cost = ArenaChallengeCost(c.ArenaChallenges - free);
-                if (c.Gold < cost) Fail("元宝不足");
-                SpendGold(c, cost);
+                PayGold(c, cost);
             }
             c.ArenaChallenges++;
             c.ArenaCdTs = ServerState.Now() + ARENA_CD_SECONDS;
@@ -304,16 +302,8 @@ namespace GameServer
 
         #region the fame exchange market
         /// The items, gems and chests of the tables at their gold price in fame, new ones each day.
-        ExchangeShop FameShop(Character c, bool redraw)
-        {
-            var shop = c.FameExchange;
-            if (!redraw && shop.Day == Today()) return shop;
-            shop.Day = Today();
-            shop.BuyFlag = 0;
-            shop.Goods = ItemRows().Where(g => Val(g.row, "gold_price") > 0).OrderBy(_ => Pick(1000)).Take(EXCHANGE_GOODS)
-                .Select(g => new[] { g.type, g.id, 1, 0, Val(g.row, "gold_price") * FAME_PER_GOLD }).ToList();
-            return shop;
-        }
+        ExchangeShop FameShop(Character c, bool redraw) => Restock(c.FameExchange, redraw, ItemRows().Where(g => Val(g.row, "gold_price") > 0)
+            .Select(g => new[] { g.type, g.id, 1, 0, Val(g.row, "gold_price") * FAME_PER_GOLD }));
 
         void FameExchangeBuy(Request r, JsonObject ans)
         {
@@ -327,8 +317,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             int cost = Static("FAME_EXCHANGE_GOLD");
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             PutExchangeShop(c, FameShop(c, true), "fame", c.Fame, ans);
         }
         #endregion

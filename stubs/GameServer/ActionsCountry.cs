@@ -229,8 +229,7 @@ namespace GameServer
                 if (c.EnterTime + Static("COUNTRY_CHANGE_CD", 3600) > now) Fail("变更势力冷却中");
                 if (k == c.LastCountry && c.LeaveTime + Static("COUNTRY_CHANGE_OLD_CD", 3600) > now) Fail("离开的势力在冷却时间内不能再加入");
                 int cost = Val(Row("country_official_data", c.Official), "change_cost_rate") * c.Level;
-                if (c.Gold < cost) Fail("元宝不足");
-                SpendGold(c, cost);
+                PayGold(c, cost);
                 LeaveTown(c);
                 c.LastCountry = c.Country;
                 c.LeaveTime = now;
@@ -278,8 +277,7 @@ namespace GameServer
             var c = CountryChar(r);
             if (c.BuyCount >= mRes.VipValue(c.VipLevel, "country_count", 5) - mRes.VipValue(0, "country_count", 5)) Fail("需要更高VIP等级才能购买");
             int cost = 5 + 5 * c.BuyCount;
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.AttCount++;
             c.BuyCount++;
             PutCountryUser(c, ans);
@@ -290,8 +288,7 @@ namespace GameServer
             var c = CountryChar(r);
             if (mRes.VipValue(c.VipLevel, "country_cd", 0) < 1) Fail("VIP等级不足，不能购买！");
             int cost = Static("COUNTRY_BATTLE_CD_CLEAR", 10);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.AttTime = 0;
             PutCountryUser(c, ans);
         }

@@ -222,8 +222,7 @@ namespace GameServer
             {
                 if (c.VipLevel < Static("QIANLI_VIP_SKILL")) Fail("VIP等级不足");
                 int gold = Static("QIANLI_SKILL_GOLD");
-                if (c.Gold < gold) Fail("元宝不足");
-                SpendGold(c, gold);
+                PayGold(c, gold);
                 x.SkillLevel = SKILL_LEVEL_MAX;
                 raised = true;
             }
@@ -277,17 +276,8 @@ namespace GameServer
 
         #region the shop
         /// expedition_data.shop goods {type,id,num,level,price}, different ones; new ones each day.
-        ExchangeShop ExpeditionShop(Character c, bool redraw)
-        {
-            var shop = ExpeditionOf(c).Shop;
-            if (!redraw && shop.Day == Today()) return shop;
-            var pool = ExpeditionData()["shop"] as JsonArray ?? new JsonArray();
-            shop.Day = Today();
-            shop.BuyFlag = 0;
-            shop.Goods = pool.OrderBy(_ => Pick(1000)).Take(EXCHANGE_GOODS)
-                .Select(g => new[] { Val(g, "type"), Val(g, "id"), Val(g, "num", 1), Val(g, "level"), Val(g, "price") }).ToList();
-            return shop;
-        }
+        ExchangeShop ExpeditionShop(Character c, bool redraw) => Restock(ExpeditionOf(c).Shop, redraw, (ExpeditionData()["shop"] as JsonArray ?? new JsonArray())
+            .Select(g => new[] { Val(g, "type"), Val(g, "id"), Val(g, "num", 1), Val(g, "level"), Val(g, "price") }));
 
         void PutExpeditionShop(Character c, bool redraw, JsonObject ans)
         {
@@ -312,8 +302,7 @@ namespace GameServer
             var c = CharOfRequest(r);
             var x = ExpeditionOf(c);
             int cost = (x.ShopRefresh + 1) * Static("QIANLI_MARKET_FLASH");
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             x.ShopRefresh++;
             PutExpeditionShop(c, true, ans);
         }

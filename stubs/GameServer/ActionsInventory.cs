@@ -202,8 +202,7 @@ namespace GameServer
             if (c.PackageNum + page > page * Static("PACKAGE_PAGE_TOTAL", 8)) Fail("背包已达上限");
             string[] costs = { "PACKAGE_FIRST_COST", "PACKAGE_SECONED_COST", "PACKAGE_THREE_COST", "PACKAGE_FOUR_COST", "PACKAGE_FIVE_COST" };
             int cost = Static(costs[Math.Clamp((c.PackageNum - Static("PACKAGE_INIT_NUM")) / page, 0, 4)]);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.PackageNum += page;
             PutCharData(c, ans);
         }
@@ -406,8 +405,7 @@ namespace GameServer
             var c = CharOfRequest(r);
             PutHeroPointShop(c, ans);
             int cost = Static("SOUL_FLASH_COST_GOLD") + Static("SOUL_FLASH_INCRE_GOLD") * c.HeroPointRefreshNum;
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.HeroPointRefreshNum++;
             DrawHeroPointGoods(c);
             PutHeroPointShop(c, ans);

@@ -173,8 +173,7 @@ namespace GameServer
             if (c.MineEndTs != 0) Fail("矿山开采中，不能刷矿");
             if (c.MineLevel >= MINE_MAX_LEVEL) Fail("开采数量已达上限。");
             int cost = max ? Static("MINE_ONEKEY_COST", 20) : (c.MineRefreshUsed + 1) * Static("MINE_FLASH_COST", 20);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             if (max) c.MineLevel = MINE_MAX_LEVEL;
             else { c.MineLevel++; c.MineRefreshUsed++; }
             ans["mine_level"] = c.MineLevel;
@@ -216,8 +215,7 @@ namespace GameServer
             var c = MineChar(r);
             long now = ServerState.Now();
             if (c.MineBuffEndTs > now) Fail("防护仍在生效中");
-            if (c.Gold < MINE_BUFF_GOLD) Fail("元宝不足");
-            SpendGold(c, MINE_BUFF_GOLD);
+            PayGold(c, MINE_BUFF_GOLD);
             c.MineBuffEndTs = now + MineExploitSeconds();
             ans["buff_end_ts"] = c.MineBuffEndTs;
             PutCharData(c, ans);
@@ -262,8 +260,7 @@ namespace GameServer
             if (c.MineRobUsed < MINE_ROB_TIMES) c.MineRobUsed++;
             else if (c.MineVipRobUsed < VipRobTimes(c))
             {
-                if (c.Gold < MINE_VIP_ROB_GOLD) Fail("元宝不足");
-                SpendGold(c, MINE_VIP_ROB_GOLD);
+                PayGold(c, MINE_VIP_ROB_GOLD);
                 c.MineVipRobUsed++;
             }
             else Fail("今日掠夺次数已用完。");

@@ -364,8 +364,7 @@ namespace GameServer
             if (rec.EliteFights >= free)
             {
                 int cost = sEliteVipCost[Math.Min((rec.EliteFights - free + 1) / 2, sEliteVipCost.Length - 1)];
-                if (c.Gold < cost) Fail("元宝不足");
-                SpendGold(c, cost);
+                PayGold(c, cost);
             }
             rec.EliteFights++;
             b.Op = EnemyTeam(EnemyIds(row), Val(row, "ratio", 100));

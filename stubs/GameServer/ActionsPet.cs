@@ -171,8 +171,7 @@ namespace GameServer
 
         void Pay(Character c, int cost)
         {
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
         }
 
         /// Feeding: the bowl's food (PET_FOOD_LV<n>, times the VIP level's pet_feed) goes to the feed degree; the bowl cools down.

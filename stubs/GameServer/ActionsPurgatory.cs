@@ -140,8 +140,7 @@ namespace GameServer
             if (!c.PurgatoryAuto)
             {
                 int cost = Static("TOWER_AUTO_COST");
-                if (c.Gold < cost) Fail("元宝不足");
-                SpendGold(c, cost);
+                PayGold(c, cost);
                 c.PurgatoryAuto = true;
             }
             bool win = FightValue(b.Self) >= FightValue(b.Op);

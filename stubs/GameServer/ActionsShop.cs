@@ -420,17 +420,20 @@ namespace GameServer
             return g;
         }
 
-        /// Heroes of hero_data, different ones, at SOUL_BUY_COST of their rarity; new ones each day.
-        ExchangeShop HeroPointShop(Character c, bool redraw)
+        /// The market of today: EXCHANGE_GOODS different goods {type,id,num,level,price} of the pool, none bought; drawn
+        /// anew each day or when asked.
+        ExchangeShop Restock(ExchangeShop shop, bool redraw, IEnumerable<int[]> pool)
         {
-            var shop = c.HeroPointExchange;
             if (!redraw && shop.Day == Today()) return shop;
             shop.Day = Today();
             shop.BuyFlag = 0;
-            shop.Goods = Enumerable.Range(0, TableCount("hero_data")).OrderBy(_ => Pick(1000)).Take(EXCHANGE_GOODS)
-                .Select(id => new[] { InvenType.HERO, id, 1, 0, Static(sSoulCost[Math.Clamp(Val(Row("hero_data", id), "rare"), 0, 3)]) }).ToList();
+            shop.Goods = pool.OrderBy(_ => Pick(1000)).Take(EXCHANGE_GOODS).ToList();
             return shop;
         }
+
+        /// Heroes of hero_data, different ones, at SOUL_BUY_COST of their rarity; new ones each day.
+        ExchangeShop HeroPointShop(Character c, bool redraw) => Restock(c.HeroPointExchange, redraw, Enumerable.Range(0, TableCount("hero_data"))
+            .Select(id => new[] { InvenType.HERO, id, 1, 0, Static(sSoulCost[Math.Clamp(Val(Row("hero_data", id), "rare"), 0, 3)]) }));
 
         void HeroPointExchangeEnter(Request r, JsonObject ans)
         {

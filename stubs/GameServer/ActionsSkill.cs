@@ -197,8 +197,7 @@ namespace GameServer
             Skills(c);
             if (c.SkillSlotNum >= Math.Min(SKILL_SLOT_MAX, mRes.VipValue(c.VipLevel, "skill_slot", SKILL_SLOT_INIT))) Fail("VIP等级不足");
             int cost = Static("SKILL_EXTENSION_COST");
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.SkillSlotNum++;
             SyncHeroSkills(c);
             PutCharData(c, ans);
@@ -214,8 +213,7 @@ namespace GameServer
             if (SkillFreeNum(c) >= mRes.VipValue(c.VipLevel, "free_skil_reset", 0))
             {
                 int cost = Static("SKILL_RESET_COST");
-                if (c.Gold < cost) Fail("元宝不足");
-                SpendGold(c, cost);
+                PayGold(c, cost);
             }
             c.SkillFreeNum++;
             var levels = t.Where(lv => lv >= 0).ToList();

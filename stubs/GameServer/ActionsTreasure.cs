@@ -290,8 +290,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             int cost = Static("TREASURE_SAFE_COST", 20);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.TreaSafeTime = Math.Max(c.TreaSafeTime, ServerState.Now()) + SAFE_SECONDS;
             ans["safe_time"] = c.TreaSafeTime;
             PutCharData(c, ans);

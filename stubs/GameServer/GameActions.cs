@@ -473,8 +473,7 @@ namespace GameServer
             int limit = mRes.VipValue(c.VipLevel, "ap_recover", mSettings.ApBuyLimit);
             if (c.BuyApTime >= limit) Fail("今日购买体力次数已用完");
             int cost = BuyApGold(c.BuyApTime);
-            if (c.Gold < cost) Fail("元宝不足");
-            SpendGold(c, cost);
+            PayGold(c, cost);
             c.AP += mRes.StaticValue("CHAR_ACTION_BUY", mSettings.ApBuyAmount);
             c.BuyApTime++;
             PutCharData(c, ans);

@@ -21,9 +21,7 @@ public class SKFXFengRenShu : SKFXParticle {
     mAction = action;
     mIsCut = false;
     mStartPos = selfTransform.localPosition;
-    float scale = selfTransform.parent!=null ? Mathf.Abs(selfTransform.parent.localScale.x) : 1f;
-    float target = scale>0f ? distance / scale : distance;
-    mFlyTime = Mathf.Max(0f, target - mStartPos.x) / mSpeed;
+    mFlyTime = FlyTime(mStartPos, distance, mSpeed);
 
     Begin(mFlyTime + mPassTime);
     AddEvent(mFlyTime, "attack");

@@ -128,6 +128,13 @@ public class SKFXParticle : SKFXBase {
     mTrigger = trigger_delegate;
   }
 
+  // the time to fly at speed from the start position to the opponent at distance (in the heroes' space)
+  protected float FlyTime(Vector3 start, float distance, float speed) {
+    float scale = selfTransform.parent!=null ? Mathf.Abs(selfTransform.parent.localScale.x) : 1f;
+    float target = scale>0f ? distance / scale : distance;
+    return Mathf.Max(0f, target - start.x) / speed;
+  }
+
   // starts playing from time 0; endTime<0 plays until Stop
   protected void Begin(float endTime) {
     CheckInit();

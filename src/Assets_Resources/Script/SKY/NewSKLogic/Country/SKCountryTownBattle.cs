@@ -36,13 +36,17 @@ public class SKCountryTownBattle : MonoBehaviour, KSubPanelBase
 
     public void OpenPanel(CommCallback closeCallback)
     {
+        ConnectTown(NetAction.COUNTRY_SELECT_TOWN, new NetConnectSuccesCallback(NetCallback_SelectTown));
+    }
+
+    /// 以本城池的领土和城池编号请求
+    void ConnectTown(NetAction action, NetConnectSuccesCallback callback)
+    {
         SimpleJSON.JSONClass json = new SimpleJSON.JSONClass();
         json["area_id"].AsInt = _town.area_id;
         json["town_id"].AsInt = _town.town_id;
 
-        KCoreManager.GetInst().mConnectPanel.ConnectWithStr(NetAction.COUNTRY_SELECT_TOWN, json.ToJsonString()
-                , new NetConnectSuccesCallback(NetCallback_SelectTown)
-                );
+        KCoreManager.GetInst().mConnectPanel.ConnectWithStr(action, json.ToJsonString(), callback);
     }
 
     public void ClosePanel()
@@ -126,13 +130,7 @@ public class SKCountryTownBattle : MonoBehaviour, KSubPanelBase
 
     public void OnClickEventGarrison(GameObject gObj)
     {
-        SimpleJSON.JSONClass json = new SimpleJSON.JSONClass();
-        json["area_id"].AsInt = _town.area_id;
-        json["town_id"].AsInt = _town.town_id;
-
-        KCoreManager.GetInst().mConnectPanel.ConnectWithStr(NetAction.COUNTRY_TOWN_GARRISON, json.ToJsonString()
-                , new NetConnectSuccesCallback(NetCallback_Garrison)
-                );
+        ConnectTown(NetAction.COUNTRY_TOWN_GARRISON, new NetConnectSuccesCallback(NetCallback_Garrison));
     }
 
     private void NetCallback_Garrison(JsonData data)
