@@ -179,6 +179,7 @@ namespace Tests
             var ans = Post(c, NetAction.LOTTERY, free);
             Assert.InRange(Json.Long(ans["hero_free_ts"]) - ServerState.Now(), GameActions.HERO_FREE_SECONDS - 2, GameActions.HERO_FREE_SECONDS);
             Assert.Equal(500, c.Gold);
+            Assert.Equal(1, c.QuestCounts[13]);
             Assert.Equal("免费时间未到", Error(Post(c, NetAction.LOTTERY, free)));
             // a free draw of the other kind is still there; the pet waits for its level
             c.Level = 5;
@@ -209,6 +210,7 @@ namespace Tests
             Assert.Equal(100 - 30 - 40, c.Gold);
             Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":0}");
             Assert.Equal(1000 - 4 * 20, c.Money);
+            Assert.Equal(3, c.QuestCounts[8]);
             Assert.Equal(0, Json.Int(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")["err_code"]));
             Assert.Equal("该商品已售出", Error(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")));
             c.Money = 10;

@@ -44,6 +44,8 @@ namespace GameServer
         /// KNewbieTeach.New2_ClickMoneyTree, the server's step while the money tree's tutorial runs: its shake is free.
         public const int STEP_MONEY_TREE_SHAKE = 148;
         const int CURRENCY_GOLD = 0, CURRENCY_MONEY = 1, CURRENCY_FAME = 2;
+        /// KDailyPanel.QuestType.
+        const int QUEST_REFRESH_BLACK_MARKET = 8, QUEST_HERO_TAKE = 13;
         static readonly string[] sItemTables = { null, null, "item_data", "gem_data", null, null, "chest_data" };
 
         void RegisterShop()
@@ -149,11 +151,11 @@ namespace GameServer
             else
             {
                 int cost = Static("BLACKMARKET_FLASH_COST_GOLD") + (c.MarketItemResets + 1) * Static("BLACKMARKET_FLASH_INCRE_GOLD");
-                if (c.Gold < cost) Fail("元宝不足");
-                c.Gold -= cost;
+                PayGold(c, cost);
                 c.MarketItemResets++;
                 DrawMarketItems(c);
             }
+            CountDailyQuest(c, QUEST_REFRESH_BLACK_MARKET);
             PutMarket(c, ans);
         }
 
@@ -206,7 +208,7 @@ namespace GameServer
                 if (currency == CURRENCY_MONEY && c.Money < cost) Fail("银两不足");
                 if (currency == CURRENCY_GOLD && c.Gold < cost) Fail("元宝不足");
                 GiveItem(c, p[0], p[1], 1, 0, null, changed);
-                if (currency == CURRENCY_MONEY) c.Money -= cost; else c.Gold -= cost;
+                if (currency == CURRENCY_MONEY) c.Money -= cost; else SpendGold(c, cost);
                 c.MarketItem[grid] = p[0] + ":-1";
             }
             PutMarket(c, ans);
@@ -246,7 +248,7 @@ namespace GameServer
             if (tag != 0 && c.Money < cost) Fail("银两不足");
             var changed = new List<InvenItem>();
             GiveItem(c, type, id, num, 0, null, changed);
-            if (tag == 0) c.Gold -= cost; else c.Money -= cost;
+            if (tag == 0) SpendGold(c, cost); else c.Money -= cost;
             PutCharData(c, ans);
             PutUpdateInven(ans, changed);
         }
@@ -277,8 +279,7 @@ namespace GameServer
             if (num < 1) Fail("兑换次数不正确");
             if (done + num > mRes.VipValue(c.VipLevel, "money_tree", 0)) Fail("今日兑换次数已用完");
             int cost = c.Step == STEP_MONEY_TREE_SHAKE ? 0 : ShakeGold(done + num) - ShakeGold(done);
-            if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            PayGold(c, cost);
             var rates = mRes.DataAll()?["money_tree_data"] as JsonArray;
             c.Money += (rates != null && rates.Count > 0 ? Json.Int(rates[Math.Clamp(c.Level, 0, rates.Count - 1)]) : 0) * num;
             c.MoneyTreeTime += num;
@@ -359,7 +360,8 @@ namespace GameServer
                     changed.AddRange(got);
                     arr.Add(new JsonObject { ["slot_id"] = got[0].Slot, ["type"] = got[0].Type, ["id"] = got[0].Id });
                 }
-                c.Gold -= cost;
+                SpendGold(c, cost);
+                if (type == 0) CountDailyQuest(c, QUEST_HERO_TAKE);
                 if (free == 0) c.HeroFreeTs = now + HERO_FREE_SECONDS;
                 if (free == 1) c.PetFreeTs = now + PET_FREE_SECONDS;
                 ans["lottery_data_arr"] = arr;
@@ -453,8 +455,7 @@ namespace GameServer
         {
             var c = CharOfRequest(r);
             int cost = Static("HEROPOINT_EXCHANGE_GOLD");
-            if (c.Gold < cost) Fail("元宝不足");
-            c.Gold -= cost;
+            PayGold(c, cost);
             PutExchangeShop(c, HeroPointShop(c, true), "heropoint", c.HeroPoint, ans);
         }
         #endregion
