@@ -68,7 +68,7 @@ namespace Tests
 
             // against a far stronger enemy the fight is lost and may be retried; against a level-0 one it is won,
             // and the result's OK goes back to the expedition
-            lock (game.Server.State.Lock) c.Expedition.CharLevel = 90;
+            lock (game.Server.State.Lock) c.Expedition.CharLevel = 200;
             P.Click(LEVEL + "/Button_StartBattle");
             Until(() => P.Find(RESULT + "ResultLose") != null, 300f);
             Assert.Equal(0, c.Expedition.Level);
