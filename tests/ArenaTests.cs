@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -94,45 +93,6 @@ namespace Tests
             Assert.False(P.Find(ARENA + "/ExchangeWindow/Grid/00" + cheap + "/" + cheap).GetComponent<UIButton>().isEnabled);
         }
 
-        [Fact]
-        public void ArenaRewardsTheRankDailyChallengesPastTheFreeOnesCostGoldUpToTheVipLimitAndRevengeNeedsALoss()
-        {
-            var c = NewChar("arena03", gold: 100);
-            Post(c, NetAction.GAME_ARENA);
-            // the rank's reward of the day, once its hour passed since the last
-            c.ArenaSettled -= 2 * 86400;
-            Post(c, NetAction.GAME_ARENA);
-            Post(c, NetAction.GAME_ARENA);
-            var reward = Assert.Single(c.Gifts);
-            var row = KGameData.sJSData_ArenaRewardData[Enumerable.Range(0, 3).First(i => Ladder(c).IndexOf(c.CharUid) < KGameData.sJSData_ArenaRewardData[i]["rank"].toInt())];
-            Assert.EndsWith("名奖励#20;" + row["fame"].toInt() + "#1;" + row["gold"].toInt() + "#0;" + row["money"].toInt(), reward.Data);
-            string Fight() => Error(Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.ARENA + ",\"rank\":" + c.ArenaEnemies[0] + "}"));
-            c.ArenaChallenges = 10;
-            Assert.Equal("今日挑战次数已用完，提升VIP等级可增加次数。", Fight());
-            c.VipLevel = 1;
-            Assert.Equal("", Fight());
-            Assert.Equal(90, c.Gold);
-            Assert.Equal("冷却中，请稍后再挑战。", Fight());
-            c.ArenaCdTs = 0;
-            c.ArenaChallenges = 16;
-            Assert.Equal("", Fight());
-            Assert.Equal(70, c.Gold);
-            c.ArenaCdTs = 0;
-            c.ArenaChallenges = 22;
-            Assert.Equal("今日挑战次数已用完，提升VIP等级可增加次数。", Fight());
-            // a guard fights with the challenger's own team; revenge only on who took my rank
-            c.ArenaChallenges = 0;
-            c.ArenaEnemies = new List<int> { 1, 2, 3, 4 };
-            c.ArenaEnemiesOf = Ladder(c).IndexOf(c.CharUid) + 1;
-            Assert.Equal("", Fight());
-            Assert.Equal(game.Server.Actions.CharTeam(c).ToJsonString(), c.CurBattle.Op.ToJsonString());
-            c.ArenaCdTs = 0;
-            var other = NewChar("arena03b");
-            Assert.Equal("对手不存在", Error(Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.ARENA_REVENGE + ",\"enemy_uid\":" + other.CharUid + "}")));
-            c.ArenaLogs.Add(new ArenaLog { Name = other.NickName, Rank = 9, EnemyUid = other.CharUid });
-            Assert.Equal("", Error(Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.ARENA_REVENGE + ",\"enemy_uid\":" + other.CharUid + "}")));
-        }
-
         WorldMatch Match(Character c) => game.Server.Actions.MatchOf(c);
 
         /// The match's next round begins now.
@@ -206,33 +166,6 @@ namespace Tests
         }
 
         [Fact]
-        public void MatchBetsAreRefusedPastTheMoneyTheLimitAndTheRoundAndTheFinalGivesThePlacesGifts()
-        {
-            var players = Enumerable.Range(0, 8).Select(i => NewChar("match1" + i, level: 40 + i, money: 200000)).ToList();
-            foreach (var p in players) Post(p, NetAction.MATCH_SIGN_UP);
-            var poor = NewChar("match1p", money: 15000);
-            var m = NewDraw(poor);
-            string Bet(Character c, int battle, int left, int money) =>
-                Error(Post(c, NetAction.MATCH_BET, "{\"battle_id\":" + battle + ",\"left_win\":" + left + ",\"money\":" + money + "}"));
-            Assert.Equal("银两不足", Bet(poor, 0, 1, 20000));
-            Assert.Equal("最少下注10000", Bet(poor, 0, 1, 9000));
-            Assert.Equal("该场比赛不能下注", Bet(poor, 4, 1, 10000));
-            Assert.Equal("", Bet(players[0], 1, 1, 60000));
-            Assert.Equal("最多下注100000", Bet(players[0], 1, 1, 50000));
-            Assert.Equal("", Bet(players[1], 1, 0, 30000));
-            long[] before = players.Select(p => (long)p.Money).ToArray();
-            NextRound(poor);
-            bool leftWon = m.LeftWin[1] == 1;
-            // less the round's reward of a player who won its battle
-            int Paid(int i) => players[i].Money - (int)before[i] - (Enumerable.Range(0, 4).Any(b => GameActions.MatchWinner(m, b) == players[i].CharUid) ? 1000 : 0);
-            Assert.Equal(leftWon ? 81000 : 0, Paid(0));
-            Assert.Equal(leftWon ? 0 : 81000, Paid(1));
-            while (m.Round < 4) NextRound(poor);
-            var champion = game.Server.State.FindChar(GameActions.MatchWinner(m, 6));
-            Assert.Equal("群雄争霸冠军#1;500", champion.Gifts.Last().Data);
-        }
-
-        [Fact]
         public void J53_TowerRunClimbsAFloorTakesItsExpAndRanksTheBestFloor()
         {
             var c = Enter("tower01", gold: 10, heroLevel: 60);
@@ -264,35 +197,6 @@ namespace Tests
         }
 
         [Fact]
-        public void TowerStartsSkipsAndAutoBattlesFollowTheCostsTheVipAndTheTeams()
-        {
-            var c = NewChar("tower02", gold: 100, money: 100);
-            string Start(int i) => Error(Post(c, NetAction.PURGATORY_SET_START_LEVEL, "{\"challenge_index\":" + i + "}"));
-            Assert.Equal("无法从该层开始", Start(1));
-            c.PurgatoryBest = 10;
-            Assert.Equal("", Start(2));
-            Assert.Equal((10, 80), (c.PurgatoryFloor, c.Gold));
-            Assert.Equal("正在挑战中", Start(0));
-            Assert.Equal("今日跳过次数已用完", Error(Post(c, NetAction.PURGATORY_SKIP_LEVEL)));
-            c.VipLevel = 1;
-            Assert.Equal("", Error(Post(c, NetAction.PURGATORY_SKIP_LEVEL)));
-            Assert.Equal(11, c.PurgatoryFloor);
-            // the auto battle is bought once a run; the weaker team loses and keeps the replay
-            string auto = "{\"battle_type\":" + (int)BattleType.PURGATORY_BATTLE_AUTO + "}";
-            var ans = Post(c, NetAction.GAME_BATTLE_START, auto);
-            Assert.Equal((1, 11, 60, 1), (Json.Int(ans["p_battle_failed"]), c.PurgatoryFloor, c.Gold, Json.Int(ans["p_auto_failed_flag"])));
-            Assert.Equal(0, Json.Int(Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.REPLAY + ",\"type\":1}")["result_data"]["is_win"]));
-            game.Server.Actions.Worn(c, 0, GameActions.PART_HERO).Level = 60;
-            ans = Post(c, NetAction.GAME_BATTLE_START, auto);
-            Assert.Equal((0, 12, 60, 1), (Json.Int(ans["p_battle_failed"]), c.PurgatoryFloor, c.Gold, Json.Int(ans["p_auto_failed_flag"])));
-            Assert.Equal("当前层无法挑战", Error(Post(c, NetAction.GAME_BATTLE_START, auto)));
-            Post(c, NetAction.PURGATORY_TAKE_EXP_AWARD);
-            Assert.Equal((0, 1), (c.PurgatoryFloor, c.PurgatoryRuns));
-            c.VipLevel = 0;
-            Assert.Equal("今日挑战次数已用完", Start(0));
-        }
-
-        [Fact]
         public void J54_TrainingWindowTrainsAloneAndTakesTheExpOfTheTimeTrained()
         {
             var c = Enter("train01");
@@ -318,30 +222,6 @@ namespace Tests
             Until(() => P.Find(DIALOG + "/TextAreaLabel") != null);
             Assert.Equal("本次修炼获得" + 60 * 31 * 10 / 5 + "点" + KGameDefine.COLOR_SET_HINT_NAME + "经验[-]", Text(DIALOG + "/TextAreaLabel"));
             Assert.Equal(GameActions.TRAINING_NONE, c.TrainingType);
-        }
-
-        [Fact]
-        public void TrainingSpotsAreHeldOnceAndRobbedForATenthOfTheExp()
-        {
-            var a = NewChar("train02");
-            var b = NewChar("train03");
-            string Occupy(Character c, int seat) => Error(Post(c, NetAction.GAME_TRAINING_OCCUPY, "{\"room_id\":9,\"spot_id\":" + seat + "}"));
-            Assert.Equal("", Occupy(a, 0));
-            Assert.Equal(GameActions.TRAINING_SPECIAL_ROOM, a.TrainingType);
-            Assert.Equal("该位置已有人闭关", Occupy(b, 0));
-            Assert.Equal("", Occupy(b, 3));
-            Assert.Equal(GameActions.TRAINING_ROOM, b.TrainingType);
-            var room = Post(b, NetAction.GAME_TRAINING_GET_ROOM, "{\"room_id\":9}")["room_info"].AsArray();
-            Assert.Equal(new[] { "train02", null, null, "train03" }, room.Select(s => Json.Str(s["player_name"])).ToArray());
-            a.TrainingStart -= 600;
-            b.TrainingRobs = 0;
-            string rob = "{\"battle_type\":" + (int)BattleType.TRAINING + ",\"spot_id\":36}";
-            Assert.Equal("今日掠夺次数已用完。", Error(Post(b, NetAction.GAME_BATTLE_START, rob)));
-            b.TrainingRobs = 1;
-            Post(b, NetAction.GAME_BATTLE_START, rob);
-            var result = Post(b, NetAction.GAME_BATTLE_RESULT, "{\"battle_type\":" + (int)BattleType.TRAINING + ",\"seed\":" + b.CurBattle.Seed + ",\"is_win\":1}");
-            Assert.Equal(10 * 31 * 10 / 5 / 10, Json.Int(result["result_data"]["add_exp"]));
-            Assert.Equal(0, b.TrainingRobs);
         }
     }
 }

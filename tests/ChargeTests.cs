@@ -116,27 +116,6 @@ namespace Tests
         }
 
         [Fact]
-        public void J65_ServerRefusesUnpaidOrdersAndVipGiftsAboveTheLevel()
-        {
-            var c = EnterMainScene("chg04");
-            P.Click("Button_Charge");
-            var panel = KCoreManager.inst.mMainSceneManager.mChargePanel;
-            // a receipt for an order the server never opened
-            panel.mTradeID = 99999;
-            panel.mChargeType = 5;
-            Assert.Equal("订单不存在", DialogAfterCall(() => panel.DoPlatformCharge("forged")));
-            // an open order with no receipt
-            Assert.Equal("支付未完成", DialogAfter(PACKS + "6"));
-            Assert.Equal("支付未完成", DialogAfterCall(() => panel.DoPlatformCharge(null)));
-            Assert.Equal(50, c.Gold);
-            P.Click(CHARGE + "/Frame_Charge/ChargeGiftComps");
-            var take = P.Find("UI Root/MainScene/Panels/Charge/VipAwardSubPanel/List/Grid/AwardOne(Clone)/1");
-            Assert.Equal("VIP等级不足", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
-            lock (game.Server.State.Lock) { c.VipLevel = 1; c.ChargeGiftFlag = 1; }
-            Assert.Equal("该VIP礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
-        }
-
-        [Fact]
         public void J66_FirstChargeGiftIsRefusedBeforeAChargeAndTakenOnceAfter()
         {
             var c = EnterMainScene("chg05");

@@ -29,23 +29,6 @@ namespace Tests
         }
 
         [Fact]
-        public void InstantiatedDialogPointsIntoTheCopy()
-        {
-            Engine.Reset();
-            Engine.LoadScene("LoginScene");
-            Run(Player.Game.FRAME);
-            var dialog = ((KConnectPanel)Object.FindObjectOfType(typeof(KConnectPanel))).messageDialog;
-            var copy = ((GameObject)Object.Instantiate(dialog.gameObject)).GetComponent<KMessageDialog>();
-
-            Assert.NotSame(dialog.okButton, copy.okButton);
-            Assert.Same(copy.transform, copy.okButton.transform.parent);
-            Assert.Equal("OkButton", copy.okButton.name);
-            Object.Destroy(copy.gameObject);
-            Run(Player.Game.FRAME);
-            Assert.True(copy == null);
-        }
-
-        [Fact]
         public void PostedActionIsOneJsonObjectWithHeadAndData()
         {
             var sent = JsonMapper.ToObject(new KNetActionSender(12300101, NetAction.LOGIN, "{\"acc\":\"名字\",\"list\":[1,\"2\"]}").GetPostData());

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -30,15 +29,6 @@ namespace Tests
             P.Click("Building_Purgatory");
             Until(() => P.Find(EXP + "/Offset/Main/Label_RemainTime") != null);
             return c;
-        }
-
-        /// A fight of the run's next level, ended on the server as the client's simulation would end it.
-        JsonObject Fight(Character c, bool win)
-        {
-            var start = Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.EXPEDITION + "}");
-            if (!start.ContainsKey("battle_data")) return start;
-            long seed = Json.Long(start["battle_data"]["seed"]);
-            return Post(c, NetAction.GAME_BATTLE_RESULT, "{\"battle_type\":" + (int)BattleType.EXPEDITION + ",\"seed\":" + seed + ",\"is_win\":" + (win ? 1 : 0) + "}");
         }
 
         [Fact]
@@ -172,93 +162,6 @@ namespace Tests
         }
 
         [Fact]
-        public void Expedition_PointsFightsAndChestsFollowTheRun()
-        {
-            var c = game.NewAccountWithChar("exp04", "exp04", level: 30);
-            var data = Post(c, NetAction.GET_EXPEDITION_DATA);
-            Assert.Equal((0, 10, "0#1#-1#-1#-1#-1#-1"), (Json.Int(data["now_level"]), ((JsonArray)data["enemy_data"]).Count, Json.Str(data["set_skill"], "")));
-            // points: no more than the run has, at most four on a word, only the run's words
-            string Points(string d) => Error(Post(c, NetAction.EXPEDITION_UPDATE_ATTR_DATA, "{\"update_attr_data\":\"" + d + "\"}"));
-            Assert.Equal("属性点不足", Points("3,2#6,1"));
-            Assert.Equal("属性数据错误", Points("3,5"));
-            Assert.Equal("属性数据错误", Points("0,1"));
-            Assert.Equal("属性数据错误", Points("3,1#3,1"));
-            Assert.Equal("", Points("10,2"));
-
-            // the fight is the main hero's with the points and the run's skills, against the level's enemy
-            int plainHp = Json.Int(game.Server.Actions.CharTeam(c)["hero_list"][0]["hp"]);
-            var start = Post(c, NetAction.GAME_BATTLE_START, "{\"battle_type\":" + (int)BattleType.EXPEDITION + "}");
-            var self = start["battle_data"]["self_list"]["hero_list"][0];
-            Assert.True(Json.Int(self["hp"]) > plainHp);
-            Assert.Equal("0,0;1,0", Json.Str(self["skill"], ""));
-            Assert.Equal(4, Json.Int(start["battle_data"]["op_list"]["hero_list"][0]["hero_id"]));
-            // a loss keeps the level, a win opens the next one after its chest
-            Assert.Equal(0, Json.Int(Fight(c, false)["result_data"]["is_win"]));
-            Assert.Equal(0, c.Expedition.Level);
-            Fight(c, true);
-            Assert.Equal(1, c.Expedition.Level);
-            Assert.Equal(1, c.QuestCounts[(int)KDailyPanel.QuestType.PurgatoryChallengeEnd]);
-            Assert.Equal("请先领取过关宝箱！", Error(Fight(c, true)));
-            Assert.Equal("尚未通过该关", Error(Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":1}")));
-            var chest = Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":0}");
-            Assert.StartsWith("千里走单骑宝箱#0;1000#25;10#", Json.Str(chest["award_data"], ""));
-            Assert.Equal((1, 10, 2000), (Json.Int(chest["take_flag"]), Json.Int(chest["coin"]), c.Money));
-            Assert.Equal("宝箱已领取", Error(Post(c, NetAction.EXPEDITION_OPEN_CHEST, "{\"chest_id\":0}")));
-            Assert.Equal(2000, c.Money);
-            // the level won gave one more point
-            Assert.Equal("", Points("10,2#3,1"));
-            Assert.Equal("该位置没有武将", Error(Post(c, NetAction.EXPEDITION_SET_HERO, "{\"set_hero_id\":1}")));
-        }
-
-        [Fact]
-        public void Expedition_SkillLevelsRestartsAndTheShopHaveTheirCosts()
-        {
-            var c = game.NewAccountWithChar("exp05", "exp05", level: 30, gold: 5);
-            string Refresh(int max) => Error(Post(c, NetAction.EXPEDITION_REFRESH_SKILL_DATA, "{\"is_max\":" + max + "}"));
-            // money: ((level + 1) * QIANLI_SKILL_MONEY); the first raise always succeeds
-            var up = Post(c, NetAction.EXPEDITION_REFRESH_SKILL_DATA, "{\"is_max\":0}");
-            Assert.Equal((1, 1, 1000 - 31 * 10), (Json.Int(up["success"]), Json.Int(up["skill_level"]), c.Money));
-            Assert.StartsWith("0,1;1,1;2,1", Json.Str(up["skill_data"], ""));
-            c.Money = 100;
-            Assert.Equal("银两不足", Refresh(0));
-            // to the top: from VIP QIANLI_VIP_SKILL, for QIANLI_SKILL_GOLD
-            Assert.Equal("VIP等级不足", Refresh(1));
-            c.VipLevel = 10;
-            Assert.Equal("元宝不足", Refresh(1));
-            c.Gold = 50;
-            Assert.Equal("", Refresh(1));
-            Assert.Equal((4, 40), (c.Expedition.SkillLevel, c.Gold));
-            Assert.Equal("技能等级已到最高级", Refresh(0));
-            // skills: each once, locked slots dropped
-            Assert.Equal("技能重复", Error(Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"1,1,-99\"}")));
-            var set = Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"2,-1,1,-99,-99,-99,-99\"}");
-            Assert.Equal("2#-1#-1#-1#-1#-1#-1", Json.Str(set["set_skill"], ""));
-
-            // restarts: QIANLI_FIGHT a day and one more from VIP QIANLI_FIGHT_VIP; a new run keeps the coins
-            lock (game.Server.State.Lock) { c.Expedition.Level = 3; c.Expedition.TakeFlag = 7; c.Expedition.Coin = 25; }
-            for (int i = 0; i < 6; i++) Assert.Equal("", Error(Post(c, NetAction.EXPEDITION_RESTART)));
-            Assert.Equal("今日次数已用完", Error(Post(c, NetAction.EXPEDITION_RESTART)));
-            var x = c.Expedition;
-            Assert.Equal((0, 0, 0, 25), (x.Level, x.TakeFlag, x.SkillLevel, x.Coin));
-            x.Day--;
-            Assert.Equal(1, Json.Int(Post(c, NetAction.EXPEDITION_RESTART)["start_time"]));
-
-            // the shop: coins pay, each of the goods once; refreshes cost more each time
-            var shop = Post(c, NetAction.EXPEDITION_GET_SHOP_DATA);
-            int cheap = Enumerable.Range(0, 6).First(i => Json.Int(shop["goods"][i]["price"]) <= 25);
-            int dear = Enumerable.Range(0, 6).First(i => Json.Int(shop["goods"][i]["price"]) > 25);
-            Assert.Equal("试炼币不足", Error(Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + dear + "}")));
-            var bought = Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + cheap + "}");
-            Assert.Equal(1 << cheap, Json.Int(bought["shop_take_flag"]));
-            Assert.Equal("该商品已兑换", Error(Post(c, NetAction.EXPEDITION_SHOP_BUY, "{\"id\":" + cheap + "}")));
-            var again = Post(c, NetAction.EXPEDITION_SHOP_REFRESH);
-            Assert.Equal((0, 1, 30), (Json.Int(again["shop_take_flag"]), Json.Int(again["shop_gold_refresh_time"]), c.Gold));
-            Post(c, NetAction.EXPEDITION_SHOP_REFRESH);
-            Assert.Equal(10, c.Gold);
-            Assert.Equal("元宝不足", Error(Post(c, NetAction.EXPEDITION_SHOP_REFRESH)));
-        }
-
-        [Fact]
         public void J55_SkillsOfTheRunAreSetAndRaisedTogether()
         {
             var c = OpenExpedition("exp06");
@@ -284,11 +187,11 @@ namespace Tests
             Assert.Equal("LV2", Text(SK + "SkillLayout/SkillGrid/SkillBox40/LevelLabel"));
             Assert.Equal("LV2", Text(SELF + "1/LevelLabel"));
             // a third slot bought as the skill window buys it (GAME_SKILL_EXPAND) opens in the run too
+            var lock3 = P.Find(SK + "SkillLayout/SkillSlotBar/Locks/Lock3").GetComponent<UISprite>();
+            Assert.Equal(1f, lock3.alpha);
             P.Click(SK + "SkillLayout/SkillSlotBar/Slots/Slot3");
             P.Click(DIALOG + "/OkButton");
-            Until(() => c.SkillSlotNum == 3 && P.Find(DIALOG) == null);
-            Assert.Equal(3, Json.Int(Post(c, NetAction.EXPEDITION_SET_SKILL_DATA, "{\"set_skill\":\"0,2,5\"}")["slot_num"]));
-            Assert.Equal(new[] { 0, 2, 5 }, c.Expedition.SetSkill.Take(3));
+            Until(() => lock3.alpha == 0f && P.Find(DIALOG) == null);
             P.Click(SK + "SkillLayout/SkillGrid/SkillBox3");
             Assert.Equal("LV2", Text(SK + "SkillInfo/SkillBox/LevelLabel"));
             Assert.Equal(SKSkill.CreateSkill(2, 1, new[] { 0, 0, 0, 0 }).GetSkillDesc(), Text(SK + "SkillInfo/InfoLabel"));

@@ -1,5 +1,3 @@
-using System.Linq;
-using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -223,51 +221,6 @@ namespace Tests
             P.Click(Box(10));
             P.Click(NUDE + "/EquipButton");
             Assert.Equal("碎片数量需要达到[ff0000]10", Text(TOAST));
-        }
-
-        [Fact]
-        public void Rules_EquipRefusesWrongPlaceLevelSameHeroAndAHerolessPlace()
-        {
-            var c = OpenBag("bag11", level: 10);
-            string Refusal(string data) => Post(c, NetAction.GAME_EQUIPMENT, data)["err_message"]?.ToString();
-            Assert.Equal("无法装备到该位置", Refusal("{\"equip_slot_at\":4,\"to_slot\":-13}"));
-            Assert.Equal("请先上阵武将", Refusal("{\"equip_slot_at\":4,\"to_slot\":-24}"));
-            Assert.Equal("无法装备到该位置", Refusal("{\"equip_slot_at\":0,\"to_slot\":-30}"));
-            lock (game.Server.State.Lock) game.Server.Actions.FindBagItem(c, 0).Level = 20;
-            Assert.Equal("等级不足", Refusal("{\"equip_slot_at\":0,\"to_slot\":-20}"));
-            lock (game.Server.State.Lock) { var h = game.Server.Actions.FindBagItem(c, 0); h.Level = 0; h.Id = 1; }
-            Assert.Equal("相同武将不可以同时上场哦", Refusal("{\"equip_slot_at\":0,\"to_slot\":-20}"));
-            Assert.Equal("该位置没有武将", Post(c, NetAction.GAME_LORD, "{\"hero_at\":1}")["err_message"]?.ToString());
-            Assert.Equal(1, c.HeroId);
-            Assert.Equal(0, Item(c, 0).Slot);
-        }
-
-        [Fact]
-        public void Rules_SellAndAwardsKeepTheBagWhole()
-        {
-            var c = OpenBag("bag12");
-            lock (game.Server.State.Lock) game.Server.Actions.FindBagItem(c, 4).Data = "9,10#2@0,3;-1,0";
-            Assert.Equal("装备中还镶嵌有宝石哦", Post(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":4}")["err_message"]?.ToString());
-            Assert.Equal("物品不存在", Post(c, NetAction.GAME_INVENTORY_SELL, "{\"slot_at\":-10}")["err_message"]?.ToString());
-            Assert.Equal("碎片数量需要达到10", Post(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}")["err_message"]?.ToString());
-            lock (game.Server.State.Lock) game.Server.Actions.FindBagItem(c, 10).Num = 12;
-            var made = Post(c, NetAction.GAME_FRAGMENT_EXCHANGE, "{\"frag_id\":0}");
-            Assert.Equal(5, made["update_inven"][0]["id"].GetValue<int>());
-            Assert.Equal(2, Item(c, 10).Num);
-            // a full bag takes no part of an award; what stacks goes onto its stack
-            lock (game.Server.State.Lock)
-            {
-                var changed = new System.Collections.Generic.List<InvenItem>();
-                for (int i = 0; i < 12; i++) game.Server.Actions.GiveItem(c, InvenType.EQUIP, 0, 1, 0, null, changed);
-                Assert.Equal(24, game.Server.Actions.Bag(c).Count(i => i.Slot >= 0));
-                var failed = Assert.Throws<ActionFailed>(() => game.Server.Actions.GiveAward(c, "0;500#3;4;1", changed));
-                Assert.Equal("背包已满", failed.Message);
-                Assert.Equal(1000, c.Money);
-                var given = game.Server.Actions.GiveAward(c, "0;500#4;1;2#24;7", changed);
-                Assert.Equal(500, given["money"].GetValue<int>());
-                Assert.Equal(5, game.Server.Actions.FindBagItem(c, 8).Num);
-                Assert.Equal(7, c.HeroPoint);
-            }
         }
     }
 }

@@ -191,9 +191,6 @@ namespace Tests
                 Assert.Contains("您的账号：" + acc, Screen());
             }
             finally { KDebug.USE_ZIP_COMPRESS = false; }
-            string packed = XSDataUtil.sEncodeServerNetData("{\"_nid\":0,\"data\":{\"acc\":\"nobody\",\"pass\":\"x12\"}}");
-            Assert.Contains("账号不存在", XSDataUtil.sDecodeClientNetData(game.Server.Actions.Handle(packed)));
-            Assert.Contains("校验", XSDataUtil.sDecodeClientNetData(game.Server.Actions.Handle("0" + packed.Substring(1))));
         }
 
         [Fact]

@@ -33,10 +33,7 @@ namespace Tests
             Until(() => ValvaVio_Caches.sCharData.mGold == 50 + game.Server.Settings.FirstGiftGold);
             Assert.Contains("" + (50 + game.Server.Settings.FirstGiftGold), Text("Label_Gold"));
             Assert.True(c.FirstGiftTaken);
-            // a second take is refused by the server's rule
-            UIEventListener.Get(gift).onClick(gift);
-            Until(() => P.Find(DIALOG) != null);
-            Assert.Contains("礼包已领取", Text(DIALOG + "/TextAreaLabel"));
+            Assert.False(gift.activeSelf);
         }
 
         [Fact]

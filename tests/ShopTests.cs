@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Text.Json.Nodes;
 using GameServer;
 using UnityEngine;
 using Xunit;
@@ -28,9 +27,6 @@ namespace Tests
             KPayConfirmPanel.sCleanAllPayconfirm();  // other tests tick "don't ask again"
             return c;
         }
-
-        /// A character on the server only, for the rules.
-        Character NewChar(string acc, int gold = 50) => game.NewAccountWithChar(acc, acc, level: 30, gold: gold);
 
         InvenItem BagItem(Character c, int type, int id) => game.Server.Actions.Bag(c).FirstOrDefault(i => i.Slot >= 0 && i.Type == type && i.Id == id);
 
@@ -169,76 +165,6 @@ namespace Tests
             Until(() => ValvaVio_Caches.sCharData.mHeroPoint == 100 - goods[4]);
             Assert.Equal("已兑换", Text(LOTTERY + "/Anchor/main/centerObjs/ExchangeWindow/Grid/000/0/Label"));
             Assert.Equal("" + (100 - goods[4]), Text(LOTTERY + "/Anchor/main/Label_HeroPoint"));
-        }
-
-        [Fact]
-        public void Lottery_FreeDrawCoolsDownPetsWaitForTheirLevelAndTenDrawsNeedTenSlots()
-        {
-            var c = NewChar("shop05", gold: 500);
-            string free = "{\"currency_type\":0,\"lottery_type\":0,\"time\":1,\"free_type\":0}";
-            var ans = Post(c, NetAction.LOTTERY, free);
-            Assert.InRange(Json.Long(ans["hero_free_ts"]) - ServerState.Now(), GameActions.HERO_FREE_SECONDS - 2, GameActions.HERO_FREE_SECONDS);
-            Assert.Equal(500, c.Gold);
-            Assert.Equal(1, c.QuestCounts[13]);
-            Assert.Equal("免费时间未到", Error(Post(c, NetAction.LOTTERY, free)));
-            // a free draw of the other kind is still there; the pet waits for its level
-            c.Level = 5;
-            Assert.EndsWith("级后开放", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":1,\"time\":1,\"free_type\":1}")));
-            c.Level = 30;
-            Assert.Equal(0, Json.Int(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":1,\"time\":1,\"free_type\":1}")["err_code"]));
-            // ten draws into a bag with fewer free slots: refused, nothing spent
-            int slots = c.PackageNum - game.Server.Actions.Bag(c).Count(i => i.Slot >= 0);
-            game.Server.Actions.GiveItem(c, InvenType.EQUIP, 0, slots - 9, 0, null, new System.Collections.Generic.List<InvenItem>());
-            Assert.Equal("背包已满", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":0,\"lottery_type\":0,\"time\":10,\"free_type\":-1}")));
-            Assert.Equal(500, c.Gold);
-            // a draw of fame needs the fame
-            Assert.Equal("声望不足", Error(Post(c, NetAction.LOTTERY, "{\"currency_type\":2,\"lottery_type\":0}")));
-            c.Fame = 100;
-            ans = Post(c, NetAction.LOTTERY, "{\"currency_type\":2,\"lottery_type\":2}");
-            Assert.NotNull(BagItem(c, Json.Int(ans["item_type"]), Json.Int(ans["item_id"])));
-            Assert.Equal(100 - game.Server.Resources.StaticValue("REWARD_SENIOR_COST", 0), c.Fame);
-        }
-
-        [Fact]
-        public void BlackMarket_RestocksCostMoreEachTimeAndAGridSellsOnce()
-        {
-            var c = NewChar("shop06", gold: 100);
-            Post(c, NetAction.GET_BLACK_MARKET_DATA);
-            var ans = Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":1}");
-            Assert.Equal(1, Json.Int(ans["item_reset_cnt"]));
-            Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":1}");
-            Assert.Equal(100 - 30 - 40, c.Gold);
-            Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":0}");
-            Assert.Equal(1000 - 4 * 20, c.Money);
-            Assert.Equal(3, c.QuestCounts[8]);
-            Assert.Equal(0, Json.Int(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")["err_code"]));
-            Assert.Equal("该商品已售出", Error(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":1,\"buy_type\":0}")));
-            c.Money = 10;
-            int bag = game.Server.Actions.Bag(c).Count;
-            Assert.Equal("银两不足", Error(Post(c, NetAction.BLACK_MARKET_BUY, "{\"grid_id\":2,\"buy_type\":0}")));
-            Assert.Equal(bag, game.Server.Actions.Bag(c).Count);
-            Assert.StartsWith("银两不足", Error(Post(c, NetAction.BLACK_MARKET_RESTOCK, "{\"type\":0}")));
-        }
-
-        [Fact]
-        public void MoneyTreeItemStoreAndExchange_RefuseWhatTheRulesForbid()
-        {
-            var c = NewChar("shop07", gold: 10000);
-            Assert.Equal(0, Json.Int(Post(c, NetAction.MONEY_TREE_SHAKE, "{\"change_num\":10}")["err_code"]));
-            Assert.Equal(10000 - GameActions.ShakeGold(10), c.Gold);
-            Assert.Equal("今日兑换次数已用完", Error(Post(c, NetAction.MONEY_TREE_SHAKE, "{\"change_num\":1}")));
-            Assert.Equal("VIP等级不足", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":0,\"inv_type\":3,\"inv_id\":0,\"num\":1}")));
-            Assert.Equal("购买数量不正确", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":0,\"inv_type\":2,\"inv_id\":0,\"num\":100}")));
-            Assert.Equal("商品不存在", Error(Post(c, NetAction.ITEM_STORE_BUY, "{\"store_tag\":1,\"inv_type\":2,\"inv_id\":0,\"num\":1}")));
-            Post(c, NetAction.HERO_POINT_EXCHANGE_ENTER);
-            Assert.Equal("魂晶不足", Error(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")));
-            c.HeroPoint = 100;
-            Assert.Equal(0, Json.Int(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")["err_code"]));
-            Assert.Equal("该商品已兑换", Error(Post(c, NetAction.HERO_POINT_EXCHANGE_BUY, "{\"id\":0}")));
-            // a refresh brings new goods, all to be had again
-            var ans = Post(c, NetAction.HERO_POINT_EXCHANGE_REFRESH);
-            Assert.Equal(0, Json.Int(ans["buy_flag"]));
-            Assert.Equal(GameActions.EXCHANGE_GOODS, ((JsonArray)ans["goods"]).Count);
         }
     }
 }

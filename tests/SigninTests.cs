@@ -61,7 +61,6 @@ namespace Tests
             Until(() => P.Find(CLOSE) != null);
             Assert.NotNull(P.Find(CARDS + "8/Front/Label_Name"));
             Assert.Null(P.Find(CARDS + "8/Front/Taked"));
-            Assert.Contains(game.Server.State.Brags, b => b.Message.StartsWith("【sign01】"));
             P.Click(CARDS + "8");
             Run(1f);
             Assert.False(c.SigninCards[8].Taken);

@@ -64,15 +64,12 @@ namespace Tests
             return battle.winner;
         }
 
-        /// One action of the character as the client posts it: the server's answer as sent, and parsed.
-        public static string Send(Character c, NetAction action, string data = "{}")
+        /// One action of the character as the client posts it (to set a state up): the server's answer, parsed.
+        public static JsonObject Post(Character c, NetAction action, string data = "{}")
         {
             var head = "{\"_nid\":" + (int)action + ",\"_char_uid\":" + c.CharUid + ",\"data\":" + data + "}";
-            lock (GameFixture.sServer.State.Lock) return GameFixture.sServer.Actions.Handle(head);
+            lock (GameFixture.sServer.State.Lock) return JsonNode.Parse(GameFixture.sServer.Actions.Handle(head)).AsObject();
         }
-
-        public static JsonObject Post(Character c, NetAction action, string data = "{}") => JsonNode.Parse(Send(c, action, data)).AsObject();
-        public static string Error(JsonObject ans) => Json.Str(ans["err_message"], "");
 
         /// How many of an item (or of another kind) the server's bag holds.
         public static int Items(Character c, int id, int type = InvenType.ITEM)
