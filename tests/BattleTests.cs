@@ -173,6 +173,20 @@ namespace Tests
         }
 
         [Fact]
+        public void J42_ABattleSkippedWithVipIsDecidedFromTheTeamsAndKeepsTheWinsRewards()
+        {
+            var me = game.NewAccountWithChar("bat43", "bat43", level: 30);
+            me.VipLevel = 2;
+            game.EnterMainScene(me);
+            var weak = game.NewAccountWithChar("bat43op", "bat43op", level: 0);
+            var b = StartBattle(() => SKBattleDataManager.StartTest(KCoreManager.inst.mConnectPanel, weak.CharUid));
+            P.Click(CONSOLE + "Button_Stop");
+            Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null);
+            Assert.Equal("胜利", Text(RESULT + "ResultWin/Label"));
+            Assert.Equal("31", Text(RESULT + "ExpBar/Label_Level"));
+        }
+
+        [Fact]
         public void J41_J42_PlaybackControlsAndTheirGates()
         {
             EnterMainScene("bat42", level: 0);

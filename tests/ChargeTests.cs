@@ -33,11 +33,11 @@ namespace Tests
             return DialogText();
         }
 
-        /// A pack bought with the payment service set to pay (charge panel open), as the test's own call.
-        static string PaidCharge(string pack)
+        /// A charge button pressed with the payment service set to pay, as the test's own call.
+        static string PaidCharge(string button)
         {
             GHallTotalPay.sTestReceipt = "test-receipt";
-            try { return DialogAfter(PACKS + pack); }
+            try { return DialogAfter(button); }
             finally { GHallTotalPay.sTestReceipt = null; }
         }
 
@@ -53,6 +53,10 @@ namespace Tests
             Assert.Equal("0", Text(CHARGE + "/Vip/Label_VipLevel"));
             Assert.Equal("再充值" + KGameDefine.LABEL_COLOR_GOLD + "100元宝[-]即可成为VIP1", Text(CHARGE + "/Vip/Label_ToNext"));
             Assert.Equal("支付未完成", DialogAfter(PACKS + "6"));
+            // the test server's fixed receipt was not handed out by the payment service
+            XSConfig.sNowPlatform = XSPurchaseConfig.Platform.TestServer;
+            try { Assert.Equal("支付未完成", DialogAfter(PACKS + "6")); }
+            finally { XSConfig.sNowPlatform = XSPurchaseConfig.Platform.AnySDK; }
             Assert.Equal(50, c.Gold);
             Assert.Equal(0, c.FirstCharge);
             Assert.EndsWith("50", Text(CHARGE + "/Vip/Label_Gold"));
@@ -64,8 +68,8 @@ namespace Tests
             var c = EnterMainScene("chg02");
             P.Click("Button_Charge");
             // first charge of a pack: doubled; the second time: the pack's extra gold
-            Assert.Equal("充值成功\n已获得200元宝", PaidCharge("6"));
-            Assert.Equal("充值成功\n已获得110元宝", PaidCharge("6"));
+            Assert.Equal("充值成功\n已获得200元宝", PaidCharge(PACKS + "6"));
+            Assert.Equal("充值成功\n已获得110元宝", PaidCharge(PACKS + "6"));
             Assert.Equal(360, c.Gold);
             Assert.Equal("1", Text(CHARGE + "/Vip/Label_VipLevel"));
             Assert.Equal("200/500", Text(CHARGE + "/Vip/Label_ChargeTotal"));
@@ -147,7 +151,7 @@ namespace Tests
             Assert.Equal("首次充值后才能领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
 
             P.Click(FIRST + "/Button_Charge");
-            Assert.Equal("充值成功\n已获得600元宝", PaidCharge("5"));
+            Assert.Equal("充值成功\n已获得600元宝", PaidCharge(PACKS + "5"));
             P.Click(CHARGE + "/Button_Close");
             P.Click("Button_FirstCharge");
             Assert.True(Enabled(FIRST + "/Button_TakeAward"));
@@ -174,8 +178,7 @@ namespace Tests
             Assert.Equal("支付未完成", DialogAfter(MONTH + "/ChargeButton"));
             Assert.Equal(0, c.MonthRestDay);
 
-            GHallTotalPay.sTestReceipt = "test-receipt";
-            Assert.Equal("充值成功\n已获得300元宝", DialogAfter(MONTH + "/ChargeButton"));
+            Assert.Equal("充值成功\n已获得300元宝", PaidCharge(MONTH + "/ChargeButton"));
             Assert.Equal("剩余30天", Text(MONTH + "/Rest/Value"));
             Assert.True(Enabled(MONTH + "/GetButton"));
             P.Click(MONTH + "/GetButton");

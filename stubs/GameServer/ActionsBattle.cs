@@ -81,7 +81,8 @@ namespace GameServer
             var b = c.CurBattle;
             if (b == null || (int)b.Type != DataInt(r, "battle_type", -1) || Json.Long(Json.Get(r.Data, "seed")) != b.Seed) Fail("战斗已失效");
             c.CurBattle = null;
-            bool win = DataInt(r, "is_win") == 1;
+            // a skipped battle (BattleJump) comes with no is_win: decided from the two teams, as the auto battles are
+            bool win = DataHas(r, "is_win") ? DataInt(r, "is_win") == 1 : FightValue(b.Self) >= FightValue(b.Op);
             var result = new JsonObject { ["is_win"] = win ? 1 : 0, ["old_level"] = c.Level, ["old_exp"] = c.Exp };
             // a type of its own area's gives its own rewards, else a win gives exp for the heroes beaten
             if (mBattleResults.TryGetValue(b.Type, out var hook)) hook(r, c, b, result);

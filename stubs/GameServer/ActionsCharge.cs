@@ -1,5 +1,5 @@
 // The server's charge, VIP, first-charge and monthly-card actions (J65-J67). A charge is credited only for an order
-// that PRE_CHARGE opened, with the receipt that the payment service gave the client; the server gives none itself.
+// that PRE_CHARGE opened, with a receipt that the payment stand-in handed out (GHallTotalPay.CheckReceipt); it gives none itself.
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Nodes;
@@ -31,7 +31,6 @@ namespace GameServer
         /// KCharInfo.FIRST_CHARGE_CHARGED / FIRST_CHARGE_GIFT_TAKED_IDX: bits of first_charge beside the packs' own.
         const int FIRST_CHARGE_CHARGED = 30;
         const int FIRST_CHARGE_GIFT_TAKED = 31;
-        public const string NO_RECEIPT = "null_receipt";
 
         void RegisterCharge()
         {
@@ -63,7 +62,7 @@ namespace GameServer
             int trade = DataInt(r, "trade_id", -1), type = DataInt(r, "charge_type", -1);
             string receipt = DataStr(r, "receipt");
             if (!c.ChargeOrders.TryGetValue(trade, out int orderType) || orderType != type) Fail("订单不存在");
-            if (receipt.Length == 0 || receipt == NO_RECEIPT) Fail("支付未完成");
+            if (!GHallTotalPay.CheckReceipt(receipt)) Fail("支付未完成");
             c.ChargeOrders.Remove(trade);
 
             int gold = sPackGold[type];

@@ -334,7 +334,7 @@ namespace GameServer
         /// A win takes the town (or, repulsing, drives its guard out) and gives feats and money; both sides get a log with the replay.
         void CountryTownResult(Request r, Character c, Battle b, JsonObject result)
         {
-            bool win = DataInt(r, "is_win") == 1;
+            bool win = Json.Int(result["is_win"]) == 1;
             int area = Json.Int(Json.Get(b.Request, "area_id")), town = Json.Int(Json.Get(b.Request, "town_id"));
             bool repulse = Json.Int(Json.Get(b.Request, "is_repulse")) == 1;
             var t = TownOf(c, b.Request);

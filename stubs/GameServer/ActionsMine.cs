@@ -270,7 +270,7 @@ namespace GameServer
         /// A win takes MINE_ROB_LOSE % of the mine's yield from the miner.
         void MineRobResult(Request r, Character c, Battle b, JsonObject result)
         {
-            if (DataInt(r, "is_win") != 1) return;
+            if (Json.Int(result["is_win"]) != 1) return;
             var (t, npc) = RobbedMine(c, b.Request);
             int money = t != null ? (t.MineEndTs != 0 ? MineRobMoney(t.MineLevel, t.Level) : 0) : MineRobMoney(npc.Level, npc.CharLevel);
             if (t != null) { t.MineRobbed++; t.MineLost += money; }

@@ -131,11 +131,7 @@ namespace GameServer
                         SaveTeachStep(req, answer);
                     }
                 }
-                else
-                {
-                    string name = Enum.IsDefined(typeof(NetAction), req.Action) ? req.Action.ToString() : "?";
-                    Console.WriteLine("GameServer: action " + req.Nid + " " + name + " is not handled yet; answered a plain success");
-                }
+                else Fail("未知的请求");
             }
             catch (ActionFailed f)
             {

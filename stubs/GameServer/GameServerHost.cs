@@ -108,8 +108,8 @@ namespace GameServer
             }
             if (lower.EndsWith(".jsp"))
             {
-                Console.WriteLine("GameServer: " + path + " is not handled yet; answered a plain success");
-                return Results.Text("{\"err_code\":0,\"_server_ts\":" + ServerState.Now() + "}", JSON);
+                Console.WriteLine("GameServer: " + path + " is not known; refused");
+                return Results.Text("{\"err_code\":" + ErrCode.FAILED + ",\"err_message\":\"未知的请求\",\"_server_ts\":" + ServerState.Now() + "}", JSON);
             }
             Console.WriteLine("GameServer: not found: " + req.Path + req.QueryString);
             return Results.Text("not found: " + path, statusCode: 404);
