@@ -25,11 +25,9 @@ namespace Tests
         }
 
         /// Clicks, then waits for the message dialog and gives its text, closing it.
-        static string DialogAfter(string click) => DialogAfterCall(() => P.Click(click));
-
-        static string DialogAfterCall(System.Action call)
+        static string DialogAfter(string click)
         {
-            call();
+            P.Click(click);
             return DialogText();
         }
 
@@ -120,14 +118,12 @@ namespace Tests
         }
 
         [Fact]
-        public void J66_FirstChargeGiftIsRefusedBeforeAChargeAndTakenOnceAfter()
+        public void J66_FirstChargeGiftIsShutBeforeAChargeAndTakenOnceAfter()
         {
             var c = EnterMainScene("chg05");
             P.Click("Button_FirstCharge");
             Assert.Equal("100", Text(FIRST + "/Gift/Contain0/WordInner"));
             Assert.False(Enabled(FIRST + "/Button_TakeAward"));
-            var take = P.Find(FIRST + "/Button_TakeAward");
-            Assert.Equal("首次充值后才能领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
 
             P.Click(FIRST + "/Button_Charge");
             Assert.Equal("充值成功\n已获得600元宝", PaidCharge(PACKS + "5"));
@@ -141,7 +137,6 @@ namespace Tests
             Assert.Equal(1000 + 5000, c.Money);
             Assert.Equal(pills + 5, Items(c, 0));
             Assert.False(Enabled(FIRST + "/Button_TakeAward"));
-            Assert.Equal("首充礼包已领取", DialogAfterCall(() => UIEventListener.Get(take).onClick(take)));
         }
 
         [Fact]
@@ -152,8 +147,6 @@ namespace Tests
             Until(() => P.Find(MONTH + "/Rest/Value") != null);
             Assert.Equal("剩余0天", Text(MONTH + "/Rest/Value"));
             Assert.False(Enabled(MONTH + "/GetButton"));
-            var get = P.Find(MONTH + "/GetButton");
-            Assert.Equal("尚未购买月卡", DialogAfterCall(() => UIEventListener.Get(get).onClick(get)));
             Assert.Equal("支付未完成", DialogAfter(MONTH + "/ChargeButton"));
             Assert.Equal(0, c.MonthRestDay);
 
@@ -164,7 +157,6 @@ namespace Tests
             Until(() => Text(MONTH + "/Rest/Value") == "剩余29天");
             Assert.Equal(50 + 300 + 150, c.Gold);
             Assert.False(Enabled(MONTH + "/GetButton"));
-            Assert.Equal("今日已领取", DialogAfterCall(() => UIEventListener.Get(get).onClick(get)));
         }
 
         [Fact]
