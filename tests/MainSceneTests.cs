@@ -143,6 +143,21 @@ namespace Tests
         }
 
         [Fact]
+        public void J07_PauseSchedulesTheRemindersAndResumeClearsThem()
+        {
+            EnterMainScene("hub09", step: 160);
+            ValvaVio_Caches.sCharData.mAP = KCoreManager.inst.mMaxAP - 3;
+            System.DateTime now = System.DateTime.Now;
+            Engine.SendToAll("OnApplicationPause", true);
+            var sent = NotificationServices.scheduledLocalNotifications;
+            Assert.Equal(new[] { 17.0, 12 * 60, 18 * 60, 24 * 60 }, System.Array.ConvertAll(sent, n => System.Math.Round((n.fireDate - now).TotalMinutes)));
+            Assert.Equal(new[] { "主公，体力已经回满了，快来征战吧！", "主公，该回来征战了！", "主公，该回来征战了！", "主公，好久不见，天下正等着您！" }, System.Array.ConvertAll(sent, n => n.alertBody));
+            Assert.Equal(new[] { (CalendarUnit)0, CalendarUnit.Day, CalendarUnit.Day, CalendarUnit.Day }, System.Array.ConvertAll(sent, n => n.repeatInterval));
+            Engine.SendToAll("OnApplicationPause", false);
+            Assert.Empty(NotificationServices.scheduledLocalNotifications);
+        }
+
+        [Fact]
         public void J08_AssetsLoaderReadsADownloadedBundleAndRefusesAnUnknownOne()
         {
             game.StartAtSplash();

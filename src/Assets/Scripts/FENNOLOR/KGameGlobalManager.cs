@@ -51,6 +51,8 @@ public class KGameGlobalManager : MonoBehaviour {
 
     private void CleanNotification()
     {
+        NotificationServices.CancelAllLocalNotifications();
+        NotificationServices.ClearLocalNotifications();
     }
 
 
