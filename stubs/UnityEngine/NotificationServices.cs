@@ -20,13 +20,11 @@ namespace UnityEngine
     public static class NotificationServices
     {
         static readonly List<LocalNotification> s_Scheduled = new List<LocalNotification>();
-        static readonly List<LocalNotification> s_Received = new List<LocalNotification>();
 
-        public static LocalNotification[] scheduledLocalNotifications { get { Deliver(); return s_Scheduled.ToArray(); } }
+        public static LocalNotification[] scheduledLocalNotifications { get { return s_Scheduled.ToArray(); } }
 
         public static void ScheduleLocalNotification(LocalNotification notification)
         {
-            Deliver();
             s_Scheduled.Add(notification);
             Debug.Log("LocalNotification scheduled at " + notification.fireDate.ToString("yyyy-MM-dd HH:mm:ss")
                 + (notification.repeatInterval == CalendarUnit.Day ? ", every day" : "") + ": " + notification.alertBody);
@@ -34,28 +32,14 @@ namespace UnityEngine
 
         public static void CancelAllLocalNotifications()
         {
-            Deliver();
             Debug.Log("LocalNotification cancelled " + s_Scheduled.Count + " scheduled");
             s_Scheduled.Clear();
         }
 
+        // the received ones: none, since nothing is sent
         public static void ClearLocalNotifications()
         {
-            Deliver();
-            Debug.Log("LocalNotification cleared " + s_Received.Count + " received");
-            s_Received.Clear();
-        }
-
-        // what the phone has received by now: a one-off leaves the schedule, a daily one comes again the next day
-        static void Deliver()
-        {
-            foreach (LocalNotification n in s_Scheduled.ToArray())
-                while (n.fireDate <= DateTime.Now && s_Scheduled.Contains(n))
-                {
-                    s_Received.Add(n);
-                    if (n.repeatInterval == CalendarUnit.Day) n.fireDate = n.fireDate.AddDays(1);
-                    else s_Scheduled.Remove(n);
-                }
+            Debug.Log("LocalNotification cleared the received ones");
         }
     }
 }
