@@ -205,6 +205,15 @@ namespace Tests
         }
 
         [Fact]
+        public void J30_AFragmentsMarkComesFromTheCommonAtlas()
+        {
+            OpenBag("bag13");
+            var mark = P.Find(Box(10) + "/frag_gird").GetComponentInChildren<UISprite>();
+            Assert.Equal("fragment", mark.spriteName);
+            Assert.Equal("UI_Non_Battle_Comm_High", mark.atlas?.name);
+        }
+
+        [Fact]
         public void J29_ChestShowsItsContentsAndOpensIntoAwards()
         {
             var c = OpenBag("bag10");

@@ -171,6 +171,41 @@ namespace Tests
         }
 
         [Fact]
+        public void J34_FeedFromAResolvedPetIsThePetHousesFeed()
+        {
+            EnterMainScene("pet03");
+            const string BAG = "UI Root/MainScene/Modules/AttributeWindow";
+            P.Click("Button_Inventory");
+            Until(() => P.Find(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox2") != null);
+            P.Click(BAG + "/Window/Inventory/Drag/InvenSlot/InventoryGrid1/InventoryBox2");
+            P.Click(BAG + "/EquipInfo/NudeBody/InnerFrame/SellButton");
+            Until(() => P.Find(TOAST) != null && Text(TOAST) == "获得饱食度:5");
+            P.Click(BAG + "/Window/BGPanel/CloseButton");
+            P.Click("Button_Pet");
+            Until(() => P.Find(PET + "Others/RightContent/FoodGrid/Food1") != null);
+            Assert.Equal("5", Text(PET + "Others/PetInfo/FoodInfo/Word"));
+        }
+
+        [Fact]
+        public void J32_J34_AConvertedPetLearns()
+        {
+            var c = game.NewAccountWithChar("pet04", "pet04", level: 30);
+            InvenItem pet;
+            lock (game.Server.State.Lock) pet = game.Server.Actions.Bag(c).First(i => i.Type == InvenType.PET);
+            Post(c, NetAction.GAME_HERO_REFRESH, "{\"slot_at\":" + pet.Slot + "}");
+            c.FoodExp = 5;
+            game.EnterMainScene(c);
+            P.Click("Button_Pet");
+            Until(() => P.Find(PET + "Others/BG/CloseButton") != null);
+            P.Click(PET + "Others/PetInfo/PetGrid");
+            P.Click(PET + "PetSelect/EquipContent/Grids/EquipmentGrid1/InventoryGrid1");
+            P.Click(PET + "PetSelect/StretchPart/FilteredEquipment/OperateBtns/ShowBtn");
+            P.Click(PET + "Others/PetInfo/SkillButton");
+            Until(() => P.Find("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label") != null);
+            Assert.StartsWith(KGameData.sJSData_PetData[pet.Id]["name"].toString() + "学会了", Text("UI Root/MainScene/Modules/PetWindow(Clone)/NewSkill/Label"));
+        }
+
+        [Fact]
         public void J35_AChestsExpRaisesTheLevelAndThePopupShowsEachLevelsSkill()
         {
             var c = EnterMainScene("lvl02", level: 2);

@@ -437,7 +437,7 @@ namespace GameServer
                 if (pick < o.weight) { t.Id = o.id; break; }
                 pick -= o.weight;
             }
-            if (!hero) t.Data = "";
+            if (!hero) t.Data = NewPetData(t.Id, t.Level);
             c.Money -= cost;
             c.TranslateNum++;
             CountDailyQuest(c, QUEST_TRANSLATE);

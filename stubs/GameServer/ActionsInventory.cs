@@ -239,13 +239,13 @@ namespace GameServer
             }
             c.Money += money;
             c.HeroPoint += heroPoint;
-            c.PetFeed += petFeed;
+            c.FoodExp += petFeed;
             PutBag(c, ans);
             PutCharData(c, ans);
             ans["get_money"] = money;
             ans["get_hero_point"] = heroPoint;
             ans["get_pet_feed"] = petFeed;
-            ans["pet_feed"] = c.PetFeed;
+            ans["pet_feed"] = c.FoodExp;
         }
 
         void InventorySell(Request r, JsonObject ans)

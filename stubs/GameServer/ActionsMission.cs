@@ -169,7 +169,7 @@ namespace GameServer
                 }
             if (petFood > 0)
             {
-                c.PetFeed += petFood;
+                c.FoodExp += petFood;
                 result["add_petfood"] = petFood;
             }
             if (parts.Count == 0) return;

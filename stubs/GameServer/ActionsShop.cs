@@ -389,10 +389,10 @@ namespace GameServer
                 Bag(c).Remove(i);
             }
             c.HeroPoint += heroPoint;
-            c.PetFeed += petFeed;
+            c.FoodExp += petFeed;
             ans["add_hero_point"] = heroPoint;
             ans["add_pet_feed"] = petFeed;
-            ans["pet_feed"] = c.PetFeed;
+            ans["pet_feed"] = c.FoodExp;
             PutCharData(c, ans);
         }
         #endregion

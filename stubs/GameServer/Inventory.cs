@@ -57,7 +57,6 @@ namespace GameServer
         /// The team order: entry i shows hero_at -Mercenary[i] (CharInventoryData.mercinaryList).
         public List<int> Mercenary = new List<int> { 0 };
         public int LeadAt;
-        public int PetFeed;
     }
 
     public sealed partial class GameActions
@@ -232,7 +231,7 @@ namespace GameServer
                     case AwardType.EXP: contains["skill_update"] = GainExp(c, p[1]) ?? NoLevelUp(c); Add("exp", p[1]); break;
                     case AwardType.FAME: c.Fame += p[1]; Add("fame", p[1]); break;
                     case AwardType.HERO_POINT: c.HeroPoint += p[1]; Add("hero_point", p[1]); break;
-                    case AwardType.PET_FOOD: c.PetFeed += p[1]; Add("pet_feed", p[1]); break;
+                    case AwardType.PET_FOOD: c.FoodExp += p[1]; Add("pet_feed", p[1]); break;
                 }
             }
             foreach (var i in items)
