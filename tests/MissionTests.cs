@@ -137,6 +137,22 @@ namespace Tests
         }
 
         [Fact]
+        public void J46_TheEquipHintOfALostMissionOpensTheBagOverAWorkingStageMap()
+        {
+            var c = EnterMainScene("mis12", maxStage: 1, maxMission: 3);
+            c.Level = 0;
+            ToStageMap();
+            OpenStage("Stage2");
+            P.Click(GRID + "MissionSprite4");
+            P.Click("FightButton");
+            Until(() => P.Find("UI Root/Battle/MenuResult/Menu/ResultLose/Left/Button") != null, 300f);
+            P.Click("UI Root/Battle/MenuResult/Menu/ResultLose/Left/Button");
+            Until(() => Application.loadedLevelName == "StageScene" && P.Find("UI Root/Modules/AttributeWindow/Window/Inventory") != null, 40f);
+            P.Click("UI Root/Modules/AttributeWindow/Window/BGPanel/CloseButton");
+            OpenStage("Stage1");
+        }
+
+        [Fact]
         public void J38_EliteStageFightsCountAndReturnToTheEliteMap()
         {
             var c = EnterMainScene("mis04", maxStage: 1);
