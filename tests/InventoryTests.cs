@@ -136,6 +136,35 @@ namespace Tests
         }
 
         [Fact]
+        public void J23_AnEmptyTeamTabTakesABagHero()
+        {
+            var c = OpenBag("bag13", level: 10);
+            var errors = new System.Collections.Generic.List<string>();
+            Debug.Hook = (type, text) => { if (type == LogType.Exception) errors.Add(text); };
+            try { P.Click(W + "/Window/Heros/Hero2"); }
+            finally { Debug.Hook = null; }
+            Assert.Empty(errors);
+            P.Click(Box(0));
+            P.Click(NUDE + "/EquipButton");
+            Until(() => Sky_Caches.heroCache.GetHeroData(1)?.hero_id == 4);
+            Assert.Equal(4, Item(c, GameActions.WornSlot(1, 0)).Id);
+        }
+
+        [Fact]
+        public void J23_DraggingATeamTabOntoAnotherSendsTheNewOrder()
+        {
+            var c = game.NewAccountWithChar("bag14", "bag14", level: 20);
+            Post(c, NetAction.GAME_MERCENARY_SET, "{\"update_mercenary\":[{\"id\":0,\"slot_id\":-1},{\"id\":-1,\"slot_id\":0}]}");
+            game.EnterMainScene(c);
+            P.Click("Button_Inventory");
+            Until(() => P.Find(W + "/Window/Heros/Hero2") != null);
+            // Hero2 (小兵) dragged onto Hero1 (关羽); the third place stays empty
+            P.Drag(new[] { "180", "570", "80", "570" });
+            Until(() => c.Mercenary[0] == -1);
+            Assert.Equal(new[] { -1, 0, -2 }, Summer_Cache.inventoryData.mercinaryList);
+        }
+
+        [Fact]
         public void J26_HeroPointShopExchangesHeroPointsForAHero()
         {
             var c = OpenBag("bag07");

@@ -2195,7 +2195,7 @@ public class AttributeScript : ModuleWindowBase
 			JSONClass j = new JSONClass();
 			int n = Summer_Cache.inventoryData.mercinaryList[i] * -1;
 			SKHeroData skh = Sky_Caches.heroCache.GetHeroData(n);
-			if(skh.hero_id >= 0)
+			if(skh != null && skh.hero_id >= 0)
 			{
 				j["id"].AsLong = Summer_Cache.inventoryData.mercinaryList[i];
 				j["slot_id"].AsInt = (Summer_Cache.inventoryData.mercinaryList[i]-1)*10;
