@@ -160,6 +160,10 @@ namespace Tests
             P.Drag(new[] { "180", "570", "80", "570" });
             Until(() => c.Mercenary[0] == -1);
             Assert.Equal(new[] { -1, 0, -2 }, Summer_Cache.inventoryData.mercinaryList);
+            // a tap on the empty place after it moves nothing (the hidden cursor meets no tab)
+            P.Click(W + "/Window/Heros/Hero3");
+            Run(1f);
+            Assert.Equal(new[] { -1, 0, -2 }, Summer_Cache.inventoryData.mercinaryList);
         }
 
         [Fact]

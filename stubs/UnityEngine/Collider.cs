@@ -15,6 +15,8 @@ namespace UnityEngine
         {
             get
             {
+                // as in Unity: empty, at the origin, while the collider is disabled or its object inactive
+                if (!enabled || !gameObject.activeInHierarchy) return new Bounds(Vector3.zero, Vector3.zero);
                 Vector3 s = transform.lossyScale;
                 Vector3 world = Vector3.Scale(new Vector3(System.Math.Abs(s.x), System.Math.Abs(s.y), System.Math.Abs(s.z)), size);
                 return new Bounds(transform.TransformPoint(center), world);
