@@ -61,8 +61,11 @@ namespace Tests
         public void J69_HubOpensTheActivityWithAwardsAndALevelGiftIsTakenOnce()
         {
             var c = Enter("act01", 10, 0);
+            // at noon (GameFixture.HOUR) the hub opens on the AP recover; the level gifts are the next tab
             P.Click("Button_ActivityMain");
-            Until(() => P.Find(ACT + "LevelUp/Content_0/Label_Name")?.GetComponent<UILabel>().text == "5级礼包");
+            Until(() => P.Find(ACT + "RecoverAP/Button_Recover") != null);
+            OpenActivity(1, "LevelUp/Content_0/Label_Name");
+            Until(() => Text(ACT + "LevelUp/Content_0/Label_Name") == "5级礼包");
             Assert.True(Enabled(ACT + "LevelUp/Content_1/Button_Take"));
             Assert.False(Enabled(ACT + "LevelUp/Content_2/Button_Take"));
             P.Click(ACT + "LevelUp/Content_1/Button_Take");
@@ -178,10 +181,8 @@ namespace Tests
         {
             Enter("act07", 5, 0);
             OpenActivity(0, "RecoverAP/Button_Recover");
-            int hour = KDateUtil.sGetNowHourByTS(ValvaVio_Caches.sGetServerTS());
-            bool inWindow = hour == 12 || hour == 13 || hour == 18 || hour == 19;
-            Assert.Equal(inWindow, Enabled(ACT + "RecoverAP/Button_Recover"));
-            if (!inWindow) return;
+            // the tests run in the noon window (GameFixture.HOUR)
+            Assert.True(Enabled(ACT + "RecoverAP/Button_Recover"));
             P.Click(ACT + "RecoverAP/Button_Recover");
             Until(() => ValvaVio_Caches.sCharData.mAP == 20);
             Assert.False(Enabled(ACT + "RecoverAP/Button_Recover"));

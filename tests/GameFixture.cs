@@ -13,10 +13,17 @@ namespace Tests
     {
         internal static GameServer.GameServerHost sServer;
         public GameServer.GameServerHost Server => sServer;
+        /// The local hour that the tests start at (the client and the server stand-in read local time): the arena rests
+        /// at 3; 12 and 13 are the noon AP window.
+        public const int HOUR = 12;
 
         public GameFixture()
         {
             if (sServer != null) return;
+            int offset = ((HOUR - DateTime.UtcNow.Hour) % 24 + 24) % 24;
+            if (offset > 14) offset -= 24;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset));
+            TimeZoneInfo.ClearCachedData();
             Engine.PersistentPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
             sServer = GameServer.GameServerHost.Start(0, Path.Combine(AppContext.BaseDirectory, "Data", "assetbundles"));
             Player.Game.Boot(sServer.BaseUrl);

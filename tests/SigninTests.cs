@@ -226,13 +226,16 @@ namespace Tests
             Walk("Button_Next ~ Button_Property");
             FightUntilTheResult();
             Restart(c);
-            // an AoYi put on, then a mission's fight (long enough for the anger) with the AoYi's guide
+            // an AoYi put on, then a mission's fight with the AoYi's guide: the hero's anger full once the fight runs,
+            // so that its first turn strikes, whatever the fight
             Walk("Button_Aoyi ~ InventoryGrid* Button_0 Button_Close ~ Button_ToBattle");
             AtStageMap();
             P.Click("Stage1");
             Until(() => P.Find("MissionSprite2") != null);
             P.Click("MissionSprite2");
             P.Click("FightButton");
+            Until(() => SKBattleDataManager.sGetInst().battleMain?.state == SKBattleMain.STATE_MAIN, 20f);
+            SKBattleDataManager.sGetInst().battleMain.selfHero.anger = SKHero.ANGER_MAX;
             Walk("~ Button_Anger ~ 0");
             FightUntilTheResult();
             Restart(c);
