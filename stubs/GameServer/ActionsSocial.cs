@@ -244,7 +244,7 @@ namespace GameServer
         /// gets a mail to watch it.
         void FriendBattleResult(Request r, Character c, Battle b, JsonObject result)
         {
-            bool win = DataInt(r, "is_win") == 1;
+            bool win = Json.Int(result["is_win"]) == 1;
             if (win) AddExp(c, result, BeatenExp(b.Op));
             var op = mState.FindChar(Json.Long(Json.Get(b.Request, "op_uid")));
             int id = KeepReplay(b, result);
