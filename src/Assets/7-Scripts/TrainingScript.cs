@@ -242,7 +242,7 @@ public class TrainingScript : ModuleWindowBase
         this._my_expire = jsonData["expire_time"].toInt();
         this._my_rob_num = jsonData["rob_num"].toInt();
 
-        if (Summer_Cache.inventoryData == null || Summer_Cache.inventoryData.mReloadFlag)
+        if (Summer_Cache.inventoryData != null && Summer_Cache.inventoryData.mReloadFlag)
         {
             Summer_Cache.inventoryData.IniteInventoryData(jsonData);
         }
@@ -258,7 +258,7 @@ public class TrainingScript : ModuleWindowBase
         this._my_expire = jsonData["expire_time"].toInt();
         this._my_rob_num = jsonData["rob_num"].toInt();
 
-        if (Summer_Cache.inventoryData == null || Summer_Cache.inventoryData.mReloadFlag)
+        if (Summer_Cache.inventoryData != null && Summer_Cache.inventoryData.mReloadFlag)
         {
             Summer_Cache.inventoryData.IniteInventoryData(jsonData);
         }
@@ -506,6 +506,10 @@ public class TrainingScript : ModuleWindowBase
 
     private int myRoomID()
     {
+        if (this._room_info_arr == null)
+        {
+            return -1;
+        }
         for (int i = 0; i < this._room_info_arr.Length; i++)
         {
             SpotInfo spot_info = this._room_info_arr[i];
