@@ -95,7 +95,7 @@ public class SKMatchManager : MonoBehaviour , KSubPanelBase {
 		{
 			matchProcess.OpenPanel(null);
 		}
-		if( lastPanel == SKMatchManager.SubPanel.MyBattle )
+		else if( lastPanel == SKMatchManager.SubPanel.MyBattle )
 		{
 			matchMyBattle.OpenPanel();
 		}
