@@ -55,7 +55,7 @@ public class SKOpening : MonoBehaviour {
         else if (curStatus == Status.Part2) {
             UpdatePart2();
         }
-        else {
+        else if (curStatus == Status.Part3) {
             UpdatePart3();
         }
     }
