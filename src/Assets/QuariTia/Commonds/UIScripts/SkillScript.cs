@@ -516,6 +516,12 @@ public class SkillScript : ModuleWindowBase
     void SkillDetailOnClick(GameObject sender)
     {
         int skill_id = int.Parse(sender.name.Substring("SkillBox".Length)) - 1;
+        if (table_type == TableType.TABLE_TEMP_NEW)
+        {
+            SKSkill skill = SKSkill.CreateSkill(skill_id, Summer_Cache.skillCache.tempNewTable[skill_id], Summer_Cache.skillCache.tempNewExpert);
+            _skill_info.SetSkillInfo(skill, Sky_Caches.heroCache.GetHeroData(Sky_Caches.heroCache.now_hero_at));
+            return;
+        }
         InitDetal(skill_id);
     }
 
