@@ -76,6 +76,10 @@ public class KExpeditionAttrPanel : MonoBehaviour {
 		
 		this.InitBaseComps();
 		
+		for( int i=0; i<attrSetGridList.Count; i++ ){
+			this.UpdateAttrSetComp( attrSetGridList[i] );
+		}
+		
 		this.UpdateRemainPoint();
 		
 		gameObject.GetComponent<UIPanel>().Refresh();
