@@ -83,7 +83,7 @@ public class RatioActivityManager
     public int GetRatioValue(RatioActivtyType type, int cost)
     {
         float ratio = GetRatio(type);
-        string ratio_str = "" + (ratio * 100.0f);
+        string ratio_str = (ratio * 100.0f).ToString(System.Globalization.CultureInfo.InvariantCulture);
         int idx = ratio_str.IndexOf(".");
         if (idx > 0)
         {
