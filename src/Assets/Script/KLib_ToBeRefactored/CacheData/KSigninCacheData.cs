@@ -35,7 +35,7 @@ public class KSigninCacheData : KCacheBase
     {
         int allFlipNum = mFlipNum;
         int tahen = 0;
-        for( int i = 0; i < awardData.Length; ++i)
+        for( int i = 0; awardData != null && i < awardData.Length; ++i)
         {
             if (awardData[i].mTakeFlag)
             {
