@@ -253,6 +253,10 @@ namespace Tests
             Assert.Equal("[00ffff]soc_a7:[-]再说一句", Text(CHAT_BAR));
             Click("ChatInputBar");
             Assert.Contains("ChatLine(Clone)/Label_Message \"诸位幸会\"", Screen());
+            // a line that ends in a bracket is cut before it on the bar
+            P.TypeText(ROOM + "/Input_Chat", "告辞[ab]");
+            Click(ROOM + "/Button_Send");
+            Assert.Equal("[00ffff]soc_b7:[-]告辞", Text(CHAT_BAR));
         }
 
         [Fact]

@@ -251,6 +251,10 @@ public class XSGameUtil
                 }
                 else
                 {
+	                if (i + 7 >= text.Length)
+	                {
+		                break;
+	                }
 	                int count = 0;
 	                sb.Append(text[i + count++]);
 	                sb.Append(text[i + count++]);
