@@ -64,6 +64,20 @@ namespace Tests
         }
 
         [Fact]
+        public void J31_OneKeyStrengthenCountsOffEveryStoneItUses()
+        {
+            var c = NewChar("forge03");
+            c.Money = 0;
+            game.Server.Actions.Bag(c).First(i => i.Type == InvenType.ITEM && i.Id == 0).Num = 15;
+            OpenForge(c, "EquipUp");
+            Click("Weapon");
+            Click(RIGHT + "/EquipUp/MultiUpButton");
+            Until(() => Text(RIGHT + "/EquipUp/UpEquipment/TopLabel/Label") == "+15");
+            // no stone is left, so the next level costs money
+            Assert.Equal("" + Ratio(RatioActivtyType.EquipUpMoneyRatio, 20), Text(RIGHT + "/EquipUp/CostWord"));
+        }
+
+        [Fact]
         public void J32_ConvertRoomTurnsThePetIntoAnotherOfItsRarity()
         {
             var c = NewChar("convert01");

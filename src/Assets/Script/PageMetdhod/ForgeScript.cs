@@ -1159,9 +1159,10 @@ public class ForgeScript : ModuleWindowBase
 		if(costItem >= 0)
 		{
 			haveItemNum = Summer_Cache.inventoryData.GetItemNum(costItem);
-			if(haveItemNum > _multi_up_num)
+			int upNum = Mathf.Max(KGameData.sJsObjData_GameStaticValues["EQUIP_STRENGTHEN_LIMIT"].toInt() - GetNowInvenData().level, 0);
+			if(haveItemNum > upNum)
 			{
-				Summer_Cache.inventoryData.ReduceItem(costItem, _multi_up_num);
+				Summer_Cache.inventoryData.ReduceItem(costItem, upNum);
 			}
 			else
 			{
