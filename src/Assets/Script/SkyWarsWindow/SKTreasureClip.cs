@@ -195,6 +195,7 @@ public class SKTreasureClip : MonoBehaviour,KSubPanelBase {
 
 	public void InitInventoryGridArr(int len){
 		int g_num = Math.Max(1,len /INVENT_GROUP_NUM + (len%INVENT_GROUP_NUM>0?1:0));
+		last_slot_id = -1;
 		_inventGridArr = new InventoryGrid[g_num][];
 		this._inventGroupArr = new GameObject[g_num];
 		for (int k =0 ;k< g_num; k++){
