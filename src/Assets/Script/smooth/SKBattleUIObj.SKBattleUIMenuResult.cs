@@ -186,7 +186,7 @@ public class SKBattleUIMenuResult : MonoBehaviour
             int expNeed = KGameData.sCharLevelUpExp[lvOld];
             float vOld = (float)expOld / (float)expNeed;
             float vNew = 0;
-            while (expOld + exp >= expNeed)
+            while (expOld + exp >= expNeed && lvOld + 1 < KGameData.sCharLevelUpExp.Length)
             {
                 exp -= (expNeed - expOld);
                 expOld = 0;
