@@ -444,6 +444,11 @@ public class KItemStorePanel : MonoBehaviour, KSubPanelBase
             }
         }
 
+        if (mSelectedStoreItem == null)
+        {
+            return;
+        }
+
         if (mSelectedStoreItem.mCurrencyType == KGameDefine.CurrencyType.GOLD)
         {
             mConnectPanel.GetPayConfirmPanel().OpenOnce(Local_Persist_Key.ITEM_STORE_PAY_CONFIRM, "确定购买吗?", Buy);
