@@ -100,6 +100,23 @@ namespace Tests
         }
 
         [Fact]
+        public void J42_AFightOutOfRoundsGoesToTheSideWithMoreHeroesLeft()
+        {
+            var c = EnterMainScene("mis06", maxMission: 1);
+            ToStageMap();
+            OpenStage("Stage1");
+            P.Click(GRID + "MissionSprite2");
+            var before = SKBattleDataManager.sGetInst().battleMain;
+            P.Click("FightButton");
+            Until(() => SKBattleDataManager.sGetInst().battleMain is SKBattleMain m && m != before && m.state == SKBattleMain.STATE_MAIN, 30f);
+            // the round limit reached while the hero stands against both enemies
+            var b = SKBattleDataManager.sGetInst().battleMain;
+            for (int i = 0; i < KGameData.sJsObjData_GameStaticValues["BATTLE_ROUND_MAX"].toInt(); i++) b.AddRoundCount();
+            Until(() => P.Find("ResultWin") != null || P.Find("ResultLose") != null, 60f);
+            Assert.NotNull(P.Find("ResultLose"));
+        }
+
+        [Fact]
         public void J37_SweepRepeatsAClearedMissionAndAddsUpItsGains()
         {
             var c = EnterMainScene("mis03", maxMission: 1);

@@ -436,7 +436,7 @@ public class SKBattleMain{
 		int selfSubVal = selfHeroList.Length - selfCurHeroId;
 		int opSubVal = opHeroList.Length - opCurHeroId;
 		
-		if (selfSubVal < opSubVal)
+		if (selfSubVal > opSubVal)
 			winner = WINNER_SELF;
 		else if (selfSubVal == opSubVal)
 		{
