@@ -28,6 +28,8 @@ public class SKBattleMainEX : SKBattleMain
 	
 	public int lastState;
 	
+	private bool isEndHandled;
+	
 	private Vector3 selfHeroZero = new Vector3(204, 102, 300);
 	private Vector3 opHeroZero = new Vector3(756, 102, 300);
 	
@@ -197,6 +199,7 @@ public class SKBattleMainEX : SKBattleMain
 	
 	public override void RestartBattle()
 	{
+		isEndHandled = false;
 		SKFXManager.sResetFXAll();
 		SKBattleDataManager.sSetReplay(true);
 		
@@ -279,6 +282,7 @@ public class SKBattleMainEX : SKBattleMain
 	
 	public override void BattleEnd()
 	{
+		isEndHandled = true;
 		SKTimeScale.ResetDefault();
 		
 		bool isWin = false;
@@ -532,6 +536,10 @@ public class SKBattleMainEX : SKBattleMain
 	
 	public void BattleJump()
 	{
+		if (isEndHandled)
+			return;
+		isEndHandled = true;
+		
 		SKTimeScale.ResetDefault();
 		
 		state = STATE_END;
