@@ -366,8 +366,8 @@ public class CharInventoryData : KCacheBase {
 			
 			int min_atk = KGameData.sJSData_EquipInfo[invenObj.id]["first_value"].toInt();
 			min_atk = (int)(min_atk * InventoryEquip.sGetRareEffect(invenObj)) + equipObj.GetEquipMainWordValue();
-			int max_atk = KGameData.sJSData_EquipInfo[invenObj.id]["second_value"].toInt() + equipObj.GetEquipMainWordValue();
-			max_atk = (int)(max_atk * InventoryEquip.sGetRareEffect(invenObj));
+			int max_atk = KGameData.sJSData_EquipInfo[invenObj.id]["second_value"].toInt();
+			max_atk = (int)(max_atk * InventoryEquip.sGetRareEffect(invenObj)) + equipObj.GetEquipMainWordValue();
 			invenDesc.Append(KGameDefine.BLUE_WORD).Append(KMulLanguage.sGetText("S_ATTR_ATK")).Append(":").Append(min_atk);
 			invenDesc.Append("~").Append(max_atk).Append("\n");
 			invenDesc.Append(LINE);
