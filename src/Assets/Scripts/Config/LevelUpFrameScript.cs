@@ -266,7 +266,7 @@ public class LevelUpFrameScript : MonoBehaviour {
 		
 		if(mDontFlash)
 		{
-			if(now_list_at>=this.messageList.Count)
+			if(now_list_at+1>=this.messageList.Count)
 			{
 				Frame.SetActive(false);
 			}
