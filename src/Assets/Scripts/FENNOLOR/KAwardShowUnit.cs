@@ -240,7 +240,7 @@ public class KAwardShowUnit : MonoBehaviour {
 
                     if (mBGSpri != null)
                     {
-                        int petId = KGameData.sJSData_PetData[containData.inven_id]["rare"].toInt();
+                        int petId = containData.inven_id;
                         int tRareType = KGameData.sJSData_PetData[petId]["rare"].toInt();
                         string petBgName = "rare_0";
 
