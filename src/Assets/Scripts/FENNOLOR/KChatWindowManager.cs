@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Text;
+using System.Collections.Generic;
 
 public class KChatWindowManager : MonoBehaviour {
 
@@ -12,6 +13,7 @@ public class KChatWindowManager : MonoBehaviour {
 
     string _mEmoiSpace = string.Empty;
     public int mEmoiSize = 30;
+    List<GameObject> _mEmois = new List<GameObject>();
 
     void Awake()
     {
@@ -56,6 +58,11 @@ public class KChatWindowManager : MonoBehaviour {
     /// <param name="processStr"></param>
     public void AddChatContent(string processStr){
         mLabel_chatContentWindow.text = string.Empty;
+        foreach (GameObject old in _mEmois)
+        {
+            if (old != null) Object.Destroy(old);
+        }
+        _mEmois.Clear();
         GameObject mEmoiBase = GameObject.Find("EmoiBase");
 		initEmoiPosition (ref processStr, mEmoiBase);
     }
@@ -70,10 +77,13 @@ public class KChatWindowManager : MonoBehaviour {
         while ((dir = processStr.IndexOf("[/", lastIndex)) != -1)
         {
             string sayStr = processStr.Substring(lastIndex, dir - lastIndex);
-            lastIndex = processStr.IndexOf("]",dir);
+            int closeIndex = processStr.IndexOf("]",dir);
+            if (closeIndex == -1) break;
+            lastIndex = closeIndex;
             int emoiLen = lastIndex - dir - 2;
             string sEmoi = processStr.Substring(dir + 2, emoiLen);
             GameObject emoi = (GameObject)Object.Instantiate(mEmoiBase);
+            _mEmois.Add(emoi);
             emoi.transform.parent = mEmoiBase.transform.parent;
             emoi.transform.localScale = new Vector3(mEmoiSize, mEmoiSize);
 
