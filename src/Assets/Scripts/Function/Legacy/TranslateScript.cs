@@ -228,6 +228,7 @@ public class TranslateScript : ModuleWindowBase
 	private void InitSelectWindow()
 	{
 		newbie_hero_target_id = -1;
+		_target_cursor = _now_target_id;
 		GameObject hero_target_temp = null;
 		InventoryBase _base = Summer_Cache.inventoryData.GetSlotAt(_now_selected_slot);
 		if(_base != null && _base.type == KGameDefine.InventoryType.HERO){
