@@ -624,7 +624,10 @@ public class KResCheckManager : MonoBehaviour
                         {
                             KCoreManager.sUpdateWebUrl = rtvStrs[2];
                             Debug.Log("@@@@ ==== > UpdateURL:" + KCoreManager.sUpdateWebUrl);
-                            KCoreManager.sForumWebUrl = rtvStrs[3];
+                            if (rtvStrs.Length > 3)
+                            {
+                                KCoreManager.sForumWebUrl = rtvStrs[3];
+                            }
                         }
 
                         state = State.DownloadNetVersionCtrl;
@@ -649,7 +652,7 @@ public class KResCheckManager : MonoBehaviour
                         Debug.Log("Check Total File Num : " + versionCnt);
                         _netVersionFile = new string[versionCnt];
                         _netVersionMd5 = new string[versionCnt];
-                        for (int i = 0; i < netCtrlArray.Length; i++)
+                        for (int i = 0; i < versionCnt * 2; i++)
                         {
                             int index = i / 2;
                             if ((i % 2) == 0)
