@@ -87,7 +87,7 @@ public class KSigninAndNoticeCtrlPanel : MonoBehaviour, KSubPanelBase
                 this.mCloseCallback();
             }
 
-            this.gameObject.SetActive(false);
+            this.ClosePanel();
 
             this.mMainSceneManager.SetHintToSinginCtrl(2);
 
