@@ -42,8 +42,8 @@ public class KDateUtil
     public static int sGetIntervalDay(int timeStamp)
     {
         int currentTimeStamp = KDateUtil.sGetNowTimestamp();
-        int currDay = currentTimeStamp / ONE_DAY;//20090330 ,得到 相差的天数。。  
-        int timeStampDay = int.Parse("" + timeStamp) / ONE_DAY;//20090310  
+        int currDay = (int)(sGetDateTimeFromTS(currentTimeStamp).Date.Ticks / TimeSpan.TicksPerDay);//20090330 ,得到 相差的天数。。  
+        int timeStampDay = (int)(sGetDateTimeFromTS(timeStamp).Date.Ticks / TimeSpan.TicksPerDay);//20090310  
         return currDay - timeStampDay;
     }
     /// <summary>
