@@ -59,6 +59,8 @@ public abstract class KMapBase : MonoBehaviour {
 	public void resetScale(){
 		Vector3 mScale = new Vector3(1,1);
 		transform.localScale = mScale;
+		_scaleRate = 1;
+		mCenterOff = (getSizeW() - viewSizeW/KCoreManager.GetInst().sV2StrechScale.x) * 0.5f;
 	}
 	
 	
@@ -175,8 +177,9 @@ public abstract class KMapBase : MonoBehaviour {
 		scale.x = _scaleRate;
 		scale.y = _scaleRate;
 		
-		fixViewBound(0, 0);
 		transform.localScale = scale;
+		mCenterOff = (getSizeW() - viewSizeW/KCoreManager.GetInst().sV2StrechScale.x) * 0.5f;
+		fixViewBound(0, 0);
 	}
 
 	public void toLeftBorder()
@@ -193,9 +196,9 @@ public abstract class KMapBase : MonoBehaviour {
 	{
 		Vector3 pos = _mTransform.localPosition;
 		
-		float off = (getSizeW() - viewSizeW)  / 2;
+		float off = (getLeftBorder() + getRightBorder())  / 2;
 		
-		pos.x = off / 2;
+		pos.x = off;
 		
 		_mTransform.localPosition = pos;
 	}
