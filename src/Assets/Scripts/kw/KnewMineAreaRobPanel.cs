@@ -204,7 +204,7 @@ public class KnewMineAreaRobPanel : MonoBehaviour
                         garbageGameObjectList.Add(XSGameUtil.sAddHeroStar(heroTF, new Vector3(37, -32, -40), heroGrade, 50));
                     }
 
-                    objMergeLable.gameObject.SetActive(true);
+                    objMergeLable.gameObject.SetActive(heroLevel > 0);
                     if (heroLevel > 0)
                     {
                         UILabel labelMergeLv = objMergeLable.transform.FindChild("Label").GetComponent<UILabel>();
