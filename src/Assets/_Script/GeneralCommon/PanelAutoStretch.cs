@@ -21,7 +21,7 @@ public class PanelAutoStretch : MonoBehaviour {
         float tempPositionY = (float)Screen.height * (float)ClipPosition.y / 640;
 
         print("old:" + PanelScript.clipRange);
-		PanelScript.clipRange = new Vector4(tempSizeX, tempSizeY, tempPositionX, tempPositionY);
+		PanelScript.clipRange = new Vector4(tempPositionX, tempPositionY, tempSizeX, tempSizeY);
         print("new:" + PanelScript.clipRange);
 
 
