@@ -34,6 +34,8 @@ namespace Tests
         public void J61_BlackMarketSellsEquipmentWithWordsAndItemsIntoTheBag()
         {
             var c = EnterMainScene("shop01", gold: 100, money: 5000);
+            Post(c, NetAction.GET_BLACK_MARKET_DATA);
+            c.MarketItem[0] = InvenType.ITEM + ":1";  // 500 money, 10% off
             P.Click("Building_BlackMarket");
             Until(() => P.Find(MARKET + "/Anchor/Layer_0/CenterObjs/Grids/Grid2") != null);
             int equip = c.MarketEquip[2];
@@ -55,14 +57,15 @@ namespace Tests
             Assert.Equal("出售成功，获得" + sell + "银两。", Text(TOAST));
             Assert.Null(game.Server.Actions.FindBagItem(c, bought.Slot));
 
-            // an item, for gold or money as its row says
+            // an item at its discounted price, which the money just reaches
             P.Click("Button_Tag_Item");
-            var item = c.MarketItem[0].Split(':').Select(int.Parse).ToArray();
             P.Click("Grid0");
+            Assert.StartsWith("售价:" + KGameDefine.LABEL_COLOR_MONEY + "450", Text(MARKET + "/Anchor/Layer_0/CenterObjs/BuyComps/Label_Price"));
+            c.Money = ValvaVio_Caches.sCharData.mMoney = 450;
             P.Click("Button_Buy");
             Until(() => P.Find(TOAST) != null && Text(TOAST) == "物品已放入行囊。");
-            Assert.NotNull(BagItem(c, item[0], item[1]));
-            Assert.True(c.Gold < 100 || c.Money < 5000 - buy + sell);
+            Assert.NotNull(BagItem(c, InvenType.ITEM, 1));
+            Assert.Equal(0, c.Money);
         }
 
         int KBlackMarketPanelSlot() => ((KBlackMarketPanel)Object.FindObjectOfType(typeof(KBlackMarketPanel))).mBuyNewEquipSlotID;

@@ -737,6 +737,14 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
                     if (addition_ty == 0)
                     {
                         int cost = oneDataa["gold_price"].toInt();
+                        if (oneDataa["vip_level_limit"].toInt() >= 0)
+                        {
+                            cost = (cost * itemstore_item_sell_off) / 100;
+                            if (cost <= 0)
+                            {
+                                cost = 1;
+                            }
+                        }
                         if (cost > ValvaVio_Caches.sCharData.mGold)
                         {
                             mConnectPanel.messageDialog.ShowLackGold();
@@ -747,6 +755,14 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
                     else
                     {
                         int cost = oneDataa["money_price"].toInt();
+                        if (oneDataa["vip_level_limit"].toInt() >= 0)
+                        {
+                            cost = (cost * itemstore_item_sell_off) / 100;
+                            if (cost <= 0)
+                            {
+                                cost = 1;
+                            }
+                        }
                         if (cost > ValvaVio_Caches.sCharData.mMoney)
                         {
                             mConnectPanel.messageDialog.ShowLackMoney();
