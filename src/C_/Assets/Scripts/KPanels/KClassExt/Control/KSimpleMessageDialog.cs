@@ -23,6 +23,7 @@ public class KSimpleMessageDialog : MonoBehaviour
         _mShowSimpleTextDelayTime = showDelayTime;
         _mShowSimpleTextDelayCnt = 0;
         _mIsShowSimpleText = true;
+        if (mAlpha != null) mAlpha.enabled = false;
         GetComponent<UIPanel>().alpha = 1;
     }
 
