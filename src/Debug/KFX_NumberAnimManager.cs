@@ -60,7 +60,7 @@ public class KFX_NumberAnimManager : MonoBehaviour {
                     "time", 0.5f,
                     "oncomplete", "_AnimNumberDisappear",
                     "oncompletetarget", this.gameObject,
-                    "oncompleteparams", i));
+                    "oncompleteparams", new int[] { i }));
                 break;
             }
         }
@@ -129,7 +129,7 @@ public class KFX_NumberAnimManager : MonoBehaviour {
 
     void _AnimNumberDisappear(int []data)
     {
-        count[GetId(data[1])]--;
+        if (data.Length > 1) count[GetId(data[1])]--;
         UILabel _go = (UILabel)_mArrayList[data[0]];
         _go.gameObject.SetActive(false);
     }
