@@ -69,9 +69,13 @@ namespace Tests
             Click(ARENA + "/EnemyGroup/Enemy1/ChallengeBtn/Challenge");
             Assert.Equal(KMulLanguage.sGetText("S_ARENA_CD"), Text(TOAST));
             int gold = c.Gold;
+            c.ArenaLogs.Add(new ArenaLog { Name = "arena01c", Time = (int)ServerState.Now() });
             Click(ARENA + "/ZeroButton");
             Until(() => c.ArenaCdTs == 0);
             Assert.Equal(gold - KGameData.sJsObjData_GameStaticValues["ARENA_COOLDOWN_COST"].toInt(), ValvaVio_Caches.sCharData.mGold);
+            // the battle log still shows its lines after the cooldown was bought
+            Click(ARENA + "/UserInfo/LogButton");
+            Assert.Contains("arena01c", Text(ARENA + "/BattleInfo/LogGrid/Grid/LogGrid1/LogLabel"));
         }
         [Fact]
         public void J51_FameMarketSellsForFameAndRefusesWhatTheFameDoesNotReach()

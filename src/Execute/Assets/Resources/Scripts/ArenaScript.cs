@@ -614,7 +614,7 @@ public class ArenaScript : ModuleWindowBase
 	
 	public void NCDCallback_BuyCD(JsonData jsonData)
 	{
-		Transform grid = _arenaWindow.transform.FindChild("BattleInfo").FindChild("LogGrid");
+		Transform grid = _arenaWindow.transform.FindChild("BattleInfo").FindChild("LogGrid").FindChild("Grid");
 		for(int i=0;i<grid.childCount;i++)
 		{
 			GameObject.Destroy(grid.GetChild(i).gameObject);
