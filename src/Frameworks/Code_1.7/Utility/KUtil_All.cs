@@ -259,7 +259,7 @@ public class KUtil {
     /// <returns></returns>
     public static int[] sGenRandomSeq(int[] orgSeq)
     {
-        return sGenRandomSeq(orgSeq, 0);
+        return sGenRandomSeq(orgSeq, UnityEngine.Random.Range(0, int.MaxValue));
     }
 
     public static int[] sGenRandomSeq(int[] orgSeq, long seed)
@@ -271,9 +271,10 @@ public class KUtil {
         {
             tempSeq[i] = orgSeq[i];
         }
+        KRandom rand = new KRandom(seed);
         for (int i = 0; i < orgLength; i++)
         {
-            int randomIndex = UnityEngine.Random.Range(0, orgLength);
+            int randomIndex = rand.GetRandForLen(0, orgLength);
 
             //Exchange orgSeq[i <-> randomIndex]
             int temp = tempSeq[i];
@@ -399,7 +400,6 @@ public class KUtil {
                 {
                     outData.Append(day);
                 }
-                outData.Append(":");
             }
             else if (type == PaseTSFormat.Hour)
             {
