@@ -714,9 +714,9 @@ public class MissionScript : MonoBehaviour
                         for (int j = 0; j < 3; j++)
                         {
                             if (j < star_num)
-                                _missionSprites[i].transform.FindChild("Stars").FindChild("hero_star" + i).GetComponent<UISprite>().spriteName = "hero_star";
+                                _missionSprites[i].transform.FindChild("Stars").FindChild("hero_star" + j).GetComponent<UISprite>().spriteName = "hero_star";
                             else
-                                _missionSprites[i].transform.FindChild("Stars").FindChild("hero_star" + i).GetComponent<UISprite>().spriteName = "hero_star_gray";
+                                _missionSprites[i].transform.FindChild("Stars").FindChild("hero_star" + j).GetComponent<UISprite>().spriteName = "hero_star_gray";
                         }
                     }
 
