@@ -468,7 +468,7 @@ public class EquipScript : ModuleWindowBase
             idx = (equip_idx * 12) + grid_idx;
 		}
 		
-		if(idx >= _filteredInven.Count)
+		if(idx < 0 || idx >= _filteredInven.Count)
 		{
 			return;
 		}
