@@ -44,7 +44,7 @@ public class KSendFriendMessageSubPanel : MonoBehaviour
 		string message							= mInput_MessgeContent.text;
 
 		// 验证是否为空
-		if(string.IsNullOrEmpty(message))
+		if(string.IsNullOrEmpty(message) || message == mInput_MessgeContent.defaultText)
 		{
 			KCoreManager.sGetConnectPanel().messageDialog.Show(KMulLanguage.sGetText("S_PLZ_INPUT_VALID_DATA"));
 			return;
