@@ -204,7 +204,7 @@ public class KChatRoomManager : MonoBehaviour
 		}
 
 		int newContentSize = this.mChatContentModules.Count + newChatContents.Count;
-		int serverChatNum = newChatContents.Count;
+		int serverChatNum = Math.Min(newContentSize - 30, this.mChatContentModules.Count);
 		if (newContentSize > 30)
 		{
 			for (int i = 0; i < serverChatNum; i++)
