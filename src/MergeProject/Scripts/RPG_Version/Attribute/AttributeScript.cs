@@ -2137,7 +2137,7 @@ public class AttributeScript : ModuleWindowBase
 				j = Summer_Cache.inventoryData.mercinaryList[i] * -1;
 				SKHeroData skh = Sky_Caches.heroCache.GetHeroData(j);
 				
-				if(skh != null && sender == btns[i] && Sky_Caches.heroCache.GetHeroData(i).hero_id >= 0)
+				if(skh != null && sender == btns[i] && skh.hero_id >= 0)
 				{
 					_cursorSprite.SetActive(true);
 					_cursorSprite.transform.position = sender.transform.position;
