@@ -73,6 +73,20 @@ namespace Tests
         }
 
         [Fact]
+        public void J59_SortOutAfterAChoiceOnTheSecondPageLeavesTheListChoosable()
+        {
+            var c = NewChar("trea05");
+            c.Treasures.Add(new TreasureItem { ListId = 20, TId = ELITE_ALL });
+            OpenAoYi(c);
+            P.Click(MAIN + "List/Grid/InventGroup_base(Clone)/InventoryGrid9#2");
+            Until(() => P.Find(INFO + "Main/Label_Name") != null);
+            P.Click(MAIN + "Button_SortOut");
+            Until(() => P.Find(MAIN + "List/Grid/InventGroup_base(Clone)/InventoryGrid9#2") == null);
+            P.Click(MAIN + "List/Grid/InventGroup_base(Clone)/InventoryGrid1");
+            Until(() => P.Find(INFO + "Main/Label_Name") != null && Text(INFO + "Main/Label_Name") == "火之奥义+0");
+        }
+
+        [Fact]
         public void J59_IncreaseFeedsMaterialsByTheLevelTable()
         {
             // the card's increase frame has no button in the files: its entry is called as a button would

@@ -204,7 +204,7 @@ namespace GameServer
                 used.AddRange(pick);
             }
             // TreasureAY.GetAdvanceNeedMoney
-            int money = next >= gradeMax ? 0 : Val(Row("treasure_grade", next), "need_money");
+            int money = next > gradeMax ? 0 : Val(Row("treasure_grade", next), "need_money");
             if (c.Money < money) Fail("铜钱不足");
             c.Money -= money;
             t.Grade = next;

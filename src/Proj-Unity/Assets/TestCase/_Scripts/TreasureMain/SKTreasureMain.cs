@@ -270,6 +270,7 @@ public class SKTreasureMain : MonoBehaviour, KSubPanelBase
 
 		_inventGridArr = null;
 		_treasureArr = null;
+		last_slot_id = -1;
 
 		Sky_Caches.treasureCache.ClearAll();
 	}
@@ -716,7 +717,7 @@ public class TreasureAY : Treasure, ISkillFXGetID, ISkillCreateBuff
 	public int GetAdvanceNeedMoney()
 	{
 		int ng = grade + 1;
-		if (ng >= gradeMax)
+		if (ng > gradeMax)
 		{
 			return 0;
 		}
