@@ -150,19 +150,19 @@ public class SKRecommend : MonoBehaviour
         int max = (int)TYPE.Skill;
         if (level >= KGameData.sJsObjData_GameStaticValues["BLACKMARKET_LEVEL"].toInt())
         {
-            max = (int)TYPE.Market;
-        }else if(level >= KGameData.sJsObjData_GameStaticValues["TREASURE_ROB_LEVEL"].toInt())
+            max = Mathf.Max(max, (int)TYPE.Market);
+        } if(level >= KGameData.sJsObjData_GameStaticValues["TREASURE_ROB_LEVEL"].toInt())
         {
-            max = (int)TYPE.AY;
-        }else if(level >= KGameData.sJsObjData_GameStaticValues["STRENGTHEN_LEVEL"].toInt())
+            max = Mathf.Max(max, (int)TYPE.AY);
+        } if(level >= KGameData.sJsObjData_GameStaticValues["STRENGTHEN_LEVEL"].toInt())
         {
-            max = (int)TYPE.Forge;
-        }else if(level >= KGameData.sJsObjData_GameStaticValues["PET_LEVEL_LIMIT"].toInt())
+            max = Mathf.Max(max, (int)TYPE.Forge);
+        } if(level >= KGameData.sJsObjData_GameStaticValues["PET_LEVEL_LIMIT"].toInt())
         {
-            max = (int)TYPE.Pet;
-        }else if(level >= KGameData.sJsObjData_GameStaticValues["MERCENARY_LV_LIMIT"].toInt())
+            max = Mathf.Max(max, (int)TYPE.Pet);
+        } if(level >= KGameData.sJsObjData_GameStaticValues["MERCENARY_LV_LIMIT"].toInt())
         {
-            max = (int)TYPE.Force;
+            max = Mathf.Max(max, (int)TYPE.Force);
         }
 
         List<TYPE> tList = new List<TYPE>();
