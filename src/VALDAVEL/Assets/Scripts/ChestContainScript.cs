@@ -215,7 +215,7 @@ public class ChestContainScript : MonoBehaviour
                 }
                 if (sprite_rare != null)
                 {
-                    int type_id = KGameData.sJSData_PetData[list_data[i].inven_id]["rare"].toInt();
+                    int type_id = list_data[i].inven_id;
                     int rare = KGameData.sJSData_PetData[type_id]["rare"].toInt();
                     string rare_icon = "rare_0";
                     switch (rare)
