@@ -441,11 +441,12 @@ public class KLoginManager : MonoBehaviour
         ValvaVio_Caches.sLoginCharInfo.serverID = serverID;
         ValvaVio_Caches.sLoginCharInfo.CreateCharUID();
         bool isWhiteList = KCoreManager.inst.CheckWhiteAcc();
-        if (!isWhiteList && (mServersInfo[serverID].mStatus == ServerStatus.STOP || mServersInfo[serverID].mStatus == ServerStatus.HIDE))
+        ServerInfo selectedServer = FindServerInfo(serverID);
+        if (!isWhiteList && (selectedServer == null || selectedServer.mStatus == ServerStatus.STOP || selectedServer.mStatus == ServerStatus.HIDE))
         {
             connectPanel.messageDialog.Show(KCoreManager.inst.mShutdownDesc);
         }
-        else if (!isWhiteList&& mServersInfo[serverID].mStatus == ServerStatus.RealFull)
+        else if (!isWhiteList && selectedServer.mStatus == ServerStatus.RealFull)
         {
             connectPanel.messageDialog.Show("服务器已爆满，请选择其他服务器！");
         }
@@ -454,6 +455,16 @@ public class KLoginManager : MonoBehaviour
             connectPanel.Connect(NetAction.GET_CHARS_INFO, GNID_GetCharsInfo, NCDCallback_GetCharsInfo);
         }
         _flag_BackCreateCharMenu = true;
+    }
+
+    private ServerInfo FindServerInfo(int serverID)
+    {
+        for (int i = 0; i < mServersInfo.Count; i++)
+        {
+            if (mServersInfo[i].mServerID_InDB - 1 == serverID)
+                return mServersInfo[i];
+        }
+        return null;
     }
 
     void BtnCallback_CharSelected(GameObject go)
@@ -1014,9 +1025,10 @@ public class KLoginManager : MonoBehaviour
 
             mButton_Server_RecommandLogin.gameObject.name = "" + _recentLoginServerID;
             UIEventListener.Get(mButton_Server_RecommandLogin.gameObject).onClick = BtnCallback_ServerSelected;
-            if (mServersInfo[_recentLoginServerID].mStatus != ServerStatus.HIDE)
+            ServerInfo recentServer = FindServerInfo(_recentLoginServerID);
+            if (recentServer != null && recentServer.mStatus != ServerStatus.HIDE)
             {
-                _mRecentLoginServerObj = CreateServerButton(mServersInfo[_recentLoginServerID], draggablePanel_ServerList.transform.parent);
+                _mRecentLoginServerObj = CreateServerButton(recentServer, draggablePanel_ServerList.transform.parent);
                 _mRecentLoginServerObj.transform.localPosition = KUtil.sResetVector(_mRecentLoginServerObj.transform.localPosition, 0, 185);
             }
 
