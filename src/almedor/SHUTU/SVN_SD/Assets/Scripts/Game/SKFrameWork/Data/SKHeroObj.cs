@@ -1245,7 +1245,7 @@ public class SKHeroObj : SKHeroObjBase
 		destPos = pos;
 		Vector3 offset = pos - transform.localPosition;
 		moveDirection = offset.normalized * runSpeed;
-		SetActionTime(offset.x/moveDirection.x);
+		SetActionTime(offset.magnitude / runSpeed);
 		
 		FaceDirection(offset);
 		Play(Hero_Anim.RUN);
