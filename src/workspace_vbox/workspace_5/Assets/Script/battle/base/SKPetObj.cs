@@ -159,7 +159,7 @@ public class SKPetObj : SKPetObjBase{
 		destPos = pos;
 		Vector3 direction = pos - transform.localPosition;
 		moveDirection = direction.normalized * runSpeed;
-		float time = direction.x / moveDirection.x;
+		float time = direction.magnitude / runSpeed;
 		SetActionTime(time);
 		FaceDirection(direction);
 		Play(Pet_Anim.RUN);
@@ -171,7 +171,7 @@ public class SKPetObj : SKPetObjBase{
 		Vector3 direction = pos - transform.localPosition;
 		moveDirection = direction.normalized * jumpSpeed;
 		moveDirection.y = jumpSpeed/4;
-		float time = direction.x / moveDirection.x;
+		float time = direction.magnitude / jumpSpeed;
 		SetActionTime(time);
 		Play(Pet_Anim.JUMP);
 		SetState(STATE_JUMP);
