@@ -195,7 +195,7 @@ public class SKHeroUI : MonoBehaviour {
 	}
 
 	public void SetHeroList(int curId, SKHero[] heroList){
-		if(heroList.Length <= 1 || curId > heroList.Length){
+		if(heroList.Length <= 1 || curId >= heroList.Length){
 			return;
 		}
 		
