@@ -82,7 +82,7 @@ public class SKHeroData
 		this.InitHeroName();
 	}
 
-	public SKHeroData(CYRORIA.JsonData jsonData)
+	public SKHeroData(LitJson.JsonData jsonData)
 	{
 		this.InitConfigInit();
 		this.InitData(jsonData);
@@ -108,7 +108,7 @@ public class SKHeroData
 		this.SOUL_COUNT_RATIO	= KGameData.sJsObjData_GameStaticValues[ "SOUL_COUNT_RATIO"].toInt();
 	}
 
-	public void InitData(CYRORIA.JsonData jsonData)
+	public void InitData(LitJson.JsonData jsonData)
 	{
 		this.hero_id			= jsonData[ "hero_id"].toInt();
 		//判断 英雄等级、星级字段是否存在
@@ -158,13 +158,13 @@ public class SKHeroData
 
 		if (jsonData.Contains("enemy_id") && jsonData[ "enemy_id"].toInt() != -1) {
 			this.enemy_id		= jsonData[ "enemy_id"].toInt();	//有敌人id字段
-			CYRORIA.JsonData jsonEnemyData = KGameData.sJSData_EnemyData[this.enemy_id];
+			LitJson.JsonData jsonEnemyData = KGameData.sJSData_EnemyData[this.enemy_id];
 			this.char_level		= jsonEnemyData[ "char_level"].toInt();
 			this.hero_name		= KMulLanguage.sGetEnemyName( this.enemy_id);
 			this.hero_name_base	= this.hero_name;
 			this.weapon_type	= jsonEnemyData[ "weapon_type"].toInt();
 			this.weapon_id		= -1;
-			CYRORIA.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
+			LitJson.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
 			if (this.weapon_type == -1) {this.weapon_type = jsonHeroData[ "weapon_type"].toInt();}
 			this.anim			= jsonHeroData[ "anim"].toString();
 			this.rare			= jsonHeroData[ "rare"].toInt();
@@ -186,7 +186,7 @@ public class SKHeroData
 				this.sta		= jsonData[ "sta"].toInt();
 			}
 
-			CYRORIA.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
+			LitJson.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
 			this.weapon_type	= jsonHeroData[ "weapon_type"].toInt();
 			this.hero_name		= KMulLanguage.sGetHeroName( this.hero_id);
 			this.hero_name_base	= this.hero_name;
@@ -219,7 +219,7 @@ public class SKHeroData
 		this.speed			= this.CHAR_SPEED_INIT;
 		this.att_min		= this.att_max = this.CHAR_ATT_INIT;
 		this.weapon_id		= -1;
-		CYRORIA.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
+		LitJson.JsonData jsonHeroData = KGameData.sJSData_HeroData[this.hero_id];
 		this.weapon_type	= jsonHeroData[ "weapon_type"].toInt();
 		this.hero_name		= KMulLanguage.sGetHeroName( this.hero_id);
 		this.country		= jsonHeroData[ "country"].toInt();
@@ -269,7 +269,7 @@ public class SKHeroData
 		}
 	}
 
-	public void InitGradeData(CYRORIA.JsonData json)	//根据英雄星级，加成属性数据(例如:攻击力增加)
+	public void InitGradeData(LitJson.JsonData json)	//根据英雄星级，加成属性数据(例如:攻击力增加)
 	{
 		for (int i = 0; i < this.hero_grade; i++) {
 			string data = json[ i].toString();
@@ -451,7 +451,7 @@ public class SKHeroData
 		int[] battle_points = ValvaVio_Caches.sBattlePointCalcRatio;
 
 		//计算敌人战斗力
-		CYRORIA.JsonData jsonEnemy = KGameData.sJSData_EnemyData[enemy_id];
+		LitJson.JsonData jsonEnemy = KGameData.sJSData_EnemyData[enemy_id];
 		int rank		= KGameData.sJSData_HeroData[jsonEnemy[ "hero_id"].toInt()][ "rare"].toInt();
 
 		int hp			= jsonEnemy[ "hp"].toInt()			* data_ratio / 100;
@@ -493,13 +493,13 @@ public class SKHeroData
 		return data;
 	}
 
-	public CYRORIA.JsonData GetRecommendSkill()
+	public LitJson.JsonData GetRecommendSkill()
 	{
 		int heroDesc = KGameData.sJSData_HeroData[this.hero_id][ "desc"].toInt();
 		int skillType = KGameData.sJSData_HeroData[this.hero_id][ "expert_type"].toInt();
 		int keyID = heroDesc*4+skillType;
 
-		CYRORIA.JsonData jsonCalc = KGameData.sJsData_NPCCalcHero[keyID][ "skill_arr"];
+		LitJson.JsonData jsonCalc = KGameData.sJsData_NPCCalcHero[keyID][ "skill_arr"];
 		return jsonCalc;
 	}
 
@@ -561,7 +561,7 @@ public class SKHeroData
 	public string ShowGradeData()
 	{
 		string result = "升星: " + KGameDefine.YELLOW_WORD + this.hero_grade + "★/5★[-]\n";
-		CYRORIA.JsonData grade_data = KGameData.sJSData_HeroData[this.hero_id][ "grade_data"];
+		LitJson.JsonData grade_data = KGameData.sJSData_HeroData[this.hero_id][ "grade_data"];
 		for (int i = 0; i < grade_data.Count; i++)
 		{
 			string str = grade_data[ i].toString();

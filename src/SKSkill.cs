@@ -1,4 +1,4 @@
-using CYRORIA;
+using LitJson;
 using System;
 using System.Text;
 using UnityEngine;

@@ -49,7 +49,7 @@ namespace Tests
             };
             SKBattleDataManager.InitStart();
             SKBattleDataManager.battle_type = NetActionBattle.FRIEND;
-            SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + ",\"result_data\":{\"is_win\":1}}"));
+            SKBattleDataManager.NetGetStartCallBack(LitJson.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + ",\"result_data\":{\"is_win\":1}}"));
             Until(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f);
             var b = SKBattleDataManager.sGetInst().battleMain;
             bool paralysed = false;
@@ -228,7 +228,7 @@ namespace Tests
             };
             SKBattleDataManager.InitStart();
             SKBattleDataManager.battle_type = NetActionBattle.MISSION;
-            var b = StartBattle(() => SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}")));
+            var b = StartBattle(() => SKBattleDataManager.NetGetStartCallBack(LitJson.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}")));
             // the anger bar fills with actions and hits; when full, the button waits for the player's tap
             const string HUD = "UI Root/Battle/UIMain/HeroLeft/";
             Until(() => P.Find(HUD + "Button_Anger") != null, 120f);

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using Xunit;
 using static Tests.Ui;
 

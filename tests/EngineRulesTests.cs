@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using Xunit;
 using static Tests.Ui;
 

@@ -197,7 +197,7 @@ namespace Tests
         public void J10_BackgroundRequestsShowNothingAndWaitForTheForeground()
         {
             ToLoginPanel();
-            CYRORIA.JsonData got = null, failed = null;
+            LitJson.JsonData got = null, failed = null;
             Panel.BackgroundConnect(NetAction.QUICK_REGISTER, null, d => got = d);
             Run(0.3f);
             Assert.NotNull(game.Server.State.FindAccount(got["acc"].toString()));

@@ -151,7 +151,7 @@ namespace Tests
             var data = new JsonObject { ["seed"] = 44, ["self_list"] = game.Server.Actions.CharTeam(me), ["op_list"] = game.Server.Actions.CharTeam(op) };
             SKBattleDataManager.InitStart();
             SKBattleDataManager.battle_type = NetActionBattle.MISSION;
-            SKBattleDataManager.NetGetStartCallBack(CYRORIA.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}"));
+            SKBattleDataManager.NetGetStartCallBack(LitJson.JsonMapper.ToObject("{\"battle_data\":" + data.ToJsonString() + "}"));
             Until(() => SKBattleDataManager.sGetInst().battleMain?.battleManager != null, 20f);
             var b = SKBattleDataManager.sGetInst().battleMain;
             const string ANGER = "UI Root/Battle/UIMain/HeroLeft/Button_Anger", FIVE = "UI Root/Battle/ScreenAction/FiveElement/";

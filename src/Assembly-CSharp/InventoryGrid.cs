@@ -1,5 +1,5 @@
 using System;
-using CYRORIA;
+using LitJson;
 using UnityEngine;
 
 public class InventoryGrid : MonoBehaviour

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using UnityEngine;
 
 public class KFriendPanel : MonoBehaviour, KSubPanelBase

@@ -88,7 +88,7 @@ public class KGiftPanel : MonoBehaviour, KSubPanelBase
         return firstGiftObj;
     }
 
-    private void NCDCallback_GetGiftData(CYRORIA.JsonData jsonData)
+    private void NCDCallback_GetGiftData(LitJson.JsonData jsonData)
     {
         mConnectPanel.mNewbieTeachManager.TryToCloseNewbieTeachWithPlusStep(KNewbieTeachManager.KNewbieTeach.New_GoGiftPanel);
         int count;
@@ -103,7 +103,7 @@ public class KGiftPanel : MonoBehaviour, KSubPanelBase
         mListGiftContents.Clear();
         if (jsonData.Contains("gift_data"))
         {
-            CYRORIA.JsonData giftJD = jsonData["gift_data"];
+            LitJson.JsonData giftJD = jsonData["gift_data"];
             count = giftJD.Count;
             for (int i = 0; i < count; i++)
             {
@@ -151,7 +151,7 @@ public class KGiftPanel : MonoBehaviour, KSubPanelBase
     }
 
 
-    private void NCDCallback_TakeAll(CYRORIA.JsonData jsonData)
+    private void NCDCallback_TakeAll(LitJson.JsonData jsonData)
     {
         mListGiftContents.Clear();
         InitPanel();

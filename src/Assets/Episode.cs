@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using UnityEngine;
 
 internal class SkillBaoZhu : SKSkill, IAttackUpRate

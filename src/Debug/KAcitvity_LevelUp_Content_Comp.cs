@@ -53,7 +53,7 @@ public class KAcitvity_LevelUp_Content_Comp : MonoBehaviour {
         return jsonClass.ToJsonString();
     }
 
-    private void NCDCallback_Take(CYRORIA.JsonData jsonData)
+    private void NCDCallback_Take(LitJson.JsonData jsonData)
     {
         KCoreManager.sGetConnectPanel().mNewbieTeachManager.TryToCloseNewbieTeachWithPlusStep(KNewbieTeachManager.KNewbieTeach.New2_ClickTakeActivityLevelUpGift);
         GameObject tCloseBtnObj = mLevelUpPanel.mMainPanel.mButton_Close.gameObject;

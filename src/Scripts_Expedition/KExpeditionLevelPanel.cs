@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 public class KExpeditionLevelPanel : MonoBehaviour {
 	public KExpeditionHeroSetPanel heroSetPanel;

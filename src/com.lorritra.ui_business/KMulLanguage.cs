@@ -2,7 +2,7 @@
 /// Multi language.
 /// </summary>
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 public class KMulLanguage {
 	private static KMulLanguage instance;

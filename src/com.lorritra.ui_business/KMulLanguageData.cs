@@ -3,7 +3,7 @@
 /// </summary>
 using UnityEngine;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KMulLanguageData {

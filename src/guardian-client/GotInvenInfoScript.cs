@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 获得物品的说明框 (KConnectPanel/Evdevan_GotInvenInfo)

@@ -14,7 +14,7 @@ public class KConnectManager {
 	{
 		sIsWWWLoadOver = false; 
 		
-		CYRORIA.JsonData result = null;
+		LitJson.JsonData result = null;
 		
 		if ( Application.internetReachability == NetworkReachability.NotReachable )
 		{
@@ -58,17 +58,17 @@ public class KConnectManager {
 					string rtvStr = www.text;
 					if( KDebug.USE_ZIP_COMPRESS){
 						rtvStr = XSDataUtil.sDecodeClientNetData( rtvStr );
-						result = CYRORIA.JsonMapper.ToObject(rtvStr);
+						result = LitJson.JsonMapper.ToObject(rtvStr);
 
 						if( null == result){
 
 							rtvStr = rtvStr.Replace( "null", "\"abc\"");
 
-							result = CYRORIA.JsonMapper.ToObject(rtvStr);
+							result = LitJson.JsonMapper.ToObject(rtvStr);
 						}
 					}
 					else
-						result = CYRORIA.JsonMapper.ToObject(rtvStr);
+						result = LitJson.JsonMapper.ToObject(rtvStr);
 
 				}
 				catch(Exception e)
@@ -89,12 +89,12 @@ public class KConnectManager {
 	}
 
 	// 当连接发生错误时, 生成一个错误数据, 查看的地方逻辑不必写得那麽罗嗦
-	public static CYRORIA.JsonData GetConnectErrorData(string errorMessage)
+	public static LitJson.JsonData GetConnectErrorData(string errorMessage)
 	{
 		SimpleJSON.JSONClass jsonClass = new SimpleJSON.JSONClass(); 
 		jsonClass["err_code"].AsInt = 7; 
 		jsonClass["err_message"] = errorMessage;
 
-		return CYRORIA.JsonMapper.ToObject( jsonClass.ToJsonString() ); 
+		return LitJson.JsonMapper.ToObject( jsonClass.ToJsonString() ); 
 	} 
 }

@@ -1,5 +1,5 @@
-// Stands in for the JSONObject name that KAwardShowUnit uses for a row of the game's JSON tables: a view of a CYRORIA.JsonData.
-using CYRORIA;
+// Stands in for the JSONObject name that KAwardShowUnit uses for a row of the game's JSON tables: a view of a LitJson.JsonData.
+using LitJson;
 
 public class JSONObject
 {

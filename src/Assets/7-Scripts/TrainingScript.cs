@@ -24,7 +24,7 @@ public class TrainingScript : ModuleWindowBase
 
     private SpotInfo[] _room_info_arr = null;
 
-    private CYRORIA.JsonData _levelup_info;
+    private LitJson.JsonData _levelup_info;
     private GameObject _hall_btns;
     private GameObject _back2hall_btn;
 
@@ -235,7 +235,7 @@ public class TrainingScript : ModuleWindowBase
         return d.ToJsonString();
     }
 
-    public void NCDCallback_GET_CHAR(CYRORIA.JsonData jsonData)
+    public void NCDCallback_GET_CHAR(LitJson.JsonData jsonData)
     {
         this._now_training_type = (KGameDefine.TrainingType)jsonData["training_type"].toInt();
         this._my_start = jsonData["start_time"].toInt();
@@ -251,7 +251,7 @@ public class TrainingScript : ModuleWindowBase
     }
     // get-char connect end //
 
-    private void NCDCallback_Personal_train(CYRORIA.JsonData jsonData)
+    private void NCDCallback_Personal_train(LitJson.JsonData jsonData)
     {
         this._now_training_type = (KGameDefine.TrainingType)jsonData["training_type"].toInt();
         this._my_start = jsonData["start_time"].toInt();
@@ -438,7 +438,7 @@ public class TrainingScript : ModuleWindowBase
             new NetConnectSuccesCallback(this.NCDCallback_GET_ROOM));
     }
 
-    public void NCDCallback_GET_ROOM(CYRORIA.JsonData jsonData)
+    public void NCDCallback_GET_ROOM(LitJson.JsonData jsonData)
     {
         int room_info_spot_num = jsonData["room_info"].Count;
         int total_spot_num = this.getRoomNum() * KGameData.sJsObjData_GameStaticValues["TRAINING_ROOM_SEATNUM"].toInt();
@@ -604,7 +604,7 @@ public class TrainingScript : ModuleWindowBase
             new NetConnectSuccesCallback(this.NCDCallback_Enter_Room));
     }
 
-    public void NCDCallback_Enter_Room(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Enter_Room(LitJson.JsonData jsonData)
     {
 
         if (jsonData.Contains("training_type"))
@@ -857,14 +857,14 @@ public class TrainingScript : ModuleWindowBase
         return jsonData.ToJsonString();
     }
 
-    private void NCDCallback_High_Protect(CYRORIA.JsonData jsonData)
+    private void NCDCallback_High_Protect(LitJson.JsonData jsonData)
     {
         Summer_Cache.inventoryData.ReduceItem(16, 1);
         this._protectSelect.SetActive(false);
         this.NCDCallback_Enter_Room(jsonData);
     }
 
-    private void NCDCallback_Low_Protect(CYRORIA.JsonData jsonData)
+    private void NCDCallback_Low_Protect(LitJson.JsonData jsonData)
     {
         Summer_Cache.inventoryData.ReduceItem(15, 1);
         this._protectSelect.SetActive(false);
@@ -913,7 +913,7 @@ public class TrainingScript : ModuleWindowBase
         this._connectPanel.GetPayConfirmPanel().Close();
     }
 
-    public void NCDCallback_Finish(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Finish(LitJson.JsonData jsonData)
     {
         this._now_training_type = (KGameDefine.TrainingType)jsonData["training_type"].toInt();
         this._my_start = jsonData["start_time"].toInt();

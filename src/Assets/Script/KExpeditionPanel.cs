@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 using System;
 using System.Text;
 

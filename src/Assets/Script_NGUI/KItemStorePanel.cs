@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KItemStorePanel : MonoBehaviour, KSubPanelBase

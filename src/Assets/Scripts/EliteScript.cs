@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using SmoothMoves;
-using CYRORIA;
+using LitJson;
 
 public class EliteScript : MonoBehaviour {
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Text;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KMoneyTreePanel : MonoBehaviour , KSubPanelBase

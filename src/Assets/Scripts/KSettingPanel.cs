@@ -169,7 +169,7 @@ public class KSettingPanel : MonoBehaviour, KSubPanelBase
         return jsHead.ToJsonString();
     }
 
-    void NCDCallback_DoExchange(CYRORIA.JsonData jsonData)
+    void NCDCallback_DoExchange(LitJson.JsonData jsonData)
     {
         Summer_Cache.inventoryData.mReloadFlag = true;
 

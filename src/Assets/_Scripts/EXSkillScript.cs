@@ -209,7 +209,7 @@ public class EXSkillScript : MonoBehaviour
         }
         KCoreManager.sGetConnectPanel().ConnectWithStr(NetAction.EXPEDITION_REFRESH_SKILL_DATA, jsonClass.ToJsonString(), new NetConnectSuccesCallback(NCDCallback_RefreshSkill));
     }
-    private void NCDCallback_RefreshSkill(CYRORIA.JsonData data)
+    private void NCDCallback_RefreshSkill(LitJson.JsonData data)
     {
         ValvaVio_Caches.sCharData.InitByJsonData(data);
         expeditionLevelPanel.expeditionMain.InitByJson(data);
@@ -417,7 +417,7 @@ public class EXSkillScript : MonoBehaviour
         }
     }
 
-    private void NCDCallback_SetSkill(CYRORIA.JsonData data)
+    private void NCDCallback_SetSkill(LitJson.JsonData data)
     {
         expeditionLevelPanel.expeditionMain.InitByJson(data);
         expeditionLevelPanel.UpdateSelfComps();
@@ -506,7 +506,7 @@ public class EXSkillScript : MonoBehaviour
 
     }
 
-    public void NCDCallback_Expand(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Expand(LitJson.JsonData jsonData)
     {
         ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
         Summer_Cache.skillCache.slotNum = jsonData["slot_num"].toInt();

@@ -3,11 +3,11 @@ using UnityEngine;
 public class KSpriteUtl {
 
 	//for inventory icon,  seems this id is different with hero UV ID
-	public static Rect sGetHeroUV( int iconID, bool isInventoryIcon, int splitNum, CYRORIA.JsonData jsonData )
+	public static Rect sGetHeroUV( int iconID, bool isInventoryIcon, int splitNum, LitJson.JsonData jsonData )
 	{
 		Rect uv = new Rect(0, 0, 0, 0);
         int textureID = iconID / splitNum; //600/64 = 9
-        CYRORIA.JsonData jsonData_QuadFrame = jsonData[textureID];
+        LitJson.JsonData jsonData_QuadFrame = jsonData[textureID];
 		float textureWidth = jsonData_QuadFrame["meta"]["size"]["w"].toInt();
 		float textureHeight = jsonData_QuadFrame["meta"]["size"]["h"].toInt();
 		Vector2 textureVector =new Vector2(textureWidth, textureHeight);
@@ -40,11 +40,11 @@ public class KSpriteUtl {
 	}
 
 
-	public static Rect sGetIconUV( int iconID, int splitNum, CYRORIA.JsonData jsonData ) 
+	public static Rect sGetIconUV( int iconID, int splitNum, LitJson.JsonData jsonData ) 
 	{
 		Rect uv = new Rect(0, 0, 0, 0);
         int textureID = iconID / splitNum;
-        CYRORIA.JsonData jsonData_QuadFrame = jsonData[textureID];
+        LitJson.JsonData jsonData_QuadFrame = jsonData[textureID];
 		float textureWidth = jsonData_QuadFrame["meta"]["size"]["w"].toInt();
 		float textureHeight = jsonData_QuadFrame["meta"]["size"]["h"].toInt();
 		Vector2 textureVector =new Vector2(textureWidth, textureHeight);

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Text;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KNetFriendCharInfoSubPanel : MonoBehaviour

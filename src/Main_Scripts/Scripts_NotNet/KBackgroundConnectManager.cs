@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 
 

@@ -79,14 +79,14 @@ public class PetScript : ModuleWindowBase {
 		return jsonClass.ToJsonString ();
 	}
 
-	void NCDCallback_Pet_Get(CYRORIA.JsonData jsonData)
+	void NCDCallback_Pet_Get(LitJson.JsonData jsonData)
 	{
 		Summer_Cache.inventoryData.IniteInventoryData( jsonData );
 		Summer_Cache.petCache.InitPet( jsonData );
 		_attributeManager.ChangeWindowStatus( AttributeManager.WindowStatus.WINDOW_PET );
 	}
 
-	void NCDCallback_Pet_Max(CYRORIA.JsonData jsonData)
+	void NCDCallback_Pet_Max(LitJson.JsonData jsonData)
 	{
 		Summer_Cache.inventoryData.IniteInventoryData( jsonData );
 		Summer_Cache.petCache.InitPet( jsonData );
@@ -337,7 +337,7 @@ public class PetScript : ModuleWindowBase {
 		return jsonClass.ToJsonString();
 	}
 	
-	void NCDCallback_Pet_Skill_Unlock( CYRORIA.JsonData jsonData )
+	void NCDCallback_Pet_Skill_Unlock( LitJson.JsonData jsonData )
 	{
 		int now_slot = jsonData["update_inven"][0]["slot_num"].toInt();
 		Summer_Cache.inventoryData.UpdateInventoryData( jsonData );
@@ -350,7 +350,7 @@ public class PetScript : ModuleWindowBase {
 		InitPetProfile();
 	}
 	
-	void NCDCallback_Pet_Skill_Refresh( CYRORIA.JsonData jsonData )
+	void NCDCallback_Pet_Skill_Refresh( LitJson.JsonData jsonData )
 	{
 		int now_slot = jsonData["update_inven"][0]["slot_num"].toInt();
 		string new_skill_data = jsonData["update_inven"][0]["data"].toString();
@@ -699,7 +699,7 @@ public class PetScript : ModuleWindowBase {
 					_skill_grid[i].transform.FindChild("LimitBG").GetComponent<UISprite>().alpha = 0.7f;
 
 					int limit_level = 0;
-					CYRORIA.JsonData skill_limit_data = KGameData.sJsData_PetGrowthData["low_skill"];
+					LitJson.JsonData skill_limit_data = KGameData.sJsData_PetGrowthData["low_skill"];
 					switch( currentPet.rare ){
 					case 0:
 						skill_limit_data = KGameData.sJsData_PetGrowthData["low_skill"] ;
@@ -838,7 +838,7 @@ public class PetScript : ModuleWindowBase {
 		_skill_info.SetActive( false );
 	}
 	
-	void NCDCallback_Pet_Skill_Lock( CYRORIA.JsonData jsonData )
+	void NCDCallback_Pet_Skill_Lock( LitJson.JsonData jsonData )
 	{
 		Summer_Cache.inventoryData.UpdateInventoryData( jsonData );
 		
@@ -934,7 +934,7 @@ public class PetScript : ModuleWindowBase {
 		}
 	}
 	
-	void NCDCallback_Food_Add( CYRORIA.JsonData jsonData )
+	void NCDCallback_Food_Add( LitJson.JsonData jsonData )
 	{
 		ValvaVio_Caches.sCharData.InitByJsonData( jsonData );
 		Summer_Cache.petCache.InitPet( jsonData );
@@ -943,7 +943,7 @@ public class PetScript : ModuleWindowBase {
 		Umeng.GA.Buy( KGameDefine.UM_BUY_PET_FOOD_ADD , 1 , GetFoodSlotAddCost() );
 	}
 	
-	void NCDCallback_Food_CD( CYRORIA.JsonData jsonData )
+	void NCDCallback_Food_CD( LitJson.JsonData jsonData )
 	{
 		ValvaVio_Caches.sCharData.InitByJsonData( jsonData );
 		Summer_Cache.petCache.InitPet( jsonData );
@@ -1077,7 +1077,7 @@ public class PetScript : ModuleWindowBase {
 		return jsonClass.ToJsonString();
 	}
 	
-	void NCDCallback_Food_Refresh( CYRORIA.JsonData jsonData )
+	void NCDCallback_Food_Refresh( LitJson.JsonData jsonData )
 	{
 		_connectPanel.mNewbieTeachManager.TryToCloseNewbieTeachWithPlusStep(KNewbieTeachManager.KNewbieTeach.New_ClickMaxRefresh);
 		ValvaVio_Caches.sCharData.InitByJsonData( jsonData );
@@ -1110,7 +1110,7 @@ public class PetScript : ModuleWindowBase {
 		return jsonClass.ToJsonString();
 	}
 	
-	void NCDCallback_Feed( CYRORIA.JsonData jsonData )
+	void NCDCallback_Feed( LitJson.JsonData jsonData )
 	{
 		Summer_Cache.petCache.InitPet( jsonData );
 		_food_info.SetActive( false );

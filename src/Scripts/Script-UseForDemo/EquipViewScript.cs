@@ -79,7 +79,7 @@ public class EquipViewScript : MonoBehaviour
             this._equip_list[i] = new InventoryBase[10];
         }
     }
-    public void InitEquipViewByJsonData(long char_uid, EquipViewScript.ButtonType type, CYRORIA.JsonData data)
+    public void InitEquipViewByJsonData(long char_uid, EquipViewScript.ButtonType type, LitJson.JsonData data)
     {
         BaseInit(char_uid, type);
         viewType = EquipViewScript.EquipViewType.ShowOneAndSkill;
@@ -123,7 +123,7 @@ public class EquipViewScript : MonoBehaviour
         jSon["target_cuid"].AsLong = this._char_uid;
         return jSon.ToJsonString();
     }
-    private void NCDCallback_Open(CYRORIA.JsonData jsonData)
+    private void NCDCallback_Open(LitJson.JsonData jsonData)
     {
         frame.SetActive(true);
 
@@ -454,7 +454,7 @@ public class EquipViewScript : MonoBehaviour
     {
         CloseOnClick(null);
     }
-    private void NCDCallback_FRIEND_NET_REQUEST(CYRORIA.JsonData jsonData)
+    private void NCDCallback_FRIEND_NET_REQUEST(LitJson.JsonData jsonData)
     {
         KCoreManager.GetInst().mConnectPanel.mSimpleMessageDialog.SimpleShow(KMulLanguage.sGetText("S_K_FRIEND_PANEL_HINT_3"));
         ClosePanel();

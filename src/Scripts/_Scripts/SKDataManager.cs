@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 public class SKDataManager  {
 
-	public static Dictionary<string, CYRORIA.JsonData> dictJson = new Dictionary<string, CYRORIA.JsonData>();
+	public static Dictionary<string, LitJson.JsonData> dictJson = new Dictionary<string, LitJson.JsonData>();
 
-	public static bool SetJosnData(string name, CYRORIA.JsonData jsonData)
+	public static bool SetJosnData(string name, LitJson.JsonData jsonData)
 	{
 		if (!dictJson.ContainsKey(name))
 		{
@@ -14,7 +14,7 @@ public class SKDataManager  {
 		return false;
 	}
 
-	public static CYRORIA.JsonData GetHeroData(int heroId)
+	public static LitJson.JsonData GetHeroData(int heroId)
 	{
 		return dictJson["HeroData"][heroId];
 	}

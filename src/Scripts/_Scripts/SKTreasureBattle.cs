@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 
 public class SKTreasureBattle : MonoBehaviour, KSubPanelBase
 {

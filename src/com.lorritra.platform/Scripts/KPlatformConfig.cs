@@ -2,7 +2,7 @@
 /// K platform config.
 /// </summary>
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KPlatformConfig {

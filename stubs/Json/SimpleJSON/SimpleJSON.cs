@@ -110,7 +110,7 @@ namespace SimpleJSON
 
         internal static void WriteString(string s, StringBuilder sb)
         {
-            CYRORIA.JsonWriter.WriteString(s, sb);
+            LitJson.JsonWriter.WriteString(s, sb);
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 public  delegate void AfterGetCurrency (int currency_num);
 
@@ -25,7 +25,7 @@ public enum BattleReplayType
 	MATCH
 }
 
-public delegate void CallBackResult(CYRORIA.JsonData json);
+public delegate void CallBackResult(LitJson.JsonData json);
 public delegate int CallbackWithInt();
 public delegate void CallbackWithJson(JsonData data);
 public delegate bool CommBoolCallback();
@@ -33,7 +33,7 @@ public delegate bool CommBoolCallbackSysObj(System.Object sysObj);
 public delegate void CommCallback();
 public delegate void CommCallbackSysObj(System.Object sysObj);
 public delegate void CommCallbackWithObj(System.Object sysObj);
-public delegate void ConnectedCallBack(CYRORIA.JsonData jdata);
+public delegate void ConnectedCallBack(LitJson.JsonData jdata);
 public delegate void FadeInProc();
 public delegate void FadeOutProc();
 public delegate void FiveElementOnClickCallBack(int id);
@@ -452,7 +452,7 @@ public enum NetActionBattle{
 	COUNTRY_TOWN,
 };
 
-public delegate void NetConnectSuccesCallback(CYRORIA.JsonData jsonData);
+public delegate void NetConnectSuccesCallback(LitJson.JsonData jsonData);
 
 public static class NetDataCountry
 {

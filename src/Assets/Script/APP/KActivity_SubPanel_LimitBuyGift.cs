@@ -1,6 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 
 public class KActivity_SubPanel_LimitBuyGift : MonoBehaviour {
 

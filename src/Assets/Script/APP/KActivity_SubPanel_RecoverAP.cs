@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 
 public class KActivity_SubPanel_RecoverAP : MonoBehaviour {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KActivity_SubPanel_Signin : MonoBehaviour {
@@ -58,7 +58,7 @@ public class KActivity_SubPanel_Signin : MonoBehaviour {
 		int signingTakeData  = jsonData["signin_take_data"].toInt();
 		this.mFixNeedGold  = jsonData["fix_signin_gold"].toInt();
 		
-		CYRORIA.JsonData awardCountData = jsonData["award_count"];
+		LitJson.JsonData awardCountData = jsonData["award_count"];
 		for ( int i=0; i<awardCountData.Count; i++ ){
 			this.mAwardCount[i] = awardCountData[i].toInt();
 		}
@@ -167,7 +167,7 @@ public class KActivity_SubPanel_Signin : MonoBehaviour {
 
 			string title = KMulLanguage.sGetText("S_ACT_SIGNIN_HINT_3", new string[]{""+taskNeedCount } );
 			if( i == 4 ){	title = KMulLanguage.sGetText("S_ACT_SIGNIN_HINT_4");	}
-			CYRORIA.JsonData jsonXXXData = KGameData.sJsObjData_CustomGiftData[ retKey  ];
+			LitJson.JsonData jsonXXXData = KGameData.sJsObjData_CustomGiftData[ retKey  ];
 			
 			int iconID = jsonXXXData["icon_id"].toInt();
 			string award = jsonXXXData["award"].toString();

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 public class KExpeditionAttrPanel : MonoBehaviour {
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 // 抢劫别人的 battle item
 public class SKTreasureBattlePlayer : MonoBehaviour {
 	

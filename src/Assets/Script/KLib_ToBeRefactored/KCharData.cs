@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using CYRORIA;
+using LitJson;
 
 
 public class KCharData : KCacheBase

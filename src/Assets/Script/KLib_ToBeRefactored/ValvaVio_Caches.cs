@@ -1,6 +1,6 @@
 using System;
 
-using CYRORIA;
+using LitJson;
 using UnityEngine;
 using static KGameDefine;
 
@@ -11,7 +11,7 @@ public class ValvaVio_Caches
     public static int[] sBattlePointCalcRatio = null;
     public static int sBattlePoint = 0;
     public static bool sDialyQuestHintFlag = false;
-    public static CYRORIA.JsonData sActivityHintJsonData = null;
+    public static LitJson.JsonData sActivityHintJsonData = null;
     public static int sFriendRequestNum = 0;
     public static int sAchievementAllowTakeNum = 0;
     public static int sGiftAllowTakeNum = 0;

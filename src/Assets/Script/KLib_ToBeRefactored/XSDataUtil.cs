@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 
-using CYRORIA;
+using LitJson;
 using SevenZip;
 
 using UnityEngine;

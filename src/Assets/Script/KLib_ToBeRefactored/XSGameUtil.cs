@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using CYRORIA;
+using LitJson;
 
 
 using System.Security.Cryptography;

@@ -1071,7 +1071,7 @@ public class ForgeScript : ModuleWindowBase
 		return json.ToJsonString();
 	}
 	//EquipUpHandle
-	private void NCDCallback_EquipUp(CYRORIA.JsonData jsonData)
+	private void NCDCallback_EquipUp(LitJson.JsonData jsonData)
 	{
 		int upResult = jsonData["up_result"].toInt();
 		if(jsonData.Contains("money"))
@@ -1147,7 +1147,7 @@ public class ForgeScript : ModuleWindowBase
 	/// ReceiveReturnData the multiple EquipUpHandle.
 	/// </summary>
 	/// 
-	void NCDCallback_Multi_EquipUp(CYRORIA.JsonData jsonData)
+	void NCDCallback_Multi_EquipUp(LitJson.JsonData jsonData)
 	{
 		int upResult = jsonData["up_result"].toInt();
 		
@@ -1434,7 +1434,7 @@ public class ForgeScript : ModuleWindowBase
         _connectPanel.GetPayConfirmPanel().Close();
     }
     
-    private void NCDCallback_HeroUp(CYRORIA.JsonData jsonData)
+    private void NCDCallback_HeroUp(LitJson.JsonData jsonData)
     {
         _heroup_result = jsonData["result"].toInt();
         
@@ -1495,7 +1495,7 @@ public class ForgeScript : ModuleWindowBase
         _connectPanel.GetPayConfirmPanel().Close();
     }
 
-    private void NCDCallback_HeroGradeUp(CYRORIA.JsonData jsonData)
+    private void NCDCallback_HeroGradeUp(LitJson.JsonData jsonData)
     {
         _heroup_result = jsonData["result"].toInt();
         ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
@@ -1534,7 +1534,7 @@ public class ForgeScript : ModuleWindowBase
         KDelayEventExecutor.sDelayExecute(HeroGradeUpEnd, 1.2f);
     }
 
-    private void NCDCallback_HeroProtectUp(CYRORIA.JsonData jsonData)
+    private void NCDCallback_HeroProtectUp(LitJson.JsonData jsonData)
     {
         _heroup_result = jsonData["result"].toInt();
         
@@ -1748,7 +1748,7 @@ public class ForgeScript : ModuleWindowBase
 		return json.ToJsonString();
 	}
 	
-	private void NCDCallback_MakeHole(CYRORIA.JsonData jsonData)
+	private void NCDCallback_MakeHole(LitJson.JsonData jsonData)
 	{
 		int itemID = GetGemMakeItemID();
 		ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
@@ -1955,7 +1955,7 @@ public class ForgeScript : ModuleWindowBase
 		return json.ToJsonString();
 	}
 	
-	private void NCDCallback_GemSet(CYRORIA.JsonData jsonData)
+	private void NCDCallback_GemSet(LitJson.JsonData jsonData)
 	{
 		if(Summer_Cache.inventoryData.inventoryList[_selectedGemSlotID].num > 1)
 		{
@@ -2013,7 +2013,7 @@ public class ForgeScript : ModuleWindowBase
 		return json.ToJsonString();
 	}
 	
-	private void NCDCallback_GemDig(CYRORIA.JsonData jsonData)
+	private void NCDCallback_GemDig(LitJson.JsonData jsonData)
 	{
 		if(jsonData.Contains("update_inven"))
 		{
@@ -2077,7 +2077,7 @@ public class ForgeScript : ModuleWindowBase
 		}
 	}
 	
-	private void NCDCallback_EquipRefresh(CYRORIA.JsonData jsonData)
+	private void NCDCallback_EquipRefresh(LitJson.JsonData jsonData)
 	{
 		if(jsonData.Contains("money"))
 			ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
@@ -2123,7 +2123,7 @@ public class ForgeScript : ModuleWindowBase
 		_connectPanel.mNewbieTeachManager.TryToOpenNewbieTeach(KNewbieTeachManager.KNewbieTeach.New_RefreshClickConfirm, tips, _right_equip_refresh.transform.FindChild("AddButton").gameObject);
 	}
 	
-	private void NCDCallback_AddRefresh(CYRORIA.JsonData jsonData)
+	private void NCDCallback_AddRefresh(LitJson.JsonData jsonData)
 	{
 		int tmpHeroSlotAt = Sky_Caches.heroCache.now_hero_at;
 		if(jsonData.Contains("update_hero"))
@@ -2191,7 +2191,7 @@ public class ForgeScript : ModuleWindowBase
 		_connectPanel.Connect(NetAction.GAME_EQUIP_MAGIC, new GetNetActionData(GNID_Forge), NCDCallback_EquipMagic);
 	}
 	
-	private void NCDCallback_EquipMagic(CYRORIA.JsonData jsonData)
+	private void NCDCallback_EquipMagic(LitJson.JsonData jsonData)
 	{
 		ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
 		int itemID = GetEquipMagicItemID();
@@ -2694,7 +2694,7 @@ public class ForgeScript : ModuleWindowBase
 		EnterForge(SubType.FORGE_EQUIP_UP, -99);
 	}
 	
-	public void NCDCallback_Get_Attribute(CYRORIA.JsonData jsonData)
+	public void NCDCallback_Get_Attribute(LitJson.JsonData jsonData)
 	{
 		Summer_Cache.inventoryData.ZeroData();
 		Summer_Cache.inventoryData.IniteInventoryData(jsonData);

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using CYRORIA;
+using LitJson;
 
 /***
  * 战功的信息数据管理

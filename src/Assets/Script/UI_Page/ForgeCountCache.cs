@@ -1,5 +1,5 @@
 using System;
-using CYRORIA;
+using LitJson;
 
 public class ForgeCountCache : KCacheBase
 {

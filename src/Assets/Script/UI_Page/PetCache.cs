@@ -1,5 +1,5 @@
 using System;
-using CYRORIA;
+using LitJson;
 
 /***
  * 宠物系统数据管理

@@ -1,5 +1,5 @@
 using System;
-using CYRORIA;
+using LitJson;
 
 /***
  * 技能系统信息数据管理

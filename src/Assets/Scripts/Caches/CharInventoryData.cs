@@ -69,7 +69,7 @@ public class CharInventoryData : KCacheBase {
 		}
 	}
 	
-	public void IniteInventoryData(CYRORIA.JsonData jsonData) {
+	public void IniteInventoryData(LitJson.JsonData jsonData) {
 		if (!this.mIsInited) {
 			this.mIsInited = true;
 			int invenObjNum = KGameData.sJsObjData_GameStaticValues["PACKAGE_PAGE_NUM"].toInt() * KGameData.sJsObjData_GameStaticValues["PACKAGE_PAGE_TOTAL"].toInt();
@@ -102,7 +102,7 @@ public class CharInventoryData : KCacheBase {
 		this.mReloadFlag = false;
 	}
 	
-	public void UpdateMercenary(CYRORIA.JsonData jsonData) {
+	public void UpdateMercenary(LitJson.JsonData jsonData) {
 		int count = jsonData.Count;
 		mercinaryList = new List<int> ();
 		for (int i = 0; i < count; i ++) {
@@ -110,7 +110,7 @@ public class CharInventoryData : KCacheBase {
 		}
 	}
 	
-	public void UpdateInventoryData(CYRORIA.JsonData jsonData) {
+	public void UpdateInventoryData(LitJson.JsonData jsonData) {
 		if (!this.mIsInited) {
 			this.mIsInited = true;
 			int invenObjNum = KGameData.sJsObjData_GameStaticValues["PACKAGE_PAGE_NUM"].toInt() * KGameData.sJsObjData_GameStaticValues["PACKAGE_PAGE_TOTAL"].toInt();

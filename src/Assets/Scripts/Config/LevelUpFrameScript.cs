@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using XS;
-using CYRORIA;
+using LitJson;
 public class LevelUpFrameScript : MonoBehaviour {
 	
 	public GameObject 	Frame;

@@ -66,7 +66,7 @@ public class KChangePassword : MonoBehaviour,KSubPanelBase
 	}
 	
 	
-	private void NCDCallback (CYRORIA.JsonData jsonData)
+	private void NCDCallback (LitJson.JsonData jsonData)
 	{
 		mConnectPanel.mSimpleMessageDialog.SimpleShow (KMulLanguage.sGetText ("S_CHANGE_PASSWORD_HINT_6"));
 		ClosePanel ();

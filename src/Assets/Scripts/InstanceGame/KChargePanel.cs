@@ -162,7 +162,7 @@ public class KChargePanel : MonoBehaviour,KSubPanelBase
 		mConnectPanel.Connect (NetAction.TAKE_FIRST_CHARGE_AWARD, null, NCdcallback_TakeFirstChargeAward);		
 	}
 	
-	private void NCdcallback_TakeFirstChargeAward (CYRORIA.JsonData jsonData)
+	private void NCdcallback_TakeFirstChargeAward (LitJson.JsonData jsonData)
 	{
 		
 		
@@ -566,7 +566,7 @@ public class KChargePanel : MonoBehaviour,KSubPanelBase
         return jsonObj.ToJsonString ();
 	}
 	
-	private void NCDCallback_TAKE_VIP_AWARD (CYRORIA.JsonData jsonData)
+	private void NCDCallback_TAKE_VIP_AWARD (LitJson.JsonData jsonData)
 	{
 		ValvaVio_Caches.sCharData.InitByJsonData (jsonData);
 		
@@ -636,7 +636,7 @@ public class KChargePanel : MonoBehaviour,KSubPanelBase
 	/// 充值request2
 	/// </summary>
 	/// <param name="jsonData">Json data.</param>
-	private void NCDCallback_PRE_CHARGE (CYRORIA.JsonData jsonData)
+	private void NCDCallback_PRE_CHARGE (LitJson.JsonData jsonData)
 	{
 		delayTS = KDateUtil.sGetNowTimestamp ();
 		
@@ -710,7 +710,7 @@ public class KChargePanel : MonoBehaviour,KSubPanelBase
 	}
 	
 	
-	private void NCDCallback_GetNowGold (CYRORIA.JsonData jsonData)
+	private void NCDCallback_GetNowGold (LitJson.JsonData jsonData)
 	{
 		XSPlatform_SDK_Manager.sCloseColliderObj ();
 		
@@ -747,7 +747,7 @@ public class KChargePanel : MonoBehaviour,KSubPanelBase
         return jsonObj.ToJsonString ();
 	}
 	
-	private void NCDCallback_CHARGE (CYRORIA.JsonData jsonData)
+	private void NCDCallback_CHARGE (LitJson.JsonData jsonData)
 	{
 		int oldGold = ValvaVio_Caches.sCharData.mGold;
 		ValvaVio_Caches.sCharData.InitByJsonData (jsonData);

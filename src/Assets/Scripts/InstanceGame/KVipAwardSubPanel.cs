@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 充值面板中的VIP等级礼包: 每个VIP等级可领取一次

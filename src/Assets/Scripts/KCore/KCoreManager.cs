@@ -126,7 +126,7 @@ public class KCoreManager
     /// <summary>
     /// 登录/注册/自动登录 返回的数据
     /// </summary>
-    public void InitLoginJsonData(CYRORIA.JsonData jsonData)
+    public void InitLoginJsonData(LitJson.JsonData jsonData)
     {
         string key = "login_token";
         if (jsonData.Contains(key))
@@ -190,10 +190,10 @@ public class KCoreManager
             return;
         }
 
-        CYRORIA.JsonData jsonData = null;
+        LitJson.JsonData jsonData = null;
         try
         {
-            jsonData = CYRORIA.JsonMapper.ToObject(commData);
+            jsonData = LitJson.JsonMapper.ToObject(commData);
         }
         catch (System.Exception e)
         {
@@ -218,7 +218,7 @@ public class KCoreManager
         KGameData.sKillMonsterExp = sGetCommIntArray(jsonData, "kill_monster_exp");
     }
 
-    static int[] sGetCommIntArray(CYRORIA.JsonData jsonData, string key)
+    static int[] sGetCommIntArray(LitJson.JsonData jsonData, string key)
     {
         int[] arr = new int[jsonData[key].Count];
         for (int i = 0; i < arr.Length; i++)
@@ -228,7 +228,7 @@ public class KCoreManager
         return arr;
     }
 
-    static int sGetCommInt(CYRORIA.JsonData jsonData, string key, int defaultValue)
+    static int sGetCommInt(LitJson.JsonData jsonData, string key, int defaultValue)
     {
         if (jsonData.Contains(key))
         {

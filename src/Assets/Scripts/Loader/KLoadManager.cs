@@ -1,7 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 using SmoothMoves;
@@ -446,7 +446,7 @@ public class KNetLoader_ToMainScene : KLoadingNetLoader {
         XSPlatform_SDK_Manager.sLogOut("null", KLoginManager.InitPanel.LOGIN, false);
     }
 
-    void SuccessProc ( CYRORIA.JsonData jsonData ) {
+    void SuccessProc ( LitJson.JsonData jsonData ) {
         KDebug.sIsInited = true;
 
         KMainSceneManager.sInitMainSceneCache(jsonData);

@@ -1,6 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 
 public class KNewMineAreaCharData : MonoBehaviour
 {

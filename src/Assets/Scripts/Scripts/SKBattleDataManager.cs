@@ -7,12 +7,12 @@ public class SKBattleDataManager : KLoadingDataLoader {
 
 	public static JSONClass netSendJson;
 	
-	private static CYRORIA.JsonData nextBattleData = null;
+	private static LitJson.JsonData nextBattleData = null;
 	
-	public static CYRORIA.JsonData battleData = null;
-	public static CYRORIA.JsonData resultData = null;
+	public static LitJson.JsonData battleData = null;
+	public static LitJson.JsonData resultData = null;
 
-	public static CYRORIA.JsonData battleScript = null;
+	public static LitJson.JsonData battleScript = null;
 	public static int scriptType;
 	
 	private static bool isReplay = false;
@@ -140,7 +140,7 @@ public class SKBattleDataManager : KLoadingDataLoader {
 		return (battle_type == NetActionBattle.OPEN);
 	}
 
-	public static void sSetNextBattleData(CYRORIA.JsonData json) {
+	public static void sSetNextBattleData(LitJson.JsonData json) {
 		nextBattleData = json;
 	}
 
@@ -161,7 +161,7 @@ public class SKBattleDataManager : KLoadingDataLoader {
 		battleEndCallback(battleEndProcObj);
 	}
 
-	public static void RunResultCallBack(SKBattleUIMenuResult menu , CYRORIA.JsonData resultData) {
+	public static void RunResultCallBack(SKBattleUIMenuResult menu , LitJson.JsonData resultData) {
 		if (resultCallBack == null || resultData == null) {
 			return ;
 		}
@@ -415,7 +415,7 @@ public class SKBattleDataManager : KLoadingDataLoader {
 		return (netSendJson.ToJsonString());
 	}
 	
-	public static void NetGetStartCallBack(CYRORIA.JsonData jsonData) {
+	public static void NetGetStartCallBack(LitJson.JsonData jsonData) {
 		battleData = jsonData["battle_data"];
 		if (jsonData.Contains("result_data")) {
 			resultData = jsonData["result_data"];
@@ -429,7 +429,7 @@ public class SKBattleDataManager : KLoadingDataLoader {
 		KLoadManager.GoSceneWithLoading(XS_Scene.BATTLE, sGetInst());
 	}
 
-	public static void SetResultData(CYRORIA.JsonData json) {
+	public static void SetResultData(LitJson.JsonData json) {
 		resultData = json;
 	}
 	
@@ -447,7 +447,7 @@ public class SKBattleDataManager : KLoadingDataLoader {
 		backGroundObj = null;
 	}
 	
-	public void InitBGID(CYRORIA.JsonData json) {
+	public void InitBGID(LitJson.JsonData json) {
 		if (json.Contains("bg_id")) {
 			bg_id = json["bg_id"].toInt() % 11;
 		}

@@ -35,7 +35,7 @@ public class HeroPointWindow : MonoBehaviour {
 		return null;
 	}
 	
-	private void NCDCallback_Get(CYRORIA.JsonData jsonData) {
+	private void NCDCallback_Get(LitJson.JsonData jsonData) {
 		ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
 		if (jsonData.Contains("update_inven")) {
 			Summer_Cache.inventoryData.UpdateInventoryData(jsonData);

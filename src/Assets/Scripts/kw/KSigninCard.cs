@@ -107,7 +107,7 @@ public class KSigninCard : MonoBehaviour {
 		return json.ToJsonString(); 
 	}
 	
-	private void NCDCallback_SIGNIN_FLIP_CARD(CYRORIA.JsonData jsonData) {
+	private void NCDCallback_SIGNIN_FLIP_CARD(LitJson.JsonData jsonData) {
 		Debug.Log("Flip Card Success!!! ");
 		ValvaVio_Caches.sSigninCache.InitAwardData(jsonData);
 		int notHaveGrid = (int) jsonData["_not_have_grid"].toInt();

@@ -107,7 +107,7 @@ public class KnewMineAreaRobPanel : MonoBehaviour
     /// <summary>
     /// 战斗奖励，生成函数  回调
     /// </summary>
-    public void BattleResultCreater(SKBattleUIMenuResult menu, CYRORIA.JsonData json)
+    public void BattleResultCreater(SKBattleUIMenuResult menu, LitJson.JsonData json)
     {
         string btlLog = string.Empty;
         if (json["is_win"].toBool() == true)

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 public class AutoConnectScript : MonoBehaviour {
 	public CommCallback _connectProc;

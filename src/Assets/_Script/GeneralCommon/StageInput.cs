@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using socks_protocol_2;
 public class StageInput : MonoBehaviour {
     public enum StageSceneStatus{

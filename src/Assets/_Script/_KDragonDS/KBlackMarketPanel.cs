@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using System.Text;
 using SimpleJSON;
 
@@ -109,7 +109,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
         UpdateGold_MoneyLabel();
 
     }
-    void NCDCallback_BlackMarket(CYRORIA.JsonData data)
+    void NCDCallback_BlackMarket(LitJson.JsonData data)
     {
         gameObject.SetActive(true);
         mEquipDescPopmenu.Close();
@@ -660,7 +660,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
     {
     }
 
-    private void NCDCallback_Restock(CYRORIA.JsonData data)
+    private void NCDCallback_Restock(LitJson.JsonData data)
     {
         InitByJsonData(data);
         InitPanel(mNowTag);
@@ -790,7 +790,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
         mConnectPanel.ConnectWithStr(NetAction.BLACK_MARKET_BUY, json.ToString(), NCDCallback_Buy);
     }
 
-    private void NCDCallback_Buy(CYRORIA.JsonData data)
+    private void NCDCallback_Buy(LitJson.JsonData data)
     {
         InitByJsonData(data);
 
@@ -809,7 +809,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
             int equipID = data["equip_id"].toInt();
             int rawHoleCnt = data["raw_hole_num"].toInt();
 
-            CYRORIA.JsonData wordData = data["equip_word_data"];
+            LitJson.JsonData wordData = data["equip_word_data"];
             StringBuilder pSB = new StringBuilder();
             for (int i = 0; i < wordData.Count; i++)
             {

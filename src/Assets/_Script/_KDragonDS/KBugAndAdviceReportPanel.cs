@@ -101,7 +101,7 @@ public class KBugAndAdviceReportPanel : MonoBehaviour
         return json.ToJsonString();
     }
 
-    private void NCDCallback_Send(CYRORIA.JsonData jsonData)
+    private void NCDCallback_Send(LitJson.JsonData jsonData)
     {
         mInput_Content.text = mInput_Content.defaultText;
         mConnectPanel.mSimpleMessageDialog.SimpleShow(KMulLanguage.sGetText("S_BUG_REPORT_HINT_2"));

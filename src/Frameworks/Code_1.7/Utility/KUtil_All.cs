@@ -4,7 +4,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Collections;
 using System.Text;
-using CYRORIA;
+using LitJson;
 
 
 public class KUtil {

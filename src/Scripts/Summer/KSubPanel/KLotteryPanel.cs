@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections.Generic;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 using System.Text;
 
 public class KLotteryPanel : MonoBehaviour, KSubPanelBase

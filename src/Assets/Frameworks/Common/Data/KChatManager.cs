@@ -2,7 +2,7 @@ using System;
 using System.Net.Sockets;
 using UnityEngine;
 
-using CYRORIA;
+using LitJson;
 
 
 public class KCharInfo : KCacheBase
@@ -24,7 +24,7 @@ public class KCharInfo : KCacheBase
     /// </summary>
     public KCharInfoPanelManager mCharInfoPanel;
 
-    public void InitByJsonData(CYRORIA.JsonData jsonData)
+    public void InitByJsonData(LitJson.JsonData jsonData)
     {
         string key;
         key = "nick_name";

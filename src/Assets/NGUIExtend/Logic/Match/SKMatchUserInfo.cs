@@ -1,6 +1,6 @@
 using UnityEngine;
 using System;
-using CYRORIA;
+using LitJson;
 
 public class SKMatchUserInfo : MonoBehaviour {
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /**
  * 技能格子: 技能/宠物窗口里的技能图标

@@ -312,7 +312,7 @@ public class SkillScript : ModuleWindowBase
         }
     }
 
-    public void NCDCallback_Skill(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Skill(LitJson.JsonData jsonData)
     {
         Summer_Cache.skillCache.GetSkillDataFromNet(jsonData);
         Sky_Caches.heroCache.InitBattleDataArr(jsonData["battle_list"]);
@@ -327,7 +327,7 @@ public class SkillScript : ModuleWindowBase
     #endregion
 
     #region Change the slot data
-    public void NCDCallback_Skill_ChangeSlot(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Skill_ChangeSlot(LitJson.JsonData jsonData)
     {
         _connectPanel.mNewbieTeachManager.TryToCloseNewbieTeachWithPlusStep(KNewbieTeachManager.KNewbieTeach.New_SkillClose);
         _attributeManager.EnterWindow(AttributeManager.WindowStatus.WINDOW_NONE);
@@ -403,7 +403,7 @@ public class SkillScript : ModuleWindowBase
     #endregion
 
     #region refresh skills
-    public void NCDCallback_Skill_Refresh(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Skill_Refresh(LitJson.JsonData jsonData)
     {
         Summer_Cache.skillCache.GetTempNewDataFromNet(jsonData);
         int vip_level = ValvaVio_Caches.sKCharInfo.mVipLevel;
@@ -444,7 +444,7 @@ public class SkillScript : ModuleWindowBase
         RepaintSkill();
     }
 
-    public void NCDCallback_Skill_Refresh_Set(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Skill_Refresh_Set(LitJson.JsonData jsonData)
     {
         Summer_Cache.skillCache.GetSkillDataFromNet(jsonData);
         Sky_Caches.heroCache.InitBattleDataArr(jsonData["battle_list"]);
@@ -585,7 +585,7 @@ public class SkillScript : ModuleWindowBase
         return null;
     }
 
-    public void NCDCallback_Expand(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Expand(LitJson.JsonData jsonData)
     {
         ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
         Summer_Cache.skillCache.slotNum = jsonData["slot_num"].toInt();

@@ -1,4 +1,4 @@
-using CYRORIA;
+using LitJson;
 using static KGameDefine;
 
 public class FriendSimpleInfo

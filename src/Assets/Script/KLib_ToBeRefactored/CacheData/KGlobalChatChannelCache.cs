@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using CYRORIA;
+using LitJson;
 using UnityEngine;
 
 public class KGlobalChatChannelCache : KCacheBase
@@ -54,7 +54,7 @@ public class KGlobalChatChannelCache : KCacheBase
         if (cnt > 0)
         {
             l_contents = new List<KChatContent>();
-            CYRORIA.JsonData jsArr = jsonData["msg_arr"];
+            LitJson.JsonData jsArr = jsonData["msg_arr"];
             for (int i = 0; i < cnt; ++i)
             {
                 string text = jsArr[i]["msg"].toString();

@@ -3,7 +3,7 @@ using System;
 using UnityEngine;
 
 using static KGameDefine;
-using CYRORIA;
+using LitJson;
 
 public class KSigninCacheData : KCacheBase
 {
@@ -26,7 +26,7 @@ public class KSigninCacheData : KCacheBase
     {
     }
 
-    public KSigninCacheData(CYRORIA.JsonData jsonData)
+    public KSigninCacheData(LitJson.JsonData jsonData)
     {
         Init(jsonData);
     }
@@ -51,7 +51,7 @@ public class KSigninCacheData : KCacheBase
         return num;
     }
 
-    public void InitAwardData(CYRORIA.JsonData data)
+    public void InitAwardData(LitJson.JsonData data)
     {
         string str = data["_signin_award_data"].toString();
 
@@ -78,7 +78,7 @@ public class KSigninCacheData : KCacheBase
 
     }
 
-    public void Init(CYRORIA.JsonData data)
+    public void Init(LitJson.JsonData data)
     {
         mFlipNum = data["_flip_num"].toInt();
         mSigninTS = data["_signin_ts"].toInt();

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 巅峰之战(8强赛制)的缓存

@@ -1,6 +1,6 @@
 using System;
 
-using CYRORIA;
+using LitJson;
 using static KGameDefine;
 
 

@@ -1,5 +1,5 @@
 using System;
-using CYRORIA;
+using LitJson;
 using static KGameDefine;
 
 public class ServerInfo
@@ -15,7 +15,7 @@ public class ServerInfo
 
     }
 
-    public void Init(CYRORIA.JsonData jsonData)
+    public void Init(LitJson.JsonData jsonData)
     {
         mName = jsonData["name"].toString();
         mStatus = (ServerStatus)jsonData["status"].toInt();

@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using System.Text;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 

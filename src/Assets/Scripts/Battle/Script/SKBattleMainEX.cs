@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using System.Text;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 public class SKBattleMainEX : SKBattleMain
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 // A hero in battle: the SKHeroData of battle_data plus HP/SP/anger, skills, buffs, pet and AoYi,
 // and its turn (the actions that SKHeroObj plays, with their results in a RS_TYPE dictionary).

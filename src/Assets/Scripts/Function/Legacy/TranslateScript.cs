@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class TranslateScript : ModuleWindowBase

@@ -1,4 +1,4 @@
-using CYRORIA;
+using LitJson;
 
 public class InventoryBase
 {

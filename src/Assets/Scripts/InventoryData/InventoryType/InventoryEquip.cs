@@ -7,7 +7,7 @@ public class InventoryEquip : InventoryBase
 	public string[] gems_value;//宝石属性
     public int gem_open_hole_num;// 开孔数
     public int rare;//装备品质
-    public InventoryEquip(CYRORIA.JsonData jsonData)
+    public InventoryEquip(LitJson.JsonData jsonData)
     {
         if (jsonData.Contains("slot_num"))
             slot_id = jsonData["slot_num"].toInt();

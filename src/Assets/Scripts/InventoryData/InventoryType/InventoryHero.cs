@@ -6,7 +6,7 @@ public class InventoryHero : InventoryBase
     public int rare;
     public int grade;//突破次数
 
-    public InventoryHero(CYRORIA.JsonData jsonData)
+    public InventoryHero(LitJson.JsonData jsonData)
     {
         slot_id = jsonData["slot_num"].toInt();
         id = jsonData["id"].toInt();

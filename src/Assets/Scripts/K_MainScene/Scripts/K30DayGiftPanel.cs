@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 30天登录礼包: 每到达一天可领取当天的奖励

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Text.RegularExpressions;
 using System.Text;
 using System;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KMainSceneManager : MonoBehaviour

@@ -1,7 +1,7 @@
 public class TreasureCache : KCacheBase {
 	public int selected_slot_id = 0;
 
-	public CYRORIA.JsonData battleClipJson;
+	public LitJson.JsonData battleClipJson;
 
 	public int robCount = 0;
 

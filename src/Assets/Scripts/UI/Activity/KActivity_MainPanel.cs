@@ -2,7 +2,7 @@ using UnityEngine;
 using SimpleJSON;
 using System;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 public class KActivity_MainPanel : MonoBehaviour, KSubPanelBase
 {
 	public enum ActivityType

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KActivity_SubPanel_DayDayCharge : MonoBehaviour

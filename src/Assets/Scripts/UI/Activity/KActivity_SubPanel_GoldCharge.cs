@@ -1,6 +1,6 @@
 using UnityEngine;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 using System.Collections.Generic;
 public class KActivity_SubPanel_GoldCharge : MonoBehaviour
 {

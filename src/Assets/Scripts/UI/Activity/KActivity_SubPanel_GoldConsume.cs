@@ -1,7 +1,7 @@
 using UnityEngine;
 using SimpleJSON;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 public class KActivity_SubPanel_GoldConsume : MonoBehaviour
 {

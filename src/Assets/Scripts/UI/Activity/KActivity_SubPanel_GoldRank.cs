@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 充值排行：活动期间按累计充值元宝排名，名次奖励随排行一起显示。

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 老虎机：花费元宝转一次，随机返还元宝。

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 升级礼包：角色到达指定等级后可领取元宝。

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 public class KPurgatoryStartSetComp : MonoBehaviour
 {
     public KPurgatoryMainPanel mPurgatoryPanel;

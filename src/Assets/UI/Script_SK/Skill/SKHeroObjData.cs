@@ -22,7 +22,7 @@ public class SKHeroObjData
 		this.hero_id = hero_id;
 		this.weapon_id = weapon_id;
 		this.isLight = isLight;
-		CYRORIA.JsonData jsonHero = KGameData.sJSData_HeroData[hero_id];
+		LitJson.JsonData jsonHero = KGameData.sJSData_HeroData[hero_id];
 		weapon_type = jsonHero["weapon_type"].toInt();
 		anim = jsonHero["anim"].toString();
 	}

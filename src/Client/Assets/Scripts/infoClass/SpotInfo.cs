@@ -12,7 +12,7 @@ public class SpotInfo
     public int hero_id;
     public int battle_expire;//据点战的过期时间
 
-    public SpotInfo(CYRORIA.JsonData jsonData, int i)
+    public SpotInfo(LitJson.JsonData jsonData, int i)
     {
         expire_time = jsonData["room_info"][i]["expire_time"].toInt();
 

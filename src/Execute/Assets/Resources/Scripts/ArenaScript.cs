@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using RENVEVIK.Protocol.ProjectX;
-using CYRORIA;
+using LitJson;
 using System.Text;
 
 public class ArenaScript : ModuleWindowBase

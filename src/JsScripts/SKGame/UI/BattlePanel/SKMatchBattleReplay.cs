@@ -29,7 +29,7 @@ public class SKMatchBattleReplay : MonoBehaviour {
 		KMulLanguage.sSetLabelText(labelMulLanguageArr , new string[]{"S_BTN_REPLAY"});
 	}
 
-	public void Init(int id , CYRORIA.JsonData json)
+	public void Init(int id , LitJson.JsonData json)
 	{
 		long self_uid = ValvaVio_Caches.sLoginCharInfo.char_uid;
 

@@ -63,7 +63,7 @@ public class SKMatchBetInfo : MonoBehaviour {
 	}
 	
 	//获取自己赌注回调
-	public void NCD_GetBetCallback( CYRORIA.JsonData json )
+	public void NCD_GetBetCallback( LitJson.JsonData json )
 	{
 		//如果获取数据成功
 		if( json.Contains( "bet_data" ) )
@@ -122,7 +122,7 @@ public class SKMatchBetInfo : MonoBehaviour {
 	}
 
 	//下注回调
-	public void NCD_BetCallback( CYRORIA.JsonData json )
+	public void NCD_BetCallback( LitJson.JsonData json )
 	{
 		if( json.Contains( "match_bet" ) )
 		{

@@ -129,7 +129,7 @@ public class SKMatchMain : MonoBehaviour, KSubPanelBase {
 	}
 
 	//报名成功监听
-	public void NetCallback_SignUp( CYRORIA.JsonData json )
+	public void NetCallback_SignUp( LitJson.JsonData json )
 	{
 		Sky_Caches.match.isSignUp = true; //报名成功
 		InitBtnSignUp();

@@ -24,7 +24,7 @@ public class SKMatchMyBattle : MonoBehaviour {
 	}
 
 	//回放比赛初始化
-	public void ReplayInit( CYRORIA.JsonData json )
+	public void ReplayInit( LitJson.JsonData json )
 	{
 		int battleCount = json.Count; //战斗数量
 		battleReplayArr = new SKMatchBattleReplay[ battleCount ];
@@ -67,7 +67,7 @@ public class SKMatchMyBattle : MonoBehaviour {
 	}
 
 	//返回获取我参战信息回调
-	public void NetGetBattleCallback( CYRORIA.JsonData json )
+	public void NetGetBattleCallback( LitJson.JsonData json )
 	{
 		if( json.Contains( "replay_list" ) )
 		{

@@ -26,7 +26,7 @@ public class SKMatchMyBet : MonoBehaviour {
 		UIEventListener.Get( btnClose.gameObject ).onClick = BtnEventClose;
 		InitMulLanguage();
 	}	
-	public void BetLogArrInit( CYRORIA.JsonData json )
+	public void BetLogArrInit( LitJson.JsonData json )
 	{
 		int BetLogCount = json.Count;
 		betLogDataList = new List<SKMatchBetLogData>(); //我的下注数据
@@ -84,7 +84,7 @@ public class SKMatchMyBet : MonoBehaviour {
 		gameObject.SetActive(false);
 	}
 	//获取我的赌注回调
-	public void NetGetBetCallback( CYRORIA.JsonData json )
+	public void NetGetBetCallback( LitJson.JsonData json )
 	{
 		if( json.Contains( "bet_list" ) )
 		{

@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 public class MissionScript : MonoBehaviour
 {
@@ -196,7 +196,7 @@ public class MissionScript : MonoBehaviour
     }
 	UIDragPanelContents[] _rank_unit_list = null;
 	long[] _cuid_arr;
-    void NCDCallback_Get_View(CYRORIA.JsonData jsonData)
+    void NCDCallback_Get_View(LitJson.JsonData jsonData)
     {
         RankView.SetActive(true);
 
@@ -543,7 +543,7 @@ public class MissionScript : MonoBehaviour
             InitStageData();
     }
 
-    public void NCDCallback_Get_Attribute(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Get_Attribute(LitJson.JsonData jsonData)
     {
         Summer_Cache.inventoryData.ZeroData();
         Summer_Cache.inventoryData.IniteInventoryData(jsonData);
@@ -1053,7 +1053,7 @@ public class MissionScript : MonoBehaviour
         connectPanel.Connect(NetAction.GAME_STAR_RWARD_GET, GNID_Get_Star_Reward, NCDCallback_Get_Star_Reward);
     }
 
-    void NCDCallback_Get_Star_Reward(CYRORIA.JsonData jsonData)
+    void NCDCallback_Get_Star_Reward(LitJson.JsonData jsonData)
     {
         RewardInfoWindow.SetActive(false);
         Summer_Cache.inventoryData.UpdateInventoryData(jsonData);
@@ -1128,7 +1128,7 @@ public class MissionScript : MonoBehaviour
         connectPanel.Connect(NetAction.GAME_MISSION_GET_REWARD, GNID_Get_Reward, NCDCallback_Get_Reward);
     }
 
-    void NCDCallback_Get_Reward(CYRORIA.JsonData jsonData)
+    void NCDCallback_Get_Reward(LitJson.JsonData jsonData)
     {
         RewardInfoWindow.SetActive(false);
         Summer_Cache.inventoryData.UpdateInventoryData(jsonData);
@@ -1457,7 +1457,7 @@ public class MissionScript : MonoBehaviour
 
     }
 
-    public void NCDCallback_Rob(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Rob(LitJson.JsonData jsonData)
     {
         ValvaVio_Caches.sCharData.InitByJsonData(jsonData);
 

@@ -41,7 +41,7 @@ public class KGlobalManager : MonoBehaviour
 	}
 
 
-	void NCDCallback_BACKGROUND_UPDATE_MAINSCEN(CYRORIA.JsonData jsonData)
+	void NCDCallback_BACKGROUND_UPDATE_MAINSCEN(LitJson.JsonData jsonData)
     {
 		Debug.Log(" Background Update [ Success ] ~! ");
 
@@ -60,7 +60,7 @@ public class KGlobalManager : MonoBehaviour
         }
     }
 	
-	void NCDCallback_Fail_BACKGROUND_UPDATE_MAINSCEN(CYRORIA.JsonData jsonData)
+	void NCDCallback_Fail_BACKGROUND_UPDATE_MAINSCEN(LitJson.JsonData jsonData)
     {
 		Debug.Log("#Failed# Background Update  ~! ");
 	}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 public class KGameData
 {

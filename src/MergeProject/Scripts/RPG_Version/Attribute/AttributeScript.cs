@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class AttributeScript : ModuleWindowBase

@@ -214,7 +214,7 @@ public class KFriendOptionPopMenu : MonoBehaviour
 		return respObject.ToJsonString();
 	}
 	
-	void NCDCallback_FRIEND_NET_REQUEST ( CYRORIA.JsonData jsonData )
+	void NCDCallback_FRIEND_NET_REQUEST ( LitJson.JsonData jsonData )
 	{
 		KFriendPanel.FriendNetRequestType frienNetRequestType = ( KFriendPanel.FriendNetRequestType ) jsonData["type"].toInt ();
 		long oppo_char_uid = 0;

@@ -39,13 +39,13 @@ public class KGiftContentComp : MonoBehaviour
 		mGiftPanel.mDetailPanel.Open ( mContent.mGiftData , mContent.mIconID , Take , true , 1000);
 	}
 
-	public void NCDCallback_TakeGift ( CYRORIA.JsonData jsonData )
+	public void NCDCallback_TakeGift ( LitJson.JsonData jsonData )
 	{
 		mGiftPanel.mConnectPanel.mNewbieTeachManager.TryToCloseNewbieTeachWithPlusStep ( KNewbieTeachManager.KNewbieTeach.New_ClickInnerTakeGift );
 
 		if (jsonData.Contains("contains"))
 		{
-			CYRORIA.JsonData containData = jsonData["contains"];
+			LitJson.JsonData containData = jsonData["contains"];
 
             if (containData.Contains("skill_update"))
             {

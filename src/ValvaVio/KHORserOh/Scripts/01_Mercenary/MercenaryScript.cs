@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using SimpleJSON;
-using CYRORIA;
+using LitJson;
 public class MercenaryInfo
 {
     public int slot;
@@ -296,7 +296,7 @@ public class MercenaryScript : ModuleWindowBase {
     /// <summary>
     /// Do some init job in this step.
     /// </summary>
-    public void NCDCallback_Mercenary_get(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Mercenary_get(LitJson.JsonData jsonData)
     {
         this._friendsList = KFriendPanel.sLoadFriendDataByJson(jsonData);
 
@@ -393,7 +393,7 @@ public class MercenaryScript : ModuleWindowBase {
 
         return sendData.ToJsonString();
     }
-    public void NCDCallback_Mercenary_set(CYRORIA.JsonData jsonData)
+    public void NCDCallback_Mercenary_set(LitJson.JsonData jsonData)
     {
         for (int i = 0; i < _mercenaryArray.Length; i++)
         {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Text;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class KLoginManager : MonoBehaviour
@@ -75,8 +75,8 @@ public class KLoginManager : MonoBehaviour
 
     public UIButton button_HeroSelectBase;
     public UIInput input_CharNickName;
-    public CYRORIA.JsonData mDefaultCreateCharID;
-    public CYRORIA.JsonData mDefaultCharDefaultWeapon;
+    public LitJson.JsonData mDefaultCreateCharID;
+    public LitJson.JsonData mDefaultCharDefaultWeapon;
 
     public bool mIsHeroLoad = false;
     [HideInInspector]
@@ -542,7 +542,7 @@ public class KLoginManager : MonoBehaviour
         }
     }
 
-    void NCDCallback_Login(CYRORIA.JsonData jsonData)
+    void NCDCallback_Login(LitJson.JsonData jsonData)
     {
         myPanel_CharSelect.SetActive(false);
         draggablePanel_CharSelect.gameObject.SetActive(false);
@@ -576,7 +576,7 @@ public class KLoginManager : MonoBehaviour
 
     private List<UserCharInServer> mUserCharInServer = new List<UserCharInServer>();
 
-    private void InitCharInServer(CYRORIA.JsonData jsonData)
+    private void InitCharInServer(LitJson.JsonData jsonData)
     {
 		// @parameter 角色ID與伺服器關聯資訊如下－－
 		//                     "12345，14678，21314"	
@@ -604,13 +604,13 @@ public class KLoginManager : MonoBehaviour
     }
 
 
-    void NCDCallback_QuickRegister(CYRORIA.JsonData jsonData)
+    void NCDCallback_QuickRegister(LitJson.JsonData jsonData)
     {
         string nextAlertMsg= DoQuickRegisterInit(jsonData);   
         connectPanel.messageDialog.Show(nextAlertMsg, ShowServerSelectMenu, UIWidget.Pivot.Center);
     }
 
-    string DoQuickRegisterInit(CYRORIA.JsonData jsonData)
+    string DoQuickRegisterInit(LitJson.JsonData jsonData)
     {        
         mUserCharInServer.Clear();
         KCoreManager.GetInst().InitLoginJsonData(jsonData);
@@ -641,7 +641,7 @@ public class KLoginManager : MonoBehaviour
         return permAccountHint.ToString();
     }
 
-    public void NCDCallback_GetCharsInfo(CYRORIA.JsonData data)
+    public void NCDCallback_GetCharsInfo(LitJson.JsonData data)
     {
 
 
@@ -658,7 +658,7 @@ public class KLoginManager : MonoBehaviour
 
         if (charSelect_CharNum > 0)
         {
-            CYRORIA.JsonData charArrJsonData = data["char_arr"];
+            LitJson.JsonData charArrJsonData = data["char_arr"];
             for (int i = 0; i < charSelect_CharNum; i++)
             {
 
@@ -685,7 +685,7 @@ public class KLoginManager : MonoBehaviour
 
     }
 
-    void NCDCallback_CreateChar(CYRORIA.JsonData jsonData)
+    void NCDCallback_CreateChar(LitJson.JsonData jsonData)
     {
         Debug.Log("Craete char Callback");
         long char_uid = jsonData["char_uid"].toLong();
@@ -697,7 +697,7 @@ public class KLoginManager : MonoBehaviour
         KLoadManager.GoSceneWithLoading(XS_Scene.OPENNING, null);
     }
 
-    void NCDCallback_Register(CYRORIA.JsonData jsonData)
+    void NCDCallback_Register(LitJson.JsonData jsonData)
     {
         Debug.Log("Reg success! ");
         mUserCharInServer.Clear();
@@ -1105,9 +1105,9 @@ public class KLoginManager : MonoBehaviour
         input_LoginPass.text = KCoreManager.GetInst().mLogin_Pass;
 
     }
-    private void GetServersInfo(CYRORIA.JsonData jsonData)
+    private void GetServersInfo(LitJson.JsonData jsonData)
     {
-        CYRORIA.JsonData serversInfo = jsonData["servers_info"];
+        LitJson.JsonData serversInfo = jsonData["servers_info"];
         mServersInfo.Clear();
 
         for (int i = 0; i < serversInfo.Count; i++)
@@ -1164,7 +1164,7 @@ public class KLoginManager : MonoBehaviour
     }
 
 
-    void NCDCallback_ThirdSDKLogin(CYRORIA.JsonData data)
+    void NCDCallback_ThirdSDKLogin(LitJson.JsonData data)
     {
 
         input_LoginAcc.text = "thrid_sdk_acc";
@@ -1247,7 +1247,7 @@ public class KLoginManager : MonoBehaviour
         return getCharsData.ToJsonString();
     }
 
-    void NCDCallback_CHECK_USER_CHAR_EXIST(CYRORIA.JsonData jsonData)
+    void NCDCallback_CHECK_USER_CHAR_EXIST(LitJson.JsonData jsonData)
     {
         long char_uid = jsonData["char_uid"].toLong();
         if (char_uid > 0)
@@ -1260,7 +1260,7 @@ public class KLoginManager : MonoBehaviour
         }
     }
 
-    void AutoLoginProc(long char_uid , CYRORIA.JsonData jsonData)
+    void AutoLoginProc(long char_uid , LitJson.JsonData jsonData)
     {
         string random_key = "random_acc_flag";
         if (jsonData.Contains(random_key))

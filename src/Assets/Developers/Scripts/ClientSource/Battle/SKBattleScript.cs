@@ -2,10 +2,10 @@ public class SKBattleScript
 {
 	private	int				id;
 	private	int				max;
-	private	CYRORIA.JsonData	script;
-	private	CYRORIA.JsonData	lastData;
+	private	LitJson.JsonData	script;
+	private	LitJson.JsonData	lastData;
 
-	public SKBattleScript(CYRORIA.JsonData script)
+	public SKBattleScript(LitJson.JsonData script)
 	{
 		this.id = 0;
 		this.max = script.Count;
@@ -17,14 +17,14 @@ public class SKBattleScript
 		return id >= max;
 	}
 
-	public CYRORIA.JsonData GetLastData()
+	public LitJson.JsonData GetLastData()
 	{
 		return lastData;
 	}
 
-	public CYRORIA.JsonData GetData()
+	public LitJson.JsonData GetData()
 	{
-		CYRORIA.JsonData data = script[id];
+		LitJson.JsonData data = script[id];
 		Next();
 		return data;
 	}
@@ -46,7 +46,7 @@ public class SKBattleScript
 			return false;
 		}
 		
-		CYRORIA.JsonData jSon = script[id];
+		LitJson.JsonData jSon = script[id];
 		if(jSon["action"].toInt() == (int)SKBattleAction.ACTION.SPEAK)
 		{
 			if(jSon["data2"].toInt() == 0)
@@ -79,7 +79,7 @@ public class SKBattleScript
 			return false;
 		}
 		
-		CYRORIA.JsonData jSon = script[id];
+		LitJson.JsonData jSon = script[id];
 		if(jSon["action"].toInt() == (int)SKBattleAction.ACTION.SPEAK)
 		{	
 			if(jSon["data2"].toInt() == 1)

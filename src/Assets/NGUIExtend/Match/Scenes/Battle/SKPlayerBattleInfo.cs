@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 public class SKPlayerBattleInfo : MonoBehaviour {
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 using static KGameDefine;
 
 public class KRatioActivityData
@@ -17,10 +17,10 @@ public class KRatioActivityData
 
 public class RatioActivityManager
 {
-    public CYRORIA.JsonData data = null;
+    public LitJson.JsonData data = null;
 
 
-    public void UpdateData(CYRORIA.JsonData jsonData)
+    public void UpdateData(LitJson.JsonData jsonData)
     {
         string key = "ratio_activity_data";
         if (jsonData.Contains(key))

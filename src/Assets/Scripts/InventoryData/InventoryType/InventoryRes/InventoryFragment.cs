@@ -14,7 +14,7 @@ public class InventoryFragment : InventoryBase
     /// <param name="_id"></param>
     public static string sGetDesc(int _id)
     {
-        CYRORIA.JsonData fragJsonData= KGameData.sJSData_FragmentData[_id];
+        LitJson.JsonData fragJsonData= KGameData.sJSData_FragmentData[_id];
         int fragType = fragJsonData["type"].toInt();
         string str = "兑换所需数量:" + KGameDefine.RED_WORD + fragJsonData["exchange_need"].toInt() + "[-]"+"\n";
         if (fragType == 0)

@@ -31,7 +31,7 @@ public class SKCountryAreaTown : MonoBehaviour,KSubPanelBase
     {
         this.area = area;
     }
-    public void Init(CYRORIA.JsonData json)
+    public void Init(LitJson.JsonData json)
     {
                 
         if (!json.Contains("area_user_info"))
@@ -99,7 +99,7 @@ public class SKCountryAreaTown : MonoBehaviour,KSubPanelBase
         this.gameObject.SetActive(false);
     }
     
-    private void NetCallback_Success(CYRORIA.JsonData data)
+    private void NetCallback_Success(LitJson.JsonData data)
     {
         gameObject.SetActive(true);
         Init(data);

@@ -70,7 +70,7 @@ public class CountryLog
     public string data;
     public int time;
 
-    public CountryLog( CYRORIA.JsonData json )
+    public CountryLog( LitJson.JsonData json )
     {
         char_uid = json["char_uid"].toLong();
         type = json["type"].toInt();

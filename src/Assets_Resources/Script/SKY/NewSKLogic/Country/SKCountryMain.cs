@@ -374,14 +374,14 @@ public class SKCountryMain : MonoBehaviour, KSubPanelBase {
 	{
 	}
 
-	private void NetCallback_CountryBuySuccess(CYRORIA.JsonData data)
+	private void NetCallback_CountryBuySuccess(LitJson.JsonData data)
 	{
 		KCoreManager.GetInst().mConnectPanel.GetPayConfirmPanel().Close();
 		ValvaVio_Caches.sCharData.InitByJsonData(data);
 		Sky_Caches.country.InitData(data);
 		InitUserData();
 	}	
- public void NetCallback_CountryEntrance(CYRORIA.JsonData data)
+ public void NetCallback_CountryEntrance(LitJson.JsonData data)
     {
 		gameObject.SetActive(true);
 

@@ -42,7 +42,7 @@ public class SKCountryOfficial : MonoBehaviour, KSubPanelBase
 		_countryMain = countryMain;
 	}
 	
-    public void Init(CYRORIA.JsonData data)
+    public void Init(LitJson.JsonData data)
     {
         if (data.Contains("log_list"))
         {
@@ -131,7 +131,7 @@ public class SKCountryOfficial : MonoBehaviour, KSubPanelBase
         _countryMain.countryStart.Init(_countryMain, 1);
         _countryMain.countryStart.OpenPanel(new CommCallback(ClosePanel));
     }
-    private void NetCallback_Success(CYRORIA.JsonData data)
+    private void NetCallback_Success(LitJson.JsonData data)
     {
         gameObject.SetActive(true);
         Init(data);

@@ -12,11 +12,11 @@ public class SKCountryOfficialList : MonoBehaviour, KSubPanelBase
     {
         UIEventListener.Get(btnClose.gameObject).onClick = OnClickEventClose;
     }
-    public void Init(CYRORIA.JsonData data)
+    public void Init(LitJson.JsonData data)
     {
         if (data.Contains("official_list"))
         {
-            CYRORIA.JsonData listData = data["official_list"];
+            LitJson.JsonData listData = data["official_list"];
             System.Collections.Generic.List<CountryUser> users = new System.Collections.Generic.List<CountryUser>();
             for (int i = 0; i < listData.Count; i++)
             {
@@ -51,7 +51,7 @@ public class SKCountryOfficialList : MonoBehaviour, KSubPanelBase
     {
         ClosePanel();
     }
-    private void NetCallback_Success(CYRORIA.JsonData data)
+    private void NetCallback_Success(LitJson.JsonData data)
     {
         gameObject.SetActive(true);
         Init(data);

@@ -51,7 +51,7 @@ public class SKCountryStart : MonoBehaviour, KSubPanelBase
     /// </summary>
     public static int GetCountryUserCount(int country_id)
     {
-        CYRORIA.JsonData status = Sky_Caches.country.country_users_status;
+        LitJson.JsonData status = Sky_Caches.country.country_users_status;
         if (status == null || country_id >= status.Count)
         {
             return 0;
@@ -146,7 +146,7 @@ public class SKCountryStart : MonoBehaviour, KSubPanelBase
                 );
     }
 
-    private void NetCallback_Success(CYRORIA.JsonData data)
+    private void NetCallback_Success(LitJson.JsonData data)
     {
         ValvaVio_Caches.sCharData.InitByJsonData(data);
         Sky_Caches.country.InitData(data);

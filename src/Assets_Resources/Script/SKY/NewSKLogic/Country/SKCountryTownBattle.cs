@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// 城池面板: 攻占 / 击退守将 / 驻守

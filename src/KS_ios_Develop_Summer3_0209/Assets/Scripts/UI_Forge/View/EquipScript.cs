@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System;
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 
 public class EquipScript : ModuleWindowBase

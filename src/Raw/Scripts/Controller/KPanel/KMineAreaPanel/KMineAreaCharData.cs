@@ -62,7 +62,7 @@ public class KMineAreaCharData : MonoBehaviour
 		return respObject.ToJsonString ();
 	}
 
-	void NCDCallback_GetCharDetail ( CYRORIA.JsonData jsonData )
+	void NCDCallback_GetCharDetail ( LitJson.JsonData jsonData )
 	{
 		string nickName = jsonData["nick_name"].toString ();
 		int heroID = jsonData["hero_id"].toInt ();

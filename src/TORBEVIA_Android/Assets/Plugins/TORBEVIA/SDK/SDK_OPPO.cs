@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 public class SDK_OPPO {
     public static bool isSwitchAccount = false;
 

@@ -111,7 +111,7 @@ public class SKMatchManager : MonoBehaviour , KSubPanelBase {
 	}
 
 	//返回获取巅峰之战信息监听
-	public void NetCallback_GetMatchInfo( CYRORIA.JsonData json )
+	public void NetCallback_GetMatchInfo( LitJson.JsonData json )
 	{
 		//是否已报名
 		if( json.Contains( "self_info" ) )

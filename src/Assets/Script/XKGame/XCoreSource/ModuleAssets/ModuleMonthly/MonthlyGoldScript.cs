@@ -1,4 +1,4 @@
-using CYRORIA;
+using LitJson;
 using SimpleJSON;
 using System;
 using UnityEngine;

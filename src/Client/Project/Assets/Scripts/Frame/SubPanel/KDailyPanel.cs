@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using CYRORIA;
+using LitJson;
 
 public class KDailyPanel : MonoBehaviour,KSubPanelBase {
     public UILabel mLabel_Point;

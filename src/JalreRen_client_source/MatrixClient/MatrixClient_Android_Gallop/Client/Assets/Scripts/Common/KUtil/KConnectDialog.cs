@@ -1,5 +1,5 @@
 using UnityEngine;
-using CYRORIA;
+using LitJson;
 
 /// <summary>
 /// ConnectDialog normal web connect.

@@ -1,10 +1,10 @@
-// Stands in for the game's LitJson-like JSON value (CYRORIA.JsonData) with its toInt()/toString()/Contains() extensions.
+// Stands in for the game's LitJson JSON value (LitJson.JsonData) with its toInt()/toString()/Contains() extensions.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;
 
-namespace CYRORIA
+namespace LitJson
 {
     public class JsonData
     {
