@@ -594,8 +594,8 @@ public class ResultDataObj : MonoBehaviour
 				sprit.spriteName = spriteNameArr[num];
 				sprit.MakePixelPerfect();
 				Vector3 localScale = sprit.gameObject.transform.localScale;
-				float y = 40f * localScale.x / localScale.y;
-				sprit.gameObject.transform.localScale = new Vector3(y, 40f, 1f);
+				float y = spriteScaleHeight * localScale.x / localScale.y;
+				sprit.gameObject.transform.localScale = new Vector3(y, spriteScaleHeight, 1f);
 				labelRight.text = data.data.ToString();
 			}
 		}

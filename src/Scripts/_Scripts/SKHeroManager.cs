@@ -69,8 +69,8 @@ public class SKHeroManager {
 	{
 		if (heroList == null)
 		{
-			heroList = new SMHero[3][];
-			for (int i = 0; i <  3; ++i)
+			heroList = new SMHero[TYPE_COUNT][];
+			for (int i = 0; i <  TYPE_COUNT; ++i)
 			{
 				heroList[i] = new SMHero[ANIM_COUNT];
 			}

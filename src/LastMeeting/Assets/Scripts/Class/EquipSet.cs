@@ -12,7 +12,7 @@ public class EquipSet {
 
     public List<EquipWord> getEquipSetWords(int equip_set_num)
     {
-		if(equip_set_num < 2 || equip_set_num>7){
+		if(equip_set_num < 2 || equip_set_num>MAX_NUM){
 			return new List<EquipWord>();
 		}
 		

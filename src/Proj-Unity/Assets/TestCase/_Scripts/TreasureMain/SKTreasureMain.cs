@@ -504,7 +504,7 @@ public class SKTreasureMain : MonoBehaviour, KSubPanelBase
 				int taisuibiIndex = 0;
 				foreach (KeyValuePair<int, Treasure> pair in _treasureArr)
 				{
-					if (pair.Value.id == 6)
+					if (pair.Value.id == Treasure.STONE_FIRE)
 					{
 						taisuibiIndex = pair.Key;
 					}

@@ -34,7 +34,7 @@ public class SKHeroUI : MonoBehaviour {
 	public UILabel label_hero;
 
 	private SKSkill[] _skillArr;
-	public SkillGrid[] skillGridArr = new SkillGrid[8];
+	public SkillGrid[] skillGridArr = new SkillGrid[SKILL_MAX_NUM];
 	public SkillInfoScript skillInfo;
 
 	public GameObject petObj;

@@ -204,8 +204,8 @@ public class KChatRoomManager : MonoBehaviour
 		}
 
 		int newContentSize = this.mChatContentModules.Count + newChatContents.Count;
-		int serverChatNum = Math.Min(newContentSize - 30, this.mChatContentModules.Count);
-		if (newContentSize > 30)
+		int serverChatNum = Math.Min(newContentSize - MAX_CHAT_CONTENT, this.mChatContentModules.Count);
+		if (newContentSize > MAX_CHAT_CONTENT)
 		{
 			for (int i = 0; i < serverChatNum; i++)
 			{ 
