@@ -465,7 +465,7 @@ public class EquipViewScript : MonoBehaviour
         {
             case ButtonType.AddFriend:
                 SimpleJSON.JSONClass json_req = new SimpleJSON.JSONClass();
-                json_req["type"].AsInt = (int)0;
+                json_req["type"].AsInt = 0;
                 json_req["opposite_char_uid"].AsLong = _char_uid;
                 KCoreManager.GetInst().mConnectPanel.ConnectWithStr(NetAction.FRIEND_NET_REQUEST, json_req.ToJsonString(), NCDCallback_FRIEND_NET_REQUEST, ClosePanel);
                 break;

@@ -25,7 +25,7 @@ public class KTextUtil
                 if (chars_arr[i + 1] >= '0' && chars_arr[i + 1] <= '9')
                 {
                     int idx = int.Parse("" + chars_arr[i + 1]) - 1;
-                    l_strs.Add((object) null);
+                    l_strs.Add(null);
                     l_var_num.Add(idx);
                     l_var_idx.Add(valid_idx);
                     i++;

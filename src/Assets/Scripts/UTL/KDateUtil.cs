@@ -11,8 +11,7 @@ public class KDateUtil
      */
     public static int sGetNowHour()
     {
-        String hour = DateTime.Now.Hour.ToString();
-        return int.Parse(hour);
+        return DateTime.Now.Hour;
     }
 
     /**
@@ -22,8 +21,7 @@ public class KDateUtil
     public static int sGetNowHourByTS(int timeStamp)
     {
         DateTime clientDate = sGetDateTimeFromTS(timeStamp);
-        String hour = clientDate.Hour.ToString();
-        return int.Parse(hour);
+        return clientDate.Hour;
 
     }
     public static int sGetNowTimestamp()

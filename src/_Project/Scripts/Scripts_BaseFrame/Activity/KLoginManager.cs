@@ -1041,12 +1041,12 @@ public class KLoginManager : MonoBehaviour
     {
         int serverID = serverInfo.mServerID_InDB - 1;
 
-        string[] spriteIDArr = {    43.ToString(),
-                                    29.ToString(),
-                                    27.ToString(),
-                                    22.ToString(),
-                                    43.ToString(),
-                                    27.ToString()
+        string[] spriteIDArr = {    "43",
+                                    "29",
+                                    "27",
+                                    "22",
+                                    "43",
+                                    "27"
                                    };
         GameObject serverSlectButton = (GameObject)GameObject.Instantiate(button_ServerBase.gameObject);
         Transform trans = serverSlectButton.transform;
