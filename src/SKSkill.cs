@@ -118,7 +118,7 @@ public class SKSkill : ISkillFXGetID, ISkillCreateBuff
                 skill = new SkillQiXingJianZhen();
                 break;
             case 23:
-                skill = new SkillEvdevanShaShu();
+                skill = new SkillLiuShaShu();
                 break;
             case 24:
                 skill = new SkillLieYangShu();

@@ -209,11 +209,11 @@ class SKBuffQiXinJianZhen : SKBuff
 }
 
 //流沙术
-class SKBuffEvdevanShaShu : SKBuff
+class SKBuffLiuShaShu : SKBuff
 {
 	public int speedRatio;
 	
-	public SKBuffEvdevanShaShu(int id, int time, int speedRatio)
+	public SKBuffLiuShaShu(int id, int time, int speedRatio)
 		:base(id, time)
 	{
 		isDebuff = true;

@@ -34,16 +34,16 @@ public class KSigninCacheData : KCacheBase
     public int GetTodayRemainFlipNum()
     {
         int allFlipNum = mFlipNum;
-        int tahen = 0;
+        int taken = 0;
         for( int i = 0; awardData != null && i < awardData.Length; ++i)
         {
             if (awardData[i].mTakeFlag)
             {
-                tahen++;
+                taken++;
             }
         }
 
-        int num = allFlipNum - tahen;
+        int num = allFlipNum - taken;
         if (num <= 0)
         {
             num = 0;

@@ -500,7 +500,7 @@ public class SKHero : SKHeroData
 		SKBuff buff;
 		if (buffList.TryGetValue(SKDefBuff.EVDEVAN_SHA_SHU, out buff))
 		{
-			time = time * (100 + ((SKBuffEvdevanShaShu)buff).speedRatio) / 100;
+			time = time * (100 + ((SKBuffLiuShaShu)buff).speedRatio) / 100;
 		}
 		if (buffList.TryGetValue(SKDefBuff.GU_WU, out buff))
 		{

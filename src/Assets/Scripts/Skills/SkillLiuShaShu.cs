@@ -2,7 +2,7 @@ using System.Collections.Generic;
 /// <summary> 流沙术(减速)
 /// 有使用次数限制，对方已有本技能效果Buff时不触发。
 /// </summary>
-class SkillEvdevanShaShu : SKSkill, ICheckBuff
+class SkillLiuShaShu : SKSkill, ICheckBuff
 {
     /// <summary> 减速比例 </summary>
     public const int SKILL_SPEED_RATIO = 0;
@@ -26,7 +26,7 @@ class SkillEvdevanShaShu : SKSkill, ICheckBuff
     /// <summary> 执行次数 </summary>
     public int count;
 
-    public SkillEvdevanShaShu()
+    public SkillLiuShaShu()
         : base()
     {
 
@@ -70,7 +70,7 @@ class SkillEvdevanShaShu : SKSkill, ICheckBuff
     public override SKBuff CreateBuff()
     {
         count--;
-        return new SKBuffEvdevanShaShu(buff_id, buff_time, speedRatio);
+        return new SKBuffLiuShaShu(buff_id, buff_time, speedRatio);
     }
 
     public override bool CanPlay(int heroSp)
