@@ -160,8 +160,6 @@ public class KExpeditionAttrPanel : MonoBehaviour {
 				GameObject mDownButton = attrSetObject.FindChild("Buttons").FindChild("DownButton").gameObject;
 				UIEventListener.Get(mUpButton).onClick = BtnCallback_Up;
 				UIEventListener.Get(mDownButton).onClick = BtnCallback_Down;
-				
-				this.UpdateAttrSetComp ( mItemObj );
 			}
 			
 			remainPoint = mTransform.FindChild("HintArea").FindChild("remain_Num").GetComponent<UILabel>();
