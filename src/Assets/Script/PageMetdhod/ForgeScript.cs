@@ -1054,14 +1054,20 @@ public class ForgeScript : ModuleWindowBase
 		}
 	}
 	
+	// the levels that one key asks for: up to the strengthen limit
+	private int GetMultiUpNum()
+	{
+		InventoryBase equip = GetNowInvenData();
+		int limit = KGameData.sJsObjData_GameStaticValues["EQUIP_STRENGTHEN_LIMIT"].toInt() - equip.level;
+		if(limit < 0) limit = 0;
+		return limit;
+	}
+	
 	private string GNID_Multi_Forge()
 	{
 		SimpleJSON.JSONClass json=new SimpleJSON.JSONClass();
 		json["slot_at"].AsInt = _now_selected_slot;
-		InventoryBase equip = GetNowInvenData();
-		int limit = KGameData.sJsObjData_GameStaticValues["EQUIP_STRENGTHEN_LIMIT"].toInt() - equip.level;
-		if(limit < 0) limit = 0;
-		json["up_num"].AsInt = limit;
+		json["up_num"].AsInt = GetMultiUpNum();
 		return json.ToJsonString();
 	}
 	private string GNID_Forge()
@@ -1159,7 +1165,7 @@ public class ForgeScript : ModuleWindowBase
 		if(costItem >= 0)
 		{
 			haveItemNum = Summer_Cache.inventoryData.GetItemNum(costItem);
-			int upNum = Mathf.Max(KGameData.sJsObjData_GameStaticValues["EQUIP_STRENGTHEN_LIMIT"].toInt() - GetNowInvenData().level, 0);
+			int upNum = GetMultiUpNum();
 			if(haveItemNum > upNum)
 			{
 				Summer_Cache.inventoryData.ReduceItem(costItem, upNum);
