@@ -50,6 +50,11 @@ public abstract class KMapBase : MonoBehaviour {
 		_contentSizeW = sizeWH.x;
 		_contentSizeH = sizeWH.y;
 
+		UpdateCenterOff();
+	}
+	
+	void UpdateCenterOff()
+	{
 		float StrechRate = KCoreManager.GetInst().sV2StrechScale.x;
 		
 		mCenterOff = (getSizeW() - viewSizeW/StrechRate) * 0.5f;
@@ -60,7 +65,7 @@ public abstract class KMapBase : MonoBehaviour {
 		Vector3 mScale = new Vector3(1,1);
 		transform.localScale = mScale;
 		_scaleRate = 1;
-		mCenterOff = (getSizeW() - viewSizeW/KCoreManager.GetInst().sV2StrechScale.x) * 0.5f;
+		UpdateCenterOff();
 	}
 	
 	
@@ -178,7 +183,7 @@ public abstract class KMapBase : MonoBehaviour {
 		scale.y = _scaleRate;
 		
 		transform.localScale = scale;
-		mCenterOff = (getSizeW() - viewSizeW/KCoreManager.GetInst().sV2StrechScale.x) * 0.5f;
+		UpdateCenterOff();
 		fixViewBound(0, 0);
 	}
 
