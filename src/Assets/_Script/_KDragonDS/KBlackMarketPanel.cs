@@ -442,16 +442,11 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
                     if (addition_ty == 0)
                     {
 
-                        int cost = oneDataa["gold_price"].toInt();
+                        int cost = GetItemCost(oneDataa, "gold_price");
                         string off_hint = "";
                         if (oneDataa["vip_level_limit"].toInt()  >= 0)
                         {
-                            cost = (cost * itemstore_item_sell_off)/100;
                             off_hint = "[ffa5a5](" + itemstore_item_sell_off / 10 + "折)[-]";
-                            if (cost <= 0)
-                            {
-                                cost = 1;
-                            }
                         }
 
                         _mLabel_Price.text = "售价:" + "[ffd700]" + cost + KGameDefine.GOLD_NAME + "[-]" + off_hint;
@@ -469,16 +464,11 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
                     }
                     else
                     {
-                        int cost = oneDataa["money_price"].toInt();
+                        int cost = GetItemCost(oneDataa, "money_price");
                         string off_hint = "";
                         if (oneDataa["vip_level_limit"].toInt() >= 0)
                         {
-                            cost = (cost * itemstore_item_sell_off) / 100;
                             off_hint = "[ffa5a5](" + itemstore_item_sell_off / 10 + "折)[-]";
-                            if (cost <= 0)
-                            {
-                                cost = 1;
-                            }
                         }
 
                         _mLabel_Price.text = "售价:" + KGameDefine.LABEL_COLOR_MONEY + cost + KGameDefine.MONEY_NAME + "[-]"+off_hint;
@@ -686,6 +676,22 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
             }
         }
     }
+
+    // an item's price (gold_price or money_price), off for the store's VIP goods
+    int GetItemCost(JsonData oneData, string priceKey)
+    {
+        int cost = oneData[priceKey].toInt();
+        if (oneData["vip_level_limit"].toInt() >= 0)
+        {
+            cost = (cost * itemstore_item_sell_off) / 100;
+            if (cost <= 0)
+            {
+                cost = 1;
+            }
+        }
+        return cost;
+    }
+
     private void BtnCallback_Buy(GameObject obj)
     {
     
@@ -736,15 +742,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
 
                     if (addition_ty == 0)
                     {
-                        int cost = oneDataa["gold_price"].toInt();
-                        if (oneDataa["vip_level_limit"].toInt() >= 0)
-                        {
-                            cost = (cost * itemstore_item_sell_off) / 100;
-                            if (cost <= 0)
-                            {
-                                cost = 1;
-                            }
-                        }
+                        int cost = GetItemCost(oneDataa, "gold_price");
                         if (cost > ValvaVio_Caches.sCharData.mGold)
                         {
                             mConnectPanel.messageDialog.ShowLackGold();
@@ -754,15 +752,7 @@ public class KBlackMarketPanel : MonoBehaviour,KSubPanelBase
                     }
                     else
                     {
-                        int cost = oneDataa["money_price"].toInt();
-                        if (oneDataa["vip_level_limit"].toInt() >= 0)
-                        {
-                            cost = (cost * itemstore_item_sell_off) / 100;
-                            if (cost <= 0)
-                            {
-                                cost = 1;
-                            }
-                        }
+                        int cost = GetItemCost(oneDataa, "money_price");
                         if (cost > ValvaVio_Caches.sCharData.mMoney)
                         {
                             mConnectPanel.messageDialog.ShowLackMoney();
